@@ -1,0 +1,25 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Immutable result of a social-network call; set Error means failure, the other fields may be
+/// null.
+/// </summary>
+public class FBHResult
+{
+    public object Data { get; private set; }
+
+    public string Text { get; private set; }
+
+    public Texture2D Texture { get; private set; }
+
+    public string Error { get; private set; }
+
+    public FBHResult(string text, Texture2D texture, string error, object data)
+    {
+        this.Data = data;
+        this.Text = text;
+        this.Error = error;
+        this.Texture = texture;
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace NorneRel.Social.Friend
+{
+    public interface ISocialFriendStore
+    {
+        void Refresh();
+
+        ISocialFriendData GetFriendBySocialId(string socialId);
+
+        ISocialFriendData[] GetFriendList();
+        ISocialInvitableData[] GetInvitableList();
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using NorneRel.Model;
+using NorneRel.Data;
+
+/// <summary>
+/// Uses the base merge behavior unchanged for UserProgress.
+/// </summary>
+public class PlayerProgressMerger : DataMergerAbstract<UserProgress>
+{
+    public PlayerProgressMerger()
+    {
+
+    }
+}

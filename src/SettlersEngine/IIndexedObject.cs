@@ -1,0 +1,13 @@
+using System;
+
+namespace SettlersEngine
+{
+    public interface IIndexedObject
+    {
+        int Index
+        {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+using Ibxs.TPJ;
+using PPLSDK;
+
+using Soomla.Store;
+
+
+/// <summary>
+/// Carries no members.
+/// </summary>
+public class TapjoyUtility : MonoBehaviour
+{
+}
