@@ -1,0 +1,420 @@
+// Stand-in for the Unity engine: Time, Input, Application, PlayerPrefs, Resources, Screen, Debug and scene loading.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		/// <summary>The fixed length of one frame, in seconds (stand-in setting).</summary>
+		public static float frameStep = 1f / 30f;
+		public static float timeScale = 1f;
+		public static float time { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float smoothDeltaTime { get { return deltaTime; } }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float realtimeSinceStartup { get { return unscaledTime; } }
+		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
+		public static int frameCount { get; private set; }
+		static float levelLoadTime;
+		internal static void Reset() { time = unscaledTime = deltaTime = unscaledDeltaTime = 0f; frameCount = 0; levelLoadTime = 0f; timeScale = 1f; }
+		internal static void BeginFrame()
+		{
+			frameCount++;
+			unscaledDeltaTime = frameStep;
+			deltaTime = frameStep * timeScale;
+			unscaledTime += unscaledDeltaTime;
+			time += deltaTime;
+		}
+		internal static void LevelLoaded() { levelLoadTime = time; }
+	}
+
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public TouchPhase phase { get; set; }
+		public int tapCount { get; set; }
+	}
+
+	/// <summary>Input fed by the host: each queued frame holds the pointer state and the keys pressed in that frame.</summary>
+	public static class Input
+	{
+		public sealed class Frame
+		{
+			public bool pointerDown;
+			public Vector2 position;
+			public readonly List<KeyCode> keys = new List<KeyCode>();
+		}
+		static readonly Queue<Frame> queue = new Queue<Frame>();
+		static bool wasDown, isDown;
+		static Vector2 pos, lastPos;
+		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
+
+		public static bool multiTouchEnabled { get; set; } = true;
+		public static bool simulateMouseWithTouches { get; set; } = true;
+		public static Vector3 acceleration { get { return Vector3.zero; } }
+
+		/// <summary>Queues one frame of input (stand-in API for the host and tests).</summary>
+		public static void Enqueue(Frame f) { queue.Enqueue(f); }
+		public static int Pending { get { return queue.Count; } }
+		internal static void Reset() { queue.Clear(); wasDown = isDown = false; keysDown.Clear(); pos = lastPos = Vector2.zero; }
+		internal static void BeginFrame()
+		{
+			wasDown = isDown;
+			lastPos = pos;
+			keysDown.Clear();
+			if (queue.Count == 0) return;
+			var f = queue.Dequeue();
+			isDown = f.pointerDown;
+			if (f.pointerDown || wasDown) pos = f.position;
+			foreach (var k in f.keys) keysDown.Add(k);
+		}
+
+		public static Vector3 mousePosition { get { return new Vector3(pos.x, pos.y, 0f); } }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && isDown && !wasDown; }
+		public static bool GetMouseButton(int button) { return button == 0 && isDown; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && !isDown && wasDown; }
+		public static int touchCount { get { return touches.Length; } }
+		public static Touch GetTouch(int index) { return touches[index]; }
+		/// <summary>The pointer is also reported as one finger while it is down, and in the frame it lifts.</summary>
+		public static Touch[] touches
+		{
+			get
+			{
+				if (!isDown && !wasDown) return new Touch[0];
+				var phase = isDown && !wasDown ? TouchPhase.Began : !isDown ? TouchPhase.Ended : pos != lastPos ? TouchPhase.Moved : TouchPhase.Stationary;
+				return new[] { new Touch { fingerId = 0, position = pos, deltaPosition = pos - lastPos, phase = phase, tapCount = 1 } };
+			}
+		}
+		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
+		public static bool GetKey(KeyCode key) { return keysDown.Contains(key); }
+		public static bool GetKeyUp(KeyCode key) { return false; }
+		public static bool anyKeyDown { get { return keysDown.Count > 0 || GetMouseButtonDown(0); } }
+		public static void ResetInputAxes() { }
+	}
+
+	public enum KeyCode
+	{
+		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		KeypadMinus = 269, KeypadPlus = 270, KeypadEnter = 271, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+		Menu = 319
+	}
+
+	public enum RuntimePlatform
+	{
+		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, WindowsWebPlayer = 5, WindowsEditor = 7,
+		IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, MetroPlayerARM = 20, WP = 21
+	}
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum SystemLanguage { English = 10, French = 14, German = 15, Spanish = 34, Thai = 36, Unknown = 42 }
+	public enum LogType { Error, Assert, Warning, Log, Exception }
+
+	public static class Application
+	{
+		static string root;
+		/// <summary>The repository folder that holds Assets/ (stand-in: found upwards from the program, or UNITY_PROJECT_ROOT).</summary>
+		public static string ProjectRoot
+		{
+			get
+			{
+				if (root != null) return root;
+				var env = Environment.GetEnvironmentVariable("UNITY_PROJECT_ROOT");
+				if (!string.IsNullOrEmpty(env)) return root = env;
+				for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+					if (Directory.Exists(Path.Combine(d.FullName, "Assets")) && File.Exists(Path.Combine(d.FullName, "Game.csproj"))) return root = d.FullName;
+				return root = Directory.GetCurrentDirectory();
+			}
+		}
+		public static string dataPath { get { return Path.Combine(ProjectRoot, "Assets").Replace('\\', '/'); } }
+		public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }
+		static string persistent;
+		/// <summary>Where saves go: UNITY_PERSISTENT_DATA, else run/data under the repository; a test may set it.</summary>
+		public static string persistentDataPath
+		{
+			get
+			{
+				if (persistent == null)
+				{
+					var env = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA");
+					persistent = string.IsNullOrEmpty(env) ? Path.Combine(ProjectRoot, "run", "data") : env;
+				}
+				Directory.CreateDirectory(persistent);
+				return persistent;
+			}
+			set { persistent = value; }
+		}
+		public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
+		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
+		public static bool isEditor { get { return false; } }
+		public static bool isPlaying { get { return true; } }
+		public static bool isWebPlayer { get { return false; } }
+		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
+		public static string version { get; set; } = "1.0";
+		public static string bundleIdentifier { get; set; } = "com.example.match3";
+		public static string identifier { get { return bundleIdentifier; } }
+		public static string unityVersion { get { return "5.6.0-standin"; } }
+		public static int targetFrameRate { get; set; } = 30;
+		public static bool runInBackground { get; set; }
+		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+		/// <summary>The stand-in is online unless a test says otherwise.</summary>
+		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static bool HasProLicense() { return false; }
+		public static readonly List<string> OpenedUrls = new List<string>();
+		public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("OpenURL " + url); }
+		public static bool QuitRequested { get; private set; }
+		public static void Quit() { QuitRequested = true; Engine.SendToAll("OnApplicationQuit"); }
+
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+		public static event LogCallback logMessageReceived;
+		internal static void RaiseLog(string msg, LogType type) { logMessageReceived?.Invoke(msg, "", type); }
+
+		public static string loadedLevelName { get { return SceneManager.GetActiveScene().name; } }
+		public static int loadedLevel { get { return SceneManager.GetActiveScene().buildIndex; } }
+		public static void LoadLevel(string name) { SceneManager.LoadScene(name); }
+		public static void LoadLevelAdditive(string name) { SceneManager.LoadScene(name, LoadSceneMode.Additive); }
+		public static AsyncOperation LoadLevelAsync(string name) { return SceneManager.LoadSceneAsync(name); }
+		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return SceneManager.LoadSceneAsync(name, LoadSceneMode.Additive); }
+	}
+
+	/// <summary>Kept in a JSON file under persistentDataPath.</summary>
+	public static class PlayerPrefs
+	{
+		static Dictionary<string, object> data;
+		static string loadedFrom;
+		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
+		static Dictionary<string, object> Data
+		{
+			get
+			{
+				if (data == null || loadedFrom != FilePath)
+				{
+					loadedFrom = FilePath;
+					data = new Dictionary<string, object>();
+					if (File.Exists(loadedFrom))
+					{
+						var o = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(loadedFrom));
+						foreach (var p in o.Properties())
+							data[p.Name] = p.Value.Type == Newtonsoft.Json.Linq.JTokenType.Integer ? (object)p.Value.ToObject<int>()
+								: p.Value.Type == Newtonsoft.Json.Linq.JTokenType.Float ? (object)p.Value.ToObject<float>() : p.Value.ToObject<string>();
+					}
+				}
+				return data;
+			}
+		}
+		public static void SetString(string key, string value) { Data[key] = value; Save(); }
+		public static void SetInt(string key, int value) { Data[key] = value; Save(); }
+		public static void SetFloat(string key, float value) { Data[key] = value; Save(); }
+		public static string GetString(string key) { return GetString(key, ""); }
+		public static string GetString(string key, string defaultValue) { return Data.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
+		public static int GetInt(string key) { return GetInt(key, 0); }
+		public static int GetInt(string key, int defaultValue) { return Data.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
+		public static float GetFloat(string key) { return GetFloat(key, 0f); }
+		public static float GetFloat(string key, float defaultValue) { return Data.TryGetValue(key, out var v) ? (v is float f ? f : v is int i ? i : defaultValue) : defaultValue; }
+		public static bool HasKey(string key) { return Data.ContainsKey(key); }
+		public static void DeleteKey(string key) { Data.Remove(key); Save(); }
+		public static void DeleteAll() { Data.Clear(); Save(); }
+		public static void Save() { File.WriteAllText(FilePath, Newtonsoft.Json.JsonConvert.SerializeObject(Data)); }
+	}
+
+	public static class Screen
+	{
+		public static int width { get; set; } = 720;
+		public static int height { get; set; } = 1280;
+		public static float dpi { get; set; } = 320f;
+		public static int sleepTimeout { get; set; }
+		public static bool fullScreen { get; set; } = true;
+		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
+		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+	}
+	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
+	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+
+	public static class Debug
+	{
+		public static bool isDebugBuild { get; set; } = true;
+		/// <summary>Where the log goes (stand-in setting); the console by default.</summary>
+		public static Action<LogType, string> Sink = (t, m) => Console.WriteLine((t == LogType.Log ? "" : "[" + t + "] ") + m);
+		static void Write(LogType t, object m) { var s = m == null ? "Null" : m.ToString(); Sink?.Invoke(t, s); Application.RaiseLog(s, t); }
+		public static void Log(object message) { Write(LogType.Log, message); }
+		public static void Log(object message, Object context) { Write(LogType.Log, message); }
+		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
+		public static void LogWarning(object message) { Write(LogType.Warning, message); }
+		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
+		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
+		public static void LogError(object message) { Write(LogType.Error, message); }
+		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
+		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
+		public static void LogException(Exception e) { Write(LogType.Exception, e); }
+		public static void LogException(Exception e, Object context) { Write(LogType.Exception, e); }
+		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
+		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
+		public static void DrawLine(Vector3 a, Vector3 b) { }
+		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
+		public static void DrawLine(Vector3 a, Vector3 b, Color c, float d) { }
+		public static void DrawRay(Vector3 a, Vector3 b) { }
+		public static void DrawRay(Vector3 a, Vector3 b, Color c) { }
+		public static void Break() { }
+	}
+
+	/// <summary>Loads from Assets/Resources: text files as TextAsset, registered placeholders for prefabs and art.</summary>
+	public static class Resources
+	{
+		static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
+		/// <summary>Registers an asset that has no file here (a prefab or art placeholder); stand-in API for the host.</summary>
+		public static void Register(string path, Object asset) { registered[path] = asset; }
+		public static Object Load(string path) { return Load(path, typeof(Object)); }
+		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+		public static Object Load(string path, Type type)
+		{
+			if (registered.TryGetValue(path, out var a) && type.IsInstanceOfType(a)) return a;
+			if (type == typeof(Object) || type == typeof(TextAsset))
+			{
+				var dir = Path.Combine(Application.dataPath, "Resources");
+				var full = Path.Combine(dir, path);
+				var dirName = Path.GetDirectoryName(full);
+				if (Directory.Exists(dirName))
+				{
+					var file = Directory.GetFiles(dirName, Path.GetFileName(full) + ".*").FirstOrDefault();
+					if (file != null) return new TextAsset(File.ReadAllText(file), File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
+				}
+			}
+			if (typeof(ScriptableObject).IsAssignableFrom(type))
+			{
+				var file = Path.Combine(Application.dataPath, "Resources", path + ".json");
+				if (File.Exists(file))
+				{
+					var so = ScriptableObject.CreateInstance(type);
+					Newtonsoft.Json.JsonConvert.PopulateObject(File.ReadAllText(file), so);
+					so.name = Path.GetFileName(path);
+					return so;
+				}
+			}
+			return null;
+		}
+		public static T[] LoadAll<T>(string path) where T : Object { return registered.Where(p => p.Key.StartsWith(path)).Select(p => p.Value).OfType<T>().ToArray(); }
+		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
+		public static void UnloadAsset(Object asset) { }
+	}
+
+	public class TextAsset : Object
+	{
+		readonly string content;
+		readonly byte[] data;
+		public TextAsset() : this("", new byte[0]) { }
+		public TextAsset(string text) : this(text, System.Text.Encoding.UTF8.GetBytes(text)) { }
+		internal TextAsset(string text, byte[] bytes) { content = text; data = bytes; }
+		public string text { get { return content; } }
+		public byte[] bytes { get { return data; } }
+	}
+
+	public class ScriptableObject : Object
+	{
+		public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
+		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+	}
+}
+
+namespace UnityEngine.SceneManagement
+{
+	public enum LoadSceneMode { Single, Additive }
+
+	public struct Scene
+	{
+		readonly string sceneName;
+		internal Scene(string name) { sceneName = name; }
+		public string name { get { return sceneName; } }
+		public bool IsValid() { return sceneName != null; }
+		public bool isLoaded { get { return sceneName != null && SceneManager.IsLoaded(sceneName); } }
+		public int buildIndex { get { return SceneManager.BuildIndex(sceneName); } }
+		public int rootCount { get { return GetRootGameObjects().Length; } }
+		public GameObject[] GetRootGameObjects() { return Engine.RootObjects(sceneName).ToArray(); }
+		public static bool operator ==(Scene a, Scene b) { return a.sceneName == b.sceneName; }
+		public static bool operator !=(Scene a, Scene b) { return a.sceneName != b.sceneName; }
+		public override bool Equals(object o) { return o is Scene s && s == this; }
+		public override int GetHashCode() { return sceneName == null ? 0 : sceneName.GetHashCode(); }
+	}
+
+	/// <summary>Loads scenes by name through builders that the host registers (the scene files are engine assets
+	/// that are not in the repository).</summary>
+	public static class SceneManager
+	{
+		static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
+		static readonly List<string> buildOrder = new List<string>();
+		static readonly List<string> loaded = new List<string>();
+		static readonly List<AsyncOperation> pending = new List<AsyncOperation>();
+		static string active;
+
+		public static event Action<Scene, LoadSceneMode> sceneLoaded;
+		public static event Action<Scene> sceneUnloaded;
+
+		/// <summary>Registers the code that creates a scene's root objects (stand-in API for the host).</summary>
+		public static void RegisterBuilder(string name, Action build) { builders[name] = build; if (!buildOrder.Contains(name)) buildOrder.Add(name); }
+		internal static void ResetScenes() { loaded.Clear(); pending.Clear(); active = null; }
+		internal static bool IsLoaded(string name) { return loaded.Contains(name); }
+		internal static int BuildIndex(string name) { return buildOrder.IndexOf(name); }
+
+		public static int sceneCount { get { return loaded.Count; } }
+		public static int sceneCountInBuildSettings { get { return buildOrder.Count; } }
+		public static Scene GetActiveScene() { return new Scene(active ?? "Untitled"); }
+		public static bool SetActiveScene(Scene s) { if (!loaded.Contains(s.name)) return false; active = s.name; return true; }
+		public static Scene GetSceneAt(int i) { return new Scene(loaded[i]); }
+		public static Scene GetSceneByName(string name) { return loaded.Contains(name) ? new Scene(name) : default(Scene); }
+
+		public static void LoadScene(string name) { LoadScene(name, LoadSceneMode.Single); }
+		public static void LoadScene(string name, LoadSceneMode mode) { DoLoad(name, mode); }
+		public static void LoadScene(int index) { LoadScene(buildOrder[index]); }
+		public static AsyncOperation LoadSceneAsync(string name) { return LoadSceneAsync(name, LoadSceneMode.Single); }
+		public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode)
+		{
+			if (!builders.ContainsKey(name)) { Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings"); return null; }
+			var op = new AsyncOperation();
+			op.onFinish = () => DoLoad(name, mode);
+			pending.Add(op);
+			return op;
+		}
+		/// <summary>Async loads finish at the end of the frame they were asked in.</summary>
+		internal static void FinishPending()
+		{
+			foreach (var op in pending.ToArray()) { pending.Remove(op); op.Finish(); }
+		}
+		public static AsyncOperation UnloadSceneAsync(string name)
+		{
+			var op = new AsyncOperation();
+			op.onFinish = () => Unload(name);
+			pending.Add(op);
+			return op;
+		}
+		public static AsyncOperation UnloadSceneAsync(Scene scene) { return UnloadSceneAsync(scene.name); }
+		public static bool UnloadScene(string name) { Unload(name); return true; }
+		public static bool UnloadScene(Scene scene) { return UnloadScene(scene.name); }
+
+		static void Unload(string name)
+		{
+			if (!loaded.Remove(name)) return;
+			Engine.DestroyScene(name);
+			if (active == name) active = loaded.FirstOrDefault();
+			sceneUnloaded?.Invoke(new Scene(name));
+		}
+		static void DoLoad(string name, LoadSceneMode mode)
+		{
+			if (!builders.TryGetValue(name, out var build)) { Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings"); return; }
+			if (mode == LoadSceneMode.Single) foreach (var s in loaded.ToArray()) Unload(s);
+			if (loaded.Contains(name)) Unload(name);
+			loaded.Add(name);
+			if (mode == LoadSceneMode.Single || active == null) active = name;
+			using (Engine.SceneScope(name)) build();
+			Time.LevelLoaded();
+			sceneLoaded?.Invoke(new Scene(name), mode);
+		}
+	}
+}
