@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -45,6 +46,7 @@ namespace UnityEngine
 		public static void Destroy(Object obj, float t) { if (obj) Engine.ScheduleDestroy(obj, t); }
 		public static void DestroyImmediate(Object obj) { if (obj) Engine.DestroyNow(obj); }
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
+		public static void DestroyObject(Object obj) { Destroy(obj); }
 		public static void DontDestroyOnLoad(Object target) { Engine.KeepOnLoad(target); }
 
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
@@ -127,14 +129,28 @@ namespace UnityEngine
 		public T[] GetComponents<T>() { return components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray(); }
 		public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
 		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
-		public T GetComponentInChildren<T>() { return transformRef.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return transformRef.GetComponentInChildren<T>(includeInactive); }
-		public Component GetComponentInChildren(Type type) { return transformRef.GetComponentInChildren(type); }
-		public T[] GetComponentsInChildren<T>() { return transformRef.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return transformRef.GetComponentsInChildren<T>(includeInactive); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return transformRef.GetComponentsInChildren(type, includeInactive); }
-		public T GetComponentInParent<T>() { return transformRef.GetComponentInParent<T>(); }
-		public T[] GetComponentsInParent<T>() { return transformRef.GetComponentsInParent<T>(); }
+		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+		public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault(); }
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Descendants(includeInactive).OfType<T>().ToArray(); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return Descendants(includeInactive).Where(type.IsInstanceOfType).ToArray(); }
+		public T GetComponentInParent<T>() { return GetComponentsInParent<T>().FirstOrDefault(); }
+		public T[] GetComponentsInParent<T>()
+		{
+			var list = new List<T>();
+			for (var t = transformRef; t != null; t = t.parentRef) if (t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
+			return list.ToArray();
+		}
+		/// <summary>This object's components and its descendants', depth first; inactive ones only when asked.</summary>
+		IEnumerable<Component> Descendants(bool includeInactive)
+		{
+			if (!includeInactive && !activeInHierarchy) yield break;
+			foreach (var c in components.ToArray()) if (!c.destroyed) yield return c;
+			foreach (var child in transformRef.children.ToArray())
+				if (includeInactive || child.gameObject.activeSelfFlag)
+					foreach (var c in child.gameObject.Descendants(includeInactive)) yield return c;
+		}
 
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
@@ -379,6 +395,7 @@ namespace UnityEngine
 			if (relativeTo == Space.Self) localRotation = localRot * q; else rotation = q * rotation;
 		}
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+		public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
 		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
 		public void Rotate(Vector3 axis, float angle, Space relativeTo)
 		{

@@ -96,6 +96,15 @@ namespace UnityEngine
 		}
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 		public static bool GetKey(KeyCode key) { return keysDown.Contains(key); }
+		/// <summary>Unity's key names: "a", "1", "[1]" (keypad), "escape", "space", "return"...</summary>
+		public static bool GetKeyDown(string name)
+		{
+			KeyCode k;
+			if (name.Length == 3 && name[0] == '[' && char.IsDigit(name[1])) k = KeyCode.Keypad0 + (name[1] - '0');
+			else if (name.Length == 1 && char.IsDigit(name[0])) k = KeyCode.Alpha0 + (name[0] - '0');
+			else if (!Enum.TryParse(name.Replace(" ", ""), true, out k)) throw new ArgumentException("Input Key named: " + name + " is unknown");
+			return GetKeyDown(k);
+		}
 		public static bool GetKeyUp(KeyCode key) { return false; }
 		public static bool anyKeyDown { get { return keysDown.Count > 0 || GetMouseButtonDown(0); } }
 		public static void ResetInputAxes() { }
@@ -106,6 +115,7 @@ namespace UnityEngine
 		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
 		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
 		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
 		KeypadMinus = 269, KeypadPlus = 270, KeypadEnter = 271, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
 		Menu = 319
 	}
@@ -113,7 +123,7 @@ namespace UnityEngine
 	public enum RuntimePlatform
 	{
 		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, WindowsWebPlayer = 5, WindowsEditor = 7,
-		IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, MetroPlayerARM = 20, WP = 21
+		IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, MetroPlayerARM = 20, WP8Player = 21
 	}
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 	public enum SystemLanguage { English = 10, French = 14, German = 15, Spanish = 34, Thai = 36, Unknown = 42 }

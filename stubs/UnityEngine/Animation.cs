@@ -1,0 +1,143 @@
+// Stand-in for the Unity engine: Mecanim Animator and legacy Animation (no renderer; the animation art is not in
+// the repository, so every animation counts as finished as soon as it starts).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+	public class RuntimeAnimatorController : Object { }
+
+	public abstract class StateMachineBehaviour : ScriptableObject
+	{
+		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+	}
+
+	public struct AnimatorStateInfo
+	{
+		internal int fullHash, shortHash;
+		internal bool played;
+		public int fullPathHash { get { return fullHash; } }
+		/// <summary>Both "State" and "Layer.State" name the state.</summary>
+		public bool IsName(string name) { int h = Animator.StringToHash(name); return played && (h == fullHash || h == shortHash); }
+	}
+
+	/// <summary>Keeps parameters and, per layer, the state last entered by Play or CrossFade. There is no state graph
+	/// (the controllers are engine assets), so triggers and bools are stored but move no state.</summary>
+	public sealed class Animator : Behaviour
+	{
+		struct Param { public int hash; public float f; public int i; public bool b; }
+		// Lists, not dictionaries: Instantiate gives each clone its own copy of a component's lists.
+		List<Param> parameters = new List<Param>();
+		List<AnimatorStateInfo> layers = new List<AnimatorStateInfo>();
+
+		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+		public float speed { get; set; } = 1f;
+
+		public static int StringToHash(string name) { return (int)Crc32.Of(Encoding.UTF8.GetBytes(name ?? "")); }
+
+		int Find(int hash) { for (int k = 0; k < parameters.Count; k++) if (parameters[k].hash == hash) return k; return -1; }
+		Param Get(int hash) { int k = Find(hash); return k < 0 ? new Param { hash = hash } : parameters[k]; }
+		void Put(Param p) { int k = Find(p.hash); if (k < 0) parameters.Add(p); else parameters[k] = p; }
+
+		public void SetBool(string name, bool value) { var p = Get(StringToHash(name)); p.b = value; Put(p); }
+		public bool GetBool(string name) { return Get(StringToHash(name)).b; }
+		public void SetInteger(string name, int value) { var p = Get(StringToHash(name)); p.i = value; Put(p); }
+		public int GetInteger(string name) { return Get(StringToHash(name)).i; }
+		public void SetFloat(string name, float value) { var p = Get(StringToHash(name)); p.f = value; Put(p); }
+		public float GetFloat(string name) { return Get(StringToHash(name)).f; }
+		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
+		public void SetTrigger(int id) { var p = Get(id); p.b = true; Put(p); }
+		public void ResetTrigger(string name) { var p = Get(StringToHash(name)); p.b = false; Put(p); }
+
+		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+			int dot = stateName.LastIndexOf('.');
+			string shortName = dot < 0 ? stateName : stateName.Substring(dot + 1);
+			int l = layer < 0 ? 0 : layer;
+			string full = dot < 0 ? (l == 0 ? "Base Layer" : "Layer " + l) + "." + stateName : stateName;
+			Enter(l, StringToHash(full), StringToHash(shortName));
+		}
+		/// <summary>With only a hash, it stands for the state by either of its names.</summary>
+		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) { Enter(layer < 0 ? 0 : layer, stateNameHash, stateNameHash); }
+		public void CrossFade(string stateName, float transitionDuration, int layer = -1) { Play(stateName, layer); }
+		void Enter(int layer, int fullHash, int shortHash)
+		{
+			while (layers.Count <= layer) layers.Add(new AnimatorStateInfo());
+			layers[layer] = new AnimatorStateInfo { fullHash = fullHash, shortHash = shortHash, played = true };
+		}
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return layerIndex < layers.Count ? layers[layerIndex] : new AnimatorStateInfo(); }
+		/// <summary>Nothing blends, so there is never a next state.</summary>
+		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
+		public bool IsInTransition(int layerIndex) { return false; }
+	}
+
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
+	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+
+	public sealed class AnimationClip : Object
+	{
+		public float length { get; set; }
+	}
+
+	public sealed class AnimationState
+	{
+		internal AnimationState(AnimationClip clip, string name) { this.clip = clip; this.name = name; }
+		public AnimationClip clip { get; private set; }
+		public string name { get; set; }
+		public float speed { get; set; } = 1f;
+		public float time { get; set; }
+		public WrapMode wrapMode { get; set; }
+		public float length { get { return clip == null ? 0f : clip.length; } }
+	}
+
+	public sealed class AnimationEvent
+	{
+		public string stringParameter { get; set; }
+		public int intParameter { get; set; }
+	}
+
+	/// <summary>The legacy animation player: it holds its clips by name; playing one finishes at once.</summary>
+	public sealed class Animation : Behaviour, IEnumerable
+	{
+		List<AnimationState> states = new List<AnimationState>();
+		AnimationClip defaultClip;
+		/// <summary>The default clip is one of the clips, under its own name, as in Unity.</summary>
+		public AnimationClip clip { get { return defaultClip; } set { defaultClip = value; if (value != null && GetClip(value.name) != value) AddClip(value, value.name); } }
+		public bool isPlaying { get { return false; } }
+		public bool IsPlaying(string name) { return false; }
+		public AnimationState this[string name] { get { foreach (var s in states) if (s.name == name) return s; return null; } }
+		public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
+		public int GetClipCount() { return states.Count; }
+		public AnimationClip GetClip(string name) { var s = this[name]; return s == null ? null : s.clip; }
+		public void AddClip(AnimationClip clip, string newName)
+		{
+			var s = this[newName];
+			if (s != null) states.Remove(s);
+			states.Add(new AnimationState(clip, newName));
+		}
+		/// <summary>True when there is such a clip to play (then it has already finished).</summary>
+		public bool Play() { return clip != null; }
+		public bool Play(string animation) { return this[animation] != null; }
+		public bool Play(string animation, PlayMode mode) { return Play(animation); }
+		public void Stop() { }
+	}
+
+	static class Crc32
+	{
+		public static uint Of(byte[] data) { return Update(0xFFFFFFFF, data, 0, data.Length) ^ 0xFFFFFFFF; }
+		public static uint Update(uint crc, byte[] data, int start, int count)
+		{
+			for (int i = start; i < start + count; i++)
+			{
+				crc ^= data[i];
+				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+			}
+			return crc;
+		}
+	}
+}

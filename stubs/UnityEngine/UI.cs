@@ -1,0 +1,113 @@
+// Stand-in for the Unity engine: immediate-mode GUI, UnityEngine.UI widgets and UnityEngine.Events (no renderer).
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine
+{
+	public sealed class GUIContent
+	{
+		public string text;
+		public GUIContent() { }
+		public GUIContent(string text) { this.text = text; }
+	}
+	public sealed class GUIStyleState { public Color textColor { get; set; } = new Color(0f, 0f, 0f, 1f); }
+	public sealed class GUIStyle
+	{
+		public TextAnchor alignment { get; set; }
+		public int fontSize { get; set; }
+		public FontStyle fontStyle { get; set; }
+		public GUIStyleState normal { get; } = new GUIStyleState();
+	}
+	public sealed class GUILayoutOption { internal GUILayoutOption() { } }
+
+	/// <summary>Draws nothing. A button reports a click when the pointer is released inside its rectangle (GUI space:
+	/// y down from the top of the screen, through GUI.matrix's scale and offset).</summary>
+	public static class GUI
+	{
+		public static Matrix4x4 matrix { get; set; } = new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
+		static bool Clicked(Rect r)
+		{
+			if (!Input.GetMouseButtonUp(0)) return false;
+			var m = matrix;
+			float x = Input.mousePosition.x, y = Screen.height - Input.mousePosition.y;
+			if (m.m00 != 0f) x = (x - m.m03) / m.m00;
+			if (m.m11 != 0f) y = (y - m.m13) / m.m11;
+			return x >= r.x && x < r.x + r.width && y >= r.y && y < r.y + r.height;
+		}
+		public static void Label(Rect position, string text) { }
+		public static void Label(Rect position, string text, GUIStyle style) { }
+		public static void Label(Rect position, GUIContent content) { }
+		public static void Label(Rect position, GUIContent content, GUIStyle style) { }
+		public static void Box(Rect position, string text) { }
+		public static bool Button(Rect position, string text) { return Clicked(position); }
+		public static bool Button(Rect position, GUIContent content) { return Clicked(position); }
+		public static bool Button(Rect position, string text, GUIStyle style) { return Clicked(position); }
+	}
+
+	/// <summary>Automatic layout has no rectangles here, so its buttons are never clicked.</summary>
+	public static class GUILayout
+	{
+		public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }
+		public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
+		public static void Label(string text, params GUILayoutOption[] options) { }
+		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
+		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+		public static void BeginArea(Rect screenRect) { }
+		public static void EndArea() { }
+		public static void BeginHorizontal(params GUILayoutOption[] options) { }
+		public static void BeginHorizontal(string style, params GUILayoutOption[] options) { }
+		public static void EndHorizontal() { }
+		public static void BeginVertical(params GUILayoutOption[] options) { }
+		public static void BeginVertical(string style, params GUILayoutOption[] options) { }
+		public static void EndVertical() { }
+		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
+		public static void EndScrollView() { }
+	}
+}
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
+	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+
+	/// <summary>Listeners run in the order they were added; one added or removed during Invoke counts from the next call.</summary>
+	public abstract class UnityEventBase
+	{
+		internal readonly List<Delegate> listeners = new List<Delegate>();
+		internal Delegate[] Snapshot() { return listeners.ToArray(); }
+	}
+	[Serializable] public class UnityEvent : UnityEventBase
+	{
+		public void AddListener(UnityAction call) { listeners.Add(call); }
+		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
+		public void Invoke() { foreach (UnityAction a in Snapshot()) a(); }
+	}
+	[Serializable] public abstract class UnityEvent<T0> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
+		public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
+		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in Snapshot()) a(arg0); }
+	}
+	[Serializable] public abstract class UnityEvent<T0, T1> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0, T1> call) { listeners.Add(call); }
+		public void RemoveListener(UnityAction<T0, T1> call) { listeners.Remove(call); }
+		public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> a in Snapshot()) a(arg0, arg1); }
+	}
+}
+
+namespace UnityEngine.UI
+{
+	public class Button : MonoBehaviour
+	{
+		[Serializable] public class ButtonClickedEvent : UnityEvent { }
+		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+	}
+
+	public class InputField : MonoBehaviour
+	{
+		public string text { get; set; } = "";
+	}
+}
