@@ -7,7 +7,17 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public class RuntimeAnimatorController : Object { }
+	/// <summary>The controller asset's art is missing; a placeholder may carry the transitions the code waits for:
+	/// setting that bool true, or that trigger, enters the state on the layer.</summary>
+	public class RuntimeAnimatorController : Object
+	{
+		internal readonly List<KeyValuePair<string, KeyValuePair<string, int>>> transitions = new List<KeyValuePair<string, KeyValuePair<string, int>>>();
+		public RuntimeAnimatorController AddTransition(string parameter, string state, int layer = 0)
+		{
+			transitions.Add(new KeyValuePair<string, KeyValuePair<string, int>>(parameter, new KeyValuePair<string, int>(state, layer)));
+			return this;
+		}
+	}
 
 	public abstract class StateMachineBehaviour : ScriptableObject
 	{
@@ -43,14 +53,20 @@ namespace UnityEngine
 		Param Get(int hash) { int k = Find(hash); return k < 0 ? new Param { hash = hash } : parameters[k]; }
 		void Put(Param p) { int k = Find(p.hash); if (k < 0) parameters.Add(p); else parameters[k] = p; }
 
-		public void SetBool(string name, bool value) { var p = Get(StringToHash(name)); p.b = value; Put(p); }
+		public void SetBool(string name, bool value) { var p = Get(StringToHash(name)); p.b = value; Put(p); if (value) Follow(p.hash); }
 		public bool GetBool(string name) { return Get(StringToHash(name)).b; }
 		public void SetInteger(string name, int value) { var p = Get(StringToHash(name)); p.i = value; Put(p); }
 		public int GetInteger(string name) { return Get(StringToHash(name)).i; }
 		public void SetFloat(string name, float value) { var p = Get(StringToHash(name)); p.f = value; Put(p); }
 		public float GetFloat(string name) { return Get(StringToHash(name)).f; }
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
-		public void SetTrigger(int id) { var p = Get(id); p.b = true; Put(p); }
+		public void SetTrigger(int id) { var p = Get(id); p.b = true; Put(p); Follow(id); }
+		void Follow(int hash)
+		{
+			if (runtimeAnimatorController == null) return;
+			foreach (var t in runtimeAnimatorController.transitions)
+				if (StringToHash(t.Key) == hash) Play(t.Value.Key, t.Value.Value);
+		}
 		public void ResetTrigger(string name) { var p = Get(StringToHash(name)); p.b = false; Put(p); }
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)

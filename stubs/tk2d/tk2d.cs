@@ -30,9 +30,19 @@ public class tk2dTextMesh : MonoBehaviour
 	public void Commit() { }
 }
 
+/// <summary>A pixel-perfect camera: one world unit a screen pixel, the camera's position at the screen's bottom-left.</summary>
 public class tk2dCamera : MonoBehaviour
 {
 	public bool forceResolutionInEditor;
+
+	void Awake()
+	{
+		var cam = GetComponent<Camera>();
+		if (cam == null) return;
+		var m = new Matrix4x4();
+		m.m00 = 2f / Screen.width; m.m03 = -1f; m.m11 = 2f / Screen.height; m.m13 = -1f; m.m33 = 1f;
+		cam.projectionMatrix = m;
+	}
 }
 
 public class tk2dSpriteCollectionData : MonoBehaviour { }
