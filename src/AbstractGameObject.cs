@@ -55,6 +55,9 @@ public abstract class AbstractGameObject : BaseCube
 	}
 
 	public List<MessageData> OutputMessageList { get; protected set; }			//	현재 타일이 큐브에게 주어야 할 메시지
+
+	// Sender and receiver ids of the messages portals and cubes queue for the board.
+	protected const Module PortalMessageType = Module.PortalManager, CubeMessageType = Module.Cube, GameSceneMessageType = Module.Board;
 	
 	#region Init
     protected override Vector3 CalculateScenePosition ()

@@ -51,8 +51,8 @@ public class CubeManager : MonoBehaviour
 		try {
 			var configList = XML.DeserializeObject<CubesConfigData>(filepath);
 			
-			for (int i = 0; i < configList.cubesConfig.Length; i++) {
-                var cubeConfig = (CubeConfig)configList.cubesConfig.GetValue(i);
+			for (int i = 0; i < configList.cubesConfig.Count; i++) {
+                var cubeConfig = configList.cubesConfig[i];
                 var cubeType = (CubeType)System.Enum.Parse( typeof(CubeType), cubeConfig.Name );
                 // Enum.Parse throws ArgumentException on an unknown name, caught below, which
                 // stops loading the rest. Combined flag names show up with a comma and are kept

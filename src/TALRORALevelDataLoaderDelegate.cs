@@ -18,7 +18,7 @@ public class TALRORALevelDataLoaderDelegate
 					{
 						// Only these two constraints get the default of 2; a level with any other
 						// constraint keeps -1.
-						if(jns.moveLimitation == TALRORALevelData.LIMITATION_CONSTRAINT.NoConstraint)
+						if(jns.moveLimitation == TALRORALevelData.LIMITATION_CONSTRAINT.TileLimitation)
 						{
 							jns.moveLimitationConfig = 2;
 						}

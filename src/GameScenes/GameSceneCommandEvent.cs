@@ -9,7 +9,11 @@ namespace GameScenes
     {
         EnableCubeCombine,
         DisableCubeCombine,
-        StartSpawnBriefBooster
+        StartSpawnBriefBooster,
+        // The game manager's win and lose events (MessageReciever cases 4 and 5).
+        Win = (int)GAMESCENEMANAGER_EVENT_TYPE.WIN,
+        Lose = (int)GAMESCENEMANAGER_EVENT_TYPE.LOSE,
+        SpawnPopup
 
     }
 

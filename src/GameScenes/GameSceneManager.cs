@@ -804,7 +804,7 @@ namespace GameScenes
                 return boardManager.Score >= CurrentLevelData.scoreTarget[0];
             }
 
-            if (CurrentLevelData.objective == TALRORALevelData.OBJECTIVE.DropJelly)
+            if (CurrentLevelData.objective == TALRORALevelData.OBJECTIVE.DestroyGel)
             {
                 return boardManager.JellyCount <= 0;
             }
@@ -864,7 +864,7 @@ namespace GameScenes
             }
 
             TALRORALevelData.OBJECTIVE objType = CurrentLevelData.objective;
-            if(objType == TALRORALevelData.OBJECTIVE.DropJelly)
+            if(objType == TALRORALevelData.OBJECTIVE.DestroyGel)
             {
                 GoalObjectiveData goalObjData = new GoalObjectiveData();
                 goalObjData.ObjectiveType = new List<CubeType>();
@@ -1001,7 +1001,7 @@ namespace GameScenes
             if(tutorialBooster != BoosterTypeDef.NoBooster)
             {
                 BoosterManager.inst.LatestInGameBoosterUnlock = BoosterTypeDef.NoBooster;
-                TutorialManager.inst.StartTutorial(tutorialBooster.ToString(), boardManager.GetCurrentBoardData());
+                TutorialManager.inst.StartTutorial(tutorialBooster.ToString(), boardManager.GetCurrentBoardData(), null);
             }
         }
 

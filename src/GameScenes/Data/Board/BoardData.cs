@@ -246,7 +246,7 @@ namespace GameScenes.Data.Board
                         GenericCube midCube = tile.GetCubeData(TileLayer.Mid);
                         var cubeType = midCube.Type;
                         var isNormalCube = CubeManager.IsNormalCube(cubeType);
-                        var isIdleState = midCube.Status == GenericCube.CubeStatus.Idle;
+                        var isIdleState = midCube.Status == GenericCube.CubeStatus.Normal;
 
                         if (isNormalCube && isIdleState)
                         {
@@ -439,7 +439,7 @@ namespace GameScenes.Data.Board
                         GenericCube midCube = tile.GetCubeData(TileLayer.Mid);
                         var cubeType = midCube.Type;
                         var isNormalCube = CubeManager.IsNormalCube(cubeType);
-                        var isIdleState = midCube.Status == GenericCube.CubeStatus.Idle;
+                        var isIdleState = midCube.Status == GenericCube.CubeStatus.Normal;
 
                         if (isNormalCube && isIdleState)
                         {

@@ -8,7 +8,9 @@ namespace GameScenes.Data.Board
 	/// </summary>
 	public class ObjectiveBoardTile : NormalBoardTile 
 	{
-		
+		// Where a collected gem falls to (a row below the board) and how long the fall takes.
+		public static float ShutOutYPos = STARTLOCATION_Y - 8 * 80f;
+		public static float FallingDuration = 0.5f;
 
 
 		public ObjectiveBoardTile()

@@ -46,7 +46,7 @@ namespace GameScenes.Utils.Board
 					// entries. The check runs before the add, so with a limit of 3 a fourth tile
 					// is added and the fifth breaks. The swap above has already run for the
 					// rejected tile.
-					if (GameSceneManager.inst.CurrentLevelData.moveLimitation == TALRORALevelData.MOVE_LIMITATION.Move) {
+					if (GameSceneManager.inst.CurrentLevelData.moveLimitation == TALRORALevelData.LIMITATION_CONSTRAINT.TileLimitation) {
 						if (currentMoveLimitation < this.PathList.Count) {
 							break;
 						} else {
@@ -357,7 +357,7 @@ namespace GameScenes.Utils.Board
 
 			// Throws if "1_BoardTile" is missing, because .transform is read before the null
 			// check.
-			Transform transition = GameObject.Find("1_BoardTile").transform;
+			Transform transition = UnityEngine.GameObject.Find("1_BoardTile").transform;
 			if (transition != null) {
 				this.boardData.SetParentGlobalPositionAndScaleToTileData (
 					transition.position.x, 
@@ -375,7 +375,7 @@ namespace GameScenes.Utils.Board
 		/// <param name="position">Position.</param>
 		private Vector3 convertLocalPositionToGlobalPosition(Vector3 position) {
 			Vector3 resultPosition = position;
-			Transform parentTransition = GameObject.Find ("GUIManager").transform;
+			Transform parentTransition = UnityEngine.GameObject.Find ("GUIManager").transform;
 			if (parentTransition == null) {
 				return resultPosition;
 			}

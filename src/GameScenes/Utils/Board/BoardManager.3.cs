@@ -123,10 +123,10 @@ namespace GameScenes.Utils.Board
             }
 
             // Bonus time starts as soon as any mid or top cube is destroyed, except on
-            // ClearTargetTile levels, where it waits until no target tiles remain.
+            // DestroyGel levels, where it waits until no target tiles remain.
             if (canspawnTarget)
             {
-                if (GameSceneManager.inst.CurrentLevelData.objective == TALRORALevelData.OBJECTIVE.ClearTargetTile)
+                if (GameSceneManager.inst.CurrentLevelData.objective == TALRORALevelData.OBJECTIVE.DestroyGel)
                 {
                     int currentTargetTileCount = boardData.CountTotalCubeTypeInboard(CubeType.TargetTile1);
                     // Both counts query TargetTile1, so the sum is twice that count and is zero
@@ -168,9 +168,9 @@ namespace GameScenes.Utils.Board
 
         public bool IsTargetType(CubeType cubeType)
         {
-            // On ClearTargetTile levels only the two target-tile types count, whatever targetType
+            // On DestroyGel levels only the two target-tile types count, whatever targetType
             // lists.
-            if (GameSceneManager.inst.CurrentLevelData.objective == TALRORALevelData.OBJECTIVE.ClearTargetTile)
+            if (GameSceneManager.inst.CurrentLevelData.objective == TALRORALevelData.OBJECTIVE.DestroyGel)
             {
                 return ((cubeType == CubeType.TargetTile1) || (cubeType == CubeType.TargetTile2));
             }

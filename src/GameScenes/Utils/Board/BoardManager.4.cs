@@ -24,8 +24,8 @@ namespace GameScenes.Utils.Board
 
 			bool boardTest = false;
 
-			bool isRightGameFlow = gameFlow.CurrentState.Id == (int) GameState.Enum.Loaded ||
-			                       gameFlow.CurrentState.Id == (int) GameState.Enum.GamePlay;
+			bool isRightGameFlow = gameFlow.CurrentState.Id == (int)Match3Flow.GameState.WaitForUserInput ||
+			                       gameFlow.CurrentState.Id == (int)Match3Flow.GameState.ProcessInput;
 			
 
 			// 보드가 없거나 움직임이 없으면 입력을 무시한다..
@@ -129,7 +129,7 @@ namespace GameScenes.Utils.Board
 
 				if (isRemoveingCubeBooster == false && isSwapingCubeBooster == false && isDestroyObstacleBooster == false && isShuffleBoardBooster == false
 				    && GameSceneManager.inst != null
-				    && GameSceneManager.inst.CurrentLevelData.moveLimitation == TALRORALevelData.LIMITATION_CONSTRAINT.MoveLimitation)
+				    && GameSceneManager.inst.CurrentLevelData.moveLimitation == TALRORALevelData.LIMITATION_CONSTRAINT.TileLimitation)
 				{
 					DrawConnectionLine();
 				}
@@ -756,8 +756,8 @@ namespace GameScenes.Utils.Board
 
 		public void ReleaseDragMouse(bool isReleaseBecauseTimeUp)
 		{
-			bool isRightGameFlow = gameFlow.CurrentState.Id == (int)GameState.Enum.Loaded ||
-				gameFlow.CurrentState.Id == (int)GameState.Enum.GamePlay;
+			bool isRightGameFlow = gameFlow.CurrentState.Id == (int)Match3Flow.GameState.WaitForUserInput ||
+				gameFlow.CurrentState.Id == (int)Match3Flow.GameState.ProcessInput;
 			if (!isRightGameFlow)
 			{
 				return;

@@ -76,7 +76,7 @@ namespace GameScenes.Utils.Board
 
 				// Any run with yDir <= 0 is treated as horizontal, so only a positive yDir counts
 				// as vertical.
-				CombineCubeData combine = new CombineCubeData(combineTileList, combinationData.yDir <= 0 ? CombineCubeData.Axis.Horizontal : CombineCubeData.Axis.Vertial);
+				CombineCubeData combine = new CombineCubeData(combineTileList, combinationData.yDir <= 0 ? CombineCubeData.Axis.Horizontal : CombineCubeData.Axis.Vertical);
 				combine.SetupCombinationData( combinationData);							
 
 				tempCombinationList.Add(combine);

@@ -24,6 +24,7 @@ namespace GameScenes.Utils.Board
 		private const int LastColorCubeTypeIndex = 6;
 		private const int DropCallSoundId = 3007;
 		private const int DropSoundId = 3008;
+		private static MathUtils.EaseEquation asg;
 
 
 		/*Shuffle*/
@@ -135,9 +136,9 @@ namespace GameScenes.Utils.Board
 			}
 			/*Go Back To Game*/
 			MessageData msg = new MessageData();
-			msg.To = MessageData.MessageReceiver.GAME;
-			msg.From = MessageData.MessageReceiver.GAME;
-			msg.EventType = MessageData.MessageEventType.GAME_RESUME;
+			msg.To = (int)SceneStateManager.SceneStateType.GameManager;
+			msg.From = (int)SceneStateManager.SceneStateType.GameManager;
+			msg.EventType = (int)GAMESCENEMANAGER_EVENT_TYPE.RESUME;
 			SceneManager.inst.PushMessageData(msg);
 		}
 		/// <summary>
@@ -745,7 +746,7 @@ namespace GameScenes.Utils.Board
 			List<MessageData> outputMessageList =tile.PortalData.OutputMessageList;
 			foreach(MessageData messageData in outputMessageList)
 			{
-				if(messageData.EventType == MessageData.MessageEventType.CUBE_MOVE)
+				if(messageData.EventType == (int)GenericPortal.PortalEventType.WarpOut)
 				{
 					List<object> msg = messageData.Data;
 					// Data[1] holds the portal-out id. The warp is tried only when that exit
@@ -797,7 +798,7 @@ namespace GameScenes.Utils.Board
 						break;
 					}
 					switch(messData.EventType){
-						case MessageData.MessageEventType.CUBE_DESTROYED:
+						case (int)GenericCube.CubeEventType.DirectDestroyCube:
 							if(layer == TileLayer.Top && RegrowCageManager.GetInstance().IsTopLayerIsRegrownCage(tile.PositionInBoard))
 							{
 								RegrowCageManager.GetInstance().DeactivateRegrowCage(tile.PositionInBoard);

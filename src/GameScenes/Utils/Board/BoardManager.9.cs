@@ -14,6 +14,8 @@ namespace GameScenes.Utils.Board
 {
     public partial class BoardManager : MonoBehaviour
     {
+        private static MathUtils.EaseEquation ash;
+
         /// <summary>
         /// Keeps a falling cube's sprite hidden until it drops to or below the threshold. The
         /// renderer is only switched on here, never off.
@@ -53,7 +55,7 @@ namespace GameScenes.Utils.Board
         }
         /// <summary>
         /// Counts target tiles in the Bottom layer of normal tiles. The count is stored only on
-        /// CreateJelly levels, where JellyMaxCount keeps the highest count seen.
+        /// DestroyGel levels, where JellyMaxCount keeps the highest count seen.
         /// </summary>
         private void ScanBoardColumn()
         {
@@ -77,7 +79,7 @@ namespace GameScenes.Utils.Board
                     }
                 }
             }
-            if (GameSceneManager.inst.CurrentLevelData.objective == TALRORALevelData.OBJECTIVE.CreateJelly)
+            if (GameSceneManager.inst.CurrentLevelData.objective == TALRORALevelData.OBJECTIVE.DestroyGel)
             {
                 JellyCount = tileCounter;
                 if (JellyCount > JellyMaxCount)
@@ -489,12 +491,12 @@ namespace GameScenes.Utils.Board
             List<MessageData> boardMessageToBeRemove = new List<MessageData>();
             foreach (MessageData message in boardMessageData)
             {
-                if (message.EventType == (int)MessageData.EVENT_TYPE.DATA_FROM_VIEW)
+                if (message.EventType == (int)BoardEvents.SpawnCubeFromView)
                 {
                     NormalBoardTile checkTile = (NormalBoardTile)boardData.TileList[(int)((Vector2)message.Data[0]).y][(int)((Vector2)message.Data[0]).x];
                     CubeManager.inst.SpawnCubeInTile((CubeType)message.Data[1], checkTile);
                 }
-                if (message.From == (int)MessageData.MESSAGE_CHANNEL.CHANNEL_PORTAL && message.EventType == (int)MessageData.EVENT_TYPE.DATA_FROM_PORTALIN)
+                if (message.From == (int)Module.PortalManager && message.EventType == (int)BoardEvents.SpawnCubeToPosition)
                 {
                     if (handlePortalWarpInMessage(message))
                     {
@@ -516,7 +518,7 @@ namespace GameScenes.Utils.Board
             // once from the remaining constraint.
             if (moveCompensationDelayTime < 0)
             {
-                if (GameSceneManager.inst.CurrentLevelData.constraint == TALRORALevelData.CONSTRAINT_TYPE.MOVE)
+                if (GameSceneManager.inst.CurrentLevelData.constraint == TALRORALevelData.CONSTRAINT.MoveCount)
                 {
                     // With many moves left the per-bomb delay shrinks so the sequence stays short;
                     // e.g. 20 moves gives 20*0.35 = 7 > 5, so the delay is 20/300 ≈ 0.067 s. Up to
@@ -613,7 +615,7 @@ namespace GameScenes.Utils.Board
                 int bomb = UnityEngine.Random.Range(14, 18);
                 CubeType newType = (CubeType)bomb;
                 CubeManager.inst.SpawnCubeInTile(newType, tmpTile);
-                if (GameSceneManager.inst.CurrentLevelData.constraint == TALRORALevelData.CONSTRAINT_TYPE.MOVE)
+                if (GameSceneManager.inst.CurrentLevelData.constraint == TALRORALevelData.CONSTRAINT.MoveCount)
                 {
                     GameConstraint--;
                 }
