@@ -17,7 +17,7 @@ public class AdventureSFX : BaseSFX {
 /// Singleton that survives scene loads. It plays pooled one-shot effects, one looping music source
 /// with fades, and named environmental sounds.
 /// </summary>
-public class AudioManager : MonoBehaviour {
+public partial class AudioManager : MonoBehaviour {
     public static AudioManager inst = null;
 
     public AudioClip[] bgm;

@@ -196,7 +196,7 @@ public class GameBoard<T> : IGameBoard
     /// <summary>
     /// The order top, right, bottom, left decides which swap CheckForValidSwap reports first.
     /// </summary>
-    public override IEnumerable AdjacentTiles(int x, int y)
+    public override IEnumerable<GameTile<T>> AdjacentTiles(int x, int y)
     {
         GameTile<T> tile;
 
@@ -213,7 +213,7 @@ public class GameBoard<T> : IGameBoard
         if (tile != null) yield return tile;
     }
 
-    public IEnumerable CornerTiles(int x, int y)
+    public IEnumerable<GameTile<T>> CornerTiles(int x, int y)
     {
         GameTile<T> tile;
 
@@ -230,7 +230,7 @@ public class GameBoard<T> : IGameBoard
         if (tile != null) yield return tile;
     }
 
-    public IEnumerable SurroundingTiles(int x, int y)
+    public IEnumerable<GameTile<T>> SurroundingTiles(int x, int y)
     {
         GameTile<T> tile;
         
@@ -259,7 +259,7 @@ public class GameBoard<T> : IGameBoard
         if (tile != null) yield return tile;
     }
 
-    public IEnumerable AllTilesByRow()
+    public IEnumerable<GameTile<T>> AllTilesByRow()
     {
         int height = tiles.Length;
         for( int y=0; y<height; ++y )
@@ -272,7 +272,7 @@ public class GameBoard<T> : IGameBoard
         }
     }
 
-    public IEnumerable AllTilesByColumn()
+    public IEnumerable<GameTile<T>> AllTilesByColumn()
     {
         int height = tiles.Length;
         int width = tiles[0].Length;
@@ -285,7 +285,7 @@ public class GameBoard<T> : IGameBoard
         }
     }
 
-    public IEnumerable AllTilesByRowFromBottom()
+    public IEnumerable<GameTile<T>> AllTilesByRowFromBottom()
     {
         int height = tiles.Length;
         for (int y = height - 1; y >= 0; --y)
@@ -298,7 +298,7 @@ public class GameBoard<T> : IGameBoard
         }
     }
 
-    public IEnumerable AllTilesByColumnFromBottom()
+    public IEnumerable<GameTile<T>> AllTilesByColumnFromBottom()
     {
         int height = tiles.Length;
         int width = tiles[0].Length;
@@ -311,7 +311,7 @@ public class GameBoard<T> : IGameBoard
         }
     }
 
-    public IEnumerable TilesInRow(int row)
+    public IEnumerable<GameTile<T>> TilesInRow(int row)
     {
         int width = tiles[row].Length;
         for (int x = 0; x < width; ++x)
@@ -320,7 +320,7 @@ public class GameBoard<T> : IGameBoard
         }
     }
 
-    public IEnumerable TilesInColumn(int column)
+    public IEnumerable<GameTile<T>> TilesInColumn(int column)
     {
         int height = tiles.Length;
         for (int y = 0; y < height; ++y)
@@ -329,7 +329,7 @@ public class GameBoard<T> : IGameBoard
         }
     }
 
-    public IEnumerable TilesToLeft(int x, int y)
+    public IEnumerable<GameTile<T>> TilesToLeft(int x, int y)
     {
         for (int i = x - 1; i >= 0; --i)
         {
@@ -337,7 +337,7 @@ public class GameBoard<T> : IGameBoard
         }
     }
 
-    public IEnumerable TilesToRight(int x, int y)
+    public IEnumerable<GameTile<T>> TilesToRight(int x, int y)
     {
         int width = tiles[y].Length;
         for (int i = x + 1; i < width; ++i)
@@ -346,7 +346,7 @@ public class GameBoard<T> : IGameBoard
         }
     }
 
-    public IEnumerable TilesAbove(int x, int y)
+    public IEnumerable<GameTile<T>> TilesAbove(int x, int y)
     {
         for (int i = y - 1; i >= 0; --i)
         {
@@ -354,7 +354,7 @@ public class GameBoard<T> : IGameBoard
         }
     }
 
-    public IEnumerable TilesBelow(int x, int y)
+    public IEnumerable<GameTile<T>> TilesBelow(int x, int y)
     {
         int height = tiles.Length;
         for (int i = y + 1; i < height; ++i)

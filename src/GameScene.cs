@@ -903,6 +903,7 @@ public class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
         }
 
         clearBoardData();
+        gameStats = new GameStats();
 
         createGameBoard();
 
@@ -1338,6 +1339,10 @@ public class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
         lastSwappedCubes[1] = null;
 
         noMoreMoves = !hasValidMoves();
+
+        // A settled board ends the level when it is won or out of moves, and the level starts again.
+        if (LevelCleared()) { OnLevelCleared(); Restart(); }
+        else if (OutOfMoves()) { OnNoMoreMoves(); Restart(); }
     }
 
     protected virtual GameFlow.State initializeBoardUpdateCallback()

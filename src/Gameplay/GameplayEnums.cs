@@ -72,3 +72,15 @@ public enum Module { Board, PortalManager, Cube }
 
 /// <summary>Board message event ids.</summary>
 public enum BoardEvents { SpawnCubeToPosition, SpawnCubeFromView }
+
+public partial class AudioManager
+{
+	/// <summary>Sound ids the board plays when an in-game booster is used.</summary>
+	public static class Sfx
+	{
+		public const int Board_BoosterRemoveObject = (int)BOOSTER_SOUNDS.Board_BoosterRemoveObject;
+		public const int Board_BoosterShuffle = (int)BOOSTER_SOUNDS.Board_BoosterShuffle;
+		public const int Board_BoosterNoTimeLimit = (int)BOOSTER_SOUNDS.Board_BoosterNoTimeLimit;
+		public const int Board_BoosterRemoveColor = (int)BOOSTER_SOUNDS.Board_BoosterRemoveColor;
+	}
+}
