@@ -1,12 +1,8 @@
 using Analytics;
-using CubeScripts;
 using GameScenes.Utils.Board;
 using JsonFx.Json;
-using MaxyGames;
-using OnGUIWidget;
 using PathologicalGames;
 using PPLSDK;
-using Swrve;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GameScenes.Data.GameObject.Cubes;
-using GameScenes.Data.GameObject.Cubes.CageCube;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

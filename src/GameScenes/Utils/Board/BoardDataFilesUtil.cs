@@ -7,7 +7,6 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using GameScenes.Data.Board;
-using GameScenes.Data.Entities;
 using GameScenes.Utils.GameObject;
 #endregion
 

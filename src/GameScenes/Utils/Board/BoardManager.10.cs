@@ -2,10 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
-using MergeJSON;
 using GameScenes.Data.Board;
 using GameScenes.Data.GameObject.Cubes;
-using GameScenes.Data.Board.Convert;
 using GameScenes.Data.Board.Interface;
 
 namespace GameScenes.Utils.Board

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using GameScenes.Data.Board;
 using GameScenes.Data.GameObject.Cubes;
-using TALRORA.MotionDesigner;
 using GameScenes.Data.Board.Interface;
 
 namespace GameScenes.Utils.Board

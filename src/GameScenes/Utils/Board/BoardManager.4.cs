@@ -5,14 +5,6 @@ using System.Collections.Generic;
 using GameScenes.Data.Board;
 using GameScenes.Data.Board.Interface;
 using GameScenes.Data.GameObject.Cubes;
-using GameScenes.Data.UI;
-using GameScenes.Data.UI.Goals;
-using GameScenes.Data.LevelReader;
-using GameScenes.Utils.Cutscene;
-using GameScenes.Utils.Cutscene.Actions;
-using GameScenes.Utils.DataProcessing;
-using GameScenes.UX.Goals;
-using GameScenes.Views.Shared;
 
 namespace GameScenes.Utils.Board
 {

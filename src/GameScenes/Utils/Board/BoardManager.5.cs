@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using GameScenes.Data.Board;
-using GameScenes.Data.Wall;
 using PathologicalGames;
 using GameScenes.Data.Board.Interface;
 using GameScenes.Data.GameObject.Cubes;

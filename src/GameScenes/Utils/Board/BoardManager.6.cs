@@ -6,10 +6,6 @@ using GameScenes.Data.GameObject.Cubes;
 using GameScenes.Data.Board;
 using GameScenes.Data.Board.Interface;
 using GameScenes.Utils;
-using GameScenes.Nodes;
-using GameScenes.View;
-using DG.Tweening;
-using GameScenes.Data.GameObject.Tiles;
 
 namespace GameScenes.Utils.Board
 {

@@ -5,7 +5,6 @@ using GameScenes.Data.Board;
 using GameScenes.Data.Board.Interface;
 using GameScenes.Data.GameObject.Cubes;
 using PathologicalGames;
-using GSDefine;
 
 namespace GameScenes.Utils.Board
 {

@@ -2,7 +2,6 @@ using GameScenes.Data;
 using GameScenes.Data.Board;
 using GameScenes.Data.GameObject.Cubes;
 using GameScenes.Data.GameObject.Portal;
-using GameScenes.Data.GameObject.Wall;
 using GameScenes.Utils.GameObject;
 using PathologicalGames;
 using System;

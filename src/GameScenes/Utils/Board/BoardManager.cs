@@ -6,12 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Random = UnityEngine.Random;
-using Spine;
 using PathologicalGames;
-using MathUtils;
-using ProbabilityUtility;
-using VSCustomNS;
-using DG.Tweening;
 namespace GameScenes.Utils.Board
 {
     public partial class BoardManager : MonoBehaviour
