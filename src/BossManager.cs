@@ -36,7 +36,7 @@ public class BossManager : MonoBehaviour
 	{
 		// Nothing is created outside boss levels, so the other members here rely on a boss having
 		// been found for the level.
-		if (LevelDataManager.GetSelectedLevelData().objective != TALRORALevelData.OBJECTIVE.DefeatBoss)
+		if (((TALRORALevelData)LevelDataManager.GetSelectedLevelData()).objective != TALRORALevelData.OBJECTIVE.DefeatBoss)
 			return;
 		
 		foreach (var p in BossPrefabs)

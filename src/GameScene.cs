@@ -258,10 +258,10 @@ public class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
 
     public virtual void FillGatheredStatistics( List<VirtualPlayer.CollectedStat> Stats )
     {
-        Stats.Add(new VirtualPlayer.CollectedStat(VirtualPlayer.CollectedStat.c_StatisticNames[(int)VirtualPlayer.CollectedStat.StatisticTypes.ST_MoveCount], MovesUsed()));
-        Stats.Add(new VirtualPlayer.CollectedStat(VirtualPlayer.CollectedStat.c_StatisticNames[(int)VirtualPlayer.CollectedStat.StatisticTypes.ST_CombinationCount], gameStats.CombinationCount));
-        Stats.Add(new VirtualPlayer.CollectedStat(VirtualPlayer.CollectedStat.c_StatisticNames[(int)VirtualPlayer.CollectedStat.StatisticTypes.ST_ShuffleCount], gameStats.ShuffleCount));
-        Stats.Add(new VirtualPlayer.CollectedStat(VirtualPlayer.CollectedStat.c_StatisticNames[(int)VirtualPlayer.CollectedStat.StatisticTypes.ST_Score], gameStats.Score));
+        Stats.Add(new VirtualPlayer.CollectedStat(VirtualPlayer.CollectedStat.c_StatisticNames[VirtualPlayer.CollectedStat.StatisticTypes.ST_MoveCount], MovesUsed()));
+        Stats.Add(new VirtualPlayer.CollectedStat(VirtualPlayer.CollectedStat.c_StatisticNames[VirtualPlayer.CollectedStat.StatisticTypes.ST_CombinationCount], gameStats.CombinationCount));
+        Stats.Add(new VirtualPlayer.CollectedStat(VirtualPlayer.CollectedStat.c_StatisticNames[VirtualPlayer.CollectedStat.StatisticTypes.ST_ShuffleCount], gameStats.ShuffleCount));
+        Stats.Add(new VirtualPlayer.CollectedStat(VirtualPlayer.CollectedStat.c_StatisticNames[VirtualPlayer.CollectedStat.StatisticTypes.ST_Score], gameStats.Score));
 
         int CubesCollected = 0;
         for (int i = 0; i < cubePrefabs.Length; ++i)
@@ -273,7 +273,7 @@ public class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
 
             CubesCollected += cubesCount;
         }
-        Stats.Add(new VirtualPlayer.CollectedStat(VirtualPlayer.CollectedStat.c_StatisticNames[(int)VirtualPlayer.CollectedStat.StatisticTypes.ST_CubesCollected], CubesCollected));
+        Stats.Add(new VirtualPlayer.CollectedStat(VirtualPlayer.CollectedStat.c_StatisticNames[VirtualPlayer.CollectedStat.StatisticTypes.ST_CubesCollected], CubesCollected));
 
         List<ObjectiveData> Objectives = new List<ObjectiveData>();
         FillObjectivesStats(Objectives);
@@ -281,14 +281,14 @@ public class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
         foreach (ObjectiveData Objective in Objectives)
         {
             int percent = (Objective.iCollected < Objective.iRequired) ? (int)(((float)Objective.iCollected / Objective.iRequired) * 100.0f) : 100;
-            Stats.Add(new VirtualPlayer.CollectedStat(VirtualPlayer.CollectedStat.c_StatisticNames[(int)VirtualPlayer.CollectedStat.StatisticTypes.ST_Objective] + Objective.sName, percent));
+            Stats.Add(new VirtualPlayer.CollectedStat(VirtualPlayer.CollectedStat.c_StatisticNames[VirtualPlayer.CollectedStat.StatisticTypes.ST_Objective] + Objective.sName, percent));
             MPC += percent;
         }
         if (Objectives.Count > 0)
         {
             MPC /= Objectives.Count;
         }
-        Stats.Add(new VirtualPlayer.CollectedStat(VirtualPlayer.CollectedStat.c_StatisticNames[(int)VirtualPlayer.CollectedStat.StatisticTypes.ST_MPC], MPC));
+        Stats.Add(new VirtualPlayer.CollectedStat(VirtualPlayer.CollectedStat.c_StatisticNames[VirtualPlayer.CollectedStat.StatisticTypes.ST_MPC], MPC));
     }
 
     protected virtual void OnNoMoreMoves()

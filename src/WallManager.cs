@@ -49,7 +49,7 @@ public class WallManager
     }
 
     public static void SpawnWallInGrid(SpawnWallDelegate spawnWall,
-        Vector2 positionInBoard, WallSide direction, int cubeType, int trapToggleFrequency, bool startWithTrapOn)
+        Vector2 positionInBoard, WallSide direction, int cubeType, int trapToggleFrequency = 0, bool startWithTrapOn = false)
     {
         // Board positions are converted to grid positions because walls sit between tiles; the
         // side chooses which edge.

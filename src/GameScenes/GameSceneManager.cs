@@ -1,8 +1,7 @@
-using Analytics;
+using static Analytics;
 using GameScenes.Utils.Board;
 using JsonFx.Json;
 using PathologicalGames;
-using PPLSDK;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -53,8 +53,8 @@ public class Cube : CubeStateMachine
 	{
 		Vector3 position = transform.position;
 		moveTarget = new Vector3(x, y, Mathf.Round(position.z) - y * 0.01f);
-		moveHorizontal = Mathf.Approximately(position.y, y);
-		float distance = Vector2.Distance(new Vector2(position.x, position.y), new Vector2(x, y));
+		moveHorizontal = Mathf.Abs(position.y - y) < 0.001f;
+		float distance = (new Vector2(position.x, position.y) - new Vector2(x, y)).magnitude;
 		moveSpeed = CubeMoveSpeed * speedMultiplier * (ScaleCubeSpeedBasedOnDistance ? Mathf.Max(1f, distance) : 1f);
 		onMoveDone = onDone;
 		IsMoving = true;
@@ -113,7 +113,7 @@ public class Cube : CubeStateMachine
 			}
 			else
 			{
-				transform.position = Vector3.MoveTowards(position, moveTarget, step);
+				transform.position = position + (moveTarget - position).normalized * step;
 			}
 		}
 		updateCombined();

@@ -48,7 +48,7 @@ public static class MathUtils
 		return new Vector4(v[0], v[1], v[2], v[3]);
 	}
 
-	public static float DistanceVector2d(Vector2 a, Vector2 b) { return Vector2.Distance(a, b); }
+	public static float DistanceVector2d(Vector2 a, Vector2 b) { return (a - b).magnitude; }
 
 	public static float GetDistanceBetweenPosition(Vector3 a, Vector3 b) { return Vector3.Distance(a, b); }
 

@@ -5,7 +5,6 @@ using System.Xml;
 using System.IO;
 
 using UnityEngine;
-using UnityEngine.UI;
 using GameScenes.Data.Board;
 using GameScenes.Utils.GameObject;
 #endregion

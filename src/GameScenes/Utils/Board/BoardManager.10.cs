@@ -426,7 +426,7 @@ namespace GameScenes.Utils.Board
 			float t = PhysicsUtil.GetTimeFromDistance(distance);
 
             // The target z is pulled 50 forward so the flying cube draws above the panel.
-            AnimationDriver.SetupMovingAndScalingSpriteEaseXYZ(cubeCo, new Vector3(((Vector3)targetPosition).x, ((Vector3)targetPosition).y, ((Vector3)targetPosition).z - 50), new Vector3(scale, scale, 1), t, MathUtils.EaseOutSine, MathUtils.EaseInSine);
+            AnimationDriver.SetupMovingAndScalingSpriteEaseXYZ(cubeCo, new Vector3(((Vector3)targetPosition).x, ((Vector3)targetPosition).y, ((Vector3)targetPosition).z - 50), new Vector3(scale, scale, 1), t, MathUtils.EaseOutSine, MathUtils.EaseInSine, MathUtils.Linear);
 			this.flyingCubeList.Add (cubeData);
 
 			// Blocker pieces get no collect sound here, since their break effect has its own

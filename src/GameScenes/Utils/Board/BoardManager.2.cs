@@ -561,7 +561,7 @@ public partial class BoardManager : MonoBehaviour {
 				
 			CubeConfig tileBombConfig	= CubeManager.inst.cubeConfigList[tileBombdata.Type];
 			
-			CheckTileBombSequence((NormalBoardTile)tile,(int)tile.GetCubeData(TileLayer.Mid).Type);
+			CheckTileBombSequence((NormalBoardTile)tile,(int)tile.GetCubeData(TileLayer.Mid).Type, null);
 			// The pool is replaced with the temporary pool filled by CheckTileBombSequence just
 			// above.
 			BombSequencePool=TempBombSequencePool;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using GameScenes.Data;
 using GameScenes.Data.Board;
 using GameScenes.Data.GameObject.Portal;
 using GameScenes.Utils.GameObject;
