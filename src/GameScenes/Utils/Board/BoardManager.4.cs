@@ -5,14 +5,6 @@ using System.Collections.Generic;
 using GameScenes.Data.Board;
 using GameScenes.Data.Board.Interface;
 using GameScenes.Data.GameObject.Cubes;
-using GameScenes.Data.UI;
-using GameScenes.Data.UI.Goals;
-using GameScenes.Data.LevelReader;
-using GameScenes.Utils.Cutscene;
-using GameScenes.Utils.Cutscene.Actions;
-using GameScenes.Utils.DataProcessing;
-using GameScenes.UX.Goals;
-using GameScenes.Views.Shared;
 
 namespace GameScenes.Utils.Board
 {
@@ -24,8 +16,8 @@ namespace GameScenes.Utils.Board
 
 			bool boardTest = false;
 
-			bool isRightGameFlow = gameFlow.CurrentState.Id == (int) GameState.Enum.Loaded ||
-			                       gameFlow.CurrentState.Id == (int) GameState.Enum.GamePlay;
+			bool isRightGameFlow = gameFlow.CurrentState.Id == (int)Match3Flow.GameState.WaitForUserInput ||
+			                       gameFlow.CurrentState.Id == (int)Match3Flow.GameState.ProcessInput;
 			
 
 			// 보드가 없거나 움직임이 없으면 입력을 무시한다..
@@ -129,7 +121,7 @@ namespace GameScenes.Utils.Board
 
 				if (isRemoveingCubeBooster == false && isSwapingCubeBooster == false && isDestroyObstacleBooster == false && isShuffleBoardBooster == false
 				    && GameSceneManager.inst != null
-				    && GameSceneManager.inst.CurrentLevelData.moveLimitation == TALRORALevelData.LIMITATION_CONSTRAINT.MoveLimitation)
+				    && GameSceneManager.inst.CurrentLevelData.moveLimitation == TALRORALevelData.LIMITATION_CONSTRAINT.TileLimitation)
 				{
 					DrawConnectionLine();
 				}
@@ -756,8 +748,8 @@ namespace GameScenes.Utils.Board
 
 		public void ReleaseDragMouse(bool isReleaseBecauseTimeUp)
 		{
-			bool isRightGameFlow = gameFlow.CurrentState.Id == (int)GameState.Enum.Loaded ||
-				gameFlow.CurrentState.Id == (int)GameState.Enum.GamePlay;
+			bool isRightGameFlow = gameFlow.CurrentState.Id == (int)Match3Flow.GameState.WaitForUserInput ||
+				gameFlow.CurrentState.Id == (int)Match3Flow.GameState.ProcessInput;
 			if (!isRightGameFlow)
 			{
 				return;

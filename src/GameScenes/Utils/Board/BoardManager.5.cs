@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using GameScenes.Data.Board;
-using GameScenes.Data.Wall;
 using PathologicalGames;
 using GameScenes.Data.Board.Interface;
 using GameScenes.Data.GameObject.Cubes;
@@ -76,7 +75,7 @@ namespace GameScenes.Utils.Board
 
 				// Any run with yDir <= 0 is treated as horizontal, so only a positive yDir counts
 				// as vertical.
-				CombineCubeData combine = new CombineCubeData(combineTileList, combinationData.yDir <= 0 ? CombineCubeData.Axis.Horizontal : CombineCubeData.Axis.Vertial);
+				CombineCubeData combine = new CombineCubeData(combineTileList, combinationData.yDir <= 0 ? CombineCubeData.Axis.Horizontal : CombineCubeData.Axis.Vertical);
 				combine.SetupCombinationData( combinationData);							
 
 				tempCombinationList.Add(combine);
