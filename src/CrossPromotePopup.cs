@@ -1,5 +1,4 @@
 using UnityEngine;
-using Volatile;
 
 /// <summary>
 /// Cross-promotion ad popup. The ad button opens a configured URL and leaves the popup open.

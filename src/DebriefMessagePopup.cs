@@ -26,16 +26,16 @@ public class DebriefMessagePopup : BasePopup
 		// Reads endType, so Init must have run before this frame's Start.
 		if (endType.Equals("Win"))
 		{
-			AudioManager.inst.PlayBGM(Volatile.BGM.WIN, true);
+			AudioManager.inst.PlayBGM(BGM.WIN, true);
 		}
 		else
 		{
-			AudioManager.inst.PlayBGM(Volatile.BGM.LOSE, true);
+			AudioManager.inst.PlayBGM(BGM.LOSE, true);
 		}
 		destroyAnimName = "BARtop-Out";
 		node = transform.Find("TransformNode");
 		text1 = node.Find ("Text").GetComponent<TextMesh>();
-		Volatile.LevelData levelData = LevelDataManager.GetSelectedLevelData();
+		LevelData levelData = LevelDataManager.GetSelectedLevelData();
 		text1.text = (endType.Equals("Win")) ? Localization.T("DebriefingWin").ToUpper() : Localization.T("DebriefingLose").ToUpper();
 
 		// Hides the game GUI while the message is shown.

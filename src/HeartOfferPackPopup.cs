@@ -99,7 +99,7 @@ public class HeartOfferPackPopup : SnapCenterPopup
         {
             // The purchase starts only after the reconnect popup reports "connected"; any other
             // status drops the tap silently.
-            PopupInSceneManager.inst.SpawnPopup(PopupType.BuyGoldReconnectPopup, string.Empty, null, (string status) =>
+            PopupInSceneManager.inst.SpawnPopup(PopupType.BuyGoldReconnectPopup, string.Empty, (string status) =>
             {
                 // connect
                 if (status == "connected")
@@ -338,13 +338,13 @@ public class HeartOfferPackPopup : SnapCenterPopup
 
     private void CheckSceneStateMessage()
     {
-        List<MessageData> msgDataList = SceneStateManager.GetMessageDataListFromDestination(SceneStateManager.SceneStateType.StarterPackagePopup);
+        List<MessageData> msgDataList = SceneStateManager.GetMessageDataListFromDestination((int)Target.StarterPackagePopup);
         if (msgDataList != null && msgDataList.Count > 0)
         {
             Utils.LogWarning("HeartOfferPackPopup.CheckSceneStateMessage() MSG.Count: " + msgDataList.Count);
             foreach (MessageData msg in msgDataList)
             {
-                if (msg.EventType == SceneStateManager.SceneEvent.Close)
+                if (msg.EventType == (int)SceneStateManager.SceneEvent.Close)
                 {
                     Utils.LogWarning("HeartOfferPackPopup.CheckSceneStateMessage() msg.EventType: SceneEvent.Close");
                     System.TimeSpan ts = BundlePackagemanager.GetTimeDifferentFromStartTime(bundleData.BundlePackageType);
@@ -356,7 +356,7 @@ public class HeartOfferPackPopup : SnapCenterPopup
 
             // Every queued message for this popup is cleared after one pass, so each Close is
             // handled once.
-            SceneStateManager.ClearMessageDataFromDestination(SceneStateManager.SceneStateType.StarterPackagePopup);
+            SceneStateManager.ClearMessageDataFromDestination((int)Target.StarterPackagePopup);
         }
     }
 }

@@ -12,7 +12,7 @@ using PPLSDK.Facebook;
 /// <summary>
 /// The scene where you can choose your level
 /// </summary>
-public class LevelSelect : BaseScene
+public partial class LevelSelect : BaseScene
 {
     private const uint STAGE_NOT_READY = 0;
     private const uint STAGE_NORMAL = 1;
@@ -77,7 +77,8 @@ public class LevelSelect : BaseScene
         None,
         FirstForth,
         Forth,
-        Back
+        Back,
+        TENTSELECT
     }
     
     private System.DateTime lottoCheckerTime = System.DateTime.Now;
@@ -827,7 +828,7 @@ public class LevelSelect : BaseScene
                 // like the forward portal from world 1, needs the asset bundle.
                 if (levelID == 10001) //for show FreeGold when open.
                 {
-                    bool isRewardAvailable = RewardManager.IsRewardAvailable(GATENOTE_REWARD_ID);
+                    bool isRewardAvailable = PPLSDK.GoldStore.RewardManager.IsRewardAvailable(GATENOTE_REWARD_ID);
                     if (isRewardAvailable)
                     {
                         Debug.LogWarning("LevelSelect:OnClickLevelNode:10001 isRewardAvaliable");

@@ -361,7 +361,7 @@ public class Main : MonoBehaviour
         switch (forwardScene)
         {
             case ComebackSequenceTo.BriefPopup:
-                SceneManager.inst.LoadScene("LevelSelect", isLoadNew: false, isForce: true);
+                SceneManager.inst.LoadScene("LevelSelect", false, true);
                 IsGoToBriefPopupExist = true;
                 LevelDataManager.SelectLevelById(lastUnlockLevel);
                 break;
@@ -373,7 +373,7 @@ public class Main : MonoBehaviour
                 // one score target.
                 TALRORALevelData data = (TALRORALevelData)LevelDataManager.GetSelectedLevelData();
                 AnalyticsHelper.getInstance().PlayLevel(data.id, data.objective.ToString(), data.scoreTarget[0], false, Analytics.ScreenType.LoadingScreen);
-                SceneManager.inst.LoadScene("GameScreen", isLoadNew: false, isForce: true);
+                SceneManager.inst.LoadScene("GameScreen", false, true);
                 IsGoToBriefPopupExist = false;
                 break;
             case ComebackSequenceTo.AssetBundleWarning:
@@ -382,16 +382,16 @@ public class Main : MonoBehaviour
                 // the bundle loader.
                 if (shouldForwardToAdCalendayScene())
                 {
-                    SceneManager.inst.LoadScene("HalloweenAdvent", isLoadNew: false, isForce: true);
+                    SceneManager.inst.LoadScene("HalloweenAdvent", false, true);
                 }
                 else if(IsHaveBundle)
                 {
-                    SceneManager.inst.LoadScene("LevelSelect", isLoadNew: false, isForce: true);
+                    SceneManager.inst.LoadScene("LevelSelect", false, true);
                 }
                 else
                 {
                     PopupInSceneManager.inst.SpawnPopup(PopupType.AssetBundleWarningPopup, string.Empty,
-                        (result) => { SceneManager.inst.LoadScene("AssetBundleLoaderScene", isLoadNew: false, isForce: true); });
+                        (result) => { SceneManager.inst.LoadScene("AssetBundleLoaderScene", false, true); });
                 }
                 IsGoToBriefPopupExist = false;
                 break;

@@ -348,7 +348,7 @@ public class MessageCenterPopup : SnapSidePopup
 
     private void CheckSceneStateMessage()
     {
-        List<MessageData> MSGList = SceneStateManager.GetMessageDataListFromDestination(SceneStateManager.SceneStateType.MessageCenterPopup);
+        List<MessageData> MSGList = SceneStateManager.GetMessageDataListFromDestination((int)SceneStateManager.SceneStateType.MessageCenterPopup);
         if (MSGList != null && MSGList.Count > 0)
         {
             Utils.LogWarning("MessageCenterPopup.CheckSceneStateMessage() MSG.Count: " + MSGList.Count);
@@ -359,7 +359,7 @@ public class MessageCenterPopup : SnapSidePopup
                 // Any message addressed to this popup closes it, once per message in the list.
                 closePopup();
             }
-            SceneStateManager.ClearMessageDataFromDestination(SceneStateManager.SceneStateType.MessageCenterPopup);
+            SceneStateManager.ClearMessageDataFromDestination((int)SceneStateManager.SceneStateType.MessageCenterPopup);
         }
     }
 }

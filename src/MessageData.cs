@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-public class MessageData {
+public partial class MessageData {
     /// <summary>
     /// Data starts empty and never null, so senders can Add without checking.
     /// </summary>

@@ -249,7 +249,7 @@ public class OptionInGamePopup : BasePopup
 
     private void CheckSceneStateMessage()
     {
-        List<MessageData> MSGList = SceneStateManager.GetMessageDataListFromDestination(SceneStateManager.SceneStateType.OptionScene);
+        List<MessageData> MSGList = SceneStateManager.GetMessageDataListFromDestination((int)SceneStateManager.SceneStateType.OptionScene);
         if (MSGList != null && MSGList.Count > 0)
         {
             Utils.LogWarning("OptionPopup.CheckSceneStateMessage() MSG.Count: " + MSGList.Count);
@@ -267,7 +267,7 @@ public class OptionInGamePopup : BasePopup
                     SceneStateManager.SwitchToPreviousScene();
                 }
             }
-            SceneStateManager.ClearMessageDataFromDestination(SceneStateManager.SceneStateType.OptionScene);
+            SceneStateManager.ClearMessageDataFromDestination((int)SceneStateManager.SceneStateType.OptionScene);
         }
     }
 

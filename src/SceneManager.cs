@@ -6,7 +6,7 @@ using System.Collections.Generic;
 // Game Management.
 //
 // Manage scences awake.
-public class SceneManager : MonoBehaviour
+public partial class SceneManager : MonoBehaviour
 {
 	//	Redefinitions -----------------------------------------
 	public enum ScenceState
@@ -597,7 +597,7 @@ public class SceneManager : MonoBehaviour
             {
                 switch (msg.EventType)
                 {
-                    case SceneStateManager.SceneEvent.CloseApp:
+                    case (int)SceneStateManager.SceneEvent.CloseApp:
                         Utils.LogWarning("SceneManager.CheckSceneStateMessage() msg.EventType: SceneEvent.CloseApp");
 
                         // Wait to destory the PopupMessage.

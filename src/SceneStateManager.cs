@@ -7,7 +7,7 @@ using System.Linq;
 /// and the history stack are null until then. Members without an _isInit check would throw if
 /// called earlier.
 /// </summary>
-public static class SceneStateManager
+public static partial class SceneStateManager
 {
     public static List<MessageData> OutputMessageList { get; private set; }
 
@@ -17,7 +17,9 @@ public static class SceneStateManager
         Close,
         GotoScene,
         CloseApp,
-        Cancel
+        Cancel,
+        Quit,
+        GameStart = 6
     }
 
     public enum SceneStateType
@@ -56,6 +58,11 @@ public static class SceneStateManager
         ProgressBarPopup,
         WeekendRewardPopup,
         EntryWeeklyChallengePopup,
+        // Receivers on the direct channel (SceneManager.PushMessageData).
+        GameManager = SceneState.GameScreen,
+        GameScene = GameManager,
+        LevelSelectGUI = SceneState.LevelSelect,
+        Popup = SceneState.Popup,
     }
 
     private static bool _isInit = false;

@@ -30,8 +30,8 @@ public class ShopIntroInFailPopup : SnapCenterPopup
         {
             if (buttonClose.ProcessInput(pressed, hold, released, ray))
             {
-                // closePreviousPopup is false, so the popup underneath stays open.
-                PopupInSceneManager.inst.DespawnPopup(this, closePreviousPopup: false);
+                // clearShadow is false, so the shadow stays for the popup underneath.
+                PopupInSceneManager.inst.DespawnPopup(this, clearShadow: false);
                 return true;
             }
         }
@@ -40,7 +40,7 @@ public class ShopIntroInFailPopup : SnapCenterPopup
         {
             if (buttonOk.ProcessInput(pressed, hold, released, ray))
             {
-                PopupInSceneManager.inst.DespawnPopup(this, closePreviousPopup: false);
+                PopupInSceneManager.inst.DespawnPopup(this, clearShadow: false);
                 return true;
             }
         }

@@ -9,7 +9,12 @@ namespace GameScenes
     {
         EnableCubeCombine,
         DisableCubeCombine,
-        StartSpawnBriefBooster
+        StartSpawnBriefBooster,
+        // Game manager events: Win and Lose are its codes 4 and 5; SpawnPopup is the back key's
+        // SceneEvent.Open.
+        Win = 4,
+        Lose = 5,
+        SpawnPopup = 0
 
     }
 
