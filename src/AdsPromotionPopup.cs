@@ -77,7 +77,7 @@ public class AdsPromotionPopup : SnapCenterPopup
         {
             // Refresh the promo's status before asking whether it is done, so the icon check sees
             // current data.
-            AdsPromoManager.GetInstance().CheckTimeAndUpdateStatus(promotionData.Name);
+            AdsPromoManager.GetInstance().CheckTimeAndUpdateStatus(promotionData.Name, true);
 
             if (AdsPromoManager.GetInstance().GetLastVisitIsDoneStatus(promotionData.Name))
             {

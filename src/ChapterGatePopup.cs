@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using com.quaneza.fsmcore;
 using System.Collections.Generic;
 
 

@@ -1,5 +1,5 @@
 using Soomla.Store;
-using Analytics;
+using static Analytics;
 using System.Collections.Generic;
 using System.Linq;
 using CYROTO;

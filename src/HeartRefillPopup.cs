@@ -2,15 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using GameScenes;
-using GameSettings;
-using NorneRel.Login;
-using NorneRel.Request.RequestData;
 using NorneRel.Request;
-using NorneRel.Utils;
-using NorneRel.ErrorReport;
-using NorneRel.Profile;
-using NorneRel.Player;
-using NorneRel.Image;
 
 /// <summary>
 /// Popup for topping up hearts by gold, asking friends, or watching a video ad; the mode picks

@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using JsonFx.Json;
 using Prime31;
-using PPLSDK;
 using PPLSDK.GoldStore;
 using PPLSDK.Facebook;
 

@@ -1,8 +1,5 @@
 using ChartboostSDK;
-using HutongGames.PlayMaker.Actions;
-using PlatformMatch.Standard;
 using NorneRel.Request;
-using Series;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,7 +7,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using PlatformMatch.GoldMarket;
 
 public class LevelSelectGUI : MonoBehaviour {
     private const int TOTAL_LEFTSIDE_ICON = 4;

@@ -1,10 +1,12 @@
 using S = SceneStateManager.SceneStateType;
+using E = GameScenes.GAMESCENEMANAGER_EVENT_TYPE;
 
 // Message-routing ids. MessageData.To and EventType are ints; every id holds the number its
 // receiver tests for, and the names of one receiver share one value.
 // Direct channel, SceneManager.PushMessageData: To picks the receiver (SceneStateManager.SceneState).
-// The game manager is 4; its events are 1 resume, 2 pause, 3 no move, 4 win, 5 lose, 6 start,
-// 7 shuffle, 9 extra moves, 11 hide the GUI. LevelSelect takes LevelSelect.EventType.
+// The game manager is 4; its events are GAMESCENEMANAGER_EVENT_TYPE: 1 resume, 2 pause, 3 no move,
+// 4 win, 5 lose, 6 start, 7 shuffle, 9 extra moves, 11 hide the GUI. LevelSelect takes
+// LevelSelect.EventType.
 // Back-key channel, SceneStateManager.OutputMessageList: Target is the destination each screen polls,
 // mostly its SceneStateType number; the events are SceneStateManager.SceneEvent.
 
@@ -74,7 +76,7 @@ public static class SceneEvent
 
 public static class SceneEventDef
 {
-	public const int Resume = 1;
+	public const int Resume = (int)E.RESUME;
 	public const int Close = (int)SceneStateManager.SceneEvent.Close;
 }
 
@@ -94,15 +96,15 @@ public enum NormalSceneMessage
 
 public enum GameManagerEvent
 {
-	Clear = 4,
-	MoveOut = 5
+	Clear = (int)E.WIN,
+	MoveOut = (int)E.LOSE
 }
 
 public enum BasicMessageEvent
 {
 	CLOSE_POPUP = (int)SceneStateManager.SceneEvent.Close,
-	CONFIRM_POPUP = 9,
-	CONFIRM_POPUP_VIDEO = 9
+	CONFIRM_POPUP = (int)E.ADDGAMECONSTRAINT,
+	CONFIRM_POPUP_VIDEO = (int)E.ADDGAMECONSTRAINT
 }
 
 namespace GameScenes
@@ -144,7 +146,7 @@ public partial class SceneManager
 
 	public enum GameEvent
 	{
-		EnableFirstClick = 6
+		EnableFirstClick = (int)E.START
 	}
 
 	public enum ScenceMessageControl
@@ -155,9 +157,9 @@ public partial class SceneManager
 
 	public enum SceneEventMessageControl
 	{
-		Close = 1,
-		Win = 4,
-		Fail = 5
+		Close = (int)E.RESUME,
+		Win = (int)E.WIN,
+		Fail = (int)E.LOSE
 	}
 }
 
@@ -198,9 +200,9 @@ public partial class MessageData
 		public const int MapScene = PLAYER_STATE;
 	}
 
-	public static partial class MessageEventType
+	public static class MessageEventType
 	{
-		public const int GAME_RESUME = 1;
+		public const int GAME_RESUME = (int)E.RESUME;
 		public const int GPS_LOGIN_SUCCESS = 1;
 		public const int GPS_LOGIN_FAIL = 2;
 		public const int GPS_SIGN_OUT = 3;
@@ -228,5 +230,19 @@ public partial class LevelSelect
 		InvitationSendSuccess,
 		SocialStateChangedInPopup,
 		SocialStateChangedNotInPopup
+	}
+}
+
+namespace GameScenes
+{
+	public partial class GameSceneManager
+	{
+		/// <summary>
+		/// GameReset, sent when the no-move animation ends, makes the game shuffle the board.
+		/// </summary>
+		public enum MessageType
+		{
+			GameReset = (int)GAMESCENEMANAGER_EVENT_TYPE.NOMOREMOVE
+		}
 	}
 }

@@ -1,9 +1,7 @@
 using UnityEngine;
 using GameScenes;
-using GameScenes.BoardObjects;
 using System;
 using System.Collections.Generic;
-using NorneRel.SocialNetwork;
 using UnityEngine.Events;
 
 /// <summary>

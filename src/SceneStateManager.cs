@@ -19,7 +19,7 @@ public static partial class SceneStateManager
         CloseApp,
         Cancel,
         Quit,
-        GameStart = 6
+        GameStart = (int)GameScenes.GAMESCENEMANAGER_EVENT_TYPE.START
     }
 
     public enum SceneStateType

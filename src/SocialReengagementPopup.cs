@@ -1,7 +1,6 @@
 using UnityEngine;
 using Soomla.Store;
 using System.Collections.Generic;
-using PPLSDK;
 using NorneRel.Request;
 using System.Linq;
 

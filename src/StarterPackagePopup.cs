@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Soomla.Store;
-using PPLSDK;
 using System.Linq;
 
 /// <summary>

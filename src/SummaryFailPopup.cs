@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using PPLSDK;
 
 /// <summary>
 /// Popup shown when a level is failed. Init must run before Start, because Start reads the

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using Analytics;
-using PPLSDK;
 
 /// <summary>
 /// Popup shown when a level is won. Buttons stay hidden until the star animation finishes and any

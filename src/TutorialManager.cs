@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using GameScenes;
 using GameScenes.Data.Board;
-using GameScenes.Data.Board.Element;
 
 using class_id = System.Int32;
 
@@ -512,7 +511,7 @@ public class TutorialManager : MonoBehaviour
 
         if (buttonNext != null)
         {
-            buttonNext.SetShow(false);
+            buttonNext.SetShow(false, 0f);
             buttonNext.transform.Find("Anim").GetComponent<Animator>().SetTrigger("Destroyed");
             buttonNext = null;
         }

@@ -9,12 +9,7 @@ namespace GameScenes
     {
         EnableCubeCombine,
         DisableCubeCombine,
-        StartSpawnBriefBooster,
-        // Game manager events: Win and Lose are its codes 4 and 5; SpawnPopup is the back key's
-        // SceneEvent.Open.
-        Win = 4,
-        Lose = 5,
-        SpawnPopup = 0
+        StartSpawnBriefBooster
 
     }
 

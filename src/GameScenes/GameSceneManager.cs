@@ -14,7 +14,7 @@ using UnityEngine;
 
 namespace GameScenes
 {
-    public class GameSceneManager : BaseScene
+    public partial class GameSceneManager : BaseScene
     {
         //Prefab
         public Transform BackgroundPrefab;
