@@ -1,11 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DG.Tweening;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using System.Linq;
-using PPLSDK;
 using Soomla.Store;
 
 /// <summary>
