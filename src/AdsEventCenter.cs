@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using IAdsEventTracker = NorneRel.AdEvents.IAdEventsTracker;
 
 /// <summary>
 /// This is a class which can be useful if you want to extend the value 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CYROTO;
 using Soomla.Store;
 using UnityEngine;
 
@@ -50,7 +49,7 @@ public class AdsPromotionPopup : SnapCenterPopup
         // These subscriptions are never removed in the code shown, so the handlers stay attached
         // after the pop-up is despawned.
         StoreEvents.OnMarketPurchase += updateGold;
-        GoldStore.OnGoldChanged += updateGold;
+        PPLSDK.GoldStore.OnGoldChanged += updateGold;
         AudioManager.inst.PlaySound(AudioTypeDef.StarterPackPopup, 0);
         AdsEventCenter.GetInstance().ViewedScreen("AdsPromotionPopup");
         // Only "Purchase" promotions report the offer event; "LinkURL" promotions skip it.
@@ -168,7 +167,7 @@ public class AdsPromotionPopup : SnapCenterPopup
             AnalyticsHelper.getInstance().SelectGold((virtualProduct.PurchaseType as PurchaseWithMarket).MarketItem.ProductId);
             Debug.LogWarning("StarterPackagePopup Item LocalID: " + virtualProduct.ItemId);
             AdsEventCenter.GetInstance().ViewedContent("Gold", virtualProduct.ItemId, (float)(virtualProduct.PurchaseType as PurchaseWithMarket).MarketItem.Price);
-            GoldStore.BuyItem(virtualProduct.ItemId,
+            PPLSDK.GoldStore.BuyItem(virtualProduct.ItemId,
                               goldPurchaseSuccessful,
                               goldVerify);
         }
@@ -178,7 +177,7 @@ public class AdsPromotionPopup : SnapCenterPopup
     {
         // Grants 92 gold and fakes a success result so the reward flow can be run in the editor
         // without the store.
-        GoldStore.GoldSyncController.reportAddGold(92, "Editor Test");
+        PPLSDK.GoldStore.GoldSyncController.reportAddGold(92, "Editor Test");
         SoomlaGoldItem product = new SoomlaGoldItem(
                                      92,
                                      promotionData.CounterActionSource,
@@ -218,7 +217,7 @@ public class AdsPromotionPopup : SnapCenterPopup
         AdsPromoManager.GetInstance().PurchasePromo(promotionData.Name);
         // Assumes the store returns a market item for this product ID; a null result throws on the
         // next line.
-        var mi = GoldStore.GetMarketItemForProductId(result.goldItem.ProductId);
+        var mi = PPLSDK.GoldStore.GetMarketItemForProductId(result.goldItem.ProductId);
         StandardEventWrapper.GetInstance().PurchaseGold(
         result.goldItem.CurrencyAmount,
         result.goldItem.ProductId,
@@ -364,7 +363,7 @@ public class AdsPromotionPopup : SnapCenterPopup
 
     private void initVirtualProduct()
     {
-        var currencyPacks = GoldStore.GetVirtualCurrencyPacks();
+        var currencyPacks = PPLSDK.GoldStore.GetVirtualCurrencyPacks();
 
         // The first pack whose market product ID equals CounterActionSource wins.
         foreach (VirtualCurrencyPack currencyPack in currencyPacks)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CYROTO;
 
 /// <summary>
 /// Reward notice showing one booster or gold icon; closes itself when OK is pressed.

@@ -1,14 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using TycoonGame.Xml;
-using WelvoDor.Xml;
-using WelvoDor.Common;
 
-using PPLSDK;
-using OBRAVOServices;
-using OBRAVOServices.Notification;
-using OBRAVOServices.Common;
 using NorneRel.AssetBundle;
 
 
@@ -434,7 +427,7 @@ public class AnalyticsHelper : Analytics {
 
 		Dictionary<string, string> param = new Dictionary<string, string>
 		{
-			{"GoldOwned", "" + GoldStore.GetGoldLeft()}
+			{"GoldOwned", "" + PPLSDK.GoldStore.GetGoldLeft()}
 		};
 
 		AnalyticsCenter.getInstance().logEventWithParameters("DailyReportOfGold", param);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CYROTO;
 
 public class BoosterChestPopup : SnapCenterPopup
 {

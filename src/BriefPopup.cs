@@ -5,7 +5,6 @@ using DG.Tweening;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using System.Linq;
-using PPLSDK;
 using Soomla.Store;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 using Soomla.Store;
-using PPLSDK;
 
 /// <summary>
 /// Grants the free starter gold reward and then opens the reward popup, whose closing starts the

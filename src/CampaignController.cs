@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using DeltaDNA;
-using CYROTO;
 
 public class CampaignController 
 {

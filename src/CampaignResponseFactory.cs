@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using DeltaDNA;
-using CYROTO;
 using System;
 public class CampaignResponseFactory 
 {

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using NorneRel.Api;
-using NorneRel.Backend;
 using NorneRel;
 using NorneRel.Data;
 

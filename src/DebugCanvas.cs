@@ -60,7 +60,7 @@ public class DebugCanvas : MonoBehaviour
         clearCache.onClick.AddListener(() => Caching.CleanCache());
         loseHeart.onClick.AddListener(() => UserItemHandler.GetInstance().Controller.UseHeart(1u));
         getHeart.onClick.AddListener(() => UserItemHandler.GetInstance().Controller.AddHeart(1u));
-        gold.onClick.AddListener(() => CYROTO.GoldStore.GiveGold(10));
+        gold.onClick.AddListener(() => PPLSDK.GoldStore.GiveGold(10));
         unlockAll.onClick.AddListener(() =>
         {
             Main.IsFromLoaderScene = false;

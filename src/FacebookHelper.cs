@@ -275,7 +275,7 @@ public class FacebookHelper : ISocialHelper
         {
             Debug.LogError("[FacebookHelper] FB Session is not valid: login in");
             // An invalid session starts a login and the request callback is never called.
-            PPLSDK.Login();
+            PPLSDK.Login(null);
         }
         else
         {

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Analytics;
-using UserDataModel;
+using static Analytics;
 
 /// <summary>
 /// All state is static, so only one purchase can be pending. A new Buy* call overwrites the

@@ -89,7 +89,7 @@ public class GoldStore
             // Fail to init
             if (!success)
             {
-                onInitCallback(false);
+                onInitCallback?.Invoke(false);
                 return;
             }
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Events;
-using PPLSDK;
 using System.Collections.Generic;
 using Soomla.Store;
 using NorneRel.Analytics.Events.Impl;
@@ -66,7 +65,7 @@ public class GoldStoreManager : MonoBehaviour
                 // Null when no market pack has this product id, and that null is still passed to
                 // BuyItem.
                 string itemIdFromProductId = GetItemIdFromProductId(productId);
-                Backend.GoldStore.BuyItem(itemIdFromProductId, purchaseSuccessful, verifyPurchase);
+                PPLSDK.Backend.GoldStore.BuyItem(itemIdFromProductId, purchaseSuccessful, verifyPurchase);
                 return;
             }
             Debug.LogWarning("connection failed: " + status);
@@ -91,8 +90,8 @@ public class GoldStoreManager : MonoBehaviour
     // Token: 0x0601F118 RID: 127192 RVA: 0x0019C2E4 File Offset: 0x0019A6E4
     private void mockPurchase()
     {
-        Backend.GoldStore.GiveGold(560);
-        Backend.GoldStore.GoldSyncController.reportAddGold(560, "Editor Debug");
+        PPLSDK.Backend.GoldStore.GiveGold(560);
+        PPLSDK.Backend.GoldStore.GoldSyncController.reportAddGold(560, "Editor Debug");
         SoomlaGoldItem soomlaGoldItem = new SoomlaGoldItem(560, "hard.currency." + 560, 0.0, new Dictionary<string, string>());
         PurchaseResult result = PurchaseResultFactory.CreateSuccess(soomlaGoldItem);
         purchaseSuccessful(result);
@@ -125,7 +124,7 @@ public class GoldStoreManager : MonoBehaviour
                 });
                 OnGoldAdded.Invoke(result.goldItem.ProductId, result.goldItem.CurrencyAmount);
                 VideoAdsController.GetInstance().SetIAPAmount((float)result.goldItem.Price);
-                MarketItem marketItemForProductId = Backend.GoldStore.GetMarketItemForProductId(result.goldItem.ProductId);
+                MarketItem marketItemForProductId = PPLSDK.Backend.GoldStore.GetMarketItemForProductId(result.goldItem.ProductId);
                 // Throws if no market item is found for the product id, which skips the processing
                 // flag reset below.
                 StandardEventWrapper.GetInstance().PurchaseGold(result.goldItem.CurrencyAmount, result.goldItem.ProductId, marketItemForProductId.MarketCurrencyCode, result.goldItem.Price, result.goldItem.ExtraData);

@@ -1,5 +1,4 @@
 using System;
-using PLNetwork;
 using UnityEngine;
 
 /// <summary>

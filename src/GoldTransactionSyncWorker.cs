@@ -1,5 +1,4 @@
 using System;
-using PLNetwork;
 
 /// <summary>
 /// Sends queued transactions one at a time, in list order, starting from index ctr. A failed entry

@@ -2,7 +2,6 @@ using Soomla.Store;
 using Analytics;
 using System.Collections.Generic;
 using System.Linq;
-using CYROTO;
 using System.Collections;
 
 /// <summary>
@@ -33,7 +32,7 @@ public class HeartOfferPackPopup : SnapCenterPopup
         // matched or a destroyed popup keeps receiving store events.
         StoreEvents.OnSoomlaStoreInitialized += updatePrices;
         StoreEvents.OnMarketPurchase += updateGold;
-        GoldStore.OnGoldChanged += updateGold;
+        PPLSDK.GoldStore.OnGoldChanged += updateGold;
 
         // Init runs before Start and sets bundleData, which updatePrices needs to find the
         // product.
@@ -53,7 +52,7 @@ public class HeartOfferPackPopup : SnapCenterPopup
     {
         StoreEvents.OnSoomlaStoreInitialized -= updatePrices;
         StoreEvents.OnMarketPurchase -= updateGold;
-        GoldStore.OnGoldChanged -= updateGold;
+        PPLSDK.GoldStore.OnGoldChanged -= updateGold;
     }
 
     /// <summary>
@@ -170,14 +169,14 @@ public class HeartOfferPackPopup : SnapCenterPopup
             AnalyticsHelper.getInstance().SelectGold((((PurchaseWithMarket)virtualProduct.PurchaseType).MarketItem.ProductId));
             UnityEngine.Debug.LogWarning("StarterPackagePopup Item LocalID: " + virtualProduct.ItemId);
             AdsEventCenter.GetInstance().ViewedContent("Gold", virtualProduct.ItemId, (float?)((PurchaseWithMarket)virtualProduct.PurchaseType).MarketItem.Price);
-            GoldStore.BuyItem(virtualProduct.ItemId, goldPurchaseSuccessful, goldVerfy);
+            PPLSDK.GoldStore.BuyItem(virtualProduct.ItemId, goldPurchaseSuccessful, goldVerfy);
         }
     }
 
     private void tryPurchaseForEditor()
     {
         // Hard-coded amount of 226 gold for editor testing. The id matches the analytics offer id.
-        GoldStore.GoldSyncController.reportAddGold(226, "Editor Test");
+        PPLSDK.GoldStore.GoldSyncController.reportAddGold(226, "Editor Test");
         SoomlaGoldItem item = new SoomlaGoldItem(226, "hard.currency.heartbundle", 0, null);
         PurchaseResult result = PurchaseResultFactory.CreateSuccess(item);
         goldPurchaseSuccessful(result);
@@ -210,7 +209,7 @@ public class HeartOfferPackPopup : SnapCenterPopup
         // 0.3 s wait.
         StartCoroutine(startPurchaseBooster(result));
 
-        MarketItem marketItem = GoldStore.GetMarketItemForProductId(result.goldItem.ProductId);
+        MarketItem marketItem = PPLSDK.GoldStore.GetMarketItemForProductId(result.goldItem.ProductId);
         StandardEventWrapper.GetInstance().PurchaseGold(result.goldItem.CurrencyAmount, result.goldItem.ProductId, marketItem.MarketCurrencyCode, result.goldItem.Price, result.goldItem.ExtraData);
     }
 
@@ -297,7 +296,7 @@ public class HeartOfferPackPopup : SnapCenterPopup
             UnityEngine.Debug.LogWarning("HeartOfferPackPopup:updatePrices bundleProductID: " + bundleProductID);
             // Packs are filtered by virtual item id, then matched on market product id. If several
             // match, the last one wins.
-            var virtualPacks = CYROTO.GoldStore.GetVirtualCurrencyPacks().Where(p => p.ItemId == bundleData.ItemVirtualId).ToList();
+            var virtualPacks = PPLSDK.GoldStore.GetVirtualCurrencyPacks().Where(p => p.ItemId == bundleData.ItemVirtualId).ToList();
             foreach (VirtualCurrencyPack pack in virtualPacks)
             {
                 if (((PurchaseWithMarket)pack.PurchaseType).MarketItem.ProductId == bundleProductID)
@@ -308,7 +307,7 @@ public class HeartOfferPackPopup : SnapCenterPopup
                 }
             }
 
-            MarketItem marketItem = GoldStore.GetMarketItemForProductId(bundleProductID);
+            MarketItem marketItem = PPLSDK.GoldStore.GetMarketItemForProductId(bundleProductID);
             if (marketItem != null)
             {
                 UnityEngine.Debug.LogWarning("HeartPackagePopup marketItem Price: " + marketItem.MarketPriceAndCurrency + " ID: " + marketItem.ProductId);

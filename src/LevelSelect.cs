@@ -5,9 +5,6 @@ using System.Linq;
 using UnityEngine;
 using JsonFx.Json;
 using Prime31;
-using PPLSDK;
-using PPLSDK.GoldStore;
-using PPLSDK.Facebook;
 
 /// <summary>
 /// The scene where you can choose your level
@@ -1557,7 +1554,7 @@ public class LevelSelect : BaseScene
 
             //checkidle list > 0
             var idleFriendList = FriendProgressHandler.GetInstance().Controller.GetIdleFriendList();
-            var friendCanInvite = FriendStore.GetInvitableFriendList().Count;
+            var friendCanInvite = PPLSDK.FriendStore.GetInvitableFriendList().Count;
 
             if (idleFriendList != null && (idleFriendList.Count != 0 || friendCanInvite > 0))
             {

@@ -1,7 +1,5 @@
 using UnityEngine;
 using NorneRel.Data;
-using NorneRel.Api;
-using NorneRel.Backend;
 using NorneRel;
 
 /// <summary>
@@ -26,7 +24,7 @@ public class LocalIOTest : MonoBehaviour
         // Setup Sync Controller, a component in charge to manage data's storage
         BackendHandler backendHandler = new BackendHandler();
         // BackendHandler needs a MonoBehaviour to run on, so this test object is passed in.
-        backendHandler.Init(this);      // BackendHandler is Monobehaviour, needs reference   
+        backendHandler.Init(this, "TestID", "TestToken", "TestVersion");      // BackendHandler is Monobehaviour, needs reference   
         ILocalStorage dataStorage = new DataStorage("test_id");
         syncController = new SyncController(dataStorage, backendHandler);
 

@@ -3,6 +3,7 @@ using JsonFx.Json;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using NorneRel.AdEvents;
 using System.Resources;
 
 public class Main : MonoBehaviour

@@ -61,7 +61,7 @@ public class MoveMe : Element
 
         // Logged-out players get a single own-score slot at rank 1 and no scrolling. Collider
         // sizing is skipped.
-        if (!CYROTO.IsLoggedIn)
+        if (!PPLSDK.IsLoggedIn)
         {
             LoginPanel.gameObject.SetActive(true);
             slider.enabled = false;
@@ -120,7 +120,7 @@ public class MoveMe : Element
         if (position < 3 * 3)
         {
             int numberOfInvitableToShow = 9 - position;
-            InvitableFriendList invitableFriendList =  CYROTO.FriendStore.GetInvitableFriendList();
+            InvitableFriendList invitableFriendList =  PPLSDK.FriendStore.GetInvitableFriendList();
             if ((invitableFriendList != null) && (invitableFriendList.Count > 0))
             {
                 if (numberOfInvitableToShow > invitableFriendList.Count)
@@ -304,7 +304,7 @@ public class MoveMe : Element
     /// </summary>
     public virtual bool ProcessInput(bool pressed, bool hold, bool released, Ray ray)
     {
-        if (CYROTO.IsLoggedIn && (slider != null))
+        if (PPLSDK.IsLoggedIn && (slider != null))
         {
             if (slider.ProcessInput(pressed, hold, released, ray))
             {

@@ -9,10 +9,7 @@ using System.Text.RegularExpressions;
 using NorneRel;
 using NorneRel.Account;
 using NorneRel.Data;
-using NorneRel.Error;
 using NorneRel.Request;
-using NorneRel.Helper;
-using NorneRel.Json;
 using JsonFx.Json;
 
 /// <summary>
@@ -40,6 +37,11 @@ public class PPLSDK
 	#endregion
 	
 	public PPLSDK() {}
+
+	// Names older callers reach through the facade: PPLSDK.Backend is the facade itself.
+	public class Backend : PPLSDK { }
+	public class Main : global::Main { }
+	public class PurchaseResultFactory : global::PurchaseResultFactory { }
 	
 	private static string gameId, gameToken, gameVersion;
     private static string hostName;
@@ -461,7 +463,7 @@ public class PPLSDK
 			
             goldStore = new GoldStore();
             goldStore.UseLocalData = SaveUserDataLocally;
-            goldStore.InitStore(localStorage, backendHandler, null);
+            goldStore.InitStore(localStorage, backendHandler, null, null);
 
             giftManager = new GiftManager(localStorage, backendHandler, null);
             holidayRewardManager = new HolidayEventRewardManager(goldStore.RewardManager, giftManager);

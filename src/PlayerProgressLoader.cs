@@ -1,5 +1,4 @@
 using JsonFx.Json;
-using PPAssetMap;
 using System;
 using System.Collections.Generic;
 using System.Linq;

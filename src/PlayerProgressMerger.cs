@@ -1,5 +1,4 @@
 using UnityEngine;
-using NorneRel.Model;
 using NorneRel.Data;
 
 /// <summary>

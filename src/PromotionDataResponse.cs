@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CYROTO;
 using System;
 
 public class PromotionDataResponse : GameParametersResponse {

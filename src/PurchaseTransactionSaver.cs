@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PLNetwork;
 
 internal class PurchaseTransactionSaver
 {

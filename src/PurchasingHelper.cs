@@ -5,7 +5,7 @@ public class PurchasingHelper
 {
     public static void SpendGold(int amount, Action<bool> callback)
     {
-        if (CYROTO.GoldStore.SpendGold(amount))
+        if (PPLSDK.GoldStore.SpendGold(amount))
         {
             // Successfully paid
             callback(true);
@@ -22,7 +22,7 @@ public class PurchasingHelper
         {
             if (success)
             {
-                CYROTO.GoldStore.GoldSyncController.reportBuyHearts(hearts);
+                PPLSDK.GoldStore.GoldSyncController.reportBuyHearts(hearts);
             }
             callback(success);
         });
@@ -39,7 +39,7 @@ public class PurchasingHelper
             {
                 if (success)
                 {
-                    CYROTO.GoldStore.GoldSyncController.reportUnlockChapter(levelId);
+                    PPLSDK.GoldStore.GoldSyncController.reportUnlockChapter(levelId);
                 }
                 callback(success);
             });
@@ -51,7 +51,7 @@ public class PurchasingHelper
             {
                 if (success)
                 {
-                    CYROTO.GoldStore.GoldSyncController.reportBuyInGameBooster(boosterName);
+                    PPLSDK.GoldStore.GoldSyncController.reportBuyInGameBooster(boosterName);
                 }
                 callback(success);
             });
@@ -63,7 +63,7 @@ public class PurchasingHelper
             {
                 if (success)
                 {
-                    CYROTO.GoldStore.GoldSyncController.reportBuyPermanentBooster(permaBoosterName);
+                    PPLSDK.GoldStore.GoldSyncController.reportBuyPermanentBooster(permaBoosterName);
                 }
                 callback(success);
             });

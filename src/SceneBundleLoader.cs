@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Linq;
 
-using PPLSDK;
 using NorneRel.AssetBundle;
 
 public class SceneBundleLoader : MonoBehaviour

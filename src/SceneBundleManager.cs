@@ -1,5 +1,4 @@
 using UnityEngine;
-using PPLSDK;
 using NorneRel.AssetBundle;
 
 public class SceneBundleManager : MonoBehaviour

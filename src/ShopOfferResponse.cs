@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CYROTO;
 using System.Linq;
 using JsonFx.Json;
 public class ShopOfferResponse : GameParametersResponse

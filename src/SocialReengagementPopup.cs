@@ -1,7 +1,6 @@
 using UnityEngine;
 using Soomla.Store;
 using System.Collections.Generic;
-using PPLSDK;
 using NorneRel.Request;
 using System.Linq;
 
@@ -186,7 +185,7 @@ public class SocialReengagementPopup : SnapSidePopup
         if( this.messageList.Count < 50 )
         {
             int maxListLen = 50 - this.messageList.Count;
-            List<InvitableFriendData> list = FriendStore.GetInvitableFriendList().Take(maxListLen).ToList();
+            List<InvitableFriendData> list = PPLSDK.FriendStore.GetInvitableFriendList().Take(maxListLen).ToList();
             
             foreach (InvitableFriendData current in list)
             {

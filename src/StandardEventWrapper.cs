@@ -4,7 +4,6 @@ using NorneRel.Analytics.Events.Impl;
 using NorneRel.Analytics.Events.Api;
 using JsonFx.Json;
 using System;
-using PPLSDK;
 using Soomla.Store;
 using System.Globalization;
 
@@ -25,7 +24,7 @@ public class StandardEventWrapper
         // is set on it below.
         AnalyticsGenericEventHelper.GetInstance().Init(Main.GAME_PREFIX);
         AnalyticsGenericEventHelper.GetInstance().AddPlugin(new DeltaDNAPluginConverter());
-        AnalyticsGenericEventHelper.GetInstance().SetId(BackendHandler.GetUserID());
+        AnalyticsGenericEventHelper.GetInstance().SetId(PPLSDK.BackendHandler.GetUserID());
 
         setAppFlyersData();
     }

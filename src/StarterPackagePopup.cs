@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Soomla.Store;
-using PPLSDK;
 using System.Linq;
 
 /// <summary>
@@ -32,7 +31,7 @@ public class StarterPackagePopup : SnapCenterPopup
         // finishes initialising. OnDestroy removes these handlers.
         StoreEvents.OnSoomlaStoreInitialized += updatePrices;
         StoreEvents.OnMarketPurchase += updateGold;
-        GoldStore.OnGoldChanged += updateGold;
+        PPLSDK.GoldStore.OnGoldChanged += updateGold;
 
         updatePrices();
         updateGold(null, null, null);
@@ -48,7 +47,7 @@ public class StarterPackagePopup : SnapCenterPopup
     {
         StoreEvents.OnSoomlaStoreInitialized -= updatePrices;
         StoreEvents.OnMarketPurchase -= updateGold;
-        GoldStore.OnGoldChanged -= updateGold;
+        PPLSDK.GoldStore.OnGoldChanged -= updateGold;
     }
 
     public override void Init(string param)
@@ -179,14 +178,14 @@ public class StarterPackagePopup : SnapCenterPopup
 
             Debug.LogWarning("StarterPackagePopup Item LocalID: " + virtualProduct.ItemId);
             AdsEventCenter.GetInstance().ViewedContent("Gold", virtualProduct.ItemId, (float)(virtualProduct.PurchaseType as PurchaseWithMarket).MarketItem.Price);
-            GoldStore.BuyItem(virtualProduct.ItemId, this.goldPurchaseSuccessful, this.goldVerify);
+            PPLSDK.GoldStore.BuyItem(virtualProduct.ItemId, this.goldPurchaseSuccessful, this.goldVerify);
         }         
     }
 
     void tryPurchaseForEditor()
     {
-        GoldStore.GiveGold(92);
-        GoldStore.GoldSyncController.reportAddGold(92, "Editor Test");
+        PPLSDK.GoldStore.GiveGold(92);
+        PPLSDK.GoldStore.GoldSyncController.reportAddGold(92, "Editor Test");
         SoomlaGoldItem soomlagold = new SoomlaGoldItem(92, "hard.currency.starter", 0, new System.Collections.Generic.Dictionary<string, string>{});
         PurchaseResult result = PPLSDK.PurchaseResultFactory.CreateSuccess(soomlagold);
         goldPurchaseSuccessful(result);
@@ -224,7 +223,7 @@ public class StarterPackagePopup : SnapCenterPopup
         // The booster step runs as a coroutine so it starts 0.3 seconds after the purchase
         // callback.
         this.StartCoroutine(startPurchaseBooster(result));
-        MarketItem marketItem = GoldStore.GetMarketItemForProductId(result.goldItem.ProductId);
+        MarketItem marketItem = PPLSDK.GoldStore.GetMarketItemForProductId(result.goldItem.ProductId);
         StandardEventWrapper.GetInstance().PurchaseGold(result.goldItem.CurrencyAmount, result.goldItem.ProductId, marketItem.MarketCurrencyCode, result.goldItem.Price, result.goldItem.ExtraData);
 
 
@@ -299,7 +298,7 @@ public class StarterPackagePopup : SnapCenterPopup
 		{
 			// The pack is matched on the bundle's virtual item id; if there is no match,
 			// virtualProduct stays null and buying is blocked.
-			virtualProduct = GoldStore.GetVirtualCurrencyPacks().FirstOrDefault((VirtualCurrencyPack p) =>
+			virtualProduct = PPLSDK.GoldStore.GetVirtualCurrencyPacks().FirstOrDefault((VirtualCurrencyPack p) =>
                                                                             { 
                 return p.ItemId == this.bundleData.ItemVirtualId;
 			});
@@ -308,7 +307,7 @@ public class StarterPackagePopup : SnapCenterPopup
             {
                 UnityEngine.Debug.LogWarning("StarterPackagePopup Virtual Product Item ID: "+virtualProduct.ItemId+" ProductId: "+this.virtualProduct.CurrencyItemId);
             }
-			MarketItem item = GoldStore.GetMarketItemForProductId(this.bundleData.ProductId);
+			MarketItem item = PPLSDK.GoldStore.GetMarketItemForProductId(this.bundleData.ProductId);
 
             if (item != null)
 			{

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using PPLSDK;
 
 /// <summary>
 /// Popup shown when a level is failed. Init must run before Start, because Start reads the
@@ -513,7 +512,7 @@ public class SummaryFailPopup : SnapCenterPopup
 			}
             else if (IsBoosterRewardable())
             {
-                GiftManager.AddGift(BoosterData.BoosterDict[BoosterTypeDef.DestroyObject], qty: 1);
+                PPLSDK.GiftManager.AddGift(BoosterData.BoosterDict[BoosterTypeDef.DestroyObject], qty: 1);
             }
 		}
 	}

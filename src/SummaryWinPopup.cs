@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 using Analytics;
-using PPLSDK;
 
 /// <summary>
 /// Popup shown when a level is won. Buttons stay hidden until the star animation finishes and any
@@ -201,7 +200,7 @@ public class SummaryWinPopup : SnapCenterPopup
 		levelId = currentLevelId;
 		// Gold is taken before the reward is redeemed, so the panel first shows the old total and
 		// then adds the gain.
-		currentGold = GoldStore.GetGoldLeft();
+		currentGold = PPLSDK.GoldStore.GetGoldLeft();
 		if(getStar == 0)
 		{
 			isReadyToShowButton = true;
@@ -295,7 +294,7 @@ public class SummaryWinPopup : SnapCenterPopup
             GoldIcon.gameObject.SetActive(false);
             // Redeemed only after the icon lands, so the gold count rises in step with the
             // animation.
-            int gain = GoldStore.RewardManager.RedeemReward(REWARD_EVENT_NAME, levelId);
+            int gain = PPLSDK.GoldStore.RewardManager.RedeemReward(REWARD_EVENT_NAME, levelId);
             currentGold += gain;
             GoldPanelText.Text = currentGold.ToString();	
             GoldPanelAnimator.SetTrigger("Plus");

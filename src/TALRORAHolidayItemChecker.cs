@@ -1,4 +1,3 @@
-using PPLSDK;
 using System.Collections.Generic;
 using System.Linq;
 

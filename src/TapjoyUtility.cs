@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Ibxs.TPJ;
-using PPLSDK;
 
 using Soomla.Store;
 

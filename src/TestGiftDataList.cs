@@ -4,10 +4,10 @@ using UnityEngine;
 using System.Collections.Generic;
 
 
-public class TestGiftDataList : List<TestGiftData>, IUserData
+public class GiftDataList : List<GiftData>, IUserData
 {
 
-	public TestGiftDataList() : base()
+	public GiftDataList() : base()
 	{
 	}
 
@@ -21,12 +21,12 @@ public class TestGiftDataList : List<TestGiftData>, IUserData
 	/// Merges old gifts into this list, summing the quantities of matching gifts.
 	/// </summary>
 	/// <param name="old">Old.</param>
-	public void MergeWith( TestGiftDataList old )
+	public void MergeWith( GiftDataList old )
 	{
-		foreach( TestGiftData gift in old )
+		foreach( GiftData gift in old )
 		{
 			// A gift matches on type and level; a null LevelId matches only another null.
-			TestGiftData sameGift = this.Find( r=>r.GiftType == gift.GiftType && r.LevelId == gift.LevelId);
+			GiftData sameGift = this.Find( r=>r.GiftType == gift.GiftType && r.LevelId == gift.LevelId);
 			if( sameGift != null )
 			{
 				sameGift.Quantity+= gift.Quantity;
@@ -40,10 +40,10 @@ public class TestGiftDataList : List<TestGiftData>, IUserData
 
 }
 
-public class TestGiftData
+public class GiftData
 {
 	[XmlAttribute] public string GiftType;
-	[XmlAttribute] public int? LevelId;
+	public int? LevelId; // an element: XmlSerializer takes no nullable attribute
 	[XmlAttribute] public int Quantity;
 
 }

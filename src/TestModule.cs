@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class TestModule : AbstractModule<TestGiftDataList> {
+public class TestModule : AbstractModule<GiftDataList> {
 
 	#region implemented abstract members of AbstractModule
 
@@ -13,13 +13,13 @@ public class TestModule : AbstractModule<TestGiftDataList> {
 	/// <summary>
 	/// Each server gift becomes one entry; levelNumber may be null.
 	/// </summary>
-	protected override TestGiftDataList convertBackendResultToUserData ( string body )
+	protected override GiftDataList convertBackendResultToUserData ( string body )
 	{
 		getGiftResult gr = JsonFx.Json.JsonReader.Deserialize<getGiftResult>(body);
-		TestGiftDataList result = new TestGiftDataList();
+		GiftDataList result = new GiftDataList();
 		foreach( getGiftData gd in gr.gifts )
 		{
-			TestGiftData tgd = new TestGiftData();
+			GiftData tgd = new GiftData();
 			tgd.GiftType = gd.giftType;
 			tgd.LevelId = gd.levelNumber;
 			tgd.Quantity = gd.giftAmount;
@@ -35,9 +35,9 @@ public class TestModule : AbstractModule<TestGiftDataList> {
 		return "/api/v2/user_items/" + userItemId + "/gifts";
 	}
 
-	protected override TestGiftDataList mergeWithOldData ( TestGiftDataList newData, TestGiftDataList oldData )
+	protected override GiftDataList mergeWithOldData ( GiftDataList newData, GiftDataList oldData )
 	{
-		// Appends old entries without merging duplicates, unlike TestGiftDataList.MergeWith.
+		// Appends old entries without merging duplicates, unlike GiftDataList.MergeWith.
 		newData.AddRange( oldData );
 		return newData;
 	}
@@ -45,7 +45,7 @@ public class TestModule : AbstractModule<TestGiftDataList> {
 
 	public void AddGift( string giftType )
 	{
-		TestGiftData newGift = new TestGiftData();
+		GiftData newGift = new GiftData();
 		// New gifts always go to level 1, with Quantity left at 0.
 		newGift.LevelId = 1;
 		newGift.GiftType = giftType;
@@ -60,10 +60,10 @@ public class TestModule : AbstractModule<TestGiftDataList> {
 
 	}
 
-	public TestGiftData LoadGift( string giftType )
+	public GiftData LoadGift( string giftType )
 	{
 		// First gift of that type on any level, or null.
-		TestGiftData gift = userData.Find( g=> g.GiftType == giftType );
+		GiftData gift = userData.Find( g=> g.GiftType == giftType );
 		return gift;
 	}
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using ITSHTTPExtend;
 using JsonFx.Json;
 
 /// <summary>

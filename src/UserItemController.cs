@@ -84,12 +84,12 @@ public class UserItemController
     public int GetHeartSlotCount()
     {
         // Owning the max-heart booster raises the cap from DefaultHeartSlot to ExtraHeartSlot.
-        List<string> plist = CYROTO.PlayerProgressStore.GetPlayerProgress().PermanentBoosterList;
+        List<string> plist = PPLSDK.PlayerProgressStore.GetPlayerProgress().PermanentBoosterList;
 
-        if (plist.Contains(CYROTOConfig.inst.PlusMaxHeartBoosterName))
-            return CYROTOConfig.inst.ExtraHeartSlot;
+        if (plist.Contains(PPLSDKConfig.inst.PlusMaxHeartBoosterName))
+            return PPLSDKConfig.inst.ExtraHeartSlot;
         else
-            return CYROTOConfig.inst.DefaultHeartSlot;
+            return PPLSDKConfig.inst.DefaultHeartSlot;
     }
 
     public bool IsHeartFull()
@@ -103,7 +103,7 @@ public class UserItemController
         {
             // Time left until the next refill: the last refill timestamp plus one cooldown, minus
             // now; negative once overdue.
-            TimeSpan timeSinceLastHeart = MostRecentTimeStamp.AddSeconds(CYROTOConfig.inst.HeartCooldown) - DateTime.Now;
+            TimeSpan timeSinceLastHeart = MostRecentTimeStamp.AddSeconds(PPLSDKConfig.inst.HeartCooldown) - DateTime.Now;
             return timeSinceLastHeart;
         }
         else
@@ -126,7 +126,7 @@ public class UserItemController
             userItem.Hearts += 1;
             // Advances by exactly one cooldown instead of jumping to now, so a long gap refills
             // one heart per call until caught up or full.
-            MostRecentTimeStamp = MostRecentTimeStamp.AddSeconds(CYROTOConfig.inst.HeartCooldown);
+            MostRecentTimeStamp = MostRecentTimeStamp.AddSeconds(PPLSDKConfig.inst.HeartCooldown);
 
             if (HeartAddEvent != null)
             {

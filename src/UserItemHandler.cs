@@ -58,7 +58,7 @@ public class UserItemHandler : MonoBehaviour
 	void OnPlayerProgressStoreChange()
 	{
 		// Values are captured before saving and reloading so the merge can compare against them.
-		string oldAccountId = CYROTO.AccountId;
+		string oldAccountId = PPLSDK.AccountId;
 		int oldHeart = userItem.Hearts;
 		DateTime oldTime = userItem.MostRecentTimeStamp;
 
@@ -120,7 +120,7 @@ public class UserItemHandler : MonoBehaviour
 
     public void Initialize()
     {
-        string userid = CYROTO.AccountId;
+        string userid = PPLSDK.AccountId;
         if (string.IsNullOrEmpty(userid))
         {
             userid = "NoId";
@@ -142,7 +142,7 @@ public class UserItemHandler : MonoBehaviour
 
         isInit = true;
 		// Subscribed on every call, so repeat initialization adds duplicate handlers.
-		CYROTO.PlayerProgressStoreChangedEvent += OnPlayerProgressStoreChange;
+		PPLSDK.PlayerProgressStoreChangedEvent += OnPlayerProgressStoreChange;
 
     }
 

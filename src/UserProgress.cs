@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using ITSEnumExtend;
 
 /// <summary>
 /// Level, gate and permanent booster state for one player, converted to and from PlayerProgress.

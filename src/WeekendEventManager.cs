@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PPLSDK;
 using UnityEngine;
 using JsonFx.Json;
 

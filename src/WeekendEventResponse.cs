@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CYROTO;
 public class WeekendEventResponse : GameParametersResponse
 {
     public WeekendEventResponse(Dictionary<string,object>dictionary):base(dictionary)

@@ -1,5 +1,4 @@
 using System;
-using CYROTO;
 
 public static class XmlTaglocalization
 {

@@ -5,7 +5,6 @@ using JsonFx.Json;
 using MaxyGames;
 using OnGUIWidget;
 using PathologicalGames;
-using PPLSDK;
 using Swrve;
 using System;
 using System.Collections;

@@ -72,7 +72,7 @@ namespace NorneRel {
 			// Registered without overwrite, so a second run of this sequence leaves the first
 			// manager in the registry and only logs a warning.
 			Services.RegisterService(typeof(IAccountManager), accountManager);
-			accountManager.Init(gameID, gameToken, gameVersion, Application.isWebPlayer, CYROTOConfig.inst.OfflineMode);
+			accountManager.Init(gameID, gameToken, gameVersion, Application.isWebPlayer, PPLSDKConfig.inst.OfflineMode);
 			// Ends right after Init starts; login progress is reported through the events, not
 			// through this sequence's result.
 			this.EndSequence(true);

@@ -7,6 +7,9 @@ namespace NorneRel.Account
         Offline,
         OnlineDevice,
         OnlineSocial,
+        // Offline is the state with the default "NoId" account, before any login.
+        NoId = Offline,
+        NotLoggedIn = Offline,
     }
 
     public interface IAccountManager

@@ -17,7 +17,7 @@ namespace NorneRel.Analytics
 			// Timed events are not sent. Untimed events are sent without parameters.
 			if ( isTimed == false )
 			{
-				CYROTO.SocialHelper.LogEvent( eventName , null, 0f );
+				PPLSDK.SocialHelper.LogEvent( eventName , null, 0f );
 			}
 		}
 
@@ -37,7 +37,7 @@ namespace NorneRel.Analytics
 					dictionary.Add( eventParameter.Key , eventParameter.Value);
 			}
 
-			CYROTO.SocialHelper.LogEvent( eventName , dictionary, 0f );
+			PPLSDK.SocialHelper.LogEvent( eventName , dictionary, 0f );
 		}
 
 		public void EndTimedEvent( string eventName )

@@ -1,4 +1,3 @@
-using NorneRel.Contexts;
 using NorneRel;
 using System;
 using System.Collections;

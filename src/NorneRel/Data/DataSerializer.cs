@@ -1,7 +1,6 @@
 using JsonFx.Json;
 using System.Xml.Serialization;
 
-using AlleTec;
 
 namespace NorneRel.Data
 {

@@ -142,8 +142,8 @@ namespace NorneRel.Data
 			string data = (string)dataObject;
 
 			try {
-				bool async     = CYROTOConfig.inst.ThreadedSaveUserFileOperation;
-				bool optimized = CYROTOConfig.inst.OptimizedCryptographicServices;
+				bool async     = PPLSDKConfig.inst.ThreadedSaveUserFileOperation;
+				bool optimized = PPLSDKConfig.inst.OptimizedCryptographicServices;
 				if(!Debug.isDebugBuild) {
 					IFileManager.SaveUserFile(accountID + "/" + filename, data, async, "CIPHER_KEY_PLACEHOLDER", null, optimized);
 				} else {

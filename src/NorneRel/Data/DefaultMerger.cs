@@ -1,5 +1,4 @@
 using NorneRel.Utilities;
-using AlleTec;
 
 namespace NorneRel.Data
 {

@@ -1,4 +1,3 @@
-using PLShared;
 
 namespace NorneRel.Data
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using JsonFx.Json;
 using System;
-using AlleTec;
 
 namespace NorneRel.Data
 {

@@ -1,5 +1,4 @@
 using System;
-using AlleTec;
 
 namespace NorneRel.Data
 {

@@ -1,7 +1,5 @@
-using PlatformSDK.Common.Extentions;
 using NorneRel;
 using NorneRel.Social;
-using NorneRel.Utils;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using NorneRel.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -171,7 +171,7 @@ namespace NorneRel.Social.Facebook
             // The same configured size is used for width and height, so the request asks for a
             // square picture. The size is part of the key, so changing the configured size
             // bypasses cached entries.
-            string linkUrl = string.Format("https://graph.facebook.com/{0}/picture?width={1}&height={1}", socialId, CYROTOConfig.inst.FacebookProfileSize.ToString());
+            string linkUrl = string.Format("https://graph.facebook.com/{0}/picture?width={1}&height={1}", socialId, PPLSDKConfig.inst.FacebookProfileSize.ToString());
             string key = ConvertUrlToKey(linkUrl);
             // A null entry is treated as a miss, so a cleared texture causes a reload instead of
             // handing null to the callback.
@@ -286,7 +286,7 @@ namespace NorneRel.Social.Facebook
 
         public void GetInvitableFriendsData()
         {
-            this.APICall(string.Format("me/invitable_friends?fields=picture.width({0}).height({0}),name", CYROTOConfig.inst.FacebookProfileSize.ToString()), global::Facebook.Unity.HttpMethod.GET, result =>
+            this.APICall(string.Format("me/invitable_friends?fields=picture.width({0}).height({0}),name", PPLSDKConfig.inst.FacebookProfileSize.ToString()), global::Facebook.Unity.HttpMethod.GET, result =>
             {
                 bool isSuccess = string.IsNullOrEmpty(result.Error) && !string.IsNullOrEmpty(result.RawResult);
                 if (isSuccess)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using JsonFx.Json;
 using PLGame.Config;
-using PPLSDK;
 using UnityEngine;
 
 namespace NorneRel.Analytics.Events.Impl
