@@ -66,8 +66,7 @@ public class GiftTransactionList : IUserData, IJsonSerializable
 
 public class GiftTransaction
 {
-    [XmlAttribute]
-    public int? levelNumber = null;
+    public int? levelNumber = null; // an element: XmlSerializer takes no nullable attribute
     [XmlAttribute]
     public string giftType;
 }
