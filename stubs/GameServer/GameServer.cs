@@ -32,6 +32,8 @@ namespace GameServer
 
 		readonly HttpListener listener = new HttpListener();
 		readonly List<User> users = new List<User>();
+		/// <summary>DataCubes key/value documents by "game/user": revision and the private and public data.</summary>
+		readonly Dictionary<string, JObject> cubes = new Dictionary<string, JObject>();
 		readonly object gate = new object();
 		Thread loop;
 
@@ -105,6 +107,8 @@ namespace GameServer
 		(int, JToken) Route(string method, string[] p, JToken body, string authorization)
 		{
 			if (p.Length == 1 && p[0] == "google" && method == "POST") return (200, new JObject { ["valid"] = false });
+			if (p.Length >= 5 && p[0] == "datacubes" && p[1] == "v2")
+				return DataCube(method, p[2] == "games" ? p[3] + "/" + (p.Length > 5 ? p[5] : "") : p[4] + "/" + p[3], body);
 			if (p.Length < 3 || p[0] != "api" || p[1] != "v2") return Error(404, "not found");
 			if (p[2] == "login" && p.Length == 4 && method == "POST")
 				return p[3] == "mobile_device" ? LoginDevice(body) : p[3] == "facebook" ? LoginFacebook(body) : Error(404, "not found");
@@ -268,6 +272,27 @@ namespace GameServer
 			u.GoldTransactions.Add((JObject)body);
 			if (type == "charm") foreach (var item in body["items"]) if (!u.Charms.Contains((string)item)) u.Charms.Add((string)item);
 			return (200, Items(u));
+		}
+
+		/// <summary>GET answers the document; PUT applies {"operations":[{key,value,scope}],"revision"} when the revision is the current one.</summary>
+		(int, JToken) DataCube(string method, string id, JToken body)
+		{
+			if (!cubes.TryGetValue(id, out JObject cube))
+				cubes[id] = cube = new JObject { ["id"] = id.Split('/')[1], ["game"] = id.Split('/')[0], ["revision"] = 0,
+					["data"] = new JObject { ["public_data"] = new JObject(), ["private_data"] = new JObject() } };
+			if (method == "GET") return (200, cube);
+			if (method != "PUT") return Error(404, "not found");
+			if (body["operations"] == null) return (422, new JObject(cube) { ["error"] = "MissingOperations" });
+			if (body["revision"]?.Type != JTokenType.Integer) return (422, new JObject(cube) { ["error"] = "MissingRevision" });
+			if ((int)body["revision"] != (int)cube["revision"]) return (409, new JObject(cube) { ["error"] = "StaleRevision" });
+			foreach (JObject op in body["operations"])
+			{
+				var data = (JObject)cube["data"][(string)op["scope"] == "public" ? "public_data" : "private_data"];
+				if (op["value"] == null || op["value"].Type == JTokenType.Null) data.Remove((string)op["key"]);
+				else data[(string)op["key"]] = op["value"];
+			}
+			cube["revision"] = (int)cube["revision"] + 1;
+			return (200, cube);
 		}
 
 		/// <summary>Adds one of each added gift and takes one of each used gift; a gift the player lacks comes back in useFailed.</summary>
