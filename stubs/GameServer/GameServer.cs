@@ -96,7 +96,6 @@ namespace GameServer
 			byte[] bytes = Encoding.UTF8.GetBytes(output.ToString(Newtonsoft.Json.Formatting.None));
 			ctx.Response.StatusCode = envelope ? 200 : status;
 			ctx.Response.ContentType = "application/json";
-			ctx.Response.Headers["STATUS"] = "HTTP/1.1 " + status;
 			ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
 			ctx.Response.Close();
 		}
