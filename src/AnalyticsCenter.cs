@@ -59,7 +59,7 @@ public class AnalyticsCenter
 		}
 	}
 	
-	public void logEventWithParameters(string eventName,Dictionary<string,string> parameters,bool isTimed, bool isDynamic = false)
+	public void logEventWithParameters(string eventName,Dictionary<string,string> parameters,bool isTimed = false, bool isDynamic = false)
 	{
 		if (analyticsBridge != null) {
 			analyticsBridge.LogEventWithParameters(eventName, parameters, isTimed, isDynamic);
