@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using GameScenes.SceneManagement;
-using RTLService;
 using GameScenes;
 
 /// <summary>

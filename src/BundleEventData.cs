@@ -1,6 +1,4 @@
 using UnityEngine;
-using GameScenes.SceneManagement;
-using RTLService;
 using GameScenes;
 
 /// <summary>

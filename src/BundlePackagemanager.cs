@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using GameScenes.SceneManagement;
-using RTLService;
 using GameScenes;
 
 /// <summary>

@@ -124,7 +124,7 @@ public class ChapterGatePopup : SnapCenterPopup
     {
       ButtonAskFriends.EnableButton(PPLSDK.IsLoggedIn);
 
-      if (lottoResult.Status == LottoResult.LottoStatus.None)
+      if (lottoResult.Status == LottoResult.LottoStatus.NoLotto)
       {
           checkAndActivateTutorial(gateId);
           Searching.gameObject.SetActive(false);

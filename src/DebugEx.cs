@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 using System.Diagnostics;
-using Core.Adapter;
 
 public static class DebugEx
 {

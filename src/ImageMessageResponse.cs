@@ -96,8 +96,8 @@ public class ImageMessageResponse : MessageResponse
 			// happens.
 			var goldAmount = (int)this.gameParameter.Parameters["goldAmount"];
 			// The grant is reported with a fixed source label so that gold tracking stays in step.
-			GoldStore.GiveGold(goldAmount);
-            GoldStore.GoldSyncController.reportAddGold(goldAmount, "DDNA give Golds");
+			PPLSDK.GoldStore.GiveGold(goldAmount);
+            PPLSDK.GoldStore.GoldSyncController.reportAddGold(goldAmount, "DDNA give Golds");
 		}
 	}
 }

@@ -1696,7 +1696,7 @@ public class LevelSelect : BaseScene
             go.localRotation = Quaternion.identity;
             Transform chest = go.Find("Anim/Chest");
 
-            int directionFlip = (data.ChestDirection == BoosterChestUtil.BoosterChestData.ChestArrangement.Normal) ? 1 : -1;
+            int directionFlip = (data.ChestDirection == BoosterChestUtil.BoosterChestDirection.Left) ? 1 : -1;
             chest.localScale = new Vector3(chest.localScale.x * directionFlip, chest.localScale.y, 1);
 
             btn.BoosterChestAnim = go.Find("Anim").GetComponent<Animator>();

@@ -161,7 +161,7 @@ public class MessageCenterPopup : SnapSidePopup
                                     UnityEngine.Debug.LogError("AppsFlyerAdsEventTracker is null!!! It must be something wrong with it");
                                 }
 
-                                AchievementManager.SendEventMessage(AchievementEventDefinition.EventDataType.SendHeart);
+                                AchievementManager.SendEventMessage(AchievementEventDefinition.EventDataType.SendHeart, string.Empty);
                             }
                             FacebookFeedHelper.PostShareHeart();
                             AchievementManager.SaveAchievementStatus();
@@ -249,7 +249,7 @@ public class MessageCenterPopup : SnapSidePopup
     {
         if (result)
         {
-            StandardEventWrapper.GetInstance().AcceptMessages(messageIdList);
+            StandardEventWrapper.GetInstance().AcceptMessages(messageIdList, RequestData.RequestActionType.Ask.ToString());
         }
 
         // Closes the inbox once the remembered gate can be passed; otherwise the list is reloaded.
