@@ -959,7 +959,7 @@ public class LevelSelect : BaseScene
         }
         if (currentLevel.IsBossLevelNode()) yield return new WaitForSeconds(1.5f);
 
-        if (giftType != BoosterTypeDef.Undefined)
+        if (giftType != BoosterTypeDef.NoBooster)
         {
             BoosterChestPopup popup = (BoosterChestPopup)PopupInSceneManager.inst.SpawnPopup(PopupType.BoosterChestPopup, string.Empty);
             popup.SetupSprite(giftType);
