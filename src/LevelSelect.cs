@@ -957,7 +957,7 @@ public partial class LevelSelect : BaseScene
         }
         if (currentLevel.IsBossLevelNode()) yield return new WaitForSeconds(1.5f);
 
-        if (giftType != BoosterTypeDef.Undefined)
+        if (giftType != BoosterTypeDef.NoBooster)
         {
             BoosterChestPopup popup = (BoosterChestPopup)PopupInSceneManager.inst.SpawnPopup(PopupType.BoosterChestPopup, string.Empty);
             popup.SetupSprite(giftType);
@@ -1694,7 +1694,7 @@ public partial class LevelSelect : BaseScene
             go.localRotation = Quaternion.identity;
             Transform chest = go.Find("Anim/Chest");
 
-            int directionFlip = (data.ChestDirection == BoosterChestUtil.BoosterChestData.ChestArrangement.Normal) ? 1 : -1;
+            int directionFlip = (data.ChestDirection == BoosterChestUtil.BoosterChestDirection.Left) ? 1 : -1;
             chest.localScale = new Vector3(chest.localScale.x * directionFlip, chest.localScale.y, 1);
 
             btn.BoosterChestAnim = go.Find("Anim").GetComponent<Animator>();
