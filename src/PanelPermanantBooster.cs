@@ -1,5 +1,4 @@
 using UnityEngine;
-using JalleRia;
 
 
 /// <summary>
@@ -46,13 +45,13 @@ public class PanelPermanantBooster : MonoBehaviour {
 
         if (this.BoosterType != BoosterTypeDef.None && this.switchSprite != null) {
             this.switchSprite.ChangeSprite(boosterSpriteName);
-            JalleRia.Booster booster = BoosterManager.inst.GetBooster(this.BoosterType);
+            Booster booster = BoosterManager.inst.GetBooster(this.BoosterType);
             if (booster != null && this.textPrice != null) {
                 this.textPrice.Text = booster.Cost.ToString();
             }
         }
 
-        JalleRia.Booster currentBooster = BoosterManager.inst.GetBooster(this.BoosterType);
+        Booster currentBooster = BoosterManager.inst.GetBooster(this.BoosterType);
         if (this.textName == null) {
             this.textName = transform.Find("Name").GetComponent<TextCtrl>();
         }

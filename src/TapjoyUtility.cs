@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Ibxs.TPJ;
 
 using Soomla.Store;
 
