@@ -287,6 +287,8 @@ namespace UnityEngine
 		public static Object Load(string path, Type type)
 		{
 			if (registered.TryGetValue(path, out var a) && type.IsInstanceOfType(a)) return a;
+			var script = ScriptOf(path);
+			if (script != null && type.IsAssignableFrom(script)) return LoadScriptable(path, script);
 			if (type == typeof(Object) || type == typeof(TextAsset))
 			{
 				var dir = Path.Combine(Application.dataPath, "Resources");
@@ -298,18 +300,26 @@ namespace UnityEngine
 					if (file != null) return new TextAsset(File.ReadAllText(file), File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
 				}
 			}
-			if (typeof(ScriptableObject).IsAssignableFrom(type))
-			{
-				var file = Path.Combine(Application.dataPath, "Resources", path + ".json");
-				if (File.Exists(file))
-				{
-					var so = ScriptableObject.CreateInstance(type);
-					Newtonsoft.Json.JsonConvert.PopulateObject(File.ReadAllText(file), so);
-					so.name = Path.GetFileName(path);
-					return so;
-				}
-			}
+			if (typeof(ScriptableObject).IsAssignableFrom(type)) return LoadScriptable(path, type);
 			return null;
+		}
+		/// <summary>A ScriptableObject asset is a JSON file of its fields; "m_Script" names its class, as Unity's asset files do.</summary>
+		static Type ScriptOf(string path)
+		{
+			var file = Path.Combine(Application.dataPath, "Resources", path + ".json");
+			if (!File.Exists(file)) return null;
+			var name = (string)Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file))["m_Script"];
+			if (name == null) return null;
+			return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name, false)).FirstOrDefault(t => t != null);
+		}
+		static Object LoadScriptable(string path, Type type)
+		{
+			var file = Path.Combine(Application.dataPath, "Resources", path + ".json");
+			if (!File.Exists(file)) return null;
+			var so = ScriptableObject.CreateInstance(type);
+			Newtonsoft.Json.JsonConvert.PopulateObject(File.ReadAllText(file), so);
+			so.name = Path.GetFileName(path);
+			return so;
 		}
 		public static T[] LoadAll<T>(string path) where T : Object { return registered.Where(p => p.Key.StartsWith(path)).Select(p => p.Value).OfType<T>().ToArray(); }
 		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
