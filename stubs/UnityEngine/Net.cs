@@ -12,7 +12,7 @@ namespace UnityEngine
 {
 	/// <summary>Reads file://, jar:file://...!/assets/X (StreamingAssets/X) and plain paths at once; fetches http(s) on a
 	/// background task (POST when there is data). Headers come back under case-insensitive names, with the status line
-	/// as "STATUS"; a status of 400 or more is also an error, as in Unity.</summary>
+	/// as "STATUS"; a status of 400 or more is also an error, as in Unity. Only loopback hosts are reached.</summary>
 	public class WWW : CustomYieldInstruction, IDisposable
 	{
 		static readonly HttpClient client = new HttpClient();
@@ -37,7 +37,16 @@ namespace UnityEngine
 				Finish(null, "Malformed URL: " + url);
 				return;
 			}
+			// The device here reaches this machine only: no request goes to a host the code names.
+			if (!IsLoopback(url)) { Finish(null, "Cannot resolve destination host"); return; }
 			Task.Run(() => Fetch(postData, headers));
+		}
+		static bool IsLoopback(string url)
+		{
+			Uri u;
+			if (!Uri.TryCreate(url, UriKind.Absolute, out u)) return false;
+			System.Net.IPAddress ip;
+			return u.IsLoopback || (System.Net.IPAddress.TryParse(u.Host, out ip) && System.Net.IPAddress.IsLoopback(ip));
 		}
 
 		/// <summary>Reads a cached copy for this url and hash, else downloads the bundle and keeps it in the cache.</summary>
