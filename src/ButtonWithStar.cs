@@ -44,7 +44,7 @@ public class ButtonWithStar : BaseButtonWithStar
 			{
 				nodeSprite = "yellow";
 			}
-			else if (data.objective == TALRORALevelData.OBJECTIVE.ReachCoinCount)
+			else if (data.objective == TALRORALevelData.OBJECTIVE.DestroyGel)
 			{
 				nodeSprite = "lightblue";
 			}

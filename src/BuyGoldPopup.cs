@@ -133,7 +133,7 @@ public class BuyGoldPopup : SnapCenterPopup
     // The analytics calls index productList before the null check below, so prices must already be
     // loaded.
     AnalyticsHelper.getInstance().SelectGold((productList[itemIndex].PurchaseType as PurchaseWithMarket).MarketItem.ProductId);
-    AdsEventCenter.GetInstance().ViewedContent(Analytics.ContentType.Gold.ToString(), productList[itemIndex].ItemId, 
+    AdsEventCenter.GetInstance().ViewedContent("Gold", productList[itemIndex].ItemId, 
       (float)(productList[itemIndex].PurchaseType as PurchaseWithMarket).MarketItem.Price);
     if (productList != null) PPLSDK.GoldStore.BuyItem(productList[itemIndex].ItemId, goldPurchaseSuccessful, goldVerify);
   }
@@ -157,7 +157,7 @@ public class BuyGoldPopup : SnapCenterPopup
   /// </summary>
   private void goldPurchaseSuccessful(PurchaseResult result)
   {    
-    if (result.status == PurchaseStatus.SUCCESSFUL)
+    if (result.status == PurchaseStatus.SUCCESS)
     {
       Debug.LogWarning("BuyGoldPopup:goldPurchaseSuccessful");
       AudioManager.inst.PlaySound(1010, 0);

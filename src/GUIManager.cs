@@ -360,9 +360,9 @@ public class GUIManager : MonoBehaviour
 				var x = 235f * this.lastBarpercent;
 				this.timeBar.transform.localPosition = new Vector3(x, this.timeBar.transform.localPosition.y, this.timeBar.transform.localPosition.z);
 			}			
-			// Tutorial levels show the jelly count in the first counter, and the check mark only
+			// Gel levels show the jelly count in the first counter, and the check mark only
 			// while it is 0.
-			if(this.selectedLevelData.objective == TALRORALevelData.OBJECTIVE.Tutorial)
+			if(this.selectedLevelData.objective == TALRORALevelData.OBJECTIVE.DestroyGel)
 			{
 				int jellyLeft = GameSceneManager.JellyCount;
 				this.TextCounterList[0].Text = string.Empty + jellyLeft;

@@ -140,7 +140,7 @@ public class SummaryFailPopup : SnapCenterPopup
 					{						
 						ObjText = Localization.T(levelData.objective == TALRORALevelData.OBJECTIVE.DestroyCube ? "FailOrder" : "FailBoss");
 					} 
-					else if (levelData.constraint == TALRORALevelData.CONSTRAINT.Move) 
+					else if (levelData.constraint == TALRORALevelData.CONSTRAINT.MoveCount) 
 					{
 						ObjText = Localization.T("FailMoveScore");
 					} 
@@ -152,7 +152,7 @@ public class SummaryFailPopup : SnapCenterPopup
 
 				case TALRORALevelData.OBJECTIVE.ReachScore:
 					objectiveSprite.GetComponent<SwitchSprite>().ChangeSprite("ObjSmall_score");
-					if (levelData.constraint == TALRORALevelData.CONSTRAINT.Move) 
+					if (levelData.constraint == TALRORALevelData.CONSTRAINT.MoveCount) 
 					{
 						// The bomb message takes precedence over the move/time score message for
 						// both constraints.
@@ -512,7 +512,7 @@ public class SummaryFailPopup : SnapCenterPopup
 			}
             else if (IsBoosterRewardable())
             {
-                GiftManager.AddGift(BoosterData.BoosterDict[BoosterTypeDef.DestroyObject], qty: 1);
+                GiftManager.AddGift(BoosterData.BoosterDict[BoosterTypeDef.DestroyObject], quantity: 1);
             }
 		}
 	}

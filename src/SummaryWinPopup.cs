@@ -271,7 +271,7 @@ public class SummaryWinPopup : SnapCenterPopup
                 goldBarTransition = GoldIcon.gameObject.GetComponent<Transition>();
 				// The literals repeat GOLDICON_SCALE and GOLDICON_MOVETIME (0.7). Change them
 				// together.
-				AnimationDriver.SetupMovingAndScalingSpriteEaseXYZ(goldBarTransition, new Vector3(GoldPanel.position.x, GoldPanel.position.y, -0.1f), new Vector3(0.7f,0.7f, 1), 0.7f, MathUtils.EaseOutSine, MathUtils.EaseInSine);
+				AnimationDriver.SetupMovingAndScalingSpriteEaseXYZ(goldBarTransition, new Vector3(GoldPanel.position.x, GoldPanel.position.y, -0.1f), new Vector3(0.7f,0.7f, 1), 0.7f, MathUtils.EaseOutSine, MathUtils.EaseInSine, MathUtils.Linear);
             }
         }
     }

@@ -139,7 +139,7 @@ public class TutorialManager : MonoBehaviour
         // reloaded and saved over it.
         if (!forceReplace && file != string.Empty)
         {
-            currentTutorial = GameScenes.XML.DeserializeObject<Tutorial>(file);
+            currentTutorial = XML.DeserializeObject<Tutorial>(file);
             xml = file;
         }
         else
@@ -148,7 +148,7 @@ public class TutorialManager : MonoBehaviour
             string appFile = FileManager.LoadAppFile(tutorialID);
             if (appFile != string.Empty)
             {
-                currentTutorial = GameScenes.XML.DeserializeObject<Tutorial>(appFile);
+                currentTutorial = XML.DeserializeObject<Tutorial>(appFile);
                 FileManager.SaveUserFile(tutorialID, appFile); //test by use app xml file
                 xml = appFile;
             }
