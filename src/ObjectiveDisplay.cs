@@ -73,7 +73,7 @@ public class ObjectiveDisplay : MonoBehaviour
         // Mud levels reuse slot 1, appended after any per-target entries, so if targetNumber is
         // not empty the mud entry is not at index 0 and SetSprite(1, ...) changes the first
         // target's sprite instead.
-        if (selectedLevelData.objective == TALRORALevelData.OBJECTIVE.CollectMud)
+        if (selectedLevelData.objective == TALRORALevelData.OBJECTIVE.DestroyGel)
         {
             // Auto generate mud objective
             TextCtrl counter = GenericObjective.Find("Objective1/Anim/Text").GetComponent<TextCtrl>();
@@ -104,7 +104,7 @@ public class ObjectiveDisplay : MonoBehaviour
             SetTargetScoreLayout();
             SetTargetScorePosition();
         }
-        else if (selectedLevelData.objective == TALRORALevelData.OBJECTIVE.CollectMud)
+        else if (selectedLevelData.objective == TALRORALevelData.OBJECTIVE.DestroyGel)
         {
             SetGenericLayout(1);
             SetSprite(1, "Obj_mud");
