@@ -185,7 +185,7 @@ public class SocialReengagementPopup : SnapSidePopup
         if( this.messageList.Count < 50 )
         {
             int maxListLen = 50 - this.messageList.Count;
-            List<InvitableFriendData> list = FriendStore.GetInvitableFriendList().Take(maxListLen).ToList();
+            List<InvitableFriendData> list = PPLSDK.FriendStore.GetInvitableFriendList().Take(maxListLen).ToList();
             
             foreach (InvitableFriendData current in list)
             {

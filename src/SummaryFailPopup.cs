@@ -512,7 +512,7 @@ public class SummaryFailPopup : SnapCenterPopup
 			}
             else if (IsBoosterRewardable())
             {
-                GiftManager.AddGift(BoosterData.BoosterDict[BoosterTypeDef.DestroyObject], quantity: 1);
+                PPLSDK.GiftManager.AddGift(BoosterData.BoosterDict[BoosterTypeDef.DestroyObject], quantity: 1);
             }
 		}
 	}

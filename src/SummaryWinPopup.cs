@@ -199,7 +199,7 @@ public class SummaryWinPopup : SnapCenterPopup
 		levelId = currentLevelId;
 		// Gold is taken before the reward is redeemed, so the panel first shows the old total and
 		// then adds the gain.
-		currentGold = GoldStore.GetGoldLeft();
+		currentGold = PPLSDK.GoldStore.GetGoldLeft();
 		if(getStar == 0)
 		{
 			isReadyToShowButton = true;
@@ -293,7 +293,7 @@ public class SummaryWinPopup : SnapCenterPopup
             GoldIcon.gameObject.SetActive(false);
             // Redeemed only after the icon lands, so the gold count rises in step with the
             // animation.
-            int gain = GoldStore.RewardManager.RedeemReward(REWARD_EVENT_NAME, levelId);
+            int gain = PPLSDK.GoldStore.RewardManager.RedeemReward(REWARD_EVENT_NAME, levelId);
             currentGold += gain;
             GoldPanelText.Text = currentGold.ToString();	
             GoldPanelAnimator.SetTrigger("Plus");

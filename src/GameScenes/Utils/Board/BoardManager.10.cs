@@ -2,10 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
-using MergeJSON;
 using GameScenes.Data.Board;
 using GameScenes.Data.GameObject.Cubes;
-using GameScenes.Data.Board.Convert;
 using GameScenes.Data.Board.Interface;
 
 namespace GameScenes.Utils.Board
@@ -46,7 +44,7 @@ namespace GameScenes.Utils.Board
 					// entries. The check runs before the add, so with a limit of 3 a fourth tile
 					// is added and the fifth breaks. The swap above has already run for the
 					// rejected tile.
-					if (GameSceneManager.inst.CurrentLevelData.moveLimitation == TALRORALevelData.MOVE_LIMITATION.Move) {
+					if (GameSceneManager.inst.CurrentLevelData.moveLimitation == TALRORALevelData.LIMITATION_CONSTRAINT.TileLimitation) {
 						if (currentMoveLimitation < this.PathList.Count) {
 							break;
 						} else {
@@ -357,7 +355,7 @@ namespace GameScenes.Utils.Board
 
 			// Throws if "1_BoardTile" is missing, because .transform is read before the null
 			// check.
-			Transform transition = GameObject.Find("1_BoardTile").transform;
+			Transform transition = UnityEngine.GameObject.Find("1_BoardTile").transform;
 			if (transition != null) {
 				this.boardData.SetParentGlobalPositionAndScaleToTileData (
 					transition.position.x, 
@@ -375,7 +373,7 @@ namespace GameScenes.Utils.Board
 		/// <param name="position">Position.</param>
 		private Vector3 convertLocalPositionToGlobalPosition(Vector3 position) {
 			Vector3 resultPosition = position;
-			Transform parentTransition = GameObject.Find ("GUIManager").transform;
+			Transform parentTransition = UnityEngine.GameObject.Find ("GUIManager").transform;
 			if (parentTransition == null) {
 				return resultPosition;
 			}
@@ -428,7 +426,7 @@ namespace GameScenes.Utils.Board
 			float t = PhysicsUtil.GetTimeFromDistance(distance);
 
             // The target z is pulled 50 forward so the flying cube draws above the panel.
-            AnimationDriver.SetupMovingAndScalingSpriteEaseXYZ(cubeCo, new Vector3(((Vector3)targetPosition).x, ((Vector3)targetPosition).y, ((Vector3)targetPosition).z - 50), new Vector3(scale, scale, 1), t, MathUtils.EaseOutSine, MathUtils.EaseInSine);
+            AnimationDriver.SetupMovingAndScalingSpriteEaseXYZ(cubeCo, new Vector3(((Vector3)targetPosition).x, ((Vector3)targetPosition).y, ((Vector3)targetPosition).z - 50), new Vector3(scale, scale, 1), t, MathUtils.EaseOutSine, MathUtils.EaseInSine, MathUtils.Linear);
 			this.flyingCubeList.Add (cubeData);
 
 			// Blocker pieces get no collect sound here, since their break effect has its own
