@@ -183,11 +183,6 @@ public partial class MessageData
 		public const int Close = (int)SceneStateManager.SceneEvent.Close;
 	}
 
-	public static class MessageReceiver
-	{
-		public const int GAME = SceneStateManager.SceneState.GameScreen;
-	}
-
 	/// <summary>
 	/// GooglePlayServiceManager's queue. The map polls MapScene, which gets both the sign-in and the
 	/// sign-out results.
@@ -202,7 +197,6 @@ public partial class MessageData
 
 	public static class MessageEventType
 	{
-		public const int GAME_RESUME = (int)E.RESUME;
 		public const int GPS_LOGIN_SUCCESS = 1;
 		public const int GPS_LOGIN_FAIL = 2;
 		public const int GPS_SIGN_OUT = 3;

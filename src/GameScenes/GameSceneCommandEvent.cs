@@ -13,7 +13,8 @@ namespace GameScenes
         // The game manager's win and lose events (MessageReciever cases 4 and 5).
         Win = (int)GAMESCENEMANAGER_EVENT_TYPE.WIN,
         Lose = (int)GAMESCENEMANAGER_EVENT_TYPE.LOSE,
-        SpawnPopup
+        // The back key's SceneEvent.Open, which asks the game manager for the give-up popup.
+        SpawnPopup = (int)SceneStateManager.SceneEvent.Open
 
     }
 
