@@ -93,7 +93,7 @@ public class HowToPlayPopup : SnapSidePopup
 
 	private void CheckSceneStateMessage ()
 	{
-		List<MessageData> messageList = SceneStateManager.GetMessageDataListFromDestination ((int)SceneStateManager.SceneStateType.HowToPlayScene);
+		List<MessageData> messageList = SceneStateManager.GetMessageDataListFromDestination ((int)Target.HowToPlay);
 		
 		if (messageList != null && messageList.Count > 0)
 		{
@@ -106,7 +106,7 @@ public class HowToPlayPopup : SnapSidePopup
 				closePopup();
 			}
 			
-			SceneStateManager.ClearMessageDataFromDestination((int)SceneStateManager.SceneStateType.HowToPlayScene);
+			SceneStateManager.ClearMessageDataFromDestination((int)Target.HowToPlay);
 		}
 	}
 }

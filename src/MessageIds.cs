@@ -39,7 +39,8 @@ public enum Target
 	SceneManager = (int)S.SceneManager,
 	Welcome = (int)S.WelcomeScene,
 	Setting = (int)S.OptionScene,
-	HowToPlay = (int)S.HowToPlayScene,
+	/// <summary>Not HowToPlayScene's 4: the game manager polls 4 and clears it every frame.</summary>
+	HowToPlay = (int)S.InstructionScene,
 	Adventure = SceneStateManager.MessageDestination.UseInSceneMapChapter,
 	BriefingScene = (int)S.BriefingScene,
 	ShopPopup = (int)S.ShopPopup,
