@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using NorneRel.Account;
 using System.Collections;
+using Core.Utilities;
 
 /// <summary>
 /// Base account manager.

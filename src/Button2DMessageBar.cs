@@ -43,7 +43,7 @@ public class Button2DMessageBar : Button2DCheckbox
 		// The key joins action and item type, e.g. Send plus Heart gives "SendHeart"; moves on a
 		// timed level use "MoreTime" instead.
 		string key = request.actionType.ToString() + request.itemType.ToString();
-		if (itemType == RequestData.ItemType.Move && gameType == "Time")
+		if (itemType == RequestData.ItemType.MoreMove && gameType == "Time")
 			key = request.actionType.ToString() + "MoreTime";
 		string result = Localization.T (key);
 		if (request.itemType == RequestData.ItemType.MapPiece && request.actionType == RequestData.RequestActionType.Send) {
@@ -60,7 +60,7 @@ public class Button2DMessageBar : Button2DCheckbox
 			}
 			result = result.Replace("{0}", chapterText);
 		}
-		else if (itemType == RequestData.ItemType.Move)
+		else if (itemType == RequestData.ItemType.MoreMove)
 		{
 			result = result.Replace("{0}", request.levelId.ToString());
 		}
@@ -72,7 +72,7 @@ public class Button2DMessageBar : Button2DCheckbox
 		string iconName = "MSG_";
 		// The icon names the reply action, so a Get request shows a Send icon and a Send request
 		// shows a Got icon.
-		if (request.actionType == RequestData.RequestActionType.Get) {
+		if (request.actionType == RequestData.RequestActionType.Ask) {
 			iconName += "Send";
 		} else if (request.actionType == RequestData.RequestActionType.Send) {
 			iconName += "Got";
@@ -82,7 +82,7 @@ public class Button2DMessageBar : Button2DCheckbox
 			iconName += "Map";
 		} else if (request.itemType == RequestData.ItemType.Heart) {
 			iconName += "Heart";
-		} else if (request.itemType == RequestData.ItemType.Move) {
+		} else if (request.itemType == RequestData.ItemType.MoreMove) {
 			if (gameType == "Move") {
 				iconName += "Move";
 			} else {

@@ -63,7 +63,7 @@ public class Button2DReengageBar : Button2DCheckbox
 	private string getMessageText( RequestData.ItemType itemType, int idleDays = 0 )
 	{
 		string key = "Reengage" + itemType.ToString();
-		if (itemType == RequestData.ItemType.Move) {
+		if (itemType == RequestData.ItemType.MoreMove) {
 			if (gameType == "Time") {
 				key = "ReengageMoreTime";
 			} else {
@@ -72,7 +72,7 @@ public class Button2DReengageBar : Button2DCheckbox
 		}
 		string result = Localization.T( key );
 
-		if (itemType == RequestData.ItemType.Move) {
+		if (itemType == RequestData.ItemType.MoreMove) {
 			// Idle days above 365 are shown as "3", e.g. 400 days reads as 3.
 			string day = idleDays <= 365 ? idleDays.ToString() : "3";
 			result = result.Replace("{0}", day);
@@ -88,7 +88,7 @@ public class Button2DReengageBar : Button2DCheckbox
 			iconName += "InviteFriend";
 		} else if ( itemType == RequestData.ItemType.Heart ) {
 			iconName += "SendHeart";
-		} else if ( itemType == RequestData.ItemType.Move ) {
+		} else if ( itemType == RequestData.ItemType.MoreMove ) {
 			if (gameType == "Move") {
 				iconName += "SendMove";
 			} else {

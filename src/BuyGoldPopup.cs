@@ -157,7 +157,7 @@ public class BuyGoldPopup : SnapCenterPopup
   /// </summary>
   private void goldPurchaseSuccessful(PurchaseResult result)
   {    
-    if (result.status == PurchaseStatus.SUCCESSFUL)
+    if (result.status == PurchaseStatus.SUCCESS)
     {
       Debug.LogWarning("BuyGoldPopup:goldPurchaseSuccessful");
       AudioManager.inst.PlaySound(1010, 0);

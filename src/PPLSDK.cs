@@ -11,6 +11,7 @@ using NorneRel.Account;
 using NorneRel.Data;
 using NorneRel.Request;
 using JsonFx.Json;
+using Core.Utilities;
 
 /// <summary>
 /// Main module that handles data syncing	

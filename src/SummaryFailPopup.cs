@@ -512,7 +512,7 @@ public class SummaryFailPopup : SnapCenterPopup
 			}
             else if (IsBoosterRewardable())
             {
-                PPLSDK.GiftManager.AddGift(BoosterData.BoosterDict[BoosterTypeDef.DestroyObject], qty: 1);
+                PPLSDK.GiftManager.AddGift(BoosterData.BoosterDict[BoosterTypeDef.DestroyObject], quantity: 1);
             }
 		}
 	}

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 
 using JsonFx.Json;
+using Core.Utilities;
 
 namespace NorneRel.Account
 {

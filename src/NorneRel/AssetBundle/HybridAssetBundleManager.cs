@@ -378,11 +378,11 @@ namespace NorneRel.AssetBundle
 
         	if (isAdditive)
         	{
-        		asyncOp = SceneManager.LoadSceneAsync(levelName, LoadSceneMode.Additive);
+        		asyncOp = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(levelName, LoadSceneMode.Additive);
         	}
         	else
         	{
-        		asyncOp = SceneManager.LoadSceneAsync(levelName);
+        		asyncOp = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(levelName);
         	}
 
 			while (!asyncOp.isDone)

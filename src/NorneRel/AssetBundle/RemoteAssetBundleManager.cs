@@ -239,9 +239,9 @@ namespace NorneRel.AssetBundle {
                 LoadLevelProgressDelegate progressCallback, LoadLevelCompleteDelegate completeCallback) {
             AsyncOperation asyncOp = null;
             if (isAdditive) {
-                asyncOp = SceneManager.LoadSceneAsync(levelName, LoadSceneMode.Additive);
+                asyncOp = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(levelName, LoadSceneMode.Additive);
             } else {
-                asyncOp = SceneManager.LoadSceneAsync(levelName);
+                asyncOp = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(levelName);
             }
             // Progress is polled every 0.01 s until the scene operation is done. Completion is
             // always reported as success, because no scene error is checked.

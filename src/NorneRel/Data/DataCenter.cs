@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
+using Core.Utilities;
 
 namespace NorneRel.Data
 {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using JsonFx.Json;
 using System;
+using Core.Utilities;
 
 namespace NorneRel.Data
 {
