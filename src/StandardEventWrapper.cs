@@ -17,6 +17,16 @@ public class StandardEventWrapper
     private FacebookIdentifierData identifierData;
     private static StandardEventWrapper instance;
 
+    /// <summary>
+    /// Invite count sent by SendInvite for an invite button: one friend, or 0 for "invite all",
+    /// where the invite dialog picks the friends.
+    /// </summary>
+    public enum InviteAction
+    {
+        INVITE_ALLFRIENDS = 0,
+        INVITE_ONEFRIEND = 1
+    }
+
     public StandardEventWrapper()
     {
         instance = this;
