@@ -5,14 +5,11 @@ using System.Linq;
 using UnityEngine;
 using JsonFx.Json;
 using Prime31;
-using PPLSDK;
-using PPLSDK.GoldStore;
-using PPLSDK.Facebook;
 
 /// <summary>
 /// The scene where you can choose your level
 /// </summary>
-public class LevelSelect : BaseScene
+public partial class LevelSelect : BaseScene
 {
     private const uint STAGE_NOT_READY = 0;
     private const uint STAGE_NORMAL = 1;
@@ -77,7 +74,8 @@ public class LevelSelect : BaseScene
         None,
         FirstForth,
         Forth,
-        Back
+        Back,
+        TENTSELECT
     }
     
     private System.DateTime lottoCheckerTime = System.DateTime.Now;
@@ -827,7 +825,7 @@ public class LevelSelect : BaseScene
                 // like the forward portal from world 1, needs the asset bundle.
                 if (levelID == 10001) //for show FreeGold when open.
                 {
-                    bool isRewardAvailable = RewardManager.IsRewardAvailable(GATENOTE_REWARD_ID);
+                    bool isRewardAvailable = PPLSDK.GoldStore.RewardManager.IsRewardAvailable(GATENOTE_REWARD_ID);
                     if (isRewardAvailable)
                     {
                         Debug.LogWarning("LevelSelect:OnClickLevelNode:10001 isRewardAvaliable");
@@ -1557,7 +1555,7 @@ public class LevelSelect : BaseScene
 
             //checkidle list > 0
             var idleFriendList = FriendProgressHandler.GetInstance().Controller.GetIdleFriendList();
-            var friendCanInvite = FriendStore.GetInvitableFriendList().Count;
+            var friendCanInvite = PPLSDK.FriendStore.GetInvitableFriendList().Count;
 
             if (idleFriendList != null && (idleFriendList.Count != 0 || friendCanInvite > 0))
             {

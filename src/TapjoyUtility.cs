@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using Ibxs.TPJ;
-using PPLSDK;
 
 using Soomla.Store;
 

@@ -1,12 +1,7 @@
-using Analytics;
-using CubeScripts;
+using static Analytics;
 using GameScenes.Utils.Board;
 using JsonFx.Json;
-using MaxyGames;
-using OnGUIWidget;
 using PathologicalGames;
-using PPLSDK;
-using Swrve;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,7 +9,7 @@ using UnityEngine;
 
 namespace GameScenes
 {
-    public class GameSceneManager : BaseScene
+    public partial class GameSceneManager : BaseScene
     {
         //Prefab
         public Transform BackgroundPrefab;
@@ -804,7 +799,7 @@ namespace GameScenes
                 return boardManager.Score >= CurrentLevelData.scoreTarget[0];
             }
 
-            if (CurrentLevelData.objective == TALRORALevelData.OBJECTIVE.DropJelly)
+            if (CurrentLevelData.objective == TALRORALevelData.OBJECTIVE.DestroyGel)
             {
                 return boardManager.JellyCount <= 0;
             }
@@ -864,7 +859,7 @@ namespace GameScenes
             }
 
             TALRORALevelData.OBJECTIVE objType = CurrentLevelData.objective;
-            if(objType == TALRORALevelData.OBJECTIVE.DropJelly)
+            if(objType == TALRORALevelData.OBJECTIVE.DestroyGel)
             {
                 GoalObjectiveData goalObjData = new GoalObjectiveData();
                 goalObjData.ObjectiveType = new List<CubeType>();
@@ -1001,7 +996,7 @@ namespace GameScenes
             if(tutorialBooster != BoosterTypeDef.NoBooster)
             {
                 BoosterManager.inst.LatestInGameBoosterUnlock = BoosterTypeDef.NoBooster;
-                TutorialManager.inst.StartTutorial(tutorialBooster.ToString(), boardManager.GetCurrentBoardData());
+                TutorialManager.inst.StartTutorial(tutorialBooster.ToString(), boardManager.GetCurrentBoardData(), null);
             }
         }
 

@@ -5,9 +5,7 @@ using System.Xml;
 using System.IO;
 
 using UnityEngine;
-using UnityEngine.UI;
 using GameScenes.Data.Board;
-using GameScenes.Data.Entities;
 using GameScenes.Utils.GameObject;
 #endregion
 
