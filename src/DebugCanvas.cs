@@ -9,32 +9,32 @@ using GameScenes;
 public class DebugCanvas : MonoBehaviour
 {
     [SerializeField]
-    private Button toggleButton;
+    private UnityEngine.UI.Button toggleButton;
     [SerializeField]
     private GameObject debugPanel;
 
     [SerializeField]
-    private Button clearCache;
+    private UnityEngine.UI.Button clearCache;
     [SerializeField]
-    private Button loseHeart;
+    private UnityEngine.UI.Button loseHeart;
     [SerializeField]
-    private Button getHeart;
+    private UnityEngine.UI.Button getHeart;
     [SerializeField]
-    private Button gold;
+    private UnityEngine.UI.Button gold;
     [SerializeField]
-    private Button unlockAll;
+    private UnityEngine.UI.Button unlockAll;
     [SerializeField]
-    private Button unlock;
+    private UnityEngine.UI.Button unlock;
     [SerializeField]
     private InputField unlockInput;
     [SerializeField]
-    private Button win1;
+    private UnityEngine.UI.Button win1;
     [SerializeField]
-    private Button win2;
+    private UnityEngine.UI.Button win2;
     [SerializeField]
-    private Button win3;
+    private UnityEngine.UI.Button win3;
     [SerializeField]
-    private Button lose;
+    private UnityEngine.UI.Button lose;
 
     void Start()
     {

@@ -171,7 +171,7 @@ namespace UnityEngine
 	/// <summary>A size and RGBA pixels. A loaded image gives its size (from its PNG or JPEG header); its pixels are not decoded.</summary>
 	public sealed class Texture2D : Texture
 	{
-		byte[] rgba;
+		internal byte[] rgba;
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { Resize(width, height); }
 		void Resize(int w, int h) { width = w; height = h; rgba = new byte[Math.Max(0, w * h) * 4]; }
 
