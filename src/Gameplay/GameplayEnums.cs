@@ -61,7 +61,7 @@ public enum PARTICLE_FX_TYPE { MUD_PARTICLE, TAR_PARTICLE, SHATTERED_GEM, COLLEC
 public enum GAMEPLAY_SOUNDS
 {
 	CubeCombineVar01 = 3041, CubeCombineVar02, CubeCombineVar03, CubeCombineVar04,
-	EscalationStep01, EscalationStep02, EscalationStep03, EscalationStep04, EscalationStep05
+	EscalationStep01, EscalationStep02, EscalationStep03, EscalationStep04, EscalationStep05, Skill_Count
 }
 public enum BOOSTER_SOUNDS { Board_BoosterRemoveObject = 4011, Board_BoosterShuffle, Board_BoosterNoTimeLimit, Board_BoosterRemoveColor }
 public enum BOSS_SOUNDS { }
@@ -83,4 +83,10 @@ public partial class AudioManager
 		public const int Board_BoosterNoTimeLimit = (int)BOOSTER_SOUNDS.Board_BoosterNoTimeLimit;
 		public const int Board_BoosterRemoveColor = (int)BOOSTER_SOUNDS.Board_BoosterRemoveColor;
 	}
+}
+
+/// <summary>Sound ids of the goal reminder.</summary>
+public static class AudioIndexs
+{
+	public const int Skill_Count = (int)GAMEPLAY_SOUNDS.Skill_Count;
 }
