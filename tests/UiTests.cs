@@ -1,5 +1,5 @@
-// Scenes, popups and message routing: the scene reads the pointer, popups show and close, and the
-// back key and the game manager's ids reach what their receivers poll.
+// Scenes, popups and message routing: the scene reads the pointer, popups show and close, the back key
+// and the game manager's ids reach what their receivers poll, and the language popup saves its choice.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -109,5 +109,59 @@ public class UiTests
 		Assert.Equal(SceneStateManager.SceneState.Popup, MessageData.ID.PopupInScene);
 		Assert.Equal(SceneStateManager.SceneState.LevelSelect, (int)SceneStateManager.SceneStateType.LevelSelectGUI);
 		Assert.Equal(SceneStateManager.SceneState.LevelSelect, SceneType.MapScreen);
+	}
+}
+
+public class LanguagePopupTests
+{
+	static Transform Btn(string name, Transform parent)
+	{
+		var b = new GameObject(name, typeof(BoxCollider2D), typeof(Button2D));
+		b.GetComponent<BoxCollider2D>().size = new Vector2(80, 40);
+		var anim = new GameObject("Anim", typeof(Animator));
+		anim.transform.parent = b.transform;
+		var text = new GameObject("Text", typeof(MeshRenderer), typeof(TextMesh), typeof(TextCtrl));
+		text.transform.parent = anim.transform;
+		if (parent != null) b.transform.parent = parent;
+		return b.transform;
+	}
+
+	[Fact]
+	public void ChoosingALanguageSavesAndLoadsIt()
+	{
+		Engine.Reset();
+		// FileManager reads app files from StreamingAssets on this platform.
+		var platform = Application.platform;
+		Application.platform = RuntimePlatform.WP8Player;
+		try
+		{
+			SceneStateManager.Init();
+			GameSetting.inst = new GameSetting();
+			var loc = new GameObject("Localization", typeof(Localization)).GetComponent<Localization>();
+			loc.fontList = new[] { new Font() }; loc.fontSizeMultipliers = new[] { 1f };
+			new GameObject("Popups", typeof(PopupInSceneManager));
+			Transform prefab;
+			using (Engine.PrefabScope()) prefab = Btn("LangButton", null);
+			var root = new GameObject("LanguagePopup", typeof(LanguagePopup));
+			var node = new GameObject("TransformNode"); node.transform.parent = root.transform;
+			Btn("ButtonClose", node.transform).localPosition = new Vector3(300, 300, 0);
+			var title = new GameObject("Title", typeof(MeshRenderer), typeof(TextMesh), typeof(TextCtrl)); title.transform.parent = node.transform;
+			var popup = root.GetComponent<LanguagePopup>();
+			popup.languageButtonPrefab = prefab;
+			Engine.Step();
+			Assert.Equal("en-US", Localization.code);
+			Assert.Equal("LANGUAGES", title.GetComponent<TextMesh>().text);
+			// en-US on top (y 50), fr-FR below (y -50).
+			var ray = new Ray(new Vector3(0, -50, -10), Vector3.forward);
+			popup.ProcessInput(true, true, false, ray);
+			Assert.True(popup.ProcessInput(false, false, true, ray));
+			Assert.Equal("fr-FR", GameSetting.inst.languageCode);
+			Assert.Equal("fr-FR", Localization.code);
+			Assert.True(popup.toDestroy);
+			GameSetting.inst = null;
+			GameSetting.LoadGameSetting();
+			Assert.Equal("fr-FR", GameSetting.inst.languageCode);
+		}
+		finally { Application.platform = platform; }
 	}
 }
