@@ -165,3 +165,20 @@ public class LanguagePopupTests
 		finally { Application.platform = platform; }
 	}
 }
+
+public class BezierPathTests
+{
+	[Fact]
+	public void PathRunsThroughTheNodesInOrder()
+	{
+		var path = new BezierPath();
+		// The second point is too close to the first and is dropped; the long last gap is split in two.
+		path.SamplePoints(new List<Vector3> { new Vector3(0, 0, 0), new Vector3(5, 0, 0), new Vector3(100, 0, 0), new Vector3(100, 200, 0) }, 100f, 1000f * 10f, 0.3f);
+		var points = path.GetDrawingPoints1(10);
+		Assert.Equal(31, points.Count);
+		Assert.Equal(new Vector3(0, 0, 0), points[0]);
+		Assert.Equal(new Vector3(100, 0, 0), points[10]);
+		Assert.Equal(new Vector3(100, 100, 0), points[20]);
+		Assert.Equal(new Vector3(100, 200, 0), points[30]);
+	}
+}
