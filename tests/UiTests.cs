@@ -182,3 +182,28 @@ public class BezierPathTests
 		Assert.Equal(new Vector3(100, 200, 0), points[30]);
 	}
 }
+
+public class PopupManagerTests
+{
+	[Fact]
+	public void SpawnedPopupIsDestroyedAfterItCloses()
+	{
+		Engine.Reset();
+		var sm = new GameObject("SceneManager", typeof(SceneManager)).GetComponent<SceneManager>();
+		sm.currentScene = new GameObject("Camera", typeof(Camera), typeof(BaseScene));
+		var pm = new GameObject("Popups", typeof(PopupInSceneManager)).GetComponent<PopupInSceneManager>();
+		Transform prefab;
+		using (Engine.PrefabScope()) prefab = new GameObject("ProbePopup", typeof(ProbePopup)).transform;
+		pm.popupPrefabs = new[] { prefab };
+		Engine.Step();
+		var popup = pm.SpawnPopup("ProbePopup");
+		Assert.NotNull(popup);
+		Assert.Null(pm.SpawnPopup("ProbePopup"));
+		Assert.False(pm.IsClean());
+		Engine.Step();
+		pm.DespawnPopup(popup);
+		Engine.Step(); Engine.Step();
+		Assert.True(pm.IsClean());
+		Assert.NotNull(pm.SpawnPopup("ProbePopup"));
+	}
+}
