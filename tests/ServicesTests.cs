@@ -1,0 +1,226 @@
+// The services jobs run through PPLSDK (or the class their callers use) against the game server stand-in.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using Facebook.Unity;
+using NorneRel.Request;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// One server for the whole collection: the game keeps its first server address (BackendURL) for the process.
+/// Saves go to a fresh folder, with the Android file layout.
+/// </summary>
+public sealed class GameServerFixture : IDisposable
+{
+	public readonly GameServer.Server Server = new GameServer.Server();
+	readonly RuntimePlatform platform = Application.platform;
+	readonly string dataPath = Application.persistentDataPath;
+
+	public GameServerFixture()
+	{
+		Application.platform = RuntimePlatform.Android;
+		Application.persistentDataPath = Directory.CreateTempSubdirectory("services-tests").FullName;
+		FileManager.Init();
+		var config = Resources.Load<PPLSDKConfig>("PPLSDKConfig");
+		config.Endpoints.ForEach(e => e.address = Server.Url + (e.server == PPLSDKConfigData.Server.Game ? "" : "/assets"));
+		Resources.Register("PPLSDKConfig", config);
+		var services = Resources.Load<NorneRel.ServicesConfig>("ServicesConfig");
+		services.Endpoints.ForEach(e => e.address = Server.Url + "/" + e.server.ToString().ToLowerInvariant());
+		Resources.Register("ServicesConfig", services);
+		Server.FacebookTokens = t => t.StartsWith("token-") ? (t.Substring(6), "Player " + t.Substring(6)) : null;
+		Server.Prices["ticket_slot"] = 2;
+	}
+
+	public void Dispose()
+	{
+		Server.Dispose();
+		Application.platform = platform;
+		Application.persistentDataPath = dataPath;
+		FileManager.Init();
+	}
+}
+
+[CollectionDefinition("services")]
+public class ServicesCollection : ICollectionFixture<GameServerFixture> { }
+
+[Collection("services")]
+public class ServicesTests
+{
+	readonly GameServer.Server server;
+	public ServicesTests(GameServerFixture fixture) { server = fixture.Server; }
+
+	/// <summary>Steps frames until the condition holds (HTTP runs on real time).</summary>
+	static void RunUntil(Func<bool> done, int ms = 15000)
+	{
+		var clock = Stopwatch.StartNew();
+		while (!done() && clock.ElapsedMilliseconds < ms) { Engine.Step(); Thread.Sleep(2); }
+		Assert.True(done(), "timed out");
+	}
+
+	/// <summary>Starts the SDK once: a new device signs in by its device id.</summary>
+	void SignIn()
+	{
+		if (PPLSDK.BackendHandler != null) return;
+		bool? init = null;
+		PPLSDK.Init("talrora", "game-token", "1.00.00", ok => init = ok);
+		RunUntil(() => init == true && PPLSDK.BackendHandler != null && PPLSDK.GoldStore != null);
+	}
+
+	GameServer.Server.User Me { get { return server.Users.First(u => u.Id.ToString() == PPLSDK.AccountId); } }
+
+	/// <summary>Signs a player in on the server directly, as another device would, and returns their token.</summary>
+	string OtherPlayer(string facebookId, string progressEvents = null)
+	{
+		var http = new HttpClient();
+		var login = http.PostAsync(server.Url + "/api/v2/login/facebook", new StringContent("{\"deviceId\":\"other\",\"accessToken\":\"token-" + facebookId + "\"}")).Result;
+		Assert.True(login.IsSuccessStatusCode);
+		var user = server.Users.First(u => u.FacebookId == facebookId);
+		if (progressEvents != null)
+		{
+			var req = new HttpRequestMessage(HttpMethod.Post, server.Url + "/api/v2/users/" + user.Id + "/game_progress") { Content = new StringContent(progressEvents) };
+			req.Headers.TryAddWithoutValidation("Authorization", "token " + user.Token);
+			Assert.True(http.Send(req).IsSuccessStatusCode);
+		}
+		return user.Token;
+	}
+
+	[Fact]
+	public void DeviceLoginMakesTheAccountOnTheServer()
+	{
+		SignIn();
+		Assert.Contains("POST /api/v2/login/mobile_device", server.Log);
+		Assert.Equal(Me.ItemId.ToString(), PPLSDK.UserItemId);
+		Assert.False(string.IsNullOrEmpty(Me.DeviceId));
+		Assert.False(PPLSDK.IsLoggedIn);
+	}
+
+	[Fact]
+	public void PlayerFilesAreSavedAndLoaded()
+	{
+		var storage = new LocalStorage("files-test");
+		var gold = new GoldData { Amount = 77 };
+		Assert.True(storage.SaveUserData(gold));
+		Engine.Run(2);
+		Assert.Equal(77, new LocalStorage("files-test").LoadUserData<GoldData>().Amount);
+	}
+
+	[Fact]
+	public void ProgressIsSentToTheServerAndLoadedBack()
+	{
+		SignIn();
+		PPLSDK.PlayerProgressStore.UnlockLevel(4);
+		PPLSDK.PlayerProgressStore.SetLevelScore(3, 1200);
+		RunUntil(() => Me.Scores.ContainsKey(3) && Me.LastUnlocked >= 4);
+		Assert.Equal(1200, Me.Scores[3]);
+
+		var fresh = new PlayerProgressStore(new LocalStorage("progress-test"), PPLSDK.BackendHandler, true, true);
+		RunUntil(() => fresh.GetPlayerProgress().AllLevelsData.ContainsKey(3));
+		Assert.Equal(1200, fresh.GetPlayerProgress().AllLevelsData[3].Score);
+	}
+
+	[Fact]
+	public void GoldAndItsTransactionsAreSyncedWithTheServer()
+	{
+		SignIn();
+		var gold = PPLSDK.GoldStore;
+		int start = Me.Gold;
+		gold.GiveGold(50);
+		gold.GoldSyncController.reportAddGold(50, "test reward");
+		RunUntil(() => Me.Gold == start + 50);
+		Assert.True(gold.SpendGold(6));
+		gold.GoldSyncController.reportBuyHearts(3);
+		RunUntil(() => Me.Gold == start + 44 && gold.GetGoldLeft() == start + 44);
+	}
+
+	[Fact]
+	public void BuyingAGoldPackEndsUnpaid()
+	{
+		SignIn();
+		var gold = PPLSDK.GoldStore;
+		gold.SetStoreAssets(new TALRORAStoreAssets());
+		int before = gold.GetGoldLeft();
+		PurchaseResult result = null;
+		gold.BuyItem(gold.GetVirtualCurrencyPacks().First().ItemId, r => result = r);
+		RunUntil(() => result != null);
+		Assert.NotEqual(PurchaseStatus.SUCCESS, result.status);
+		Engine.Run(10);
+		Assert.Equal(before, gold.GetGoldLeft());
+		Assert.DoesNotContain(server.Log, l => l.EndsWith("/google"));
+	}
+
+	[Fact]
+	public void GiftsAreAddedAndUsedOnTheServer()
+	{
+		SignIn();
+		var gifts = PPLSDK.GiftManager;
+		gifts.AddGift("DestroyObject", null, 2);
+		RunUntil(() => Me.Gifts.TryGetValue(("DestroyObject", (int?)null), out int n) && n == 2);
+		Assert.True(gifts.UseGift("DestroyObject"));
+		RunUntil(() => Me.Gifts[("DestroyObject", (int?)null)] == 1);
+		Assert.Equal(1, gifts.GetGiftCount("DestroyObject"));
+	}
+
+	[Fact]
+	public void FacebookLoginBringsFriendsProgressAndTheInbox()
+	{
+		SignIn();
+		string friendToken = OtherPlayer("200", "{\"events\":[{\"eventType\":\"finishLevel\",\"attr\":[\"7\",\"900\"]}]}");
+		FB.TestGraph["me/friends?limit=1000&offset=0"] = "{\"data\":[{\"id\":\"200\",\"name\":\"Bob\"}]}";
+		FB.TestLogIn("100", "token-100", new[] { "public_profile", "user_friends" });
+		bool? login = null;
+		PPLSDK.Login(ok => login = ok);
+		RunUntil(() => login != null);
+		Assert.True(login);
+		Assert.True(PPLSDK.IsLoggedIn);
+		Assert.Equal("100", PPLSDK.SocialUserId);
+		RunUntil(() => PPLSDK.FriendStore.GetFriendProgressList().Any(p => p.FriendSocialIds.Contains("200")));
+		Assert.Equal(7, PPLSDK.FriendStore.GetFriendProgressList().First(p => p.FriendSocialIds.Contains("200")).LevelId);
+		Assert.Equal(900, PPLSDK.FriendStore.GetFriendScoreList().First(l => l.LevelId == 7).FriendScoreList.First().Score);
+		Assert.Equal("Bob", PPLSDK.FriendStore.GetFriendDataBySocialId("200").Name);
+
+		// A heart sent to the friend lands in their inbox; one they send back shows in ours.
+		bool? sent = null;
+		PPLSDK.RequestCenter.SendToFriend(RequestData.ItemType.Heart, (ok, ids) => sent = ok, 0, new[] { "200" });
+		RunUntil(() => sent != null);
+		Assert.True(sent);
+		Assert.Single(server.Users.First(u => u.FacebookId == "200").Inbox);
+		var http = new HttpClient();
+		var req = new HttpRequestMessage(HttpMethod.Post, server.Url + "/api/v2/users/" + server.Users.First(u => u.FacebookId == "200").Id + "/messages")
+			{ Content = new StringContent("{\"requests\":[{\"fbRequestID\":\"9_100\",\"to\":\"100\",\"type\":\"AskTicket\",\"levelID\":0}],\"acknowledgements\":[]}") };
+		req.Headers.TryAddWithoutValidation("Authorization", "token " + friendToken);
+		Assert.True(http.Send(req).IsSuccessStatusCode);
+		List<RequestData> inbox = null;
+		PPLSDK.RequestCenter.GetMessage(list => inbox = list);
+		RunUntil(() => inbox != null);
+		var ask = Assert.Single(inbox);
+		Assert.Equal("200", ask.fromSocialId);
+		Assert.Equal(RequestData.RequestActionType.Ask, ask.actionType);
+		Assert.Equal(RequestData.ItemType.Heart, ask.itemType);
+	}
+
+	[Fact]
+	public void DataCubesAreSyncedWithTheServer()
+	{
+		var backend = new NorneRel.BackendHandler();
+		var host = new GameObject("datacubes").AddComponent<SDKEngine>();
+		backend.Init(host, "TestID", "TestToken", "TestVersion", "42");
+		var sync = new NorneRel.Data.SyncController(new NorneRel.Data.DataStorage("datacubes-test"), backend);
+		NorneRel.Data.ISyncRequest pushed = null, pulled = null;
+		sync.SyncedToServer += r => pushed = r;
+		sync.SyncedFromServer += r => pulled = r;
+		sync.SyncToServer("{\"operations\":[{\"key\":\"coins\",\"value\":5,\"scope\":\"private\"}],\"revision\":0}");
+		RunUntil(() => pushed != null);
+		Assert.True(pushed.Successful);
+		sync.SyncFromServer();
+		RunUntil(() => pulled != null);
+		var response = NorneRel.Data.DataResponse.Create(pulled.Result);
+		Assert.Equal(1, response.revision);
+		Assert.Equal(5L, Convert.ToInt64(response.data.private_data["coins"]));
+	}
+}
