@@ -32,7 +32,7 @@ public class Button2DMessageBar : Button2DCheckbox
 
 		TALRORALevelData data = LevelDataManager.GetLevelDataById(levelId) as TALRORALevelData;
 		if(data != null) {
-			gameType = data.constraint == TALRORALevelData.CONSTRAINT.MOVE_COUNT ? "Move" : "Time";
+			gameType = data.constraint == TALRORALevelData.CONSTRAINT.MoveCount ? "Move" : "Time";
 		}
 		Icon.ChangeSprite( getIconName(request.actionType,request.itemType) );
 		MessageName.Text = getMessageText(request.actionType,request.itemType);
@@ -70,7 +70,7 @@ public class Button2DMessageBar : Button2DCheckbox
 	private string getIconName( RequestData.RequestActionType actionType, RequestData.ItemType itemType)
 	{
 		string iconName = "MSG_";
-		// The icon names the reply action, so a Get request shows a Send icon and a Send request
+		// The icon names the reply action, so an Ask request shows a Send icon and a Send request
 		// shows a Got icon.
 		if (request.actionType == RequestData.RequestActionType.Ask) {
 			iconName += "Send";

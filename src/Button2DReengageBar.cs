@@ -38,7 +38,7 @@ public class Button2DReengageBar : Button2DCheckbox
 
 		TALRORALevelData data = LevelDataManager.GetLevelDataById(levelId) as TALRORALevelData;
 		if(data != null) {
-			gameType = data.constraint == TALRORALevelData.CONSTRAINT.MOVE_COUNT ? "Move" : "Time";
+			gameType = data.constraint == TALRORALevelData.CONSTRAINT.MoveCount ? "Move" : "Time";
 		}
 		Icon.ChangeSprite( getIconName(itemType) );
 		MessageName.Text = getMessageText(itemType,idleDays);
