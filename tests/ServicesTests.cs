@@ -18,7 +18,7 @@ using Xunit;
 /// </summary>
 public sealed class GameServerFixture : IDisposable
 {
-	public readonly GameServer.Server Server = new GameServer.Server();
+	public readonly GameServer Server;
 	readonly RuntimePlatform platform = Application.platform;
 	readonly string dataPath = Application.persistentDataPath;
 
@@ -27,14 +27,10 @@ public sealed class GameServerFixture : IDisposable
 		Application.platform = RuntimePlatform.Android;
 		Application.persistentDataPath = Directory.CreateTempSubdirectory("services-tests").FullName;
 		FileManager.Init();
-		var config = Resources.Load<PPLSDKConfig>("PPLSDKConfig");
-		config.Endpoints.ForEach(e => e.address = Server.Url + (e.server == PPLSDKConfigData.Server.Game ? "" : "/assets"));
-		Resources.Register("PPLSDKConfig", config);
-		var services = Resources.Load<NorneRel.ServicesConfig>("ServicesConfig");
-		services.Endpoints.ForEach(e => e.address = Server.Url + "/" + e.server.ToString().ToLowerInvariant());
-		Resources.Register("ServicesConfig", services);
-		Server.FacebookTokens = t => t.StartsWith("token-") ? (t.Substring(6), "Player " + t.Substring(6)) : null;
-		Server.Prices["ticket_slot"] = 2;
+		// The port the game's settings name (Assets/Resources): the game keeps that address.
+		Server = GameServer.Start(new Uri(PPLSDKConfig.inst.GetURL(PPLSDKConfigData.Server.Game)).Port);
+		// As the game prices hearts (GameConfig.CostPerHeartRefill a heart); "ticket_slot" items are heart counts.
+		Server.Price = (type, item) => type == "ticket_slot" && item.Type == Newtonsoft.Json.Linq.JTokenType.Integer ? 2 * (int)item : (int?)null;
 	}
 
 	public void Dispose()
@@ -52,7 +48,7 @@ public class ServicesCollection : ICollectionFixture<GameServerFixture> { }
 [Collection("services")]
 public class ServicesTests
 {
-	readonly GameServer.Server server;
+	readonly GameServer server;
 	public ServicesTests(GameServerFixture fixture) { server = fixture.Server; }
 
 	/// <summary>Steps frames until the condition holds (HTTP runs on real time).</summary>
@@ -67,34 +63,40 @@ public class ServicesTests
 	void SignIn()
 	{
 		if (PPLSDK.BackendHandler != null) return;
-		bool? init = null;
-		PPLSDK.Init("talrora", "game-token", "1.00.00", ok => init = ok);
+		bool? init = null, progressLoaded = null;
+		// As Main does: the store assets are set in the init callback.
+		PPLSDK.Init("JungleCubes", "game-token", "1.00.00", ok => { PPLSDK.GoldStore.SetStoreAssets(new TALRORAStoreAssets()); init = ok; });
 		RunUntil(() => init == true && PPLSDK.BackendHandler != null && PPLSDK.GoldStore != null);
+		// The progress store's first sync (send, then load the server copy) ends with PlayerProgressChanged.
+		PPLSDK.PlayerProgressStore.PlayerProgressChanged += () => progressLoaded = true;
+		RunUntil(() => progressLoaded == true);
 	}
 
-	GameServer.Server.User Me { get { return server.Users.First(u => u.Id.ToString() == PPLSDK.AccountId); } }
+	GameServer.User Me { get { return server.Users.First(u => u.Id.ToString() == PPLSDK.AccountId); } }
 
 	/// <summary>Signs a player in on the server directly, as another device would, and returns their token.</summary>
 	string OtherPlayer(string facebookId, string progressEvents = null)
 	{
 		var http = new HttpClient();
-		var login = http.PostAsync(server.Url + "/api/v2/login/facebook", new StringContent("{\"deviceId\":\"other\",\"accessToken\":\"token-" + facebookId + "\"}")).Result;
+		server.AddFacebookUser("token-" + facebookId, facebookId, "Player " + facebookId);
+		var login = http.PostAsync(server.BaseUrl + "/api/v2/login/facebook", new StringContent("{\"deviceId\":\"other-" + facebookId + "\",\"accessToken\":\"token-" + facebookId + "\"}")).Result;
 		Assert.True(login.IsSuccessStatusCode);
+		string token = (string)Newtonsoft.Json.Linq.JObject.Parse(login.Content.ReadAsStringAsync().Result)["accessToken"];
 		var user = server.Users.First(u => u.FacebookId == facebookId);
 		if (progressEvents != null)
 		{
-			var req = new HttpRequestMessage(HttpMethod.Post, server.Url + "/api/v2/users/" + user.Id + "/game_progress") { Content = new StringContent(progressEvents) };
-			req.Headers.TryAddWithoutValidation("Authorization", "token " + user.Token);
+			var req = new HttpRequestMessage(System.Net.Http.HttpMethod.Post, server.BaseUrl + "/api/v2/users/" + user.Id + "/game_progress") { Content = new StringContent(progressEvents) };
+			req.Headers.TryAddWithoutValidation("Authorization", "token " + token);
 			Assert.True(http.Send(req).IsSuccessStatusCode);
 		}
-		return user.Token;
+		return token;
 	}
 
 	[Fact]
 	public void DeviceLoginMakesTheAccountOnTheServer()
 	{
 		SignIn();
-		Assert.Contains("POST /api/v2/login/mobile_device", server.Log);
+		Assert.Contains("POST /api/v2/login/mobile_device 200", server.Log);
 		Assert.Equal(Me.ItemId.ToString(), PPLSDK.UserItemId);
 		Assert.False(string.IsNullOrEmpty(Me.DeviceId));
 		Assert.False(PPLSDK.IsLoggedIn);
@@ -143,7 +145,6 @@ public class ServicesTests
 	{
 		SignIn();
 		var gold = PPLSDK.GoldStore;
-		gold.SetStoreAssets(new TALRORAStoreAssets());
 		int before = gold.GetGoldLeft();
 		PurchaseResult result = null;
 		gold.BuyItem(gold.GetVirtualCurrencyPacks().First().ItemId, r => result = r);
@@ -151,7 +152,7 @@ public class ServicesTests
 		Assert.NotEqual(PurchaseStatus.SUCCESS, result.status);
 		Engine.Run(10);
 		Assert.Equal(before, gold.GetGoldLeft());
-		Assert.DoesNotContain(server.Log, l => l.EndsWith("/google"));
+		Assert.Empty(server.Receipts);
 	}
 
 	[Fact]
@@ -172,6 +173,7 @@ public class ServicesTests
 		SignIn();
 		string friendToken = OtherPlayer("200", "{\"events\":[{\"eventType\":\"finishLevel\",\"attr\":[\"7\",\"900\"]}]}");
 		FB.TestGraph["me/friends?limit=1000&offset=0"] = "{\"data\":[{\"id\":\"200\",\"name\":\"Bob\"}]}";
+		server.AddFacebookUser("token-100", "100", "Ann", "200");
 		FB.TestLogIn("100", "token-100", new[] { "public_profile", "user_friends" });
 		bool? login = null;
 		PPLSDK.Login(ok => login = ok);
@@ -191,7 +193,7 @@ public class ServicesTests
 		Assert.True(sent);
 		Assert.Single(server.Users.First(u => u.FacebookId == "200").Inbox);
 		var http = new HttpClient();
-		var req = new HttpRequestMessage(HttpMethod.Post, server.Url + "/api/v2/users/" + server.Users.First(u => u.FacebookId == "200").Id + "/messages")
+		var req = new HttpRequestMessage(System.Net.Http.HttpMethod.Post, server.BaseUrl + "/api/v2/users/" + server.Users.First(u => u.FacebookId == "200").Id + "/messages")
 			{ Content = new StringContent("{\"requests\":[{\"fbRequestID\":\"9_100\",\"to\":\"100\",\"type\":\"AskTicket\",\"levelID\":0}],\"acknowledgements\":[]}") };
 		req.Headers.TryAddWithoutValidation("Authorization", "token " + friendToken);
 		Assert.True(http.Send(req).IsSuccessStatusCode);
