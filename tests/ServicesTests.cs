@@ -225,4 +225,45 @@ public class ServicesTests
 		Assert.Equal(1, response.revision);
 		Assert.Equal(5L, Convert.ToInt64(response.data.private_data["coins"]));
 	}
+
+	[Fact]
+	public void AnalyticsEventsGoThroughTheBridgesToDeltaDNA()
+	{
+		SignIn();
+		if (!DeltaDNA.DDNA.Instance.HasStarted) DeltaDNAPluginHelper.GetInstance().Init("1.00.00", UniqueIdentifiers.Inst.GetDeviceID());
+		var manager = NorneRel.Services.GetService<NorneRel.Analytics.IAnalyticsManager>();
+		manager.AddAnalyticsBridge(new NorneRel.Analytics.AnalyticsBridge_DeltaDNA());
+		int before = DeltaDNA.DDNA.Instance.RecordedEvents.Count;
+		Assert.True(AnalyticsCenter.getInstance().isEnabled);
+		AnalyticsCenter.getInstance().logEventWithParameters("001_PlayLevel", new Dictionary<string, string> { { "Level", "3" } });
+		Assert.True(DeltaDNA.DDNA.Instance.RecordedEvents.Count > before);
+	}
+
+	[Fact]
+	public void AdEventsReachTheTrackersAndNoRewardedVideoIsAvailable()
+	{
+		var tracker = new AppsFlyerAdsEventTracker("dev-key", new Dictionary<string, string>(), new Dictionary<string, float>());
+		AdsEventCenter.GetInstance().AddTracker(tracker);
+		int before = AppsFlyer.Calls.Count;
+		AdsEventCenter.GetInstance().CompletedTutorial();
+		Assert.Contains(AppsFlyer.Calls.Skip(before), c => c.Contains("FinishTutorial"));
+
+		var video = new GameObject("video").AddComponent<SupersonicManager>();
+		Engine.Run(3);
+		bool? available = null;
+		video.CheckVideoReward(ok => available = ok);
+		RunUntil(() => available != null);
+		Assert.False(available);
+		Assert.False(video.IsRewardVideoAvailable);
+	}
+
+	[Fact]
+	public void CampaignsComeFromDeltaDNAEngagements()
+	{
+		if (!DeltaDNA.DDNA.Instance.HasStarted) DeltaDNAPluginHelper.GetInstance().Init("1.00.00", UniqueIdentifiers.Inst.GetDeviceID());
+		CampaignResponse response = null;
+		CampaignController.RequestCampaign(DecisionPoint.storeExit, r => response = r);
+		RunUntil(() => response != null);
+		Assert.IsType<GameParametersResponse>(response);
+	}
 }
