@@ -266,4 +266,20 @@ public class ServicesTests
 		RunUntil(() => response != null);
 		Assert.IsType<GameParametersResponse>(response);
 	}
+
+	[Fact]
+	public void NotificationsAreScheduledAndCancelled()
+	{
+		SignIn();
+		var hearts = UserItemHandler.GetInstance();
+		hearts.Initialize();
+		hearts.Controller.SetHeart(1);
+		int before = Prime31.EtceteraAndroid.Calls.Count;
+		TALRORALocalNotificationManager.GetInstance().StartNotification();
+		string scheduled = Assert.Single(Prime31.EtceteraAndroid.Calls.Skip(before), c => c.StartsWith("scheduleNotification("));
+		string id = scheduled.Substring("scheduleNotification(".Length).Split(':')[0];
+		Assert.Equal(id, PersistentStorage.GetString("NotiIdList"));
+		TALRORALocalNotificationManager.GetInstance().CancelAllNotification();
+		Assert.Contains("cancelNotification(" + id + ")", Prime31.EtceteraAndroid.Calls);
+	}
 }
