@@ -47,6 +47,8 @@ public class ShopConfigManager
 
     public void Init()
     {
+        // Verified purchases are counted per product for the offers' purchase limits.
+        GoldStoreManager.Instance.OnVerifySuccess.AddListener(productId => PersistentStorage.SetInt(PurchaseCountKey + productId, PersistentStorage.GetInt(PurchaseCountKey + productId) + 1));
         serverConfigManager = new ServerConfigManager();
 
         serverConfigManager.Init();
@@ -95,6 +97,27 @@ public class ShopConfigManager
         // Must run after LoadedData is assigned, since the video ad controller reads its slot data
         // through this manager.
         VideoAdsController.GetInstance().InitLoadingData();
+    }
+
+    private const string PurchaseCountKey = "ShopOfferPurchases_", OfferStartKey = "ShopOfferStart_";
+
+    /// <summary>
+    /// Seconds left of a timed offer: its TimeLimit (seconds) runs from the first time the offer is looked at, and 0
+    /// means it has run out.
+    /// </summary>
+    public int GetSecondsUntilOfferExpired(string productId)
+    {
+        ShopConfigData.OfferItem offer = ShopConfig.OfferItems.Find(o => o.ProductId == productId);
+        PersistentStorage.SetStringIfNotExist(OfferStartKey + productId, DateTime.UtcNow.Ticks.ToString());
+        TimeSpan elapsed = DateTime.UtcNow - new DateTime(long.Parse(PersistentStorage.GetString(OfferStartKey + productId)), DateTimeKind.Utc);
+        return Math.Max(0, offer.TimeLimit - (int)elapsed.TotalSeconds);
+    }
+
+    /// <summary>Purchases left of a limited offer: its PurchaseLimit less the verified purchases of the product.</summary>
+    public int GetRemainingPurchaseLimit(string productId)
+    {
+        ShopConfigData.OfferItem offer = ShopConfig.OfferItems.Find(o => o.ProductId == productId);
+        return Math.Max(0, offer.PurchaseLimit - PersistentStorage.GetInt(PurchaseCountKey + productId));
     }
 
     public string GetPriceText(string productId)
