@@ -22,7 +22,7 @@ public class LocalIOTest : MonoBehaviour
         dataCenter = Services.GetService<IDataCenter>();
 
         // Setup Sync Controller, a component in charge to manage data's storage
-        BackendHandler backendHandler = new BackendHandler();
+        NorneRel.BackendHandler backendHandler = new NorneRel.BackendHandler();
         // BackendHandler needs a MonoBehaviour to run on, so this test object is passed in.
         backendHandler.Init(this, "TestID", "TestToken", "TestVersion");      // BackendHandler is Monobehaviour, needs reference   
         ILocalStorage dataStorage = new DataStorage("test_id");

@@ -8,7 +8,7 @@ public class TestFacebookSDK : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-	    BackendHandler backendHandler = new BackendHandler();
+	    NorneRel.BackendHandler backendHandler = new NorneRel.BackendHandler();
         // Init receives this component as its owner before any request is made, so the request
         // below depends on this call running first.
         backendHandler.Init(this, "1", "blablabla", "1.00.00");
