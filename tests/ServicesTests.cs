@@ -282,4 +282,22 @@ public class ServicesTests
 		TALRORALocalNotificationManager.GetInstance().CancelAllNotification();
 		Assert.Contains("cancelNotification(" + id + ")", Prime31.EtceteraAndroid.Calls);
 	}
+
+	/// <summary>Only the offline branch: online, the check asks the hosts the code names.</summary>
+	[Fact]
+	public void TheInternetCheckReportsNoConnectivityOffline()
+	{
+		var reachability = Application.internetReachability;
+		Application.internetReachability = NetworkReachability.NotReachable;
+		try
+		{
+			var checker = new GameObject("internet").AddComponent<InternetChecker>();
+			var seen = new List<InternetStatus>();
+			checker.ConnectivityChanged += status => seen.Add(status);
+			checker.CheckInternet();
+			RunUntil(() => checker.ConnectivityStatus == InternetStatus.NoConnectivity);
+			Assert.Equal(new[] { InternetStatus.Checking, InternetStatus.NoConnectivity }, seen);
+		}
+		finally { Application.internetReachability = reachability; }
+	}
 }
