@@ -90,10 +90,8 @@ public class ImageMessageResponse : MessageResponse
 	{
 		if(this.gameParameter.Parameters.ContainsKey("goldAmount"))
 		{
-			// This is a direct cast, so the value must already be a boxed int. A long or a string
-			// from JSON would throw InvalidCastException. If goldAmount is missing, nothing
-			// happens.
-			var goldAmount = (int)this.gameParameter.Parameters["goldAmount"];
+			// JSON numbers arrive as long. If goldAmount is missing, nothing happens.
+			var goldAmount = System.Convert.ToInt32(this.gameParameter.Parameters["goldAmount"]);
 			// The grant is reported with a fixed source label so that gold tracking stays in step.
 			PPLSDK.GoldStore.GiveGold(goldAmount);
             PPLSDK.GoldStore.GoldSyncController.reportAddGold(goldAmount, "DDNA give Golds");
