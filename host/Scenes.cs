@@ -14,7 +14,7 @@ namespace GameHost
 
 		public static void LoadFirst(string[] args)
 		{
-			if (SceneManager.sceneCountInBuildSettings > 0) SceneManager.LoadScene(0);
+			if (UnityEngine.SceneManagement.SceneManager.sceneCountInBuildSettings > 0) UnityEngine.SceneManagement.SceneManager.LoadScene(0);
 			else Debug.Log("no scene registered yet");
 		}
 	}
