@@ -164,7 +164,8 @@ namespace UnityEngine
 			set { persistent = value; }
 		}
 		public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
-		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
+		/// <summary>The game is a mobile game: the device it runs on here is an Android phone.</summary>
+		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		public static bool isWebPlayer { get { return false; } }
