@@ -1,6 +1,9 @@
 // The host's scene builders: the scene files and prefabs are engine assets that are not in the repository, so each
 // scene's root objects are made here with the game's real components and blank placeholders for art and prefabs.
+// Components are named by class, as a scene file names its scripts: one that is not in the build is reported
+// missing and left out, and the rest of the scene still loads.
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -8,14 +11,248 @@ namespace GameHost
 {
 	public static class Scenes
 	{
+		/// <summary>The most worlds a map scene is made for ("LevelSelect1".."LevelSelect9").</summary>
+		public const int Worlds = 9;
+
 		public static void Register(string[] args)
 		{
+			SceneManager.RegisterBuilder("LoaderScene", LoaderScene);
+			SceneManager.RegisterBuilder("MainScene", MainScene);
+			SceneManager.RegisterBuilder("WelcomeScreen", WelcomeScreen);
+			for (int w = 1; w <= Worlds; w++) { int world = w; SceneManager.RegisterBuilder("LevelSelect" + w, () => MapScene.Build(world)); }
+			SceneManager.RegisterBuilder("GameScreen", GameScreen.Build);
+			SceneManager.RegisterBuilder("AssetBundleLoaderScene", AssetBundleLoaderScene);
+			SceneManager.RegisterBuilder("HalloweenAdvent", HalloweenAdvent);
+			OldEngine.Register();
 		}
 
+		/// <summary>Starts the game's server stand-in and loads the first scene: LoaderScene, or with the argument
+		/// "oldengine" the older engine's standalone scene with the virtual player.</summary>
 		public static void LoadFirst(string[] args)
 		{
-			if (SceneManager.sceneCountInBuildSettings > 0) SceneManager.LoadScene(0);
-			else Debug.Log("no scene registered yet");
+			Server.Start();
+			if (args.Any(a => a.Equals("oldengine", StringComparison.OrdinalIgnoreCase))) OldEngine.Start();
+			else SceneManager.LoadScene("LoaderScene");
+		}
+
+		/// <summary>A scene's root "Camera": a pixel-unit orthographic tk2d camera at the screen's bottom-left, tagged as
+		/// the main camera, with the scene's BaseScene class.</summary>
+		public static GameObject Camera(string sceneClass)
+		{
+			var go = P.Obj("Camera");
+			go.tag = "MainCamera";
+			var cam = go.AddComponent<Camera>();
+			cam.orthographic = true;
+			cam.nearClipPlane = -1000f; cam.farClipPlane = 1000f;
+			go.AddComponent<tk2dCamera>();
+			if (sceneClass != null) P.Add(go, sceneClass);
+			return go;
+		}
+
+		/// <summary>A scene's PopupInSceneManager with its popup prefabs (the game screen's option popup differs).</summary>
+		public static Component PopupManager(bool inGame)
+		{
+			var go = P.Obj("PopupInSceneManager");
+			var pm = P.Add(go, "PopupInSceneManager");
+			using (Engine.PrefabScope())
+			{
+				P.Set(pm, "popupShadowPrefab", Popups.Shadow());
+				P.Set(pm, "popupPrefabs", Popups.For(inGame));
+			}
+			return pm;
+		}
+
+		// ---------------- LoaderScene: the first scene; shows the splash, then loads MainScene ----------------
+		static void LoaderScene()
+		{
+			var cam = Camera("LoaderScene");
+			var loader = cam.GetComponent(P.T("LoaderScene"));
+			using (Engine.PrefabScope())
+			{
+				var splash = P.Obj("SplashScreen");
+				splash.AddComponent<SpriteRenderer>();
+				P.Add(splash, "ExpandBG");
+				P.Animator(splash, new RuntimeAnimatorController { name = "Splash" }.AddTransition("Play", "Play"));
+				var logo = P.Obj("LogoLoader");
+				P.Add(logo, "ExpandBG");
+				P.Obj("Hourglass", logo).AddComponent<SpriteRenderer>();
+				P.Set(loader, "splashScreenImagePrefab", splash.transform);
+				P.Set(loader, "miniLoaderPrefab", logo.transform);
+			}
+		}
+
+		// ---------------- MainScene: loaded additively, never unloaded; the managers and the title ----------------
+		static void MainScene()
+		{
+			var cam = Camera("BaseScene");
+			Title(cam);
+
+			var sm = P.Add(P.Obj("SceneManager"), "SceneManager");
+			P.Set(sm, "currentScene", cam);
+			using (Engine.PrefabScope())
+			{
+				P.Set(sm, "miniLoaderPrefab", MiniLoader("MiniLoader", "JungleMiniLoader"));
+				var cloud = MiniLoader("MiniLoaderWorldTransition", "JungleMiniLoader_Cloud");
+				var jc = cloud.GetComponent(P.T("JungleMiniLoader_Cloud"));
+				if (jc != null)
+				{
+					P.Set(jc, "cloudTint", Enumerable.Range(0, Worlds + 1).Select(i => Color.white).ToArray());
+					P.Set(jc, "tintDuration", 0.5f);
+				}
+				P.Set(sm, "miniLoaderWorldTransitionPerfab", cloud);
+			}
+
+			PopupManager(false);
+
+			var audio = P.Add(P.Obj("AudioManager"), "AudioManager");
+			var bgm = P.T("BGM");
+			if (audio != null && bgm != null) P.Set(audio, "bgm", new AudioClip[Enum.GetValues(bgm).Cast<object>().Max(v => Convert.ToInt32(v)) + 1]);
+			P.Fill(audio, 0);
+
+			foreach (var manager in new[] { "SpriteManager", "BoosterManager", "SceneBundleManager", "Localization", "GoldStoreManager", "VideoAdsController", "TutorialManager" })
+				P.Fill(P.Add(P.Obj(manager), manager), 0);
+
+			Effects();
+
+			var hud = P.Obj("HUDFPS");
+			hud.AddComponent<GUIText>();
+			P.Add(hud, "HUDFPS");
+
+			// Main is made last, so that the managers above have set their instances when its start-up runs.
+			var main = P.Obj("Main");
+			var ga = main.AddComponent<GoogleAnalyticsV3>();
+			P.Set(P.Add(main, "Main"), "GoogleAnalytics", ga);
+		}
+
+		/// <summary>A mini loader prefab: the class's Animator (IsReady, then layer 2 "Destroy" after IsFinishLoading)
+		/// and its "Hourglass"; the cloud variant's sprites are named "Cloud" for tinting.</summary>
+		static Transform MiniLoader(string name, string cls)
+		{
+			var go = P.Obj(name);
+			P.Obj("Cloud1", go).AddComponent<SpriteRenderer>();
+			P.Obj("Cloud2", go).AddComponent<SpriteRenderer>();
+			P.Add(go, cls);
+			P.Set(go.GetComponent(P.T("JungleMiniLoader")), "DelayTime", 0.3f);
+			return go.transform;
+		}
+
+		/// <summary>The title: the Play, Login, Settings and Policy buttons and the sliding option buttons, under the
+		/// scene camera so that they go when the first scene replaces it. Tap Play at (360, 400).</summary>
+		static void Title(GameObject cam)
+		{
+			var go = P.Obj("TitleScreen", cam);
+			P.Animator(go, new RuntimeAnimatorController { name = "Title" }.AddTransition("StartPlay", "Idle"));
+			var right = P.Obj("RightGrp", go);
+			var mid = P.Obj("MidGrp", go);
+			P.Obj("Logo", go).AddComponent<SpriteRenderer>();
+			var title = P.Add(go, "TitleScreen");
+			if (title == null) return;
+			P.Set(title, "PlayButton", P.Button(mid, "PlayButton", 0, 400, w: 300, h: 150));
+			P.Set(title, "LoginButton", P.Button(mid, "LoginButton", 0, 200, w: 300, h: 120));
+			P.Set(title, "SettingsButton", P.Button(right, "SettingsButton", -80, 80));
+			P.Set(title, "PolicyButton", P.Button(mid, "PolicyButton", 0, 60, w: 200, h: 60));
+			var options = new[] { "ButtonMusic", "ButtonSound", "ButtonLanguage" }.Select((n, i) => P.Button(right, n, -80, 200 + 120 * i)).ToArray();
+			P.Set(title, "OptionButtons", options);
+			var checker = P.Add(P.Obj("ConnectionChecker", go), "InternetChecker");
+			P.Set(title, "ConnectionChecker", checker);
+		}
+
+		/// <summary>The SFXManager with a blank effect prefab for every slot of its effect arrays.</summary>
+		static void Effects()
+		{
+			var sfx = P.Add(P.Obj("SFXManager"), "SFXManager");
+			if (sfx == null) return;
+			using (Engine.PrefabScope())
+			{
+				foreach (var field in new[] { "particleFxPrefabs", "textFxPrefabs", "webFxPrefabs", "sandFxPrefabs", "streakFxPrefabs", "bombBlastFxPrefab", "blockerBreakPrefabs", "boosterFxPrefabs", "bossFxPrefabs" })
+					P.Set(sfx, field, Enumerable.Range(0, 24).Select(i => Fx(field.Replace("Prefabs", "").Replace("Prefab", "") + i)).ToArray());
+				foreach (var field in new[] { "blockBlastPrefab", "thunderPrefab", "TotalCombinationFXPrefab", "GhostFxPrefab" })
+					P.Set(sfx, field, Fx(field.Replace("Prefab", "")));
+			}
+			P.Set(sfx, "SpriteSwitchMaterial", new Material((Shader)null) { name = "SpriteSwitch" });
+			P.Set(sfx, "FontSwitchMaterial", new Material((Shader)null) { name = "FontSwitch" });
+		}
+
+		/// <summary>A blank board effect that every effect group can drive: an animator that plays to "Finish", a particle
+		/// system, a text-effect "TextMesh" child, and falling "web"/"Top" children.</summary>
+		public static Transform Fx(string name)
+		{
+			var go = P.Obj(name);
+			P.Animator(go, Controllers.Fx);
+			go.AddComponent<ParticleSystem>();
+			P.Add(go, "ParticleResize");
+			var text = P.Obj("TextMesh", go);
+			text.AddComponent<tk2dTextMesh>();
+			text.AddComponent<Animation>();
+			P.Add(P.Obj("web", go), "Falling");
+			P.Obj("Top", go);
+			go.AddComponent<SpriteRenderer>();
+			return go.transform;
+		}
+
+		// ---------------- WelcomeScreen: back to the title from the map or the options ----------------
+		static void WelcomeScreen()
+		{
+			var cam = Camera("BaseScene");
+			Title(cam);
+			PopupManager(false);
+		}
+
+		// ---------------- AssetBundleLoaderScene: loads the worlds' bundles while a mini game runs ----------------
+		static void AssetBundleLoaderScene()
+		{
+			var cam = Camera("AssetBundleLoader");
+			var loader = cam.GetComponent(P.T("AssetBundleLoader"));
+			var bar = P.Obj("LoaderBar", cam, 360, 200);
+			var barBhv = P.Add(bar, "LoaderBarBhv");
+			P.Fill(barBhv, 1);
+			var bg = P.Obj("Background", cam);
+			var expand = P.Add(bg, "ExpandBG");
+			P.Set(loader, "loaderBar", barBhv);
+			P.Set(loader, "autoLayoutObjects", new[] { expand });
+
+			var game = P.Add(cam, "LoaderGameManager");
+			if (game != null)
+			{
+				var pool = P.Obj("CubePool");
+				pool.AddComponent<PathologicalGames.SpawnPool>().poolName = "CubePool";
+				using (Engine.PrefabScope())
+				{
+					P.Set(game, "CubePrefab", Enumerable.Range(0, 4).Select(i =>
+					{
+						var cube = P.Obj("LoaderCube" + i);
+						cube.AddComponent<SpriteRenderer>();
+						P.Box(cube, 80, 80);
+						P.Add(cube, "Transition");
+						return cube.transform;
+					}).ToArray());
+					P.Set(game, "ExplodeEffect", Fx("ExplodeEffect"));
+				}
+				P.Set(game, "StartPoint", P.Obj("StartPoint", cam, 360, 1100).transform);
+				P.Set(game, "FinishPoint", P.Obj("FinishPoint", cam, 360, 300).transform);
+				P.Set(game, "barAnim", P.Animator(P.Obj("Bar", cam), Controllers.Element));
+			}
+			PopupManager(false);
+		}
+
+		// ---------------- HalloweenAdvent: the advent-calendar campaign scene ----------------
+		static void HalloweenAdvent()
+		{
+			Camera("BaseScene");
+			PopupManager(false);
+		}
+	}
+
+	/// <summary>The game's server stand-in, on the address that Assets/Resources/PPLSDKConfig.json names.</summary>
+	static class Server
+	{
+		public const int Port = 8780;
+		static GameServer.Server running;
+
+		public static void Start()
+		{
+			try { running = new GameServer.Server(Port); Debug.Log("host: game server stand-in at " + running.Url); }
+			catch (Exception e) { Debug.LogWarning("host: game server stand-in not started on port " + Port + " (" + e.Message + ")"); }
 		}
 	}
 }

@@ -1,0 +1,88 @@
+// The older board engine's standalone scene ("AdvScene1"): "Camera" and "SceneHolder" with GameScene in standalone
+// mode on the shipped JSON level, and the virtual player, which the host starts playing once the board is up.
+// This file only names the old engine's classes as text, so the host builds whether or not they are in the build.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace GameHost
+{
+	public static class OldEngine
+	{
+		public const string Scene = "AdvScene1", Level = "BasicLevel";
+
+		public static void Register() { SceneManager.RegisterBuilder(Scene, Build); }
+
+		public static void Start() { SceneManager.LoadScene(Scene); }
+
+		static void Build()
+		{
+			var camGo = P.Obj("Camera", (Transform)null, 0, 0, -10);
+			camGo.tag = "MainCamera";
+			var cam = camGo.AddComponent<Camera>();
+			cam.orthographic = true;
+			cam.orthographicSize = 5f;
+			cam.nearClipPlane = -100f;
+
+			var holder = P.Obj("SceneHolder");
+			var scene = P.Add(holder, "GameScene");
+			if (scene == null) return;
+			P.Set(scene, "MainCamera", cam);
+			P.Set(scene, "StandAlone", true);
+			P.Set(scene, "LevelName", Level);
+			using (Engine.PrefabScope())
+			{
+				var tile = P.Obj("Tile");
+				tile.AddComponent<SpriteRenderer>();
+				P.Add(tile, "Tile");
+				P.Set(scene, "tilePrefabs", new[] { tile.transform });
+				P.Set(scene, "cubePrefabs", Enumerable.Range(0, 4).Select(i =>
+				{
+					var cube = P.Obj("Cube" + i);
+					var sr = cube.AddComponent<SpriteRenderer>();
+					sr.sprite = P.Sprites("Cube" + i)[0];
+					P.Set(P.Add(cube, "Cube"), "Type", i);
+					return cube.transform;
+				}).ToArray());
+				P.Set(scene, "obstaclePrefabs", new Transform[0]);
+				P.Set(scene, "fxPrefabs", new Transform[0]);
+			}
+			P.Fill(scene, 0, "horizontalWallPrefab", "verticalWallPrefab");
+
+			var player = P.Add(holder, "VirtualPlayer.VPlayer");
+			var director = P.Add(holder, "VirtualPlayer.VPlayerDirector");
+			if (player == null || director == null) return;
+			P.Set(director, "m_Player", player);
+			var ruleType = P.T("VirtualPlayer.VPlayerDirector+PlayerRule");
+			if (ruleType != null)
+			{
+				var rule = System.Activator.CreateInstance(ruleType);
+				P.Set(rule, "m_BoardName", Level);
+				P.Set(rule, "m_Attempts", 3);
+				P.Set(rule, "m_CollectForWins", true);
+				P.Set(rule, "m_CollectForLoses", true);
+				P.Set(rule, "m_Filters", System.Activator.CreateInstance(typeof(List<>).MakeGenericType(P.T("VirtualPlayer.VPlayerDirector+FilterRules"))));
+				var rules = (System.Collections.IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(ruleType));
+				rules.Add(rule);
+				P.Set(director, "m_PlayerRules", rules);
+			}
+			P.Set(director, "m_SaveFolder", Application.persistentDataPath);
+			holder.AddComponent<StartVirtualPlayer>();
+		}
+	}
+
+	/// <summary>The host's hand on the virtual player's Play button: a frame after the board is made, it starts the
+	/// director on its rules.</summary>
+	public sealed class StartVirtualPlayer : MonoBehaviour
+	{
+		int frames;
+		void Update()
+		{
+			if (++frames < 2) return;
+			var director = GetComponent(P.T("VirtualPlayer.VPlayerDirector"));
+			if (director != null) director.GetType().GetMethod("Play").Invoke(director, null);
+			Destroy(this);
+		}
+	}
+}

@@ -1,0 +1,148 @@
+// The popup prefabs that PopupInSceneManager finds by name: a placeholder per name carrying its class, with the
+// "Anim" animator its base class waits on, the children its code finds, and blank parts for its serialized fields.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace GameHost
+{
+	public static class Popups
+	{
+		/// <summary>Prefab name, class, and the extra paths the class finds under its root.</summary>
+		static readonly string[][] table =
+		{
+			new[] { "AdventIntroduction", "SnapCenterPopup" },
+			new[] { "AdventIntroTextPopup", "SnapCenterPopup" },
+			new[] { "AdventPopup", "AdventHaloweenRewardPopup" },
+			new[] { "AssetBundleErrorPopup", "AssetBundleErrorPopup" },
+			new[] { "AssetBundleWarningPopup", "AssetBundleWarningPopup" },
+			new[] { "BonusTimeAnimation", "BonusMessagePopup" },
+			new[] { "BoosterChestPopup", "BoosterChestPopup" },
+			new[] { "BoosterInformationPopUp", "BoosterInformationPopup" },
+			new[] { "BriefPopup", "BriefPopup", "MainBot" },
+			new[] { "BuyFreeGoldPopup", "BuyFreeGoldPopup" },
+			new[] { "BuyGoldReconnectPopup", "BuyGoldReconnectPopup", "Anim/Content/ConnectingStatus/Anim" },
+			new[] { "BuyGoldRewardPopup", "BuyGoldRewardPopup" },
+			new[] { "ComingSoonPopup", "ComingSoonPopup" },
+			new[] { "DebriefMGSPopup", "DebriefMessagePopup", "TransformNode/Text" },
+			new[] { "DebugPopup", "DebugPopup" },
+			new[] { "EntryWeeklyChallengePopup", "EntryWeeklyChallengePopup" },
+			new[] { "ErrorPopup", "ErrorPopup" },
+			new[] { "FacebookLogOutPopup", "LogoutPopup" },
+			new[] { "FailConfirmPopup", "FailConfirmPopup", "Anim/BgGrp", "Anim/ContentGrp/Booster", "Anim/ContentGrp/MineBoosterIcon", "Anim/Sprite/Price" },
+			new[] { "FailPopup", "SummaryFailPopup", "MainBot", "Anim/Sprite/icon", "Mask" },
+			new[] { "FirstFacebookPromptPopup", "FirstFacebookPromptPopup", "Anim/Paper" },
+			new[] { "FreeGoldPrizePopup", "FreeGoldPrizePopup" },
+			new[] { "GenericMessagePopup", "GenericMessagePopup", "TransformNode" },
+			new[] { "GiveupConfirmPopup", "GiveupConfirmPopup" },
+			new[] { "GoldPackage", "StarterPackagePopup" },
+			new[] { "GoldStorePopup", "GoldStorePopup" },
+			new[] { "HeartOfferPackage", "HeartOfferPackPopup" },
+			new[] { "HeartRefillPopup", "HeartRefillPopup" },
+			new[] { "How2PlayPopup", "HowToPlayPopup" },
+			new[] { "IntroFlyerPopup", "IntroFlyerPopup", "Glittering" },
+			new[] { "LanguagePopup", "LanguagePopup" },
+			new[] { "LastLevelPopUp", "CrossPromotePopup" },
+			new[] { "LevelCompletePopup", "LevelCompletePopup" },
+			new[] { "MessageCenterPopup", "MessageCenterPopup", "Anim/Paper/PaperGrp/Paper" },
+			new[] { "NewChapterGatePopup", "ChapterGatePopup", "Anim/Key/key1", "Anim/Sprite/Price" },
+			new[] { "NewbieShopIntro_Fail", "ShopIntroInFailPopup" },
+			new[] { "NoTicketPopup", "SnapCenterPopup" },
+			new[] { "ProgressBarPopup", "ProgressBarPopup" },
+			new[] { "PromoPopupWithButton", "AdsPromotionPopup", "image" },
+			new[] { "PromoPopupWithoutButton", "AdsPromotionPopup", "image" },
+			new[] { "RateUsPopup", "RateUsPopup" },
+			new[] { "ShopPopup", "ShopPopup" },
+			new[] { "ShopSuccessPopup", "ShopConfirmPopup" },
+			new[] { "SocialInterationPopup", "SocialReengagementPopup", "Anim/Paper/PaperGrp/Paper" },
+			new[] { "WeekendRewardPopup", "WeekendRewardPopup", "Anim/Amount", "Anim/Reward" },
+			new[] { "WinPopup", "SummaryWinPopup", "MainBot" },
+			new[] { "WorldTransitionPopup", "WorldTransitionPopup", "Current", "Next", "Previous" },
+		};
+
+		/// <summary>The prefabs for one scene's PopupInSceneManager; made once, inside a prefab scope. The map's
+		/// "OptionPopup" is OptionPopup; the game's is OptionInGamePopup.</summary>
+		public static Transform[] For(bool inGame)
+		{
+			var list = new List<Transform>();
+			foreach (var row in table)
+			{
+				var p = Make(row[0], row[1], row.Skip(2).ToArray());
+				if (p != null) list.Add(p);
+			}
+			var option = inGame ? Make("OptionPopup", "OptionInGamePopup", "Bottom/Version", "MainAdsGrp/TransformNode/superAdvertisment")
+				: Make("OptionPopup", "OptionPopup", "TransformNode/ButtonClose", "TransformNode/Title", "TransformNode/Version", "TransformNode/ButtonLanguage", "TransformNode/ButtonQuit");
+			if (option != null)
+			{
+				if (inGame) P.Animator(option.Find("MainAdsGrp/TransformNode").gameObject, Controllers.OptionPanel);
+				list.Add(option);
+			}
+			return list.ToArray();
+		}
+
+		/// <summary>The dimmed backdrop behind special popups.</summary>
+		public static Transform Shadow()
+		{
+			var go = P.Obj("PopupShadow");
+			go.AddComponent<SpriteRenderer>();
+			return go.transform;
+		}
+
+		static Transform Make(string name, string cls, params string[] paths)
+		{
+			var type = P.T(cls);
+			if (type == null) return null;
+			var go = P.Obj(name);
+			bool folding = IsA(type, "FoldingPopup");
+			P.Anim(go, folding ? Controllers.FoldingPopup : Controllers.SnapPopup);
+			if (IsA(type, "SnapSidePopup")) { P.Path(go, "Anim/Top"); P.Path(go, "Anim/Bot"); }
+			if (IsA(type, "SnapTopPopup")) P.Path(go, "Anim/Background");
+			foreach (var path in paths)
+			{
+				var part = P.Path(go, path);
+				if (path.EndsWith("Text") || path.EndsWith("Version") || path.EndsWith("Title") || path.EndsWith("Price") || path.EndsWith("Amount")) P.Text(part.transform.parent.gameObject, part.name);
+				if (path.EndsWith("/Anim")) P.Anim(part);
+				if (path.EndsWith("Button") || path.Contains("/Button")) { P.Add(part, "Button2D"); P.Box(part, 150, 90); }
+			}
+			var popup = P.Add(go, type);
+			if (HasField(type, "friendPanelPrefab") && (name == "BriefPopup" || name == "WinPopup" || name == "FailPopup"))
+				P.Set(popup, "friendPanelPrefab", FriendPanel());
+			P.Fill(popup, 1);
+			return go.transform;
+		}
+
+		static Transform friendPanel;
+		/// <summary>The friends' strip under a level's popups: a FriendPanel with its login panel, connect button and
+		/// the sliding list of friend slots.</summary>
+		static Transform FriendPanel()
+		{
+			if (friendPanel != null) return friendPanel;
+			var go = P.Obj("FriendPanel");
+			var fp = P.Add(go, "FriendPanel");
+			if (fp == null) return null;
+			var login = P.Obj("LoginPanel", go);
+			P.Anim(P.Path(login, "ConnectButton"));
+			var connect = P.Button(go, "ButtonConnect", 0, -40);
+			var moveMe = P.Obj("MoveMe", go);
+			P.Anim(P.Path(moveMe, "HourGlass"));
+			var mm = P.Add(moveMe, "MoveMe");
+			var slot = P.Obj("FriendSlot");
+			P.Box(slot, 120, 120);
+			P.Fill(P.Add(slot, "FriendSlot"), 1);
+			P.Set(mm, "FriendSlotPrefab", slot.transform);
+			P.Set(mm, "SeparatorPerfab", P.Obj("Separator").transform);
+			P.Set(mm, "LoginPanel", login.transform);
+			P.Set(mm, "HourGlass", moveMe.transform.Find("HourGlass"));
+			P.Fill(mm, 1);
+			P.Set(fp, "LoginPanel", login.transform);
+			P.Set(fp, "ButtonConnect", connect);
+			P.Set(fp, "MoveMe", mm);
+			P.Fill(fp, 1);
+			return friendPanel = go.transform;
+		}
+
+		static bool IsA(Type t, string name) { for (; t != null; t = t.BaseType) if (t.Name == name) return true; return false; }
+		static bool HasField(Type t, string f) { for (; t != null; t = t.BaseType) if (t.GetField(f, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly) != null) return true; return false; }
+	}
+}
