@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using com.quaneza.fsmcore;
 using System.Collections.Generic;
 
 
@@ -124,7 +123,7 @@ public class ChapterGatePopup : SnapCenterPopup
     {
       ButtonAskFriends.EnableButton(PPLSDK.IsLoggedIn);
 
-      if (lottoResult.Status == LottoResult.LottoStatus.None)
+      if (lottoResult.Status == LottoResult.LottoStatus.NoLotto)
       {
           checkAndActivateTutorial(gateId);
           Searching.gameObject.SetActive(false);

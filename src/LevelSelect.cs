@@ -5,14 +5,11 @@ using System.Linq;
 using UnityEngine;
 using JsonFx.Json;
 using Prime31;
-using PPLSDK;
-using PPLSDK.GoldStore;
-using PPLSDK.Facebook;
 
 /// <summary>
 /// The scene where you can choose your level
 /// </summary>
-public class LevelSelect : BaseScene
+public partial class LevelSelect : BaseScene
 {
     private const uint STAGE_NOT_READY = 0;
     private const uint STAGE_NORMAL = 1;
@@ -77,7 +74,8 @@ public class LevelSelect : BaseScene
         None,
         FirstForth,
         Forth,
-        Back
+        Back,
+        TENTSELECT
     }
     
     private System.DateTime lottoCheckerTime = System.DateTime.Now;
@@ -827,7 +825,7 @@ public class LevelSelect : BaseScene
                 // like the forward portal from world 1, needs the asset bundle.
                 if (levelID == 10001) //for show FreeGold when open.
                 {
-                    bool isRewardAvailable = RewardManager.IsRewardAvailable(GATENOTE_REWARD_ID);
+                    bool isRewardAvailable = PPLSDK.GoldStore.RewardManager.IsRewardAvailable(GATENOTE_REWARD_ID);
                     if (isRewardAvailable)
                     {
                         Debug.LogWarning("LevelSelect:OnClickLevelNode:10001 isRewardAvaliable");
@@ -959,7 +957,7 @@ public class LevelSelect : BaseScene
         }
         if (currentLevel.IsBossLevelNode()) yield return new WaitForSeconds(1.5f);
 
-        if (giftType != BoosterTypeDef.Undefined)
+        if (giftType != BoosterTypeDef.NoBooster)
         {
             BoosterChestPopup popup = (BoosterChestPopup)PopupInSceneManager.inst.SpawnPopup(PopupType.BoosterChestPopup, string.Empty);
             popup.SetupSprite(giftType);
@@ -1557,7 +1555,7 @@ public class LevelSelect : BaseScene
 
             //checkidle list > 0
             var idleFriendList = FriendProgressHandler.GetInstance().Controller.GetIdleFriendList();
-            var friendCanInvite = FriendStore.GetInvitableFriendList().Count;
+            var friendCanInvite = PPLSDK.FriendStore.GetInvitableFriendList().Count;
 
             if (idleFriendList != null && (idleFriendList.Count != 0 || friendCanInvite > 0))
             {
@@ -1696,7 +1694,7 @@ public class LevelSelect : BaseScene
             go.localRotation = Quaternion.identity;
             Transform chest = go.Find("Anim/Chest");
 
-            int directionFlip = (data.ChestDirection == BoosterChestUtil.BoosterChestData.ChestArrangement.Normal) ? 1 : -1;
+            int directionFlip = (data.ChestDirection == BoosterChestUtil.BoosterChestDirection.Left) ? 1 : -1;
             chest.localScale = new Vector3(chest.localScale.x * directionFlip, chest.localScale.y, 1);
 
             btn.BoosterChestAnim = go.Find("Anim").GetComponent<Animator>();

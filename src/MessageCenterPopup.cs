@@ -161,7 +161,7 @@ public class MessageCenterPopup : SnapSidePopup
                                     UnityEngine.Debug.LogError("AppsFlyerAdsEventTracker is null!!! It must be something wrong with it");
                                 }
 
-                                AchievementManager.SendEventMessage(AchievementEventDefinition.EventDataType.SendHeart);
+                                AchievementManager.SendEventMessage(AchievementEventDefinition.EventDataType.SendHeart, string.Empty);
                             }
                             FacebookFeedHelper.PostShareHeart();
                             AchievementManager.SaveAchievementStatus();
@@ -249,7 +249,7 @@ public class MessageCenterPopup : SnapSidePopup
     {
         if (result)
         {
-            StandardEventWrapper.GetInstance().AcceptMessages(messageIdList);
+            StandardEventWrapper.GetInstance().AcceptMessages(messageIdList, RequestData.RequestActionType.Ask.ToString());
         }
 
         // Closes the inbox once the remembered gate can be passed; otherwise the list is reloaded.
@@ -348,7 +348,7 @@ public class MessageCenterPopup : SnapSidePopup
 
     private void CheckSceneStateMessage()
     {
-        List<MessageData> MSGList = SceneStateManager.GetMessageDataListFromDestination(SceneStateManager.SceneStateType.MessageCenterPopup);
+        List<MessageData> MSGList = SceneStateManager.GetMessageDataListFromDestination((int)SceneStateManager.SceneStateType.MessageCenterPopup);
         if (MSGList != null && MSGList.Count > 0)
         {
             Utils.LogWarning("MessageCenterPopup.CheckSceneStateMessage() MSG.Count: " + MSGList.Count);
@@ -359,7 +359,7 @@ public class MessageCenterPopup : SnapSidePopup
                 // Any message addressed to this popup closes it, once per message in the list.
                 closePopup();
             }
-            SceneStateManager.ClearMessageDataFromDestination(SceneStateManager.SceneStateType.MessageCenterPopup);
+            SceneStateManager.ClearMessageDataFromDestination((int)SceneStateManager.SceneStateType.MessageCenterPopup);
         }
     }
 }

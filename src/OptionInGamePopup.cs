@@ -1,9 +1,7 @@
 using UnityEngine;
 using GameScenes;
-using GameScenes.BoardObjects;
 using System;
 using System.Collections.Generic;
-using NorneRel.SocialNetwork;
 using UnityEngine.Events;
 
 /// <summary>
@@ -249,7 +247,7 @@ public class OptionInGamePopup : BasePopup
 
     private void CheckSceneStateMessage()
     {
-        List<MessageData> MSGList = SceneStateManager.GetMessageDataListFromDestination(SceneStateManager.SceneStateType.OptionScene);
+        List<MessageData> MSGList = SceneStateManager.GetMessageDataListFromDestination((int)SceneStateManager.SceneStateType.OptionScene);
         if (MSGList != null && MSGList.Count > 0)
         {
             Utils.LogWarning("OptionPopup.CheckSceneStateMessage() MSG.Count: " + MSGList.Count);
@@ -267,7 +265,7 @@ public class OptionInGamePopup : BasePopup
                     SceneStateManager.SwitchToPreviousScene();
                 }
             }
-            SceneStateManager.ClearMessageDataFromDestination(SceneStateManager.SceneStateType.OptionScene);
+            SceneStateManager.ClearMessageDataFromDestination((int)SceneStateManager.SceneStateType.OptionScene);
         }
     }
 

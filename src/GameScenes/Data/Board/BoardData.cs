@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GameScenes.Data.GameObject.Cubes;
-using GameScenes.Data.GameObject.Cubes.CageCube;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
@@ -246,7 +245,7 @@ namespace GameScenes.Data.Board
                         GenericCube midCube = tile.GetCubeData(TileLayer.Mid);
                         var cubeType = midCube.Type;
                         var isNormalCube = CubeManager.IsNormalCube(cubeType);
-                        var isIdleState = midCube.Status == GenericCube.CubeStatus.Idle;
+                        var isIdleState = midCube.Status == GenericCube.CubeStatus.Normal;
 
                         if (isNormalCube && isIdleState)
                         {
@@ -439,7 +438,7 @@ namespace GameScenes.Data.Board
                         GenericCube midCube = tile.GetCubeData(TileLayer.Mid);
                         var cubeType = midCube.Type;
                         var isNormalCube = CubeManager.IsNormalCube(cubeType);
-                        var isIdleState = midCube.Status == GenericCube.CubeStatus.Idle;
+                        var isIdleState = midCube.Status == GenericCube.CubeStatus.Normal;
 
                         if (isNormalCube && isIdleState)
                         {
