@@ -4,7 +4,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
+using USM = UnityEngine.SceneManagement.SceneManager;
 
 namespace GameHost
 {
@@ -12,9 +12,9 @@ namespace GameHost
 	{
 		public const string Scene = "AdvScene1", Level = "BasicLevel";
 
-		public static void Register() { SceneManager.RegisterBuilder(Scene, Build); }
+		public static void Register() { USM.RegisterBuilder(Scene, Build); }
 
-		public static void Start() { SceneManager.LoadScene(Scene); }
+		public static void Start() { USM.LoadScene(Scene); }
 
 		static void Build()
 		{

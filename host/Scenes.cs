@@ -5,7 +5,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
+using USM = UnityEngine.SceneManagement.SceneManager;
 
 namespace GameHost
 {
@@ -16,13 +16,13 @@ namespace GameHost
 
 		public static void Register(string[] args)
 		{
-			SceneManager.RegisterBuilder("LoaderScene", LoaderScene);
-			SceneManager.RegisterBuilder("MainScene", MainScene);
-			SceneManager.RegisterBuilder("WelcomeScreen", WelcomeScreen);
-			for (int w = 1; w <= Worlds; w++) { int world = w; SceneManager.RegisterBuilder("LevelSelect" + w, () => MapScene.Build(world)); }
-			SceneManager.RegisterBuilder("GameScreen", GameScreen.Build);
-			SceneManager.RegisterBuilder("AssetBundleLoaderScene", AssetBundleLoaderScene);
-			SceneManager.RegisterBuilder("HalloweenAdvent", HalloweenAdvent);
+			USM.RegisterBuilder("LoaderScene", LoaderScene);
+			USM.RegisterBuilder("MainScene", MainScene);
+			USM.RegisterBuilder("WelcomeScreen", WelcomeScreen);
+			for (int w = 1; w <= Worlds; w++) { int world = w; USM.RegisterBuilder("LevelSelect" + w, () => MapScene.Build(world)); }
+			USM.RegisterBuilder("GameScreen", GameScreen.Build);
+			USM.RegisterBuilder("AssetBundleLoaderScene", AssetBundleLoaderScene);
+			USM.RegisterBuilder("HalloweenAdvent", HalloweenAdvent);
 			OldEngine.Register();
 		}
 
@@ -30,9 +30,11 @@ namespace GameHost
 		/// "oldengine" the older engine's standalone scene with the virtual player.</summary>
 		public static void LoadFirst(string[] args)
 		{
+			// A platform whose app files are read from Assets/StreamingAssets, as they are in the editor.
+			Application.platform = RuntimePlatform.WP8Player;
 			Server.Start();
 			if (args.Any(a => a.Equals("oldengine", StringComparison.OrdinalIgnoreCase))) OldEngine.Start();
-			else SceneManager.LoadScene("LoaderScene");
+			else USM.LoadScene("LoaderScene");
 		}
 
 		/// <summary>A scene's root "Camera": a pixel-unit orthographic tk2d camera at the screen's bottom-left, tagged as
@@ -110,7 +112,12 @@ namespace GameHost
 			P.Fill(audio, 0);
 
 			foreach (var manager in new[] { "SpriteManager", "BoosterManager", "SceneBundleManager", "Localization", "GoldStoreManager", "VideoAdsController", "TutorialManager" })
-				P.Fill(P.Add(P.Obj(manager), manager), 0);
+			{
+				var c = P.Add(P.Obj(manager), manager);
+				// The game's fonts are art: one blank font stands for all, at size 1.
+				if (manager == "Localization") { P.Set(c, "fontList", new[] { new Font { name = "Default", material = new Material((Shader)null) { name = "Default" } } }); P.Set(c, "fontSizeMultipliers", new[] { 1f }); }
+				P.Fill(c, 0);
+			}
 
 			Effects();
 
@@ -243,16 +250,31 @@ namespace GameHost
 		}
 	}
 
-	/// <summary>The game's server stand-in, on the address that Assets/Resources/PPLSDKConfig.json names.</summary>
+	/// <summary>The game's server stand-in, on a free port; the game's server settings (the PPLSDKConfig and
+	/// ServicesConfig assets in Assets/Resources/) are pointed at it, keeping each endpoint's path.</summary>
 	static class Server
 	{
-		public const int Port = 8780;
-		static GameServer.Server running;
+		static global::GameServer running;
 
 		public static void Start()
 		{
-			try { running = new GameServer.Server(Port); Debug.Log("host: game server stand-in at " + running.Url); }
-			catch (Exception e) { Debug.LogWarning("host: game server stand-in not started on port " + Port + " (" + e.Message + ")"); }
+			running = global::GameServer.Start();
+			Debug.Log("host: game server stand-in at " + running.BaseUrl);
+			foreach (var asset in new[] { "PPLSDKConfig", "NorneRel.ServicesConfig" })
+			{
+				var type = P.T(asset);
+				if (type == null) continue;
+				var config = Resources.Load(type.Name, type);
+				if (!(P.Get(config, "Endpoints") is System.Collections.IList endpoints)) { Debug.LogWarning("host: no endpoints in " + asset); continue; }
+				for (int i = 0; i < endpoints.Count; i++)
+				{
+					object endpoint = endpoints[i];
+					var address = new Uri((string)P.Get(endpoint, "address"));
+					P.Set(endpoint, "address", running.BaseUrl + address.PathAndQuery.TrimEnd('/'));
+					endpoints[i] = endpoint;
+				}
+				Resources.Register(type.Name, config);
+			}
 		}
 	}
 }
