@@ -37,8 +37,8 @@ namespace GameHost
 			foreach (var plus in new[] { "ButtonPlus", "ButtonPlusEx" })
 			{
 				var bar = P.Add(P.Obj(plus, heartPanel, 0, 0), "HeartBar");
-				P.Fill(bar, 1);
 				P.Set(bar, "HeartGroup", bar.transform.Find("HeartGroup"));
+				P.Fill(bar, 1);
 				P.Set(gsm, plus, bar);
 			}
 

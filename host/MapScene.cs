@@ -105,7 +105,9 @@ namespace GameHost
 		static Component Gui(GameObject cam)
 		{
 			var go = P.Obj("MapGUI", cam, 0, 0, -10);
-			var top = P.Obj("TopPanel", go);
+			var topPanel = P.Obj("TopPanel", go);
+			var top = P.Obj("Anim", topPanel);
+			top.AddComponent<Animation>();
 			var right = P.Obj("RightPanel", go);
 			var left = P.Obj("LeftPanel", go);
 			var heart = P.Obj("NormalHeartBar", top, 0, -60);
@@ -115,7 +117,7 @@ namespace GameHost
 			extra.SetActive(false);
 			var gui = P.Add(go, "LevelSelectGUI");
 			if (gui == null) return null;
-			P.Set(gui, "TopPanel", top.transform);
+			P.Set(gui, "TopPanel", topPanel.transform);
 			P.Set(gui, "RightPanel", right.transform);
 			P.Set(gui, "LeftPanel", left.transform);
 			P.Set(gui, "NormalHeartBar", heart.transform);
@@ -138,9 +140,10 @@ namespace GameHost
 			P.Set(gui, "TxtGoldCount", P.Text(right, "TxtGoldCount", "", -160, -80).GetComponent(P.T("TextCtrl")));
 			P.Set(gui, "TxtMessageCount", P.Text(right, "TxtMessageCount", "", -160, -200).GetComponent(P.T("TextCtrl")));
 			P.Set(gui, "TxtWeekendTimeCount", P.Text(right, "TxtWeekendTimeCount", "", -160, -320).GetComponent(P.T("TextCtrl")));
+			P.Set(heartBar, "HeartGroup", heart.transform.Find("HeartGroup"));
+			P.Set(heartExtra, "HeartGroup", extra.transform.Find("HeartGroup"));
 			P.Fill(heartBar, 1);
 			P.Fill(heartExtra, 1);
-			P.Set(heartBar, "HeartGroup", heart.transform.Find("HeartGroup"));
 			P.Fill(gui, 1);
 			return gui;
 		}

@@ -64,6 +64,7 @@ namespace GameHost
 			have = go.GetComponent(t);
 			if (have != null) return have;
 			var c = go.AddComponent(t);
+			if (c is MonoBehaviour) Fill(c, -1);
 			if (c is Animator a && a.runtimeAnimatorController == null) a.runtimeAnimatorController = Controllers.Element;
 			if (c is TextMesh && go.GetComponent<MeshRenderer>() == null) go.AddComponent<MeshRenderer>();
 			return c;
@@ -136,7 +137,7 @@ namespace GameHost
 			foreach (var t in types)
 				foreach (var f in t.GetFields(Inst))
 				{
-					if (!Serialized(f) || skip.Contains(f.Name)) continue;
+					if (!Serialized(f) || skip.Contains(f.Name) || f.Name == "anim") continue;
 					var ft = f.FieldType;
 					var v = f.GetValue(c);
 					bool has = v is UnityEngine.Object uo ? (bool)uo : v != null;
@@ -154,6 +155,7 @@ namespace GameHost
 						bool button = IsA(ft, "Button2D") || IsA(ft, "M3Button") || IsA(ft, "Button");
 						if (button) { child.transform.localPosition = new Vector3(-200 + (slot % 3) * 200, -300 + (slot / 3) * 130, -1); slot++; }
 						if ((ft == typeof(GameObject) || ft == typeof(Transform)) && f.Name.StartsWith("Button")) Box(child, 150, 90);
+						if ((ft == typeof(GameObject) || ft == typeof(Transform)) && f.Name.EndsWith("Sprite", StringComparison.OrdinalIgnoreCase)) SwitchSprite(child);
 						var comp = ft == typeof(GameObject) ? null : Add(child, ft);
 						f.SetValue(c, ft == typeof(GameObject) ? (object)child : comp);
 						if (comp is MonoBehaviour mb && depth > 0) Fill(mb, depth - 1);
@@ -177,7 +179,7 @@ namespace GameHost
 			{ "Button", go => { Box(go, 150, 90); Anim(go); Text(go, "Text"); } },
 			{ "ClickItem", go => { if (go.GetComponent<BoxCollider>() == null) go.AddComponent<BoxCollider>().size = new Vector3(150, 90, 10); } },
 			{ "ClickItem2D", go => Box(go, 150, 90) },
-			{ "TextCtrl", go => { if (go.GetComponent<TextMesh>() == null) { go.AddComponent<TextMesh>(); go.AddComponent<MeshRenderer>(); } } },
+			{ "TextCtrl", go => { if (go.GetComponent<TextMesh>() == null) { go.AddComponent<TextMesh>(); go.AddComponent<MeshRenderer>(); } Add(go, "Transition"); } },
 			{ "SwitchSprite", go => { if (go.GetComponent<SpriteRenderer>() == null) go.AddComponent<SpriteRenderer>(); } },
 			{ "StarGauge", go => { for (int i = 1; i <= 3; i++) { var s = Obj("Star" + i, go, -60 + 60 * i); Animator(s, Controllers.Element); Obj("mask", s); Obj("star_full", s).AddComponent<SpriteRenderer>(); } } },
 			{ "HeartBar", go =>
@@ -253,6 +255,7 @@ namespace GameHost
 			var go = Obj(name, parent, x, y, -1);
 			var b = Add(go, type);
 			Box(go, w, h);
+			Fill(b, 0);
 			return b;
 		}
 	}
