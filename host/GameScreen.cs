@@ -10,18 +10,19 @@ namespace GameHost
 {
 	public static class GameScreen
 	{
-		/// <summary>The pools the board looks up by name.</summary>
-		static readonly string[] pools = { "CubePool", "TilePool", "FingerPool", "BonusCubePool", "ConsequencePool", "LinePath" };
+		/// <summary>The pools the board looks up by name, each in the board layer its objects belong to (the board moves
+		/// the tile, line and finger pools into their layers itself).</summary>
+		static readonly string[][] pools = { new[] { "TilePool", "1_BoardTile" }, new[] { "CubePool", "3_Cubes" }, new[] { "BonusCubePool", "4_Bombs" },
+			new[] { "LinePath", "05_LinePath" }, new[] { "ConsequencePool", "6_Consequence" }, new[] { "FingerPool", "7_FingerIndicator" } };
 
 		public static void Build()
 		{
-			foreach (var name in pools)
-			{
-				var pool = P.Obj(name).AddComponent<SpawnPool>();
-				pool.poolName = name;
-			}
-
+			// The heart panel comes first: its Start finds its parts before GameSceneManager's Start hides it.
+			var heartPanel = P.Obj("HeartPanel", (Transform)null, 0, 1200, -10);
+			var heartAnim = P.Obj("Anim", heartPanel);
+			heartAnim.AddComponent<Animation>();
 			var cam = Scenes.Camera(null);
+			heartPanel.transform.SetParent(cam.transform, false);
 			var gsm = P.Add(cam, "GameScenes.GameSceneManager");
 			P.Add(cam, "SceneBundleLoader");
 			var bgContainer = P.Obj("BackgroundContainer", cam, 0, 0, 100);
@@ -32,14 +33,15 @@ namespace GameHost
 				P.Set(gsm, "BackgroundPrefab", Sprite("Background1"));
 				P.Set(gsm, "WeeklyBackgroundPrefab", Sprite("WeeklyBackground"));
 			}
-			var heartPanel = P.Obj("HeartPanel", cam, 0, 1200, -10);
-			P.Set(gsm, "HeartPanel", P.Add(heartPanel, "HeartMainPanel"));
+			var panel = P.Add(heartPanel, "HeartMainPanel");
+			P.Set(gsm, "HeartPanel", panel);
 			foreach (var plus in new[] { "ButtonPlus", "ButtonPlusEx" })
 			{
-				var bar = P.Add(P.Obj(plus, heartPanel, 0, 0), "HeartBar");
+				var bar = P.Add(P.Obj(plus, heartAnim, 0, 0), "HeartBar");
 				P.Set(bar, "HeartGroup", bar.transform.Find("HeartGroup"));
 				P.Fill(bar, 1);
 				P.Set(gsm, plus, bar);
+				P.Set(panel, plus == "ButtonPlus" ? "NormalHeartBar" : "ExtraHeartBar", bar.transform);
 			}
 
 			Gui(cam);
@@ -125,7 +127,7 @@ namespace GameHost
 		{
 			var go = P.Obj("GameScreenElements", cam);
 			go.AddComponent<Animation>();
-			foreach (var layer in new[] { "1_BoardTile", "3_Cubes", "4_Bombs", "05_LinePath", "6_Consequence", "7_FingerIndicator" }) P.Obj(layer, go);
+			foreach (var pool in pools) P.Obj(pool[0], P.Obj(pool[1], go)).AddComponent<SpawnPool>().poolName = pool[0];
 			var board = P.Add(go, "GameScenes.Utils.Board.BoardManager");
 			var cubes = P.Add(go, "CubeManager");
 			P.Add(go, "BossManager");
@@ -173,6 +175,7 @@ namespace GameHost
 		static Transform Cube(string type)
 		{
 			var go = P.Obj(type);
+			P.Add(go, "Transition");
 			var anim = P.Anim(go);
 			var sprite = P.Obj("Sprite", anim);
 			var sr = sprite.AddComponent<SpriteRenderer>();

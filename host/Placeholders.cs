@@ -151,11 +151,13 @@ namespace GameHost
 						string lower = f.Name.ToLowerInvariant();
 						if (lower.Contains("prefab") || lower.Contains("perfab") || depth < 0) continue;
 						if (ft.IsAbstract || (typeof(MonoBehaviour).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) == null && ft.GetConstructor(Inst, null, Type.EmptyTypes, null) == null)) continue;
-						var child = Obj(f.Name, c.transform);
+						var child = c.transform.Find(f.Name)?.gameObject ?? Obj(f.Name, c.transform);
 						bool button = IsA(ft, "Button2D") || IsA(ft, "M3Button") || IsA(ft, "Button");
 						if (button) { child.transform.localPosition = new Vector3(-200 + (slot % 3) * 200, -300 + (slot / 3) * 130, -1); slot++; }
 						if ((ft == typeof(GameObject) || ft == typeof(Transform)) && f.Name.StartsWith("Button")) Box(child, 150, 90);
-						if ((ft == typeof(GameObject) || ft == typeof(Transform)) && f.Name.EndsWith("Sprite", StringComparison.OrdinalIgnoreCase)) SwitchSprite(child);
+						// A bare object stands for a picture or a label when its name says so.
+						if ((ft == typeof(GameObject) || ft == typeof(Transform)) && lower.Contains("sprite")) SwitchSprite(child);
+						if ((ft == typeof(GameObject) || ft == typeof(Transform)) && lower.EndsWith("text")) Text(c.gameObject, f.Name);
 						var comp = ft == typeof(GameObject) ? null : Add(child, ft);
 						f.SetValue(c, ft == typeof(GameObject) ? (object)child : comp);
 						if (comp is MonoBehaviour mb && depth > 0) Fill(mb, depth - 1);
@@ -181,6 +183,7 @@ namespace GameHost
 			{ "ClickItem2D", go => Box(go, 150, 90) },
 			{ "TextCtrl", go => { if (go.GetComponent<TextMesh>() == null) { go.AddComponent<TextMesh>(); go.AddComponent<MeshRenderer>(); } Add(go, "Transition"); } },
 			{ "SwitchSprite", go => { if (go.GetComponent<SpriteRenderer>() == null) go.AddComponent<SpriteRenderer>(); } },
+			{ "ButtonBooster", go => { Anim(Path(go, "Anim/ButtonAnimation")); Anim(Path(go, "Anim/ButtonInfo")); SwitchSprite(Path(go, "Anim/ButtonAnimation/Anim/Sprite")); } },
 			{ "StarGauge", go => { for (int i = 1; i <= 3; i++) { var s = Obj("Star" + i, go, -60 + 60 * i); Animator(s, Controllers.Element); Obj("mask", s); Obj("star_full", s).AddComponent<SpriteRenderer>(); } } },
 			{ "HeartBar", go =>
 				{
@@ -190,7 +193,6 @@ namespace GameHost
 					Add(timer, "AnimationHelper");
 				} },
 			{ "HeartMainPanel", go => Path(go, "Anim").AddComponent<Animation>() },
-			{ "ButtonBooster", go => { Anim(Path(go, "Anim/ButtonAnimation")); Anim(Path(go, "Anim/ButtonInfo")); } },
 			{ "MoveMe", go => { Box(go, 600, 120); Add(go, "Slider"); Anim(Path(go, "ConnectButton")); } },
 			{ "JungleMiniLoader", go => { Animator(go, Controllers.Loader); Obj("Hourglass", go); } },
 			{ "Switch", go => Obj("SlideTap", go) },
@@ -241,12 +243,24 @@ namespace GameHost
 		{
 			return names.Select(n => { var s = Sprite.Create(null, new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f), 1f); s.name = n; return s; }).ToArray();
 		}
+		/// <summary>A sprite switcher with the named sprites, and the ones the code picks by cube, booster or
+		/// objective name ("Obj_Ruby", "ObjSmall_score", "Booster_ShuffleBoard"...).</summary>
 		public static Component SwitchSprite(GameObject go, params string[] names)
 		{
 			if (go.GetComponent<SpriteRenderer>() == null) go.AddComponent<SpriteRenderer>();
-			var sw = Add(go, "SwitchSprite");
-			if (sw != null) Set(sw, "Sprites", Sprites(names));
+			var sw = go.GetComponent(T("SwitchSprite")) ?? Add(go, "SwitchSprite");
+			if (sw != null) Set(sw, "Sprites", Sprites(names).Concat(Catalog()).ToArray());
 			return sw;
+		}
+		static Sprite[] catalog;
+		static Sprite[] Catalog()
+		{
+			if (catalog != null) return catalog;
+			var cubes = T("CubeType") is Type ct ? Enum.GetNames(ct) : new string[0];
+			var boosters = T("BoosterTypeDef") is Type bt ? Enum.GetNames(bt) : new string[0];
+			var names = cubes.SelectMany(n => new[] { "Obj_" + n, "ObjSmall_" + n }).Concat(boosters.Select(n => "Booster_" + n))
+				.Concat(new[] { "Obj_mud", "ObjSmall_mud", "ObjSmall_score", "Obj_score" });
+			return catalog = Sprites(names.ToArray());
 		}
 
 		/// <summary>A Button2D-family button of the named class at a local position, with a collider of the given size.</summary>

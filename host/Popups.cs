@@ -41,7 +41,7 @@ namespace GameHost
 			new[] { "HeartOfferPackage", "HeartOfferPackPopup" },
 			new[] { "HeartRefillPopup", "HeartRefillPopup" },
 			new[] { "How2PlayPopup", "HowToPlayPopup" },
-			new[] { "IntroFlyerPopup", "IntroFlyerPopup", "Glittering" },
+			new[] { "IntroFlyerPopup", "IntroFlyerPopup", "Glittering", "objSpriteTemplate/Anim/Glittering", "objSpriteTemplate/Anim/Sprite" },
 			new[] { "LanguagePopup", "LanguagePopup" },
 			new[] { "LastLevelPopUp", "CrossPromotePopup" },
 			new[] { "LevelCompletePopup", "LevelCompletePopup" },
@@ -95,7 +95,9 @@ namespace GameHost
 			if (type == null) return null;
 			var go = P.Obj(name);
 			bool folding = IsA(type, "FoldingPopup");
-			P.Anim(go, folding ? Controllers.FoldingPopup : Controllers.SnapPopup);
+			var anim = P.Anim(go, folding ? Controllers.FoldingPopup : Controllers.SnapPopup);
+			// No code moves a folding popup's animator to its "Destroy" state: its fold animation has ended at once.
+			if (folding) anim.GetComponent<Animator>().Play("Destroy");
 			if (IsA(type, "SnapSidePopup")) { P.Path(go, "Anim/Top"); P.Path(go, "Anim/Bot"); }
 			if (IsA(type, "SnapTopPopup")) P.Path(go, "Anim/Background");
 			foreach (var path in paths)
@@ -105,6 +107,9 @@ namespace GameHost
 				if (path.EndsWith("/Anim")) P.Anim(part);
 				if (path.EndsWith("Button") || path.Contains("/Button")) { P.Add(part, "Button2D"); P.Box(part, 150, 90); }
 			}
+			foreach (var path in paths.Where(p => p.EndsWith("/Sprite"))) P.SwitchSprite(go.transform.Find(path).gameObject);
+			if (name == "BriefPopup" || name == "FailConfirmPopup")
+				for (int i = 0; i < 3; i++) P.Button(P.Path(go, "Boosters"), "ButtonBooster" + (i + 1), -160 + 160 * i, -120, "ButtonBooster", 120, 120);
 			var popup = P.Add(go, type);
 			if (HasField(type, "friendPanelPrefab") && (name == "BriefPopup" || name == "WinPopup" || name == "FailPopup"))
 				P.Set(popup, "friendPanelPrefab", FriendPanel());
@@ -119,6 +124,7 @@ namespace GameHost
 		{
 			if (friendPanel != null) return friendPanel;
 			var go = P.Obj("FriendPanel");
+			P.Animator(go, Controllers.Element);
 			var fp = P.Add(go, "FriendPanel");
 			if (fp == null) return null;
 			var login = P.Obj("LoginPanel", go);
