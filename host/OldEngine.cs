@@ -42,12 +42,21 @@ namespace GameHost
 					var cube = P.Obj("Cube" + i);
 					var sr = cube.AddComponent<SpriteRenderer>();
 					sr.sprite = P.Sprites("Cube" + i)[0];
+					// The cube's state machine: a StateController with its Animator per layer (base, effect).
+					for (int layer = 0; layer < 2; layer++)
+					{
+						var sc = P.Obj(layer == 0 ? "Anim" : "Effect", cube);
+						P.Animator(sc, Controllers.Element);
+						P.Set(P.Add(sc, "StateController"), "LayerIndex", layer);
+					}
 					P.Set(P.Add(cube, "Cube"), "Type", i);
 					return cube.transform;
 				}).ToArray());
 				P.Set(scene, "obstaclePrefabs", new Transform[0]);
 				P.Set(scene, "fxPrefabs", new Transform[0]);
 			}
+			// The scene file holds the level that the inspector's loader put in levelData: the shipped JSON level.
+			scene.GetType().GetMethod("LoadLevel", System.Type.EmptyTypes).Invoke(scene, null);
 			P.Fill(scene, 0, "horizontalWallPrefab", "verticalWallPrefab");
 
 			var player = P.Add(holder, "VirtualPlayer.VPlayer");
