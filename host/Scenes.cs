@@ -30,8 +30,9 @@ namespace GameHost
 		/// "oldengine" the older engine's standalone scene with the virtual player.</summary>
 		public static void LoadFirst(string[] args)
 		{
-			// A platform whose app files are read from Assets/StreamingAssets, as they are in the editor.
-			Application.platform = RuntimePlatform.WP8Player;
+			// The game's own platform: app files come from the package's assets (Assets/StreamingAssets here), user
+			// files go to the persistent data folder.
+			Application.platform = RuntimePlatform.Android;
 			Server.Start();
 			if (args.Any(a => a.Equals("oldengine", StringComparison.OrdinalIgnoreCase))) OldEngine.Start();
 			else USM.LoadScene("LoaderScene");

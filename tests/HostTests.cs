@@ -9,7 +9,14 @@ public class HostTests
 	public void StartStepsToTheMapOfWorldOne()
 	{
 		Engine.Reset();
+		var platform = Application.platform;
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "host-test-" + System.Guid.NewGuid().ToString("N"));
+		try { Steps(); }
+		finally { Application.platform = platform; }
+	}
+
+	static void Steps()
+	{
 		GameHost.Runner.Boot(new string[0]);
 		GameHost.Runner.Run(180);
 		Assert.NotNull(GameObject.Find("Camera/TitleScreen/MidGrp/PlayButton"));
