@@ -187,8 +187,15 @@ namespace GameHost
 		{
 			var go = P.Obj(name);
 			P.Animator(go, Controllers.Fx);
-			go.AddComponent<ParticleSystem>();
-			P.Add(go, "ParticleResize");
+			var ps = go.AddComponent<ParticleSystem>();
+			// Its main and sub particle systems and its colour per cube type (art: white for all), indexed by the cube's type.
+			var resize = P.Add(go, "ParticleResize");
+			var cubeType = P.T("CubeType");
+			int types = cubeType == null ? 0 : Enum.GetValues(cubeType).Cast<object>().Max(v => Convert.ToInt32(v)) + 1;
+			P.Set(resize, "CubeExplodeColors", Enumerable.Repeat(Color.white, types).ToArray());
+			P.Set(resize, "CubeCollectedColors", Enumerable.Repeat(Color.white, types).ToArray());
+			P.Set(resize, "mainPs", ps);
+			P.Set(resize, "subPs", P.Obj("Sub", go).AddComponent<ParticleSystem>());
 			var text = P.Obj("TextMesh", go);
 			text.AddComponent<tk2dTextMesh>();
 			text.AddComponent<Animation>();
