@@ -98,7 +98,7 @@ namespace GameHost
 			foreach (Transform b in boosterAnim.transform) P.Fill(b.GetComponent(P.T("ButtonBooster")), 1);
 		}
 
-		/// <summary>The objective panel: "GenericObjective" with four objective slots, "TargetScore", and the level label.</summary>
+		/// <summary>The objective panel: "GenericObjective" with four objective slots, "TargetScore" (label and score), and the level label.</summary>
 		static Component Objectives(GameObject go)
 		{
 			var generic = P.Obj("GenericObjective", go);
@@ -112,6 +112,8 @@ namespace GameHost
 			var target = P.Obj("TargetScore", go);
 			P.Obj("bg", target).AddComponent<SpriteRenderer>();
 			P.Text(target, "Text");
+			P.Text(target, "Label");
+			P.Text(target, "Score");
 			var web = P.Obj("WebSpecificComponent", go);
 			P.Text(web, "Text");
 			var od = P.Add(go, "ObjectiveDisplay");

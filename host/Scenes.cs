@@ -181,8 +181,8 @@ namespace GameHost
 			P.Set(sfx, "FontSwitchMaterial", new Material((Shader)null) { name = "FontSwitch" });
 		}
 
-		/// <summary>A blank board effect that every effect group can drive: an animator that plays to "Finish", a particle
-		/// system, a text-effect "TextMesh" child, and falling "web"/"Top" children.</summary>
+		/// <summary>A blank board effect that every effect group can drive: an animator that plays to "Finish" (also on its
+		/// "Anim" child), a particle system, a text-effect "TextMesh" child, and falling "web"/"Top" children.</summary>
 		public static Transform Fx(string name)
 		{
 			var go = P.Obj(name);
@@ -196,6 +196,7 @@ namespace GameHost
 			P.Set(resize, "CubeCollectedColors", Enumerable.Repeat(Color.white, types).ToArray());
 			P.Set(resize, "mainPs", ps);
 			P.Set(resize, "subPs", P.Obj("Sub", go).AddComponent<ParticleSystem>());
+			P.Animator(P.Obj("Anim", go), Controllers.Fx);
 			var text = P.Obj("TextMesh", go);
 			text.AddComponent<tk2dTextMesh>();
 			text.AddComponent<Animation>();

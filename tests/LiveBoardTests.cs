@@ -1,0 +1,266 @@
+// The live board engine: GameSceneManager and BoardManager as the GameScreen scene holds them, on the shipped levels.
+using System;
+using System.IO;
+using System.Linq;
+using GameScenes;
+using GameScenes.Utils.Board;
+using UnityEngine;
+using Xunit;
+using USM = UnityEngine.SceneManagement.SceneManager;
+
+/// <summary>Opens a shipped level on the GameScreen scene as the game does, and plays it with the pointer.</summary>
+static class Live
+{
+	public static BoardManager Board { get { return GameSceneManager.boardManager; } }
+	public static GameSceneManager Game { get { return GameSceneManager.inst; } }
+
+	/// <summary>MainScene (the managers and Main's start-up), then level <paramref name="id"/> on the GameScreen scene,
+	/// loaded as SceneManager's loader does; the intro flyer is tapped away and the board waits for input.</summary>
+	public static void Open(int id, int seed = 1)
+	{
+		// The last test's scenes go as on quitting, so that their pools leave the pool manager.
+		foreach (var root in Engine.RootObjects(null)) UnityEngine.Object.DestroyImmediate(root);
+		Engine.Reset();
+		Application.platform = RuntimePlatform.Android;
+		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "live-board-" + Guid.NewGuid().ToString("N"));
+		GameHost.Scenes.Register(new string[0]);
+		USM.LoadScene("MainScene");
+		Engine.Run(30);
+		// Main's start-up stops early while another area's data is missing (ClientConfigData.json): its steps that
+		// the game screen needs, in its order.
+		LevelDataManager.Init(TALRORALevelDataLoaderDelegate.LoadLevelDataPack);
+		SceneStateManager.Init();
+		BoosterManager.inst.Init();
+		SelectedBoosterUtil.LoadData();
+		GameConfig.LoadGameConfig();
+		GameSetting.LoadGameSetting();
+		UserProgressHandler.GetInstance().Initialize(LevelDataManager.adventureData, LevelDataManager.levelDataPack);
+		UserItemHandler.GetInstance().Initialize();
+		new WeekendEventManager();
+		UnityEngine.Random.seed = seed;
+
+		// LevelSelect: select the level; SceneManager: the old camera goes, GameScreen loads additively, Init once ready.
+		LevelDataManager.SelectLevelById(id);
+		var title = GameObject.Find("Camera");
+		title.name = "PrevCamera";
+		UnityEngine.Object.Destroy(title);
+		USM.LoadScene("GameScreen", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+		Engine.Step();
+		SceneManager.inst.currentScene = GameObject.Find("Camera");
+		SceneManager.inst.currentSceneName = "GameScreen";
+		while (!Game.isDone) Engine.Step();
+		Game.Init();
+		Engine.Run(300);
+		GameHost.Runner.Tap(360, 600);
+		Settle();
+		Assert.True(GameSceneManager.IsRunning);
+	}
+
+	/// <summary>Steps until the board has waited for input for 20 frames (at most 900 frames).</summary>
+	public static void Settle()
+	{
+		for (int i = 0, ready = 0; i < 900 && ready < 20; i++)
+		{
+			Engine.Step();
+			ready = Board.GetCurrentGameState() == Match3Flow.GameState.WaitForUserInput && Board.IsBoardReady() ? ready + 1 : 0;
+		}
+	}
+
+	public static GameScenes.Data.Board.GenericBoardTileData Tile(int x, int y) { return Board.GetCurrentBoardData().TileList[y][x]; }
+
+	public static CubeType? Cube(int x, int y, TileLayer layer = TileLayer.Mid)
+	{
+		var c = Tile(x, y).GetCubeData(layer);
+		return c == null ? (CubeType?)null : c.Type;
+	}
+
+	public static string Rows()
+	{
+		return string.Join("\n", Enumerable.Range(0, 7).Select(y => string.Join(" ", Enumerable.Range(0, 6).Select(x => Tile(x, y) == null ? "-" : Cube(x, y)?.ToString() ?? "."))));
+	}
+
+	static Vector2 Screen(int x, int y)
+	{
+		var p = GameObject.Find("Camera").GetComponent<Camera>().WorldToScreenPoint(Tile(x, y).TileSceneObject.position);
+		return new Vector2(p.x, p.y);
+	}
+
+	/// <summary>Presses the cube on the first tile, drags it through the others in order and lets go; then settles.</summary>
+	public static void Drag(params (int x, int y)[] path)
+	{
+		var from = Screen(path[0].x, path[0].y);
+		Input.Enqueue(new Input.Frame { pointerDown = true, position = from });
+		foreach (var step in path.Skip(1))
+		{
+			var to = Screen(step.x, step.y);
+			for (int k = 1; k <= 8; k++) Input.Enqueue(new Input.Frame { pointerDown = true, position = from + (to - from) * (k / 8f) });
+			from = to;
+		}
+		Input.Enqueue(new Input.Frame { pointerDown = false, position = from });
+		Engine.Run(path.Length * 8 + 2);
+		Settle();
+	}
+
+	/// <summary>The longest line of one colour through (x, y) on a board of colour numbers (-1: no colour cube).</summary>
+	static int LineAt(int[,] g, int x, int y, int dx, int dy)
+	{
+		int c = g[x, y], n = 1;
+		if (c < 0) return 0;
+		for (int i = 1; x + dx * i < 6 && y + dy * i < 7 && g[x + dx * i, y + dy * i] == c; i++) n++;
+		for (int i = 1; x - dx * i >= 0 && y - dy * i >= 0 && g[x - dx * i, y - dy * i] == c; i++) n++;
+		return n;
+	}
+
+	/// <summary>A drag path over colour cubes (at most <paramref name="tiles"/> tiles) after which some cube stands in
+	/// lines as <paramref name="want"/> asks (its colour, horizontal and vertical run lengths); null when there is none.</summary>
+	public static (int x, int y)[] FindPath(Func<CubeType, int, int, bool> want, int tiles = 4)
+	{
+		var g = new int[6, 7];
+		for (int x = 0; x < 6; x++) for (int y = 0; y < 7; y++)
+			{
+				var c = Tile(x, y) == null ? null : Cube(x, y);
+				g[x, y] = c != null && (int)c.Value <= 6 && Tile(x, y).GetCubeData(TileLayer.Top) == null ? (int)c.Value : -1;
+			}
+		var path = new System.Collections.Generic.List<(int x, int y)>();
+		Func<bool> search = null;
+		search = () =>
+		{
+			if (path.Count > 1)
+				for (int x = 0; x < 6; x++) for (int y = 0; y < 7; y++)
+						if (g[x, y] >= 0 && want((CubeType)g[x, y], LineAt(g, x, y, 1, 0), LineAt(g, x, y, 0, 1))) return true;
+			if (path.Count == tiles) return false;
+			var (px, py) = path[path.Count - 1];
+			foreach (var (dx, dy) in new[] { (1, 0), (-1, 0), (0, 1), (0, -1) })
+			{
+				int nx = px + dx, ny = py + dy;
+				if (nx < 0 || ny < 0 || nx >= 6 || ny >= 7 || g[nx, ny] < 0 || path.Contains((nx, ny))) continue;
+				(g[px, py], g[nx, ny]) = (g[nx, ny], g[px, py]);
+				path.Add((nx, ny));
+				if (search()) return true;
+				path.RemoveAt(path.Count - 1);
+				(g[px, py], g[nx, ny]) = (g[nx, ny], g[px, py]);
+			}
+			return false;
+		};
+		for (int x = 0; x < 6; x++) for (int y = 0; y < 7; y++)
+			{
+				if (g[x, y] < 0) continue;
+				path.Clear(); path.Add((x, y));
+				if (search()) return path.ToArray();
+			}
+		return null;
+	}
+
+	/// <summary>A tap on a board tile.</summary>
+	public static void Tap(int x, int y)
+	{
+		var p = Screen(x, y);
+		GameHost.Runner.Tap(p.x, p.y);
+	}
+}
+
+public class LiveBoardTests
+{
+	[Fact]
+	public void DragPathMakesLineOfThreeWhichClearsRefillsScoresAndSpendsMove()
+	{
+		Live.Open(1);
+		var bm = Live.Board;
+		Assert.Equal(CubeType.Amethyst, Live.Cube(0, 0));
+		Assert.Equal(CubeType.Heart, Live.Cube(0, 1));
+		Assert.Equal(20f, bm.GameConstraint);
+		// The amethyst at (2,1) goes left through (1,1) to (0,1): column 0 holds three amethysts at rows 0-2.
+		Live.Drag((2, 1), (1, 1), (0, 1));
+		Assert.Equal(1, bm.MoveUsed);
+		Assert.Equal(19f, bm.GameConstraint);
+		Assert.Equal(CubeType.Heart, Live.Cube(1, 1));
+		Assert.Equal(CubeType.Ruby, Live.Cube(2, 1));
+		// Cleared and refilled from the top: rows 3-6 of column 0 stay as they were, rows 0-2 hold new cubes.
+		Assert.Equal(new CubeType?[] { CubeType.Heart, CubeType.Amethyst, CubeType.Heart, CubeType.Amethyst }, Enumerable.Range(3, 4).Select(y => Live.Cube(0, y)));
+		Assert.All(Enumerable.Range(0, 3), y => Assert.NotNull(Live.Cube(0, y)));
+		Assert.Equal(30, bm.Score);
+		Assert.Equal(0, bm.GameTarget[0]);
+	}
+
+	/// <summary>Plays lines of the wanted colour (else any line) until the game stops running or moves run out.</summary>
+	static void PlayLines(CubeType colour, int moves)
+	{
+		for (int m = 0; m < moves && GameSceneManager.IsRunning; m++)
+		{
+			var path = Live.FindPath((c, h, v) => c == colour && (h >= 3 || v >= 3)) ?? Live.FindPath((c, h, v) => h >= 3 || v >= 3);
+			Assert.NotNull(path);
+			Live.Drag(path);
+		}
+	}
+
+	[Fact]
+	public void CollectingTheTargetWinsWithEndGameBonusScoreAndStars()
+	{
+		Live.Open(1);
+		var bm = Live.Board;
+		int moves = 0;
+		while (bm.GameTarget[0] < 10 && moves < 20)
+		{
+			PlayLines(CubeType.Ruby, 1);
+			moves++;
+			if (bm.GameTarget[0] < 10) Assert.Equal(20 - moves, (int)bm.GameConstraint);
+		}
+		Assert.True(bm.GameTarget[0] >= 10, "rubies collected: " + bm.GameTarget[0]);
+		Engine.Run(900);
+		// The objective is reached: the moves left turn into bonus bombs (the constraint ends at 0 with moves unused,
+		// and their blasts lift the score past the third star), then the win goes to the game manager, which keeps
+		// the high score and its stars (targets 1000/2000/3000).
+		Assert.Equal(GameSceneState.Win, Live.Game.GameSceneCurrentState);
+		Assert.Equal(0f, bm.GameConstraint);
+		Assert.True(bm.MoveUsed < 20);
+		Assert.True(bm.Score >= 3000, "score " + bm.Score);
+		var progress = UserProgressHandler.GetInstance().Controller;
+		Assert.Equal(bm.Score, progress.GetLevelHighScore(1));
+		Assert.Equal(3, progress.GetLevelStar(1));
+	}
+
+	static GameScenes.Data.GameObject.Cubes.GenericCube TimeBomb()
+	{
+		for (int x = 0; x < 6; x++) for (int y = 0; y < 7; y++)
+			{
+				var c = Live.Tile(x, y).GetCubeData(TileLayer.Mid);
+				if (c != null && CubeManager.IsTimeBomb(c.Type)) return c;
+			}
+		return null;
+	}
+
+	[Fact]
+	public void TimeBombCountsDownEachMoveAndLosesTheLevelAtZero()
+	{
+		Live.Open(2);
+		Assert.Equal(5, TimeBomb().BombValue);
+		for (int m = 1; m <= 4; m++)
+		{
+			// Lines of any colour but the bomb's own (ruby), so the bomb stays on the board.
+			Live.Drag(Live.FindPath((c, h, v) => c != CubeType.Ruby && (h >= 3 || v >= 3)));
+			Assert.Equal(5 - m, TimeBomb().BombValue);
+			Assert.Equal(GameSceneState.Play, Live.Game.GameSceneCurrentState);
+		}
+		Live.Drag(Live.FindPath((c, h, v) => c != CubeType.Ruby && (h >= 3 || v >= 3)));
+		Engine.Run(300);
+		Assert.Equal(GameSceneState.Lose, Live.Game.GameSceneCurrentState);
+		Assert.True(Live.Board.GameConstraint > 0);
+		Assert.NotNull(GameObject.Find("FailConfirmPopup(Clone)"));
+	}
+
+	[Fact]
+	public void TimeAttackRunsTheClockDownAndLosesBelowTheTargetScore()
+	{
+		Live.Open(2);
+		var bm = Live.Board;
+		float start = bm.GameConstraint;
+		Assert.True(start > 55f && start <= 60f, "time left " + start);
+		Engine.Run(600);
+		Assert.True(bm.GameConstraint < start - 5f, "time left " + bm.GameConstraint);
+		Assert.Equal(GameSceneState.Play, Live.Game.GameSceneCurrentState);
+		Engine.Run(60 * 70);
+		Assert.Equal(0, (int)bm.GameConstraint);
+		Assert.Equal(GameSceneState.Lose, Live.Game.GameSceneCurrentState);
+		Assert.NotNull(GameObject.Find("FailConfirmPopup(Clone)"));
+	}
+}
