@@ -13,8 +13,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// One server for the whole collection: the game keeps its first server address (BackendURL) for the process.
-/// Saves go to a fresh folder, with the Android file layout.
+/// One server for the collection, on a free port: the game's server settings, and the address the game kept from any
+/// earlier start in this process (BackendURL), are pointed at it. Saves go to a fresh folder, with the Android layout.
 /// </summary>
 public sealed class GameServerFixture : IDisposable
 {
@@ -27,15 +27,32 @@ public sealed class GameServerFixture : IDisposable
 		Application.platform = RuntimePlatform.Android;
 		Application.persistentDataPath = Directory.CreateTempSubdirectory("services-tests").FullName;
 		FileManager.Init();
-		// The port the game's settings name (Assets/Resources): the game keeps that address.
-		Server = GameServer.Start(new Uri(PPLSDKConfig.inst.GetURL(PPLSDKConfigData.Server.Game)).Port);
+		Server = GameServer.Start();
+		// The game's settings (and whatever an earlier start in this process kept of them) point at this server.
+		Set(typeof(BackendURL), null, "hostName", Server.BaseUrl);
+		var config = PPLSDKConfig.inst;
+		config.Endpoints.ForEach(e => e.address = Server.BaseUrl + new Uri(e.address).PathAndQuery.TrimEnd('/'));
+		Set(typeof(PPLSDKConfig), config, "cachedEndpoints", null);
+		var services = NorneRel.ServicesConfig.inst;
+		services.Endpoints.ForEach(e => e.address = Server.BaseUrl + new Uri(e.address).PathAndQuery.TrimEnd('/'));
+		Set(typeof(NorneRel.ServicesConfig), services, "cachedEndpoints", null);
+		Set(typeof(NorneRel.ServicesConfig), services, "dataServer", null);
 		// As the game prices hearts (GameConfig.CostPerHeartRefill a heart); "ticket_slot" items are heart counts.
 		Server.Price = (type, item) => type == "ticket_slot" && item.Type == Newtonsoft.Json.Linq.JTokenType.Integer ? 2 * (int)item : (int?)null;
+	}
+
+	static void Set(Type type, object target, string field, object value)
+	{
+		type.GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance).SetValue(target, value);
 	}
 
 	public void Dispose()
 	{
 		Server.Dispose();
+		// A later start in this process reads its own settings and server address again.
+		Set(typeof(BackendURL), null, "hostName", string.Empty);
+		Set(typeof(PPLSDKConfig), null, "_inst", null);
+		Set(typeof(NorneRel.ServicesConfig), null, "_inst", null);
 		Application.platform = platform;
 		Application.persistentDataPath = dataPath;
 		FileManager.Init();
@@ -59,10 +76,13 @@ public class ServicesTests
 		Assert.True(done(), "timed out");
 	}
 
-	/// <summary>Starts the SDK once: a new device signs in by its device id.</summary>
+	static bool started;
+
+	/// <summary>Starts the SDK once for these tests: a new device signs in by its device id.</summary>
 	void SignIn()
 	{
-		if (PPLSDK.BackendHandler != null) return;
+		if (started) return;
+		started = true;
 		bool? init = null, progressLoaded = null;
 		// As Main does: the store assets are set in the init callback.
 		PPLSDK.Init("JungleCubes", "game-token", "1.00.00", ok => { PPLSDK.GoldStore.SetStoreAssets(new TALRORAStoreAssets()); init = ok; });
