@@ -70,9 +70,3 @@ public interface ILocalStorage
 	T LoadData<T>(string filename = "") { throw new NotSupportedException(GetType().Name + " has no raw LoadData"); }
 	string LoadData(string filename, string cipheryKey = "") { throw new NotSupportedException(GetType().Name + " has no raw LoadData"); }
 }
-
-public interface ISerializer
-{
-	string Encode(object obj);
-	T Decode<T>(string serializedData);
-}
