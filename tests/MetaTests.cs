@@ -1,0 +1,206 @@
+// The meta jobs on the shipped data (Assets/StreamingAssets): achievements, the weekend challenge, holiday rewards,
+// the chapter-gate lotto, gold rewards, localization, config, booster chests, bundle offers, DeltaDNA image messages.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+[Collection("services")]
+public class MetaTests
+{
+	readonly GameServer server;
+	public MetaTests(GameServerFixture fixture) { server = fixture.Server; }
+
+	static void RunUntil(Func<bool> done, int ms = 15000)
+	{
+		var clock = Stopwatch.StartNew();
+		while (!done() && clock.ElapsedMilliseconds < ms) { Engine.Step(); Thread.Sleep(2); }
+		Assert.True(done(), "timed out");
+	}
+
+	/// <summary>A new device signs in, as Main starts the SDK.</summary>
+	static void SignIn()
+	{
+		if (PPLSDK.BackendHandler != null) return;
+		bool? init = null, progressLoaded = null;
+		PPLSDK.Init("JungleCubes", "game-token", "1.00.00", ok => { PPLSDK.GoldStore.SetStoreAssets(new TALRORAStoreAssets()); init = ok; });
+		RunUntil(() => init == true && PPLSDK.BackendHandler != null && PPLSDK.GoldStore != null);
+		PPLSDK.PlayerProgressStore.PlayerProgressChanged += () => progressLoaded = true;
+		RunUntil(() => progressLoaded == true);
+	}
+
+	GameServer.User Me { get { return server.Users.First(u => u.Id.ToString() == PPLSDK.AccountId); } }
+
+	static void StartDeltaDNA()
+	{
+		if (!DeltaDNA.DDNA.Instance.HasStarted) DeltaDNAPluginHelper.GetInstance().Init("1.00.00", UniqueIdentifiers.Inst.GetDeviceID());
+	}
+
+	/// <summary>The date the time server answers (DateTimeUtil keeps it as dd/MM/yyyy).</summary>
+	static void ServerDateIs(string date)
+	{
+		DateTimeUtil.Inst.AllowServerChecks = true;
+		typeof(DateTimeUtil).GetField("serverDate", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(DateTimeUtil.Inst, date);
+	}
+
+	[Fact]
+	public void AnAchievementAdvancesUnlocksAndIsSaved()
+	{
+		AchievementManager.Init();
+		var hearts = AchievementManager.AchievementList.First(a => a.Id == "achievement_good_friend");
+		for (int i = 0; i < 9; i++) AchievementManager.SendEventMessage(AchievementEventDefinition.EventDataType.SendHeart, string.Empty);
+		AchievementManager.SaveAchievementStatus();
+		Assert.False(hearts.IsAchievementComplete);
+		Assert.Equal(9, hearts.AchievementEventList[0].CurrentPoint);
+		AchievementManager.SendEventMessage(AchievementEventDefinition.EventDataType.SendHeart, string.Empty);
+		AchievementManager.SendEventMessage(AchievementEventDefinition.EventDataType.UnlockLevel, "4");
+		AchievementManager.SaveAchievementStatus();
+		Assert.True(hearts.IsAchievementComplete);
+		Assert.False(AchievementManager.AchievementList.First(a => a.Id == "achievement_first_steps").IsAchievementComplete);
+		var saved = AchievementConversion.LoadAchievementStatusData(AchievementConversion.LoadAchievementFromApp(XML.LoadAppBundleXmlDocument("AchievementData.xml")));
+		Assert.True(saved.First(a => a.Id == "achievement_good_friend").IsAchievementComplete);
+	}
+
+	[Fact]
+	public void TheWeekendChallengeStartsPicksThreeLevelsAndPaysAfterTheThirdWin()
+	{
+		SignIn();
+		UserItemHandler.GetInstance().Initialize();
+		StartDeltaDNA();
+		var weekend = new WeekendEventManager();
+		CampaignResponse response = null;
+		CampaignController.RequestCampaign(DecisionPoint.checkWeekendEvent, r => response = r);
+		RunUntil(() => response != null);
+		Assert.IsType<WeekendEventResponse>(response);
+		Assert.True(weekend.IsActive());
+		var levels = Enumerable.Range(0, 3).Select(i => { LevelDataManager.SelectWeekendLevelByName("Level_" + (char)('A' + i) + "_001"); return LevelDataManager.GetSelectedLevelData(); });
+		Assert.All(levels, Assert.NotNull);
+		var reward = Assert.Single(weekend.SelectedReward);
+		int before = PPLSDK.GiftManager.GetGiftCount(reward.RewardType.ToString());
+		weekend.IsUserInEvent = true;
+		weekend.LevelSuccess();
+		weekend.LevelSuccess();
+		Assert.Equal(before, PPLSDK.GiftManager.GetGiftCount(reward.RewardType.ToString()));
+		weekend.LevelSuccess();
+		Assert.True(weekend.IsEventComplete);
+		Assert.Equal(before + reward.Value, PPLSDK.GiftManager.GetGiftCount(reward.RewardType.ToString()));
+		weekend.LevelFailure();
+		Assert.False(weekend.IsCooldownTimeFinish());
+	}
+
+	[Fact]
+	public void HolidayRewardsArePaidOnceOnAnActiveCampaignDaySkippingLockedItems()
+	{
+		SignIn();
+		// As Main builds it once the SDK is up.
+		var holiday = new HolidayEventRewardManager(PPLSDK.GoldStore.RewardManager, PPLSDK.GiftManager);
+		holiday.RegisterItemStatusChecker(item => item != "destroy_object");
+		try
+		{
+			ServerDateIs("01/11/2026");
+			Assert.False(holiday.IsCampaignActive("Holloween"));
+
+			ServerDateIs("27/10/2026");
+			Assert.True(holiday.IsCampaignActive("Holloween"));
+			int gold = PPLSDK.GoldStore.GetGoldLeft();
+			Assert.Equal("holloween_day1", holiday.RedeemTodayReward("Holloween").rewardId);
+			Assert.Equal(gold + 5, PPLSDK.GoldStore.GetGoldLeft());
+			Assert.Null(holiday.RedeemTodayReward("Holloween"));
+			Assert.Equal(HolidayEventRewardManager.EventRewardStatus.Redeemed, holiday.GetTodayReward("Holloween").status);
+			RunUntil(() => Me.Rewards.Any(r => (string)r["eventId"] == "holloween_day1"));
+
+			ServerDateIs("28/10/2026");
+			int boards = PPLSDK.GiftManager.GetGiftCount("shuffle_board");
+			holiday.RedeemTodayReward("Holloween");
+			Assert.Equal(boards + 2, PPLSDK.GiftManager.GetGiftCount("shuffle_board"));
+
+			ServerDateIs("29/10/2026");
+			Assert.Equal(HolidayEventRewardManager.EventRewardStatus.Locked, holiday.GetTodayReward("Holloween").status);
+			Assert.Null(holiday.RedeemTodayReward("Holloween"));
+		}
+		finally { ServerDateIs(""); DateTimeUtil.Inst.AllowServerChecks = false; }
+	}
+
+	[Fact]
+	public void TheChapterGateLottoRunsAndItsResultIsKept()
+	{
+		SignIn();
+		LevelDataManager.Init(TALRORALevelDataLoaderDelegate.LoadLevelDataPack);
+		UserProgressHandler.GetInstance().Initialize(LevelDataManager.adventureData, LevelDataManager.levelDataPack);
+		var controller = UserProgressHandler.GetInstance().Controller;
+		controller.ClearLotto();
+		Assert.Equal(LottoResult.LottoStatus.NoLotto, controller.GetLottoResult().Status);
+		var drawn = controller.SetupLotto(new TALRORALottoGenerator(10002));
+		Assert.True(drawn.Result);
+		var kept = controller.GetLottoResult();
+		Assert.Equal(LottoResult.LottoStatus.Pending, kept.Status);
+		Assert.True(kept.Result);
+		controller.ClearLotto();
+	}
+
+	[Fact]
+	public void GoldRewardsArePaidOnceAndRedeemedToTheServer()
+	{
+		SignIn();
+		var rewards = PPLSDK.GoldStore.RewardManager;
+		int gold = PPLSDK.GoldStore.GetGoldLeft();
+		Assert.Equal(1, rewards.RedeemReward("threeStars", 3));
+		Assert.Equal(0, rewards.RedeemReward("threeStars", 3));
+		Assert.Equal(1, rewards.RedeemReward("threeStars", 4));
+		Assert.Equal(10, rewards.RedeemReward("firstGate"));
+		Assert.False(rewards.IsRewardAvailable("firstGate"));
+		Assert.Equal(2, rewards.RedeemReward("dailyGold"));
+		Assert.False(rewards.IsRewardAvailable("dailyGold"));
+		Assert.Equal(gold + 14, PPLSDK.GoldStore.GetGoldLeft());
+		RunUntil(() => Me.Rewards.Count(r => (string)r["eventId"] == "threeStars") == 2 && Me.Rewards.Any(r => (string)r["eventId"] == "dailyGold"));
+	}
+
+	[Fact]
+	public void TextIsShownInTheChosenLanguage()
+	{
+		var localization = new GameObject("Localization").AddComponent<Localization>();
+		localization.fontList = new[] { new Font() };
+		localization.fontSizeMultipliers = new[] { 1f };
+		localization.Init("fr-FR");
+		Assert.Equal("fr-FR", Localization.code);
+		Assert.Equal("PLUS DE CŒURS !", Localization.T("OutOfHearts"));
+		Assert.Equal("Chapitre {0}", XmlTaglocalization.GetLocalizationTextFromTag("[ChapterX]"));
+		localization.Init("en-US");
+		Assert.Equal("OUT OF HEARTS!", Localization.res.OutOfHearts);
+	}
+
+	[Fact]
+	public void GameConfigBoosterChestsAndBundleOffersLoad()
+	{
+		GameConfig.LoadGameConfig();
+		Assert.True(GameConfig.inst.HeartSlot > 0);
+		BoosterChestUtil.LoadData();
+		Assert.Equal(BoosterTypeDef.DestroyObject, BoosterChestUtil.GetDataFromLevelID(8).BoosterType);
+		BundlePackagemanager.Init();
+		var bundle = BundlePackagemanager.GetExistBundleFromCurrentLevel(10);
+		Assert.Equal(BundleEventData.BundleType.StarterPack, bundle.BundlePackageType);
+		BundlePackagemanager.StartBundle(bundle.BundlePackageType);
+		var left = BundlePackagemanager.GetTimeDifferentFromStartTime(bundle.BundlePackageType);
+		Assert.InRange(left.TotalHours, 47.9, 48);
+	}
+
+	[Fact]
+	public void ADeltaDNAImageMessageActsOnItsButton()
+	{
+		SignIn();
+		StartDeltaDNA();
+		CampaignResponse response = null;
+		CampaignController.RequestCampaign(DecisionPoint.showWelcomeMessage, r => response = r);
+		RunUntil(() => response != null);
+		var message = Assert.IsType<ImageMessageResponse>(response).ImageMessage;
+		Assert.True(message.IsShowing());
+		int gold = PPLSDK.GoldStore.GetGoldLeft();
+		message.TestPressButton(0);
+		Assert.Equal(gold + 5, PPLSDK.GoldStore.GetGoldLeft());
+		Assert.False(message.IsShowing());
+	}
+}
