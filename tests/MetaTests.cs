@@ -203,4 +203,38 @@ public class MetaTests
 		Assert.Equal(gold + 5, PPLSDK.GoldStore.GetGoldLeft());
 		Assert.False(message.IsShowing());
 	}
+
+	[Fact]
+	public void MusicAndSoundEffectsFollowTheirSwitches()
+	{
+		var go = new GameObject("AudioManager");
+		go.SetActive(false);
+		var audio = go.AddComponent<AudioManager>();
+		audio.bgm = new[] { new AudioClip(), new AudioClip() };
+		audio.CommonSounds = new[] { new CommonSFX { SFXEnum = COMMON_SOUNDS.MainPopUpOut, Audio = new AudioClip() } };
+		audio.AdventureSounds = new AdventureSFX[0]; audio.GameplaySounds = new GameplaySFX[0]; audio.BoosterSounds = new BoosterSFX[0];
+		audio.BossSounds = new BossSFX[0]; audio.ComboSounds = new ComboSFX[0]; audio.AnimationSounds = new BaseSFX[0];
+		audio.EnvironmentalSounds = new List<BaseEnvSound>();
+		audio.AudioSourceHolder = go;
+		audio.audioSourceBGM = go.AddComponent<AudioSource>();
+		go.SetActive(true);
+		GameSetting.LoadGameSetting();
+		GameSetting.SetSwitch(GameSettingSwtichType.Music, true);
+		audio.PlayBGM(BGM.GAMEPLAY, false);
+		Assert.Same(audio.bgm[(int)BGM.GAMEPLAY], audio.audioSourceBGM.clip);
+		Assert.Equal(1f, audio.audioSourceBGM.volume);
+		GameSetting.SetSwitch(GameSettingSwtichType.Music, false);
+		Assert.Equal(0f, audio.audioSourceBGM.volume);
+		GameSetting.SetSwitch(GameSettingSwtichType.Sound, false);
+		audio.PlaySound(SupportItemUtil.btnClick);
+		var source = go.GetComponents<AudioSource>().Last();
+		Assert.Same(audio.CommonSounds[0].Audio, source.clip);
+		Assert.Equal(0f, source.volume);
+		GameSetting.SetSwitch(GameSettingSwtichType.Sound, true);
+		audio.PlaySound(SupportItemUtil.btnClick);
+		Assert.Contains(go.GetComponents<AudioSource>(), s => s.clip == audio.CommonSounds[0].Audio && s.volume == 1f);
+		GameSetting.LoadGameSetting();
+		Assert.False(GameSetting.inst.musicOn);
+		Assert.True(GameSetting.inst.soundOn);
+	}
 }
