@@ -178,6 +178,7 @@ public class MetaTests
 	{
 		GameConfig.LoadGameConfig();
 		Assert.True(GameConfig.inst.HeartSlot > 0);
+		Assert.NotEmpty(XML.DeserializeObject<CubesConfigData>(FileManager.LoadAppFile("CubeConfig/CubeConfig.xml")).cubesConfig);
 		BoosterChestUtil.LoadData();
 		Assert.Equal(BoosterTypeDef.DestroyObject, BoosterChestUtil.GetDataFromLevelID(8).BoosterType);
 		BundlePackagemanager.Init();
