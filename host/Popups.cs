@@ -75,7 +75,8 @@ namespace GameHost
 				: Make("OptionPopup", "OptionPopup", "TransformNode/ButtonClose", "TransformNode/Title", "TransformNode/Version", "TransformNode/ButtonLanguage", "TransformNode/ButtonQuit");
 			if (option != null)
 			{
-				if (inGame) P.Animator(option.Find("MainAdsGrp/TransformNode").gameObject, Controllers.OptionPanel);
+				// The panel's opening animation has ended at once: it stands in its "Open" state.
+				if (inGame) P.Animator(option.Find("MainAdsGrp/TransformNode").gameObject, Controllers.OptionPanel).Play("Open");
 				list.Add(option);
 			}
 			return list.ToArray();
