@@ -112,6 +112,8 @@ namespace GameHost
 			if (name == "BriefPopup" || name == "FailConfirmPopup")
 				for (int i = 0; i < 3; i++) P.Button(P.Path(go, "Boosters"), "ButtonBooster" + (i + 1), -160 + 160 * i, -120, "ButtonBooster", 120, 120);
 			var popup = P.Add(go, type);
+			// A field declared as Button2D that the code casts to the subclass.
+			if (cls == "SummaryFailPopup") P.Set(popup, "PermanantBoosterShop", P.Button(go, "PermanantBoosterShop", 0, -450, "Button2DMultiIdle"));
 			if (HasField(type, "friendPanelPrefab") && (name == "BriefPopup" || name == "WinPopup" || name == "FailPopup"))
 				P.Set(popup, "friendPanelPrefab", FriendPanel());
 			P.Fill(popup, 1);

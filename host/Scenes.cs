@@ -114,7 +114,10 @@ namespace GameHost
 
 			foreach (var manager in new[] { "SpriteManager", "BoosterManager", "SceneBundleManager", "Localization", "GoldStoreManager", "VideoAdsController", "TutorialManager" })
 			{
-				var c = P.Add(P.Obj(manager), manager);
+				var holder = P.Obj(manager);
+				// The video ads go through the Supersonic mediation, on the controller's object.
+				if (manager == "VideoAdsController") P.Fill(P.Add(holder, "SupersonicManager"), 0);
+				var c = P.Add(holder, manager);
 				// The game's fonts are art: one blank font stands for all, at size 1.
 				if (manager == "Localization") { P.Set(c, "fontList", new[] { new Font { name = "Default", material = new Material((Shader)null) { name = "Default" } } }); P.Set(c, "fontSizeMultipliers", new[] { 1f }); }
 				P.Fill(c, 0);
