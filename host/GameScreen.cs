@@ -52,7 +52,7 @@ namespace GameHost
 		static Transform Sprite(string name)
 		{
 			var go = P.Obj(name);
-			go.AddComponent<SpriteRenderer>();
+			go.AddSprite();
 			return go.transform;
 		}
 
@@ -78,7 +78,7 @@ namespace GameHost
 			var timeAnim = P.Anim(time);
 			P.Text(timeAnim, "Text");
 			var bar = P.Path(timeAnim, "Container/Bar");
-			bar.AddComponent<SpriteRenderer>();
+			bar.AddSprite();
 			P.Add(bar, "Transition");
 
 			var gui = P.Add(go, "GUIManager");
@@ -102,7 +102,7 @@ namespace GameHost
 		static Component Objectives(GameObject go)
 		{
 			var generic = P.Obj("GenericObjective", go);
-			P.Obj("bg", generic).AddComponent<SpriteRenderer>();
+			P.Obj("bg", generic).AddSprite();
 			for (int i = 1; i <= 4; i++)
 			{
 				var a = P.Anim(P.Obj("Objective" + i, generic, -120 + 80 * i, 0));
@@ -110,7 +110,7 @@ namespace GameHost
 				P.Text(a, "Text");
 			}
 			var target = P.Obj("TargetScore", go);
-			P.Obj("bg", target).AddComponent<SpriteRenderer>();
+			P.Obj("bg", target).AddSprite();
 			P.Text(target, "Text");
 			var web = P.Obj("WebSpecificComponent", go);
 			P.Text(web, "Text");
@@ -165,7 +165,7 @@ namespace GameHost
 		static Transform Tile(string name)
 		{
 			var go = P.Obj("Tile" + name);
-			go.AddComponent<SpriteRenderer>();
+			go.AddSprite();
 			go.AddComponent<BoxCollider>().size = new Vector3(128, 128, 128);
 			return go.transform;
 		}
@@ -178,7 +178,7 @@ namespace GameHost
 			P.Add(go, "Transition");
 			var anim = P.Anim(go);
 			var sprite = P.Obj("Sprite", anim);
-			var sr = sprite.AddComponent<SpriteRenderer>();
+			var sr = sprite.AddSprite();
 			sr.sprite = P.Sprites(type)[0];
 			var bomb = P.Text(anim, "TimeBomb");
 			bomb.SetActive(false);

@@ -31,7 +31,7 @@ namespace GameHost
 				P.Set(levelSelect, "ButtonRevealParticle", Scenes.Fx("ButtonRevealParticle"));
 				var chest = P.Obj("BoosterChest");
 				P.Anim(chest);
-				P.Obj("Chest", chest.transform.Find("Anim").gameObject).AddComponent<SpriteRenderer>();
+				P.Obj("Chest", chest.transform.Find("Anim").gameObject).AddSprite();
 				P.Set(levelSelect, "BoosterChestPrefab", chest.transform);
 				var finger = P.Obj("Finger");
 				P.Anim(finger);
@@ -70,7 +70,7 @@ namespace GameHost
 			P.Text(anim.transform.Find("Sprite").gameObject, "Text");
 			P.SwitchSprite(P.Obj("bg", anim), "skullbg");
 			P.SwitchSprite(P.Obj("frame", anim), "lastnodeframe", "skullframe");
-			P.Obj("topframe", anim).AddComponent<SpriteRenderer>();
+			P.Obj("topframe", anim).AddSprite();
 			P.Obj("Ribbon", anim).SetActive(false);
 			var stars = P.Obj("Stars", anim);
 			var button = P.Add(go, "ButtonWithStar");
@@ -80,7 +80,7 @@ namespace GameHost
 				var holder = P.Obj("Star" + s, stars, -40 + 40 * (s - 1), -60);
 				holder.AddComponent<Animation>();
 				var star = P.Obj("star" + s, holder);
-				star.AddComponent<SpriteRenderer>();
+				star.AddSprite();
 				star.SetActive(false);
 				P.Set(button, "star" + s, star);
 			}
@@ -92,13 +92,13 @@ namespace GameHost
 			var go = P.Obj(name);
 			var anim = P.Anim(go, new RuntimeAnimatorController { name = name }.AddTransition("jumpin", "Idle").AddTransition("jumpout", "Idle"));
 			P.Path(anim, "Sprite/holder");
-			anim.transform.Find("Sprite").gameObject.AddComponent<SpriteRenderer>();
+			anim.transform.Find("Sprite").gameObject.AddSprite();
 			P.Obj("holder", go);
 			P.Add(go, "Transition");
 			return go.transform;
 		}
 
-		static Transform Blank(string name) { var go = P.Obj(name); go.AddComponent<SpriteRenderer>(); return go.transform; }
+		static Transform Blank(string name) { var go = P.Obj(name); go.AddSprite(); return go.transform; }
 
 		/// <summary>The map's GUI under the camera: the three panels, the heart bars, the side-bar buttons and the gold
 		/// and mail counters. The option button is at the top-left, the heart bar at the top.</summary>
@@ -132,10 +132,10 @@ namespace GameHost
 			P.Set(gui, "BtnFacebook", P.Button(left, "BtnFacebook", 80, -320, "Button2DSwitch"));
 			var side = new[] { "BtnSound", "BtnMusic", "BtnTrophy", "BtnHow", "BtnMailToSupport", "BtnGPAchievement", "BtnGooglePlaySignout" }
 				.Select((n, i) => { var b = P.Button(left, n, 80, -440 - 110 * i); P.Set(gui, n, b); return b; }).ToArray();
-			P.Obj("icon", P.Path(side[5].gameObject, "Anim/Sprite")).AddComponent<SpriteRenderer>();
+			P.Obj("icon", P.Path(side[5].gameObject, "Anim/Sprite")).AddSprite();
 			P.Set(gui, "sideBarBtns", side.Take(5).ToArray());
 			var more = P.Button(go, "ChartBoostMoreAppButton", 0, 0);
-			P.Obj("IconSprite", P.Path(more.gameObject, "Anim/Sprite/Icon")).AddComponent<SpriteRenderer>();
+			P.Obj("IconSprite", P.Path(more.gameObject, "Anim/Sprite/Icon")).AddSprite();
 			P.Set(gui, "ChartBoostMoreAppButton", more);
 			P.Set(gui, "TxtGoldCount", P.Text(right, "TxtGoldCount", "", -160, -80).GetComponent(P.T("TextCtrl")));
 			P.Set(gui, "TxtMessageCount", P.Text(right, "TxtMessageCount", "", -160, -200).GetComponent(P.T("TextCtrl")));

@@ -34,13 +34,13 @@ namespace GameHost
 			using (Engine.PrefabScope())
 			{
 				var tile = P.Obj("Tile");
-				tile.AddComponent<SpriteRenderer>();
+				tile.AddSprite();
 				P.Add(tile, "Tile");
 				P.Set(scene, "tilePrefabs", new[] { tile.transform });
 				P.Set(scene, "cubePrefabs", Enumerable.Range(0, 4).Select(i =>
 				{
 					var cube = P.Obj("Cube" + i);
-					var sr = cube.AddComponent<SpriteRenderer>();
+					var sr = cube.AddSprite();
 					sr.sprite = P.Sprites("Cube" + i)[0];
 					// The cube's state machine: a StateController with its Animator per layer (base, effect).
 					for (int layer = 0; layer < 2; layer++)

@@ -66,7 +66,8 @@ namespace GameHost
 			var c = go.AddComponent(t);
 			if (c is MonoBehaviour) Fill(c, -1);
 			if (c is Animator a && a.runtimeAnimatorController == null) a.runtimeAnimatorController = Controllers.Element;
-			if (c is TextMesh && go.GetComponent<MeshRenderer>() == null) go.AddComponent<MeshRenderer>();
+			if (c is TextMesh && go.GetComponent<MeshRenderer>() == null) go.AddMesh();
+			if (c is Renderer r && r.sharedMaterial == null) r.sharedMaterial = new Material((Shader)null) { name = "Default-Material" };
 			return c;
 		}
 
@@ -181,10 +182,10 @@ namespace GameHost
 			{ "Button", go => { Box(go, 150, 90); Anim(go); Text(go, "Text"); } },
 			{ "ClickItem", go => { if (go.GetComponent<BoxCollider>() == null) go.AddComponent<BoxCollider>().size = new Vector3(150, 90, 10); } },
 			{ "ClickItem2D", go => Box(go, 150, 90) },
-			{ "TextCtrl", go => { if (go.GetComponent<TextMesh>() == null) { go.AddComponent<TextMesh>(); go.AddComponent<MeshRenderer>(); } Add(go, "Transition"); } },
-			{ "SwitchSprite", go => { if (go.GetComponent<SpriteRenderer>() == null) go.AddComponent<SpriteRenderer>(); } },
+			{ "TextCtrl", go => { if (go.GetComponent<TextMesh>() == null) { go.AddComponent<TextMesh>(); go.AddMesh(); } Add(go, "Transition"); } },
+			{ "SwitchSprite", go => { if (go.GetComponent<SpriteRenderer>() == null) go.AddSprite(); } },
 			{ "ButtonBooster", go => { Anim(Path(go, "Anim/ButtonAnimation")); Anim(Path(go, "Anim/ButtonInfo")); SwitchSprite(Path(go, "Anim/ButtonAnimation/Anim/Sprite")); } },
-			{ "StarGauge", go => { for (int i = 1; i <= 3; i++) { var s = Obj("Star" + i, go, -60 + 60 * i); Animator(s, Controllers.Element); Obj("mask", s); Obj("star_full", s).AddComponent<SpriteRenderer>(); } } },
+			{ "StarGauge", go => { for (int i = 1; i <= 3; i++) { var s = Obj("Star" + i, go, -60 + 60 * i); Animator(s, Controllers.Element); Obj("mask", s); Obj("star_full", s).AddSprite(); } } },
 			{ "HeartBar", go =>
 				{
 					var group = Obj("HeartGroup", go);
@@ -206,6 +207,10 @@ namespace GameHost
 		}
 
 		// ---------------- small parts ----------------
+
+		/// <summary>A renderer with its (blank) material, as every renderer in a scene file has one.</summary>
+		public static SpriteRenderer AddSprite(this GameObject go) { var r = go.AddComponent<SpriteRenderer>(); r.sharedMaterial = new Material((Shader)null) { name = "Sprites-Default" }; return r; }
+		public static MeshRenderer AddMesh(this GameObject go) { var r = go.AddComponent<MeshRenderer>(); r.sharedMaterial = new Material((Shader)null) { name = "Font Material" }; return r; }
 
 		public static BoxCollider2D Box(GameObject go, float w, float h)
 		{
@@ -233,7 +238,7 @@ namespace GameHost
 		public static GameObject Text(GameObject parent, string name, string text = "", float x = 0, float y = 0)
 		{
 			var go = parent.transform.Find(name)?.gameObject ?? Obj(name, parent, x, y);
-			if (go.GetComponent<TextMesh>() == null) { go.AddComponent<TextMesh>().text = text; go.AddComponent<MeshRenderer>(); }
+			if (go.GetComponent<TextMesh>() == null) { go.AddComponent<TextMesh>().text = text; go.AddMesh(); }
 			Add(go, "TextCtrl");
 			return go;
 		}
@@ -247,7 +252,7 @@ namespace GameHost
 		/// objective name ("Obj_Ruby", "ObjSmall_score", "Booster_ShuffleBoard"...).</summary>
 		public static Component SwitchSprite(GameObject go, params string[] names)
 		{
-			if (go.GetComponent<SpriteRenderer>() == null) go.AddComponent<SpriteRenderer>();
+			if (go.GetComponent<SpriteRenderer>() == null) go.AddSprite();
 			var sw = go.GetComponent(T("SwitchSprite")) ?? Add(go, "SwitchSprite");
 			if (sw != null) Set(sw, "Sprites", Sprites(names).Concat(Catalog()).ToArray());
 			return sw;

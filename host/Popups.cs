@@ -86,7 +86,7 @@ namespace GameHost
 		public static Transform Shadow()
 		{
 			var go = P.Obj("PopupShadow");
-			go.AddComponent<SpriteRenderer>();
+			go.AddSprite();
 			return go.transform;
 		}
 

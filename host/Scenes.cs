@@ -73,12 +73,12 @@ namespace GameHost
 			using (Engine.PrefabScope())
 			{
 				var splash = P.Obj("SplashScreen");
-				splash.AddComponent<SpriteRenderer>();
+				splash.AddSprite();
 				P.Add(splash, "ExpandBG");
 				P.Animator(splash, new RuntimeAnimatorController { name = "Splash" }.AddTransition("Play", "Play"));
 				var logo = P.Obj("LogoLoader");
 				P.Add(logo, "ExpandBG");
-				P.Obj("Hourglass", logo).AddComponent<SpriteRenderer>();
+				P.Obj("Hourglass", logo).AddSprite();
 				P.Set(loader, "splashScreenImagePrefab", splash.transform);
 				P.Set(loader, "miniLoaderPrefab", logo.transform);
 			}
@@ -140,8 +140,8 @@ namespace GameHost
 		static Transform MiniLoader(string name, string cls)
 		{
 			var go = P.Obj(name);
-			P.Obj("Cloud1", go).AddComponent<SpriteRenderer>();
-			P.Obj("Cloud2", go).AddComponent<SpriteRenderer>();
+			P.Obj("Cloud1", go).AddSprite();
+			P.Obj("Cloud2", go).AddSprite();
 			P.Add(go, cls);
 			P.Set(go.GetComponent(P.T("JungleMiniLoader")), "DelayTime", 0.3f);
 			return go.transform;
@@ -155,7 +155,7 @@ namespace GameHost
 			P.Animator(go, new RuntimeAnimatorController { name = "Title" }.AddTransition("StartPlay", "Idle"));
 			var right = P.Obj("RightGrp", go);
 			var mid = P.Obj("MidGrp", go);
-			P.Obj("Logo", go).AddComponent<SpriteRenderer>();
+			P.Obj("Logo", go).AddSprite();
 			var title = P.Add(go, "TitleScreen");
 			if (title == null) return;
 			P.Set(title, "PlayButton", P.Button(mid, "PlayButton", 0, 400, w: 300, h: 150));
@@ -191,13 +191,22 @@ namespace GameHost
 			var go = P.Obj(name);
 			P.Animator(go, Controllers.Fx);
 			go.AddComponent<ParticleSystem>();
-			P.Add(go, "ParticleResize");
+			var particles = P.Add(go, "ParticleResize");
+			if (particles != null)
+			{
+				// Textures and colours per cube type, indexed by the type's number.
+				int types = P.T("CubeType") is Type ct ? Enum.GetValues(ct).Cast<object>().Max(v => Convert.ToInt32(v)) + 1 : 64;
+				P.Set(particles, "ParticleTextures", Enumerable.Range(0, types).Select(i => new Texture2D(1, 1, TextureFormat.RGBA32, false)).ToArray());
+				P.Set(particles, "CubeExplodeColors", Enumerable.Repeat(Color.white, types).ToArray());
+				P.Set(particles, "CubeCollectedColors", Enumerable.Repeat(Color.white, types).ToArray());
+				P.Fill(particles, 0);
+			}
 			var text = P.Obj("TextMesh", go);
 			text.AddComponent<tk2dTextMesh>();
 			text.AddComponent<Animation>();
 			P.Add(P.Obj("web", go), "Falling");
 			P.Obj("Top", go);
-			go.AddComponent<SpriteRenderer>();
+			go.AddSprite();
 			return go.transform;
 		}
 
@@ -232,7 +241,7 @@ namespace GameHost
 					P.Set(game, "CubePrefab", Enumerable.Range(0, 4).Select(i =>
 					{
 						var cube = P.Obj("LoaderCube" + i);
-						cube.AddComponent<SpriteRenderer>();
+						cube.AddSprite();
 						P.Box(cube, 80, 80);
 						P.Add(cube, "Transition");
 						return cube.transform;
