@@ -65,6 +65,7 @@ namespace GameHost
 			if (have != null) return have;
 			var c = go.AddComponent(t);
 			if (c is MonoBehaviour) Fill(c, -1);
+			if (t.Name == "SwitchSprite") Set(c, "Sprites", Catalog());
 			if (c is Animator a && a.runtimeAnimatorController == null) a.runtimeAnimatorController = Controllers.Element;
 			if (c is TextMesh && go.GetComponent<MeshRenderer>() == null) go.AddMesh();
 			if (c is Renderer r && r.sharedMaterial == null) r.sharedMaterial = new Material((Shader)null) { name = "Default-Material" };

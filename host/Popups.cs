@@ -30,7 +30,7 @@ namespace GameHost
 			new[] { "EntryWeeklyChallengePopup", "EntryWeeklyChallengePopup" },
 			new[] { "ErrorPopup", "ErrorPopup" },
 			new[] { "FacebookLogOutPopup", "LogoutPopup" },
-			new[] { "FailConfirmPopup", "FailConfirmPopup", "Anim/BgGrp", "Anim/ContentGrp/Booster", "Anim/ContentGrp/MineBoosterIcon", "Anim/Sprite/Price" },
+			new[] { "FailConfirmPopup", "FailConfirmPopup", "Anim/BgGrp", "Anim/ContentGrp/Booster", "Anim/ContentGrp/MineBoosterIcon", "ButtonAddMore/Anim/Sprite/Price", "@SandGlass" },
 			new[] { "FailPopup", "SummaryFailPopup", "MainBot", "Anim/Sprite/icon", "Mask" },
 			new[] { "FirstFacebookPromptPopup", "FirstFacebookPromptPopup", "Anim/Paper" },
 			new[] { "FreeGoldPrizePopup", "FreeGoldPrizePopup" },
@@ -101,15 +101,18 @@ namespace GameHost
 			if (folding) anim.GetComponent<Animator>().Play("Destroy");
 			if (IsA(type, "SnapSidePopup")) { P.Path(go, "Anim/Top"); P.Path(go, "Anim/Bot"); }
 			if (IsA(type, "SnapTopPopup")) P.Path(go, "Anim/Background");
-			foreach (var path in paths)
+			foreach (var entry in paths)
 			{
+				// "@" marks a part whose own Animator the code drives.
+				var path = entry.TrimStart('@');
 				var part = P.Path(go, path);
+				if (entry.StartsWith("@")) P.Animator(part, Controllers.Element);
 				if (path.EndsWith("Text") || path.EndsWith("Version") || path.EndsWith("Title") || path.EndsWith("Price") || path.EndsWith("Amount")) P.Text(part.transform.parent.gameObject, part.name);
 				if (path.EndsWith("/Anim")) P.Anim(part);
 				if (path.EndsWith("Button") || path.Contains("/Button")) { P.Add(part, "Button2D"); P.Box(part, 150, 90); }
 			}
 			foreach (var path in paths.Where(p => p.EndsWith("/Sprite"))) P.SwitchSprite(go.transform.Find(path).gameObject);
-			if (name == "BriefPopup" || name == "FailConfirmPopup")
+			if (name == "BriefPopup")
 				for (int i = 0; i < 3; i++) P.Button(P.Path(go, "Boosters"), "ButtonBooster" + (i + 1), -160 + 160 * i, -120, "ButtonBooster", 120, 120);
 			var popup = P.Add(go, type);
 			// A field declared as Button2D that the code casts to the subclass.
