@@ -24,7 +24,7 @@ public class HostTests
 		GameHost.Runner.Run(240);
 		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
 		Assert.Equal(SceneManager.ScenceState.Normal, SceneManager.inst.state);
-		Assert.NotNull(LevelSelect.GetInstance());
+		Assert.NotNull(GameObject.Find("Camera").GetComponent("LevelSelect"));
 		Assert.NotNull(GameObject.Find("Map/Chapter1/Level1"));
 		Assert.Contains("Level1 @(250,200)", GameHost.Runner.Screen());
 	}
