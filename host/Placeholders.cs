@@ -265,7 +265,7 @@ namespace GameHost
 			var cubes = T("CubeType") is Type ct ? Enum.GetNames(ct) : new string[0];
 			var boosters = T("BoosterTypeDef") is Type bt ? Enum.GetNames(bt) : new string[0];
 			var names = cubes.SelectMany(n => new[] { "Obj_" + n, "ObjSmall_" + n }).Concat(boosters.Select(n => "Booster_" + n))
-				.Concat(new[] { "Obj_mud", "ObjSmall_mud", "ObjSmall_score", "Obj_score" });
+				.Concat(new[] { "Obj_mud", "ObjSmall_mud", "ObjSmall_score", "Obj_score", "BoosterBag", "gui_sheet_gold_15", "key", "paper_sheet_cube_random" });
 			return catalog = Sprites(names.ToArray());
 		}
 
