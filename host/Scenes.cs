@@ -184,12 +184,13 @@ namespace GameHost
 			P.Set(sfx, "FontSwitchMaterial", new Material((Shader)null) { name = "FontSwitch" });
 		}
 
-		/// <summary>A blank board effect that every effect group can drive: an animator that plays to "Finish", a particle
-		/// system, a text-effect "TextMesh" child, and falling "web"/"Top" children.</summary>
+		/// <summary>A blank board effect that every effect group can drive: animators (its own and an "Anim" child's)
+		/// that play to "Finish", a particle system, a text-effect "TextMesh" child, and falling "web"/"Top" children.</summary>
 		public static Transform Fx(string name)
 		{
 			var go = P.Obj(name);
 			P.Animator(go, Controllers.Fx);
+			P.Animator(P.Obj("Anim", go), Controllers.Fx);
 			go.AddComponent<ParticleSystem>();
 			var particles = P.Add(go, "ParticleResize");
 			if (particles != null)
