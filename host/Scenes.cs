@@ -73,12 +73,12 @@ namespace GameHost
 			using (Engine.PrefabScope())
 			{
 				var splash = P.Obj("SplashScreen");
-				splash.AddComponent<SpriteRenderer>();
+				splash.AddSprite();
 				P.Add(splash, "ExpandBG");
 				P.Animator(splash, new RuntimeAnimatorController { name = "Splash" }.AddTransition("Play", "Play"));
 				var logo = P.Obj("LogoLoader");
 				P.Add(logo, "ExpandBG");
-				P.Obj("Hourglass", logo).AddComponent<SpriteRenderer>();
+				P.Obj("Hourglass", logo).AddSprite();
 				P.Set(loader, "splashScreenImagePrefab", splash.transform);
 				P.Set(loader, "miniLoaderPrefab", logo.transform);
 			}
@@ -114,7 +114,10 @@ namespace GameHost
 
 			foreach (var manager in new[] { "SpriteManager", "BoosterManager", "SceneBundleManager", "Localization", "GoldStoreManager", "VideoAdsController", "TutorialManager" })
 			{
-				var c = P.Add(P.Obj(manager), manager);
+				var holder = P.Obj(manager);
+				// The video ads go through the Supersonic mediation, on the controller's object.
+				if (manager == "VideoAdsController") P.Fill(P.Add(holder, "SupersonicManager"), 0);
+				var c = P.Add(holder, manager);
 				// The game's fonts are art: one blank font stands for all, at size 1.
 				if (manager == "Localization") { P.Set(c, "fontList", new[] { new Font { name = "Default", material = new Material((Shader)null) { name = "Default" } } }); P.Set(c, "fontSizeMultipliers", new[] { 1f }); }
 				P.Fill(c, 0);
@@ -137,8 +140,8 @@ namespace GameHost
 		static Transform MiniLoader(string name, string cls)
 		{
 			var go = P.Obj(name);
-			P.Obj("Cloud1", go).AddComponent<SpriteRenderer>();
-			P.Obj("Cloud2", go).AddComponent<SpriteRenderer>();
+			P.Obj("Cloud1", go).AddSprite();
+			P.Obj("Cloud2", go).AddSprite();
 			P.Add(go, cls);
 			P.Set(go.GetComponent(P.T("JungleMiniLoader")), "DelayTime", 0.3f);
 			return go.transform;
@@ -152,7 +155,7 @@ namespace GameHost
 			P.Animator(go, new RuntimeAnimatorController { name = "Title" }.AddTransition("StartPlay", "Idle"));
 			var right = P.Obj("RightGrp", go);
 			var mid = P.Obj("MidGrp", go);
-			P.Obj("Logo", go).AddComponent<SpriteRenderer>();
+			P.Obj("Logo", go).AddSprite();
 			var title = P.Add(go, "TitleScreen");
 			if (title == null) return;
 			P.Set(title, "PlayButton", P.Button(mid, "PlayButton", 0, 400, w: 300, h: 150));
@@ -181,20 +184,30 @@ namespace GameHost
 			P.Set(sfx, "FontSwitchMaterial", new Material((Shader)null) { name = "FontSwitch" });
 		}
 
-		/// <summary>A blank board effect that every effect group can drive: an animator that plays to "Finish", a particle
-		/// system, a text-effect "TextMesh" child, and falling "web"/"Top" children.</summary>
+		/// <summary>A blank board effect that every effect group can drive: animators (its own and an "Anim" child's)
+		/// that play to "Finish", a particle system, a text-effect "TextMesh" child, and falling "web"/"Top" children.</summary>
 		public static Transform Fx(string name)
 		{
 			var go = P.Obj(name);
 			P.Animator(go, Controllers.Fx);
+			P.Animator(P.Obj("Anim", go), Controllers.Fx);
 			go.AddComponent<ParticleSystem>();
-			P.Add(go, "ParticleResize");
+			var particles = P.Add(go, "ParticleResize");
+			if (particles != null)
+			{
+				// Textures and colours per cube type, indexed by the type's number.
+				int types = P.T("CubeType") is Type ct ? Enum.GetValues(ct).Cast<object>().Max(v => Convert.ToInt32(v)) + 1 : 64;
+				P.Set(particles, "ParticleTextures", Enumerable.Range(0, types).Select(i => new Texture2D(1, 1, TextureFormat.RGBA32, false)).ToArray());
+				P.Set(particles, "CubeExplodeColors", Enumerable.Repeat(Color.white, types).ToArray());
+				P.Set(particles, "CubeCollectedColors", Enumerable.Repeat(Color.white, types).ToArray());
+				P.Fill(particles, 0);
+			}
 			var text = P.Obj("TextMesh", go);
 			text.AddComponent<tk2dTextMesh>();
 			text.AddComponent<Animation>();
 			P.Add(P.Obj("web", go), "Falling");
 			P.Obj("Top", go);
-			go.AddComponent<SpriteRenderer>();
+			go.AddSprite();
 			return go.transform;
 		}
 
@@ -229,7 +242,7 @@ namespace GameHost
 					P.Set(game, "CubePrefab", Enumerable.Range(0, 4).Select(i =>
 					{
 						var cube = P.Obj("LoaderCube" + i);
-						cube.AddComponent<SpriteRenderer>();
+						cube.AddSprite();
 						P.Box(cube, 80, 80);
 						P.Add(cube, "Transition");
 						return cube.transform;
