@@ -191,7 +191,7 @@ namespace GameHost
 			var go = P.Obj(name);
 			P.Animator(go, Controllers.Fx);
 			P.Animator(P.Obj("Anim", go), Controllers.Fx);
-			go.AddComponent<ParticleSystem>();
+			var ps = go.AddComponent<ParticleSystem>();
 			var particles = P.Add(go, "ParticleResize");
 			if (particles != null)
 			{
@@ -200,6 +200,8 @@ namespace GameHost
 				P.Set(particles, "ParticleTextures", Enumerable.Range(0, types).Select(i => new Texture2D(1, 1, TextureFormat.RGBA32, false)).ToArray());
 				P.Set(particles, "CubeExplodeColors", Enumerable.Repeat(Color.white, types).ToArray());
 				P.Set(particles, "CubeCollectedColors", Enumerable.Repeat(Color.white, types).ToArray());
+				P.Set(particles, "mainPs", ps);
+				P.Set(particles, "subPs", P.Obj("Sub", go).AddComponent<ParticleSystem>());
 				P.Fill(particles, 0);
 			}
 			var text = P.Obj("TextMesh", go);
