@@ -369,11 +369,11 @@ namespace UnityEngine
 		{
 			Time.BeginFrame();
 			Input.BeginFrame();
-			var live = LiveBehaviours();
-			foreach (var mb in live)
-				if (mb && mb.isActiveAndEnabled && started.Add(mb)) CallMessage(mb, "Start", null);
+			RunPendingStarts();
 			foreach (var mb in LiveBehaviours())
 				if (mb && mb.isActiveAndEnabled && started.Contains(mb)) CallMessage(mb, "Update", null);
+			// Behaviours made during Update start before the coroutines that made them go on.
+			RunPendingStarts();
 			foreach (var co in coroutines.ToArray()) if (!co.done) Advance(co, false);
 			foreach (var inv in invokes.ToArray())
 			{
@@ -382,12 +382,18 @@ namespace UnityEngine
 				if (inv.repeat >= 0f) inv.time += Math.Max(inv.repeat, Time.deltaTime); else invokes.Remove(inv);
 				if (inv.target.isActiveAndEnabled || inv.repeat < 0f) CallMessage(inv.target, inv.method, null);
 			}
+			RunPendingStarts();
 			foreach (var mb in LiveBehaviours())
 				if (mb && mb.isActiveAndEnabled && started.Contains(mb)) CallMessage(mb, "LateUpdate", null);
 			foreach (var co in coroutines.ToArray()) if (!co.done) Advance(co, true);
 			foreach (var pd in pendingDestroy.ToArray())
 				if (Time.time >= pd.Value - 1e-5f) { pendingDestroy.Remove(pd); DestroyNow(pd.Key); }
 			SceneManager.FinishPending();
+		}
+		static void RunPendingStarts()
+		{
+			foreach (var mb in LiveBehaviours())
+				if (mb && mb.isActiveAndEnabled && started.Add(mb)) CallMessage(mb, "Start", null);
 		}
 		static List<MonoBehaviour> LiveBehaviours()
 		{
