@@ -6,7 +6,6 @@ using GameScenes;
 using GameScenes.Utils.Board;
 using UnityEngine;
 using Xunit;
-using USM = UnityEngine.SceneManagement.SceneManager;
 
 /// <summary>Opens a shipped level on the GameScreen scene as the game does, and plays it with the pointer.</summary>
 static class Live
@@ -14,46 +13,29 @@ static class Live
 	public static BoardManager Board { get { return GameSceneManager.boardManager; } }
 	public static GameSceneManager Game { get { return GameSceneManager.inst; } }
 
-	/// <summary>MainScene (the managers and Main's start-up), then level <paramref name="id"/> on the GameScreen scene,
-	/// loaded as SceneManager's loader does; the intro flyer is tapped away and the board waits for input.</summary>
+	/// <summary>The game from its first scene to the map of world 1, then level <paramref name="id"/> on the GameScreen
+	/// scene through the map's level jump (its digits, then Enter); the intro flyer is tapped away and the board waits
+	/// for input. Refills are drawn from the seeded random sequence.</summary>
 	public static void Open(int id, int seed = 1)
 	{
 		// The last test's scenes go as on quitting, so that their pools leave the pool manager.
 		foreach (var root in Engine.RootObjects(null)) UnityEngine.Object.DestroyImmediate(root);
 		Engine.Reset();
-		Application.platform = RuntimePlatform.Android;
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "live-board-" + Guid.NewGuid().ToString("N"));
-		GameHost.Scenes.Register(new string[0]);
-		USM.LoadScene("MainScene");
-		Engine.Run(30);
-		// Main's start-up stops early while another area's data is missing (ClientConfigData.json): its steps that
-		// the game screen needs, in its order.
-		LevelDataManager.Init(TALRORALevelDataLoaderDelegate.LoadLevelDataPack);
-		SceneStateManager.Init();
-		BoosterManager.inst.Init();
-		SelectedBoosterUtil.LoadData();
-		GameConfig.LoadGameConfig();
-		GameSetting.LoadGameSetting();
-		UserProgressHandler.GetInstance().Initialize(LevelDataManager.adventureData, LevelDataManager.levelDataPack);
-		UserItemHandler.GetInstance().Initialize();
-		new WeekendEventManager();
+		GameHost.Runner.Boot(new string[0]);
+		GameHost.Runner.Run(180);
+		GameHost.Runner.Tap(360, 400);
+		GameHost.Runner.Run(240);
+		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
 		UnityEngine.Random.seed = seed;
-
-		// LevelSelect: select the level; SceneManager: the old camera goes, GameScreen loads additively, Init once ready.
-		LevelDataManager.SelectLevelById(id);
-		var title = GameObject.Find("Camera");
-		title.name = "PrevCamera";
-		UnityEngine.Object.Destroy(title);
-		USM.LoadScene("GameScreen", UnityEngine.SceneManagement.LoadSceneMode.Additive);
-		Engine.Step();
-		SceneManager.inst.currentScene = GameObject.Find("Camera");
-		SceneManager.inst.currentSceneName = "GameScreen";
-		while (!Game.isDone) Engine.Step();
-		Game.Init();
+		foreach (var key in id.ToString().Select(d => "Alpha" + d).Append("Return")) GameHost.Runner.Execute("key " + key, Console.Out);
+		for (int i = 0; i < 600 && !(Game != null && Game.isDone && SceneManager.inst.state == SceneManager.ScenceState.Normal); i++) Engine.Step();
+		Assert.Equal("GameScreen", SceneManager.inst.currentSceneName);
 		Engine.Run(300);
 		GameHost.Runner.Tap(360, 600);
 		Settle();
 		Assert.True(GameSceneManager.IsRunning);
+		Assert.Equal(id, Game.CurrentLevelData.id);
 	}
 
 	/// <summary>Steps until the board has waited for input for 20 frames (at most 900 frames).</summary>
