@@ -113,6 +113,15 @@ public class OldEngineTests
 		var file = Directory.GetFiles(Application.persistentDataPath, "*BasicLevel.json").Single();
 		var json = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file));
 		Assert.Equal(3, (int)json.SelectToken("$..Attempts"));
-		Assert.Contains("Score", File.ReadAllText(file));
+		Assert.Equal("BasicLevel", (string)json.SelectToken("$..LevelName"));
+		// One record per attempt, each played to its end (a win or all 10 moves), and the overall statistics.
+		var games = (Newtonsoft.Json.Linq.JObject)json.SelectToken("$..Games");
+		Assert.Equal(new[] { "Game_0", "Game_1", "Game_2", "OveralStats" }, games.Properties().Select(p => p.Name).OrderBy(n => n));
+		Assert.All(new[] { 0, 1, 2 }, i =>
+		{
+			var game = games["Game_" + i];
+			int moves = (int)(float)game["Move Count"];
+			Assert.True(moves > 0 && moves <= 10 && ((bool)game["Win"] || moves == 10), game.ToString());
+		});
 	}
 }
