@@ -147,7 +147,9 @@ namespace GameHost
 				P.Set(board, "TileMaskPrefab", tiles);
 				P.Set(board, "CubePrefab", cubePrefabs);
 				P.Set(board, "ObstaclePrefab", cubePrefabs);
-				P.Set(board, "PortalPrefab", new[] { Tile("PortalIn"), Tile("PortalOut") });
+				var portals = new[] { Tile("PortalIn"), Tile("PortalOut") };
+				foreach (var portal in portals) P.Anim(portal.gameObject);
+				P.Set(board, "PortalPrefab", portals);
 				P.Set(board, "LinePrefab", Sprite("Line"));
 				P.Set(board, "LineAnchorPrefab", Sprite("LineAnchor"));
 				P.Set(board, "ConsequencePrefab", Scenes.Fx("Consequence"));
@@ -179,6 +181,8 @@ namespace GameHost
 			var go = P.Obj(type);
 			P.Add(go, "Transition");
 			var anim = P.Anim(go);
+			// The cube controller's default state.
+			anim.GetComponent<Animator>().Play("idle");
 			var sprite = P.Obj("Sprite", anim);
 			var sr = sprite.AddSprite();
 			sr.sprite = P.Sprites(type)[0];

@@ -94,8 +94,9 @@ static class Live
 	}
 
 	/// <summary>A drag path over colour cubes (at most <paramref name="tiles"/> tiles) after which some cube stands in
-	/// lines as <paramref name="want"/> asks (its colour, horizontal and vertical run lengths); null when there is none.</summary>
-	public static (int x, int y)[] FindPath(Func<CubeType, int, int, bool> want, int tiles = 4)
+	/// lines as <paramref name="want"/> asks (its place, colour, horizontal and vertical run lengths); the path crosses
+	/// no wall. Null when there is none.</summary>
+	public static (int x, int y)[] FindPath(Func<int, int, CubeType, int, int, bool> want, int tiles = 4)
 	{
 		var g = new int[6, 7];
 		for (int x = 0; x < 6; x++) for (int y = 0; y < 7; y++)
@@ -109,13 +110,15 @@ static class Live
 		{
 			if (path.Count > 1)
 				for (int x = 0; x < 6; x++) for (int y = 0; y < 7; y++)
-						if (g[x, y] >= 0 && want((CubeType)g[x, y], LineAt(g, x, y, 1, 0), LineAt(g, x, y, 0, 1))) return true;
+						if (g[x, y] >= 0 && want(x, y, (CubeType)g[x, y], LineAt(g, x, y, 1, 0), LineAt(g, x, y, 0, 1))) return true;
 			if (path.Count == tiles) return false;
 			var (px, py) = path[path.Count - 1];
 			foreach (var (dx, dy) in new[] { (1, 0), (-1, 0), (0, 1), (0, -1) })
 			{
 				int nx = px + dx, ny = py + dy;
 				if (nx < 0 || ny < 0 || nx >= 6 || ny >= 7 || g[nx, ny] < 0 || path.Contains((nx, ny))) continue;
+				var here = new Vector2(px, py);
+				if (WallManager.GetWallAtDirection(here, WallManager.GetDirecionFromPosition(here, new Vector2(nx, ny))) != null) continue;
 				(g[px, py], g[nx, ny]) = (g[nx, ny], g[px, py]);
 				path.Add((nx, ny));
 				if (search()) return true;
@@ -169,7 +172,7 @@ public class LiveBoardTests
 	{
 		for (int m = 0; m < moves && GameSceneManager.IsRunning; m++)
 		{
-			var path = Live.FindPath((c, h, v) => c == colour && (h >= 3 || v >= 3)) ?? Live.FindPath((c, h, v) => h >= 3 || v >= 3);
+			var path = Live.FindPath((x, y, c, h, v) => c == colour && (h >= 3 || v >= 3)) ?? Live.FindPath((x, y, c, h, v) => h >= 3 || v >= 3);
 			Assert.NotNull(path);
 			Live.Drag(path);
 		}
@@ -219,11 +222,11 @@ public class LiveBoardTests
 		for (int m = 1; m <= 4; m++)
 		{
 			// Lines of any colour but the bomb's own (ruby), so the bomb stays on the board.
-			Live.Drag(Live.FindPath((c, h, v) => c != CubeType.Ruby && (h >= 3 || v >= 3)));
+			Live.Drag(Live.FindPath((x, y, c, h, v) => c != CubeType.Ruby && (h >= 3 || v >= 3)));
 			Assert.Equal(5 - m, TimeBomb().BombValue);
 			Assert.Equal(GameSceneState.Play, Live.Game.GameSceneCurrentState);
 		}
-		Live.Drag(Live.FindPath((c, h, v) => c != CubeType.Ruby && (h >= 3 || v >= 3)));
+		Live.Drag(Live.FindPath((x, y, c, h, v) => c != CubeType.Ruby && (h >= 3 || v >= 3)));
 		Engine.Run(300);
 		Assert.Equal(GameSceneState.Lose, Live.Game.GameSceneCurrentState);
 		Assert.True(Live.Board.GameConstraint > 0);
@@ -244,5 +247,51 @@ public class LiveBoardTests
 		Assert.Equal(0, (int)bm.GameConstraint);
 		Assert.Equal(GameSceneState.Lose, Live.Game.GameSceneCurrentState);
 		Assert.NotNull(GameObject.Find("FailConfirmPopup(Clone)"));
+	}
+
+	[Fact]
+	public void WallsStopTheDragCagesHoldAndBreakAndThePortalFeedsItsColumn()
+	{
+		Live.Open(3);
+		var bm = Live.Board;
+		Func<int, int, object> at = (x, y) => Live.Tile(x, y).GetCubeData(TileLayer.Mid);
+		Assert.Equal(CubeType.StandardCage, Live.Cube(0, 5, TileLayer.Top));
+		Assert.Equal(CubeType.StandardBlocker2, Live.Cube(5, 5));
+		Assert.IsType<GameScenes.Data.Board.EmptyBoardTile>(Live.Tile(0, 0));
+
+		// A wall under (1,2): the cube dragged down from (1,1) stops there.
+		object a = at(1, 1), b = at(1, 2), c = at(1, 3);
+		Live.Drag((1, 1), (1, 2), (1, 3));
+		Assert.Same(a, at(1, 2));
+		Assert.Same(b, at(1, 1));
+		Assert.Same(c, at(1, 3));
+		Assert.Equal(24f, bm.GameConstraint);
+
+		// The caged cube does not move and no move is spent.
+		object caged = at(0, 5), beside = at(1, 5);
+		Live.Drag((0, 5), (1, 5));
+		Assert.Same(caged, at(0, 5));
+		Assert.Same(beside, at(1, 5));
+		Assert.Equal(24f, bm.GameConstraint);
+
+		// A line through the caged cube breaks the cage: the level's first target.
+		Assert.Equal(CubeType.Topaz, Live.Cube(1, 3));
+		Live.Drag((1, 3), (1, 4), (0, 4));
+		Assert.Null(Live.Cube(0, 5, TileLayer.Top));
+		Assert.Equal(new[] { 1, 0 }, bm.GameTarget);
+		Assert.Equal(23f, bm.GameConstraint);
+
+		// Column 4 starts at the portal's exit (4,0) and gets no new cubes from above: cubes cleared from it are
+		// replaced through the portal from the bottom of column 1 (1,6), whose cubes move down.
+		var path = Live.FindPath((x, y, colour, h, v) => x == 4 && v >= 3);
+		Assert.DoesNotContain(path, p => p.x == 1);
+		var column1 = Enumerable.Range(0, 7).Select(y => at(1, y)).ToArray();
+		var column4 = Enumerable.Range(0, 7).Select(y => at(4, y)).ToArray();
+		Live.Drag(path);
+		int cleared = column4.Count(o => !Enumerable.Range(0, 7).Any(y => at(4, y) == o));
+		Assert.True(cleared >= 3, "cleared in column 4: " + cleared);
+		Assert.All(Enumerable.Range(0, 7), y => Assert.NotNull(at(4, y)));
+		Assert.DoesNotContain(column1[6], Enumerable.Range(0, 7).Select(y => at(1, y)));
+		Assert.Contains(at(1, 6), column1.Take(6));
 	}
 }
