@@ -144,8 +144,18 @@ static class Live
 	}
 }
 
-public class LiveBoardTests
+public class LiveBoardTests : IDisposable
 {
+	/// <summary>Statics that a fresh start of the game has empty, as the next test's start expects: the selected level
+	/// and the asset bundle manager.</summary>
+	static void FreshStart()
+	{
+		LevelDataManager.ClearSelectedLevleData();
+		typeof(NorneRel.AssetBundle.AssetBundleManager).GetField("inst", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+	}
+	public LiveBoardTests() { FreshStart(); }
+	public void Dispose() { FreshStart(); }
+
 	[Fact]
 	public void DragPathMakesLineOfThreeWhichClearsRefillsScoresAndSpendsMove()
 	{
