@@ -320,4 +320,31 @@ public class ServicesTests
 		}
 		finally { Application.internetReachability = reachability; }
 	}
+
+	[Fact]
+	public void AnUnauthorizedReplyLogsInAgain()
+	{
+		SignIn();
+		Func<int> logins = () => server.Log.Count(l => l.StartsWith("POST /api/v2/login/") && l.EndsWith(" 200"));
+		Func<int> unauthorized = () => server.Log.Count(l => l.EndsWith(" 401"));
+		int before = logins(), refused = unauthorized();
+		// The next session the server hands out has already run out; the requests made with it are answered 401.
+		server.TokenLifetime = TimeSpan.Zero;
+		PPLSDK.Relogin();
+		RunUntil(() => logins() > before);
+		server.TokenLifetime = TimeSpan.FromDays(30);
+		RunUntil(() => unauthorized() > refused && logins() > before + 1);
+
+		// The game logged in again by itself: requests go through once more.
+		bool ok = false, pending = false;
+		RunUntil(() =>
+		{
+			if (!ok && !pending)
+			{
+				pending = true;
+				PPLSDK.BackendHandler.MakeBackendRequest(string.Format(BackendURL.GetUserItems, PPLSDK.UserItemId), r => { ok = r.Success; pending = false; });
+			}
+			return ok;
+		});
+	}
 }
