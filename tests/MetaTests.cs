@@ -52,7 +52,7 @@ public class MetaTests
 	{
 		AchievementManager.Init();
 		var hearts = AchievementManager.AchievementList.First(a => a.Id == "achievement_good_friend");
-		for (int i = 0; i < 9; i++) AchievementManager.SendEventMessage(AchievementEventDefinition.EventDataType.SendHeart, string.Empty);
+		for (int i = hearts.AchievementEventList[0].CurrentPoint; i < 9; i++) AchievementManager.SendEventMessage(AchievementEventDefinition.EventDataType.SendHeart, string.Empty);
 		AchievementManager.SaveAchievementStatus();
 		Assert.False(hearts.IsAchievementComplete);
 		Assert.Equal(9, hearts.AchievementEventList[0].CurrentPoint);
