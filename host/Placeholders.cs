@@ -184,6 +184,7 @@ namespace GameHost
 			{ "ClickItem", go => { if (go.GetComponent<BoxCollider>() == null) go.AddComponent<BoxCollider>().size = new Vector3(150, 90, 10); } },
 			{ "ClickItem2D", go => Box(go, 150, 90) },
 			{ "TextCtrl", go => { if (go.GetComponent<TextMesh>() == null) { go.AddComponent<TextMesh>(); go.AddMesh(); } Add(go, "Transition"); } },
+			{ "tk2dTextMesh", go => Add(go, "Transition") },
 			{ "SwitchSprite", go => { if (go.GetComponent<SpriteRenderer>() == null) go.AddSprite(); } },
 			{ "ButtonBooster", go => { Anim(Path(go, "Anim/ButtonAnimation")); Anim(Path(go, "Anim/ButtonInfo")); SwitchSprite(Path(go, "Anim/ButtonAnimation/Anim/Sprite")); } },
 			{ "StarGauge", go => { for (int i = 1; i <= 3; i++) { var s = Obj("Star" + i, go, -60 + 60 * i); Animator(s, Controllers.Element); Obj("mask", s); Obj("star_full", s).AddSprite(); } } },

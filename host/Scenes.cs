@@ -179,6 +179,9 @@ namespace GameHost
 					P.Set(sfx, field, Enumerable.Range(0, 24).Select(i => Fx(field.Replace("Prefabs", "").Replace("Prefab", "") + i)).ToArray());
 				foreach (var field in new[] { "blockBlastPrefab", "thunderPrefab", "TotalCombinationFXPrefab", "GhostFxPrefab" })
 					P.Set(sfx, field, Fx(field.Replace("Prefab", "")));
+				// The combo words, each placed by its collider's centre.
+				var words = ((Transform)P.Get(sfx, "TotalCombinationFXPrefab")).Find("Anim");
+				foreach (var word in new[] { "Shiny!", "Radiant!", "Dazzling!", "Brilliant!" }) P.Box(P.Obj(word, words), 300, 80);
 			}
 			P.Set(sfx, "SpriteSwitchMaterial", new Material((Shader)null) { name = "SpriteSwitch" });
 			P.Set(sfx, "FontSwitchMaterial", new Material((Shader)null) { name = "FontSwitch" });
