@@ -304,3 +304,33 @@ namespace GameHost
 			.AddTransition("Play", "Finish").AddTransition("play", "Finish").AddTransition("ToFinish", "Finish");
 	}
 }
+
+namespace GameHost
+{
+	/// <summary>A placeholder animation clip's events (clips are engine assets): when the Animator here gets the named
+	/// bool or trigger set, the clip it starts has ended at once, so the clip's event message is sent to this object.</summary>
+	public sealed class ClipEvents : MonoBehaviour
+	{
+		public List<string> parameters = new List<string>(), messages = new List<string>();
+		List<bool> seen;
+
+		public static void On(GameObject go, string parameter, string message)
+		{
+			var ce = go.GetComponent<ClipEvents>() ?? go.AddComponent<ClipEvents>();
+			ce.parameters.Add(parameter); ce.messages.Add(message);
+		}
+
+		void Update()
+		{
+			var animator = GetComponent<Animator>();
+			if (animator == null) return;
+			if (seen == null) seen = parameters.Select(p => false).ToList();
+			for (int i = 0; i < parameters.Count; i++)
+			{
+				bool now = animator.GetBool(parameters[i]);
+				if (now && !seen[i]) SendMessage(messages[i]);
+				seen[i] = now;
+			}
+		}
+	}
+}

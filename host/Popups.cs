@@ -120,7 +120,28 @@ namespace GameHost
 			if (HasField(type, "friendPanelPrefab") && (name == "BriefPopup" || name == "WinPopup" || name == "FailPopup"))
 				P.Set(popup, "friendPanelPrefab", FriendPanel());
 			P.Fill(popup, 1);
+			if (cls == "SummaryWinPopup") WinStars(popup);
+			// The level-complete banner's animation has ended at once, in its last stage.
+			if (cls == "LevelCompletePopup") anim.GetComponent<Animator>().Play("LevelComplete_Stage4");
 			return go.transform;
+		}
+
+		/// <summary>The win popup's star and gold-reward animations call back into the popup when they end (clip events):
+		/// each star's reveal ("isShow"), then the gold reward ("Show", which ends in its "Finish" state).</summary>
+		static void WinStars(Component popup)
+		{
+			var gold = (Animator)P.Get(popup, "GoldRewardSequenceAnimator");
+			gold.runtimeAnimatorController = new RuntimeAnimatorController { name = "GoldReward" }.AddTransition("Show", "Finish");
+			P.Add(((Transform)P.Get(popup, "GoldIcon")).gameObject, "Transition");
+			var gauge = ((Component)P.Get(popup, "starGauge")).transform;
+			foreach (var target in new[] { gauge.Find("Star1"), gauge.Find("Star2"), gauge.Find("Star3"), gold.transform })
+			{
+				var helper = P.Add(target.gameObject, "AnimationHelper_WinpopupReference");
+				P.Set(helper, "popup", popup);
+				P.Set(helper, "GoldReward", gold);
+				if (target == gold.transform) ClipEvents.On(target.gameObject, "Show", "GoldRewardCallback");
+				else ClipEvents.On(target.gameObject, "isShow", "ShowButtonCallback");
+			}
 		}
 
 		static Transform friendPanel;
