@@ -9,6 +9,8 @@ public class HostTests
 	public void StartStepsToTheMapOfWorldOne()
 	{
 		Engine.Reset();
+		// A fresh start has no level selected; other tests in this process may have left one.
+		typeof(LevelDataManager).GetField("selectedLevelData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		var platform = Application.platform;
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "host-test-" + System.Guid.NewGuid().ToString("N"));
 		try { Steps(); }
