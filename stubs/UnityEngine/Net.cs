@@ -70,7 +70,12 @@ namespace UnityEngine
 		}
 		void ReadFile(string path)
 		{
-			try { Finish(File.ReadAllBytes(path), null); }
+			try
+			{
+				var body = File.ReadAllBytes(path);
+				if (cacheFile != null) { Directory.CreateDirectory(Path.GetDirectoryName(cacheFile)); File.WriteAllBytes(cacheFile, body); }
+				Finish(body, null);
+			}
 			catch (Exception) { Finish(null, "Couldn't open file " + path); }
 		}
 
