@@ -238,4 +238,30 @@ public class MetaTests
 		Assert.False(GameSetting.inst.musicOn);
 		Assert.True(GameSetting.inst.soundOn);
 	}
+
+	[Fact]
+	public void AssetBundlesLoadFromTheFolderTheDeveloperAddressNames()
+	{
+		// Init runs once a process (a static flag); this test starts it afresh and leaves it unset.
+		var once = typeof(SceneBundleManager).GetField("_isInit", BindingFlags.NonPublic | BindingFlags.Static);
+		once.SetValue(null, false);
+		try { LoadBundles(); }
+		finally { once.SetValue(null, false); }
+	}
+
+	static void LoadBundles()
+	{
+		var bundles = new GameObject("SceneBundleManager").AddComponent<SceneBundleManager>();
+		Engine.Step();
+		SceneBundleManager.inst.Init();
+		RunUntil(() => bundles.AssetBundleNames != null);
+		Assert.Equal(new[] { "world2" }, bundles.AssetBundleNames);
+		NorneRel.AssetBundle.ILoadResult loaded = null;
+		NorneRel.AssetBundle.AssetBundleManager.GetInstance().LoadAssetBundles(bundles.AssetBundleNames, p => { }, r => loaded = r);
+		RunUntil(() => loaded != null);
+		Assert.True(loaded.IsSuccess, loaded.ErrorMessage);
+		GameObject map = null;
+		NorneRel.AssetBundle.AssetBundleManager.GetInstance().LoadAsset<GameObject>("world2", "WorldMap2", p => { }, (r, asset) => map = asset);
+		RunUntil(() => map != null);
+	}
 }
