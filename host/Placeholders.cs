@@ -184,6 +184,7 @@ namespace GameHost
 			{ "ClickItem", go => { if (go.GetComponent<BoxCollider>() == null) go.AddComponent<BoxCollider>().size = new Vector3(150, 90, 10); } },
 			{ "ClickItem2D", go => Box(go, 150, 90) },
 			{ "TextCtrl", go => { if (go.GetComponent<TextMesh>() == null) { go.AddComponent<TextMesh>(); go.AddMesh(); } Add(go, "Transition"); } },
+			{ "tk2dTextMesh", go => Add(go, "Transition") },
 			{ "SwitchSprite", go => { if (go.GetComponent<SpriteRenderer>() == null) go.AddSprite(); } },
 			{ "ButtonBooster", go => { Anim(Path(go, "Anim/ButtonAnimation")); Anim(Path(go, "Anim/ButtonInfo")); SwitchSprite(Path(go, "Anim/ButtonAnimation/Anim/Sprite")); } },
 			{ "StarGauge", go => { for (int i = 1; i <= 3; i++) { var s = Obj("Star" + i, go, -60 + 60 * i); Animator(s, Controllers.Element); Obj("mask", s); Obj("star_full", s).AddSprite(); } } },
@@ -301,5 +302,35 @@ namespace GameHost
 		public static readonly RuntimeAnimatorController Fx = new RuntimeAnimatorController { name = "Fx" }
 			.AddTransition("EntryAnimationTrigger", "Finish").AddTransition("ShowBlast", "Finish").AddTransition("TriggerFX", "Finish")
 			.AddTransition("Play", "Finish").AddTransition("play", "Finish").AddTransition("ToFinish", "Finish");
+	}
+}
+
+namespace GameHost
+{
+	/// <summary>A placeholder animation clip's events (clips are engine assets): when the Animator here gets the named
+	/// bool or trigger set, the clip it starts has ended at once, so the clip's event message is sent to this object.</summary>
+	public sealed class ClipEvents : MonoBehaviour
+	{
+		public List<string> parameters = new List<string>(), messages = new List<string>();
+		List<bool> seen;
+
+		public static void On(GameObject go, string parameter, string message)
+		{
+			var ce = go.GetComponent<ClipEvents>() ?? go.AddComponent<ClipEvents>();
+			ce.parameters.Add(parameter); ce.messages.Add(message);
+		}
+
+		void Update()
+		{
+			var animator = GetComponent<Animator>();
+			if (animator == null) return;
+			if (seen == null) seen = parameters.Select(p => false).ToList();
+			for (int i = 0; i < parameters.Count; i++)
+			{
+				bool now = animator.GetBool(parameters[i]);
+				if (now && !seen[i]) SendMessage(messages[i]);
+				seen[i] = now;
+			}
+		}
 	}
 }
