@@ -81,7 +81,7 @@ namespace GameHost
 		}
 	}
 
-	/// <summary>The host's hand on the virtual player's Play button: a frame after the board is made, it starts the
+	/// <summary>The host's hand on the virtual player's Play button: once the board is made and stable, it starts the
 	/// director on its rules.</summary>
 	public sealed class StartVirtualPlayer : MonoBehaviour
 	{
@@ -89,6 +89,8 @@ namespace GameHost
 		void Update()
 		{
 			if (++frames < 2) return;
+			var scene = GetComponent(P.T("GameScene"));
+			if (scene != null && !(bool)scene.GetType().GetMethod("CanMakeMove").Invoke(scene, null)) return;
 			var director = GetComponent(P.T("VirtualPlayer.VPlayerDirector"));
 			if (director != null) director.GetType().GetMethod("Play").Invoke(director, null);
 			Destroy(this);
