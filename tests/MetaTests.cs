@@ -52,7 +52,7 @@ public class MetaTests
 	{
 		AchievementManager.Init();
 		var hearts = AchievementManager.AchievementList.First(a => a.Id == "achievement_good_friend");
-		for (int i = 0; i < 9; i++) AchievementManager.SendEventMessage(AchievementEventDefinition.EventDataType.SendHeart, string.Empty);
+		for (int i = hearts.AchievementEventList[0].CurrentPoint; i < 9; i++) AchievementManager.SendEventMessage(AchievementEventDefinition.EventDataType.SendHeart, string.Empty);
 		AchievementManager.SaveAchievementStatus();
 		Assert.False(hearts.IsAchievementComplete);
 		Assert.Equal(9, hearts.AchievementEventList[0].CurrentPoint);
@@ -237,5 +237,31 @@ public class MetaTests
 		GameSetting.LoadGameSetting();
 		Assert.False(GameSetting.inst.musicOn);
 		Assert.True(GameSetting.inst.soundOn);
+	}
+
+	[Fact]
+	public void AssetBundlesLoadFromTheFolderTheDeveloperAddressNames()
+	{
+		// Init runs once a process (a static flag); this test starts it afresh and leaves it unset.
+		var once = typeof(SceneBundleManager).GetField("_isInit", BindingFlags.NonPublic | BindingFlags.Static);
+		once.SetValue(null, false);
+		try { LoadBundles(); }
+		finally { once.SetValue(null, false); }
+	}
+
+	static void LoadBundles()
+	{
+		var bundles = new GameObject("SceneBundleManager").AddComponent<SceneBundleManager>();
+		Engine.Step();
+		SceneBundleManager.inst.Init();
+		RunUntil(() => bundles.AssetBundleNames != null);
+		Assert.Equal(new[] { "world2" }, bundles.AssetBundleNames);
+		NorneRel.AssetBundle.ILoadResult loaded = null;
+		NorneRel.AssetBundle.AssetBundleManager.GetInstance().LoadAssetBundles(bundles.AssetBundleNames, p => { }, r => loaded = r);
+		RunUntil(() => loaded != null);
+		Assert.True(loaded.IsSuccess, loaded.ErrorMessage);
+		GameObject map = null;
+		NorneRel.AssetBundle.AssetBundleManager.GetInstance().LoadAsset<GameObject>("world2", "WorldMap2", p => { }, (r, asset) => map = asset);
+		RunUntil(() => map != null);
 	}
 }
