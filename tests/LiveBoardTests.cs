@@ -269,12 +269,12 @@ public class LiveBoardTests : IDisposable
 		Assert.Equal(CubeType.StandardBlocker2, Live.Cube(5, 5));
 		Assert.IsType<GameScenes.Data.Board.EmptyBoardTile>(Live.Tile(0, 0));
 
-		// A wall under (1,2): the cube dragged down from (1,1) stops there.
-		object a = at(1, 1), b = at(1, 2), c = at(1, 3);
-		Live.Drag((1, 1), (1, 2), (1, 3));
-		Assert.Same(a, at(1, 2));
-		Assert.Same(b, at(1, 1));
-		Assert.Same(c, at(1, 3));
+		// A wall right of (4,1): the cube dragged up from (4,2) and on to the right stops at (4,1).
+		object a = at(4, 2), b = at(4, 1), c = at(5, 1);
+		Live.Drag((4, 2), (4, 1), (5, 1));
+		Assert.Same(a, at(4, 1));
+		Assert.Same(b, at(4, 2));
+		Assert.Same(c, at(5, 1));
 		Assert.Equal(24f, bm.GameConstraint);
 
 		// The caged cube does not move and no move is spent.
@@ -303,5 +303,30 @@ public class LiveBoardTests : IDisposable
 		Assert.All(Enumerable.Range(0, 7), y => Assert.NotNull(at(4, y)));
 		Assert.DoesNotContain(column1[6], Enumerable.Range(0, 7).Select(y => at(1, y)));
 		Assert.Contains(at(1, 6), column1.Take(6));
+	}
+
+	[Fact]
+	public void LineOfFourMakesTileBombWhoseBlastClearsItsLine()
+	{
+		Live.Open(3);
+		var bm = Live.Board;
+		Live.Drag(Live.FindPath((x, y, c, h, v) => h >= 4 || v >= 4));
+		var bombs = (from x in Enumerable.Range(0, 6) from y in Enumerable.Range(0, 7)
+					 let t = Live.Cube(x, y, TileLayer.TileBomb) where t != null select (x, y, type: t.Value)).ToList();
+		var bomb = Assert.Single(bombs);
+		Assert.Contains(bomb.type, new[] { CubeType.HorizontalTilebomb, CubeType.VerticalTilebomb });
+		bool across = bomb.type == CubeType.HorizontalTilebomb;
+
+		// A line through the bomb's tile sets it off: every plain cube along its row (horizontal) or column (vertical)
+		// is blasted and replaced, well beyond the three of the line.
+		var line = Enumerable.Range(0, across ? 6 : 7).Select(i => across ? (x: i, y: bomb.y) : (x: bomb.x, y: i))
+			.Where(p => Live.Tile(p.x, p.y) is GameScenes.Data.Board.NormalBoardTile && Live.Cube(p.x, p.y) <= CubeType.Topaz && Live.Cube(p.x, p.y, TileLayer.Top) == null).ToList();
+		var before = line.Select(p => Live.Tile(p.x, p.y).GetCubeData(TileLayer.Mid)).ToList();
+		int score = bm.Score;
+		Live.Drag(Live.FindPath((x, y, c, h, v) => x == bomb.x && y == bomb.y && (h >= 3 || v >= 3)));
+		Assert.True(line.Count >= 4);
+		Assert.All(line, p => Assert.DoesNotContain(Live.Tile(p.x, p.y).GetCubeData(TileLayer.Mid), before));
+		Assert.NotEqual(bomb.type, Live.Cube(bomb.x, bomb.y, TileLayer.TileBomb));
+		Assert.True(bm.Score - score > 30 * line.Count / 3, "blast score " + (bm.Score - score));
 	}
 }
