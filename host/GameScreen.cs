@@ -132,7 +132,7 @@ namespace GameHost
 			foreach (var pool in pools) P.Obj(pool[0], P.Obj(pool[1], go)).AddComponent<SpawnPool>().poolName = pool[0];
 			var board = P.Add(go, "GameScenes.Utils.Board.BoardManager");
 			var cubes = P.Add(go, "CubeManager");
-			P.Add(go, "BossManager");
+			var bossManager = P.Add(go, "BossManager");
 			using (Engine.PrefabScope())
 			{
 				var tiles = new[] { "Normal", "Objective", "BlackMask", "Blank" }.Select(Tile).ToArray();
@@ -161,8 +161,34 @@ namespace GameHost
 				P.Add(bonus.gameObject, "TextCtrl");
 				P.Set(board, "BonusCubePrefab", bonus);
 				P.Set(cubes, "CubePrefabs", cubePrefabs);
+				P.Set(bossManager, "BossPrefabs", new[] { Boss(4) });
 			}
 			P.Fill(board, 0);
+		}
+
+		/// <summary>The boss of a level: its animator ("Anim"), its health bar ("Health Bar/HP Bar", nine sliced sprites)
+		/// and percentage text; it attacks every third move, turning a cube into a blocker.</summary>
+		static Transform Boss(int level)
+		{
+			var go = P.Obj("Boss" + level);
+			P.Anim(go);
+			var bar = P.Path(go, "Health Bar/HP Bar");
+			var slice = P.Add(bar, "Sprite9Slice");
+			var sprite = P.Sprites("HPBar")[0];
+			P.Set(slice, "sps", Enumerable.Repeat(sprite, 9).ToArray());
+			P.Set(slice, "Sliceds", Enumerable.Range(0, 9).Select(i =>
+			{
+				var part = P.Obj("Sprite " + i, bar);
+				part.AddSprite().sprite = sprite;
+				return part.transform;
+			}).ToArray());
+			P.Text(go, "Health");
+			var boss = P.Add(go, "BossBhv");
+			P.Set(boss, "LevelId", level);
+			P.Set(boss, "BossScale", 1f);
+			P.Set(boss, "AttackFrequency", 3);
+			P.Set(boss, "Obstacles", new[] { "StandardBlocker1" });
+			return go.transform;
 		}
 
 		/// <summary>A board tile: sprite, and a box collider one tile across (128 image pixels, scaled to 80) for hit tests.</summary>

@@ -15,8 +15,8 @@ static class Live
 
 	/// <summary>The game from its first scene to the map of world 1, then level <paramref name="id"/> on the GameScreen
 	/// scene through the map's level jump (its digits, then Enter); the intro flyer is tapped away and the board waits
-	/// for input. Refills are drawn from the seeded random sequence.</summary>
-	public static void Open(int id, int seed = 1)
+	/// for input; <paramref name="onMap"/> runs on the map first. Refills are drawn from the seeded random sequence.</summary>
+	public static void Open(int id, int seed = 1, Action onMap = null)
 	{
 		// The last test's scenes go as on quitting, so that their pools leave the pool manager.
 		foreach (var root in Engine.RootObjects(null)) UnityEngine.Object.DestroyImmediate(root);
@@ -27,6 +27,7 @@ static class Live
 		GameHost.Runner.Tap(360, 400);
 		GameHost.Runner.Run(240);
 		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
+		if (onMap != null) onMap();
 		UnityEngine.Random.seed = seed;
 		foreach (var key in id.ToString().Select(d => "Alpha" + d).Append("Return")) GameHost.Runner.Execute("key " + key, Console.Out);
 		for (int i = 0; i < 600 && !(Game != null && Game.isDone && SceneManager.inst.state == SceneManager.ScenceState.Normal); i++) Engine.Step();
