@@ -51,6 +51,8 @@ namespace GameHost
 		/// <summary>Registers the scenes and loads the first one, as the engine does at start.</summary>
 		public static void Boot(string[] args)
 		{
+			// A start has no level selected (this matters where one process starts the game more than once, as tests do).
+			LevelDataManager.ClearSelectedLevleData();
 			Scenes.Register(args);
 			Scenes.LoadFirst(args);
 		}

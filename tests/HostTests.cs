@@ -1,33 +1,41 @@
-// The start: from LoaderScene, through Main's start-up and the title's Play, to the map of world 1.
+// The start: the host program, run as the README says on a fresh data folder, goes from LoaderScene through Main's
+// start-up and the title's Play to the map of world 1 (in its own process, as a start is).
+using System;
+using System.Diagnostics;
 using System.IO;
-using UnityEngine;
 using Xunit;
 
 public class HostTests
 {
+	static string Run(string data, string commands)
+	{
+		var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"))
+		{
+			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
+		};
+		psi.Environment["UNITY_PERSISTENT_DATA"] = data;
+		using (var p = Process.Start(psi))
+		{
+			var error = p.StandardError.ReadToEndAsync();
+			p.StandardInput.Write(commands);
+			p.StandardInput.Close();
+			var output = p.StandardOutput.ReadToEnd();
+			Assert.True(p.WaitForExit(120000));
+			return output + error.Result;
+		}
+	}
+
 	[Fact]
 	public void StartStepsToTheMapOfWorldOne()
 	{
-		Engine.Reset();
-		// A fresh start has no level selected; other tests in this process may have left one.
-		typeof(LevelDataManager).GetField("selectedLevelData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-		var platform = Application.platform;
-		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "host-test-" + System.Guid.NewGuid().ToString("N"));
-		try { Steps(); }
-		finally { Application.platform = platform; }
-	}
-
-	static void Steps()
-	{
-		GameHost.Runner.Boot(new string[0]);
-		GameHost.Runner.Run(180);
-		Assert.NotNull(GameObject.Find("Camera/TitleScreen/MidGrp/PlayButton"));
-		GameHost.Runner.Tap(360, 400);
-		GameHost.Runner.Run(240);
-		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
-		Assert.Equal(SceneManager.ScenceState.Normal, SceneManager.inst.state);
-		Assert.NotNull(GameObject.Find("Camera").GetComponent("LevelSelect"));
-		Assert.NotNull(GameObject.Find("Map/Chapter1/Level1"));
-		Assert.Contains("Level1 @(250,200)", GameHost.Runner.Screen());
+		var data = Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
+		var output = Run(data, "wait 6\nscreen\ntap 360 400\nwait 8\nscreen\nquit\n");
+		var screens = output.Split("== screen");
+		Assert.Equal(3, screens.Length);
+		Assert.Contains("PlayButton @(360,400)", screens[1]);
+		Assert.Contains("Level1 @(250,200)", screens[2]);
+		Assert.Contains("BriefPopup(Clone)", screens[2]);
+		Assert.Contains("text=\"LEVEL 1\"", screens[2]);
+		Assert.DoesNotContain("[Exception]", output);
 	}
 }
