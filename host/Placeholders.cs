@@ -157,7 +157,8 @@ namespace GameHost
 						bool button = IsA(ft, "Button2D") || IsA(ft, "M3Button") || IsA(ft, "Button");
 						if (button) { child.transform.localPosition = new Vector3(-200 + (slot % 3) * 200, -300 + (slot / 3) * 130, -1); slot++; }
 						if ((ft == typeof(GameObject) || ft == typeof(Transform)) && f.Name.StartsWith("Button")) Box(child, 150, 90);
-						// A bare object stands for a picture or a label when its name says so.
+						// A bare object is a picture, or a label when its name says so.
+						if (ft == typeof(GameObject) || ft == typeof(Transform)) child.AddSprite();
 						if ((ft == typeof(GameObject) || ft == typeof(Transform)) && lower.Contains("sprite")) SwitchSprite(child);
 						if ((ft == typeof(GameObject) || ft == typeof(Transform)) && lower.EndsWith("text")) Text(c.gameObject, f.Name);
 						var comp = ft == typeof(GameObject) ? null : Add(child, ft);
@@ -199,6 +200,16 @@ namespace GameHost
 			{ "MoveMe", go => { Box(go, 600, 120); Add(go, "Slider"); Anim(Path(go, "ConnectButton")); } },
 			{ "JungleMiniLoader", go => { Animator(go, Controllers.Loader); Obj("Hourglass", go); } },
 			{ "Switch", go => Obj("SlideTap", go) },
+			{ "Slider", go => Box(go, 600, 120) },
+			{ "Slider2", go => Box(go, 600, 120) },
+			{ "PanelPermanantBooster", go =>
+				{
+					Text(go, "Name");
+					Text(Path(go, "Button/Anim/Sprite"), "Price");
+					Add(go.transform.Find("Button").gameObject, "Button2D");
+					Anim(Path(go, "InfoButton"));
+					Obj("Pay_Check", go).SetActive(false);
+				} },
 		};
 
 		static void Shape(GameObject go, Type t)

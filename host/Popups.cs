@@ -58,7 +58,7 @@ namespace GameHost
 			new[] { "SocialInterationPopup", "SocialReengagementPopup", "Anim/Paper/PaperGrp/Paper" },
 			new[] { "WeekendRewardPopup", "WeekendRewardPopup", "Anim/Amount", "Anim/Reward" },
 			new[] { "WinPopup", "SummaryWinPopup", "MainBot" },
-			new[] { "WorldTransitionPopup", "WorldTransitionPopup", "Current", "Next", "Previous" },
+			new[] { "WorldTransitionPopup", "WorldTransitionPopup", "ButtonSelectionGrp/Current", "ButtonSelectionGrp/Next", "ButtonSelectionGrp/Previous" },
 		};
 
 		/// <summary>The prefabs for one scene's PopupInSceneManager; made once, inside a prefab scope. The map's
@@ -112,6 +112,8 @@ namespace GameHost
 				if (path.EndsWith("Button") || path.Contains("/Button")) { P.Add(part, "Button2D"); P.Box(part, 150, 90); }
 			}
 			foreach (var path in paths.Where(p => p.EndsWith("/Sprite"))) P.SwitchSprite(go.transform.Find(path).gameObject);
+			if (name == "ShopPopup")
+				for (int i = 0; i < 4; i++) P.Fill(P.Add(P.Obj("PanelPermanantBooster" + (i + 1), P.Path(go, "Panels"), -240 + 160 * i, 0), "PanelPermanantBooster"), 1);
 			if (name == "BriefPopup")
 				for (int i = 0; i < 3; i++) P.Button(P.Path(go, "Boosters"), "ButtonBooster" + (i + 1), -160 + 160 * i, -120, "ButtonBooster", 120, 120);
 			var popup = P.Add(go, type);
@@ -121,6 +123,13 @@ namespace GameHost
 				P.Set(popup, "friendPanelPrefab", FriendPanel());
 			P.Fill(popup, 1);
 			if (cls == "SummaryWinPopup") WinStars(popup);
+			if (cls == "WorldTransitionPopup") P.Set(popup, "WorldTransitionSlot", WorldCard());
+			if (cls == "GoldStorePopup")
+			{
+				var slot = P.Obj("GoldStoreSlot");
+				P.Fill(P.Add(slot, "GoldStoreSlot"), 1);
+				P.Set(popup, "slotPrefab", slot.transform);
+			}
 			// The level-complete banner's animation has ended at once, in its last stage.
 			if (cls == "LevelCompletePopup") anim.GetComponent<Animator>().Play("LevelComplete_Stage4");
 			return go.transform;
@@ -142,6 +151,18 @@ namespace GameHost
 				if (target == gold.transform) ClipEvents.On(target.gameObject, "Show", "GoldRewardCallback");
 				else ClipEvents.On(target.gameObject, "isShow", "ShowButtonCallback");
 			}
+		}
+
+		/// <summary>A world's card in the world-transition popup: its name and picture per world.</summary>
+		static Transform WorldCard()
+		{
+			var go = P.Obj("WorldTransitionSlot");
+			P.Anim(go);
+			var slot = P.Add(go, "WorldTransitionSlot");
+			P.Set(slot, "MapName", Enumerable.Range(1, Scenes.Worlds + 1).Select(i => "World " + i).ToArray());
+			P.Set(slot, "MapPicture", P.Sprites(Enumerable.Range(1, Scenes.Worlds + 1).Select(i => "World" + i).ToArray()));
+			P.Fill(slot, 0);
+			return go.transform;
 		}
 
 		static Transform friendPanel;
