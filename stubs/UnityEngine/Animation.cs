@@ -35,14 +35,15 @@ namespace UnityEngine
 		public bool IsName(string name) { int h = Animator.StringToHash(name); return played && (h == fullHash || h == shortHash); }
 	}
 
-	/// <summary>Keeps parameters and, per layer, the state last entered by Play or CrossFade. There is no state graph
-	/// (the controllers are engine assets), so triggers and bools are stored but move no state.</summary>
+	/// <summary>Keeps parameters and, per layer, the state last entered by Play or CrossFade, or by a transition that
+	/// the controller placeholder carries (the controllers' graphs are engine assets that are not here).</summary>
 	public sealed class Animator : Behaviour
 	{
 		struct Param { public int hash; public float f; public int i; public bool b; }
 		// Lists, not dictionaries: Instantiate gives each clone its own copy of a component's lists.
 		List<Param> parameters = new List<Param>();
 		List<AnimatorStateInfo> layers = new List<AnimatorStateInfo>();
+		List<KeyValuePair<int, string>> pending = new List<KeyValuePair<int, string>>();
 
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public float speed { get; set; } = 1f;
@@ -61,11 +62,25 @@ namespace UnityEngine
 		public float GetFloat(string name) { return Get(StringToHash(name)).f; }
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
 		public void SetTrigger(int id) { var p = Get(id); p.b = true; Put(p); Follow(id); }
+		/// <summary>A transition the controller carries takes this frame and the next: meanwhile its state is the next
+		/// state, then the current one.</summary>
 		void Follow(int hash)
 		{
 			if (runtimeAnimatorController == null) return;
 			foreach (var t in runtimeAnimatorController.transitions)
-				if (StringToHash(t.Key) == hash) Play(t.Value.Key, t.Value.Value);
+				if (StringToHash(t.Key) == hash)
+				{
+					int layer = t.Value.Value;
+					while (pending.Count <= layer) pending.Add(new KeyValuePair<int, string>(-1, null));
+					pending[layer] = new KeyValuePair<int, string>(Time.frameCount, t.Value.Key);
+				}
+		}
+		void Settle(int layer)
+		{
+			if (layer >= pending.Count || pending[layer].Value == null || Time.frameCount <= pending[layer].Key + 1) return;
+			var state = pending[layer].Value;
+			pending[layer] = new KeyValuePair<int, string>(-1, null);
+			Play(state, layer);
 		}
 		public void ResetTrigger(string name) { var p = Get(StringToHash(name)); p.b = false; Put(p); }
 
@@ -86,10 +101,15 @@ namespace UnityEngine
 			layers[layer] = new AnimatorStateInfo { fullHash = fullHash, shortHash = shortHash, played = true };
 		}
 
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return layerIndex < layers.Count ? layers[layerIndex] : new AnimatorStateInfo(); }
-		/// <summary>Nothing blends, so there is never a next state.</summary>
-		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
-		public bool IsInTransition(int layerIndex) { return false; }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { Settle(layerIndex); return layerIndex < layers.Count ? layers[layerIndex] : new AnimatorStateInfo(); }
+		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
+		{
+			Settle(layerIndex);
+			if (!IsInTransition(layerIndex)) return new AnimatorStateInfo();
+			var name = pending[layerIndex].Value;
+			return new AnimatorStateInfo { fullHash = StringToHash((layerIndex == 0 ? "Base Layer" : "Layer " + layerIndex) + "." + name), shortHash = StringToHash(name), played = true };
+		}
+		public bool IsInTransition(int layerIndex) { Settle(layerIndex); return layerIndex < pending.Count && pending[layerIndex].Value != null; }
 	}
 
 	public enum WrapMode { Default = 0, Once = 1, Loop = 2 }

@@ -186,7 +186,7 @@ namespace UnityEngine
 				if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
 				co.wait = y is WaitForSeconds ws ? new WaitUntilTime(Time.time + ws.seconds, false)
 					: y is WaitForSecondsRealtime wr ? new WaitUntilTime(Time.realtimeSinceStartup + wr.waitTime, true)
-					: y ?? new NextFrame(Time.frameCount);
+					: y is YieldInstruction || y is CustomYieldInstruction ? y : new NextFrame(Time.frameCount);
 				return;
 			}
 			coroutines.Remove(co);
