@@ -15,8 +15,8 @@ static class Live
 
 	/// <summary>The game from its first scene to the map of world 1, then level <paramref name="id"/> on the GameScreen
 	/// scene through the map's level jump (its digits, then Enter); the intro flyer is tapped away and the board waits
-	/// for input; <paramref name="onMap"/> runs on the map first. Refills are drawn from the seeded random sequence.</summary>
-	public static void Open(int id, int seed = 1, Action onMap = null)
+	/// for input. Refills are drawn from a seeded random sequence.</summary>
+	public static void Open(int id)
 	{
 		// The last test's scenes go as on quitting, so that their pools leave the pool manager.
 		foreach (var root in Engine.RootObjects(null)) UnityEngine.Object.DestroyImmediate(root);
@@ -27,8 +27,7 @@ static class Live
 		GameHost.Runner.Tap(360, 400);
 		GameHost.Runner.Run(240);
 		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
-		if (onMap != null) onMap();
-		UnityEngine.Random.seed = seed;
+		UnityEngine.Random.seed = 1;
 		foreach (var key in id.ToString().Select(d => "Alpha" + d).Append("Return")) GameHost.Runner.Execute("key " + key, Console.Out);
 		for (int i = 0; i < 600 && !(Game != null && Game.isDone && SceneManager.inst.state == SceneManager.ScenceState.Normal); i++) Engine.Step();
 		Assert.Equal("GameScreen", SceneManager.inst.currentSceneName);
@@ -55,11 +54,6 @@ static class Live
 	{
 		var c = Tile(x, y).GetCubeData(layer);
 		return c == null ? (CubeType?)null : c.Type;
-	}
-
-	public static string Rows()
-	{
-		return string.Join("\n", Enumerable.Range(0, 7).Select(y => string.Join(" ", Enumerable.Range(0, 6).Select(x => Tile(x, y) == null ? "-" : Cube(x, y)?.ToString() ?? "."))));
 	}
 
 	static Vector2 Screen(int x, int y)
@@ -135,13 +129,6 @@ static class Live
 				if (search()) return path.ToArray();
 			}
 		return null;
-	}
-
-	/// <summary>A tap on a board tile.</summary>
-	public static void Tap(int x, int y)
-	{
-		var p = Screen(x, y);
-		GameHost.Runner.Tap(p.x, p.y);
 	}
 }
 
