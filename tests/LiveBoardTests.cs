@@ -317,4 +317,21 @@ public class LiveBoardTests : IDisposable
 		Assert.NotEqual(bomb.type, Live.Cube(bomb.x, bomb.y, TileLayer.TileBomb));
 		Assert.True(bm.Score - score > 30 * line.Count / 3, "blast score " + (bm.Score - score));
 	}
+
+	[Fact]
+	public void LinesOnJellyTilesClearTheJelly()
+	{
+		Live.Open(5);
+		var bm = Live.Board;
+		Func<int> jellies = () => Enumerable.Range(0, 42).Count(i => Live.Cube(i % 6, i / 6, TileLayer.Bottom) == CubeType.TargetTile1);
+		Assert.Equal(12, jellies());
+		Assert.Equal(12, bm.JellyCount);
+		for (int m = 1; m <= 3; m++)
+		{
+			Live.Drag(Live.FindPath((x, y, c, h, v) => y >= 5 && Live.Cube(x, y, TileLayer.Bottom) != null && (h >= 3 || v >= 3)));
+			Assert.Equal(jellies(), bm.JellyCount);
+		}
+		Assert.True(bm.JellyCount <= 12 - 3, "jelly left " + bm.JellyCount);
+		Assert.Equal(GameSceneState.Play, Live.Game.GameSceneCurrentState);
+	}
 }

@@ -367,9 +367,9 @@ namespace GameScenes.Utils.Board
 			GenericCube cubeData = tile.GetCubeData (layer);
 			bool earthSoundActivated = tile.TileSceneObject != null;
 			
-			// A bottom-layer bomb is handled once per blast; a tile already in _destroyTileList is
-			// skipped so overlapping sequences do not score or destroy it twice.
-			if(layer == TileLayer.Bottom)
+			// A tile bomb is handled once per blast; a tile already in _destroyTileList is skipped so
+			// overlapping sequences do not score or destroy it twice.
+			if(layer == TileLayer.TileBomb)
 			{
 				if(_destroyTileList.Contains(tile))
 				{
