@@ -5,6 +5,7 @@ using System.Xml;
 using System.IO;
 
 using UnityEngine;
+using UnityEngine.UI;
 using GameScenes.Data.Board;
 using GameScenes.Utils.GameObject;
 #endregion

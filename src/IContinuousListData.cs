@@ -1,0 +1,6 @@
+/// <summary>
+/// A row of a list whose entries are laid out one after another (SampleRankData is one).
+/// </summary>
+public interface IContinuousListData
+{
+}
