@@ -192,7 +192,7 @@ public class LiveBoardTests : IDisposable
 		Engine.Run(900);
 		// The objective is reached: the moves left turn into bonus bombs (the constraint ends at 0 with moves unused,
 		// and their blasts lift the score past the third star), then the win goes to the game manager, which keeps
-		// the high score and its stars (targets 1000/2000/3000).
+		// the high score and its stars (targets 1000/2000/3000) and unlocks the next level.
 		Assert.Equal(GameSceneState.Win, Live.Game.GameSceneCurrentState);
 		Assert.Equal(0f, bm.GameConstraint);
 		Assert.True(bm.MoveUsed < 20);
@@ -200,6 +200,7 @@ public class LiveBoardTests : IDisposable
 		var progress = UserProgressHandler.GetInstance().Controller;
 		Assert.Equal(bm.Score, progress.GetLevelHighScore(1));
 		Assert.Equal(3, progress.GetLevelStar(1));
+		Assert.Equal(2, progress.GetLastUnlockedNodeId(true));
 	}
 
 	static GameScenes.Data.GameObject.Cubes.GenericCube TimeBomb()
