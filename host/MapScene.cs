@@ -1,5 +1,6 @@
 // The level-select map of one world ("LevelSelect1".."LevelSelectN"): the camera with LevelSelect and its GUI, and
 // the "Map" with a node per level of the world's chapters (from the adventure data), laid out bottom to top.
+using System;
 using System.Linq;
 using UnityEngine;
 
@@ -98,6 +99,15 @@ namespace GameHost
 			return go.transform;
 		}
 
+		/// <summary>The sound and music buttons are switches of their setting; the others plain buttons.</summary>
+		public static Component Switch(GameObject parent, string name, float x, float y)
+		{
+			string kind = name.EndsWith("Sound", StringComparison.OrdinalIgnoreCase) ? "Sound" : name.EndsWith("Music", StringComparison.OrdinalIgnoreCase) ? "Music" : null;
+			var b = P.Button(parent, name, x, y, kind == null ? "Button2D" : "Button2DSwitch");
+			if (kind != null) P.Set(b, "Kind", kind);
+			return b;
+		}
+
 		static Transform Blank(string name) { var go = P.Obj(name); go.AddSprite(); return go.transform; }
 
 		/// <summary>The map's GUI under the camera: the three panels, the heart bars, the side-bar buttons and the gold
@@ -131,7 +141,7 @@ namespace GameHost
 			P.Set(gui, "BtnWeekend", P.Button(right, "BtnWeekend", -80, -320));
 			P.Set(gui, "BtnFacebook", P.Button(left, "BtnFacebook", 80, -320, "Button2DSwitch"));
 			var side = new[] { "BtnSound", "BtnMusic", "BtnTrophy", "BtnHow", "BtnMailToSupport", "BtnGPAchievement", "BtnGooglePlaySignout" }
-				.Select((n, i) => { var b = P.Button(left, n, 80, -440 - 110 * i); P.Set(gui, n, b); return b; }).ToArray();
+				.Select((n, i) => { var b = Switch(left, n, 80, -440 - 110 * i); P.Set(gui, n, b); return b; }).ToArray();
 			P.Obj("icon", P.Path(side[5].gameObject, "Anim/Sprite")).AddSprite();
 			P.Set(gui, "sideBarBtns", side.Take(5).ToArray());
 			var more = P.Button(go, "ChartBoostMoreAppButton", 0, 0);

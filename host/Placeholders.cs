@@ -198,6 +198,7 @@ namespace GameHost
 			{ "MoveMe", go => { Box(go, 600, 120); Add(go, "Slider"); Anim(Path(go, "ConnectButton")); } },
 			{ "JungleMiniLoader", go => { Animator(go, Controllers.Loader); Obj("Hourglass", go); } },
 			{ "Switch", go => Obj("SlideTap", go) },
+			{ "Slider", go => Box(go, 100, 100) },
 		};
 
 		static void Shape(GameObject go, Type t)

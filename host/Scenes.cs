@@ -162,7 +162,7 @@ namespace GameHost
 			P.Set(title, "LoginButton", P.Button(mid, "LoginButton", 0, 200, w: 300, h: 120));
 			P.Set(title, "SettingsButton", P.Button(right, "SettingsButton", -80, 80));
 			P.Set(title, "PolicyButton", P.Button(mid, "PolicyButton", 0, 60, w: 200, h: 60));
-			var options = new[] { "ButtonMusic", "ButtonSound", "ButtonLanguage" }.Select((n, i) => P.Button(right, n, -80, 200 + 120 * i)).ToArray();
+			var options = new[] { "ButtonMusic", "ButtonSound", "ButtonLanguage" }.Select((n, i) => MapScene.Switch(right, n, -80, 200 + 120 * i)).ToArray();
 			P.Set(title, "OptionButtons", options);
 			var checker = P.Add(P.Obj("ConnectionChecker", go), "InternetChecker");
 			P.Set(title, "ConnectionChecker", checker);

@@ -100,8 +100,7 @@ public class SnapSidePopup : BasePopup
 		
 		AnimatorStateInfo state = animator.GetNextAnimatorStateInfo (0);
 		
-		// Only the next state is checked, so completion is seen during the transition into
-		// Destroyed.
-		return state.IsName ("Destroyed");
+		// Destroyed counts as reached as the next state of a transition or the current one.
+		return state.IsName ("Destroyed") || animator.GetCurrentAnimatorStateInfo (0).IsName ("Destroyed");
 	}   
 }
