@@ -117,7 +117,7 @@ namespace GameHost
 			var popup = P.Add(go, type);
 			// A field declared as Button2D that the code casts to the subclass.
 			if (cls == "LanguagePopup") { P.Set(popup, "languageButtonPrefab", P.Button((GameObject)null, "LanguageButton", 0, 0)); go.transform.Find("TransformNode/ButtonClose").localPosition = new Vector3(0, -400, -1); }
-			if (cls == "OptionInGamePopup") foreach (var n in new[] { "buttonMusic", "buttonSound" }) P.Set(popup, n, MapScene.Switch(go, n, n == "buttonMusic" ? 0 : 200, -170));
+			if (cls == "OptionInGamePopup") foreach (var n in new[] { "buttonMusic", "buttonSound" }) P.Set(popup, n, MapScene.Switch(go, n, n == "buttonMusic" ? 0 : 200, 90));
 			if (cls == "SummaryFailPopup") P.Set(popup, "PermanantBoosterShop", P.Button(go, "PermanantBoosterShop", 0, -450, "Button2DMultiIdle"));
 			if (HasField(type, "friendPanelPrefab") && (name == "BriefPopup" || name == "WinPopup" || name == "FailPopup"))
 				P.Set(popup, "friendPanelPrefab", FriendPanel());

@@ -48,12 +48,13 @@ namespace PathologicalGames
 
 		internal void Add(SpawnPool pool)
 		{
-			if (pools.TryGetValue(pool.poolName, out var known))
+			// A destroyed pool is forgotten (as its OnDestroy would have it), also when an engine reset skipped that.
+			if (pools.TryGetValue(pool.poolName, out var known) && known)
 			{
 				if (known != pool) Debug.LogError(string.Format("A pool with the name '{0}' already exists. This should only happen if a SpawnPool with the same name is added to a scene twice.", pool.poolName));
 				return;
 			}
-			pools.Add(pool.poolName, pool);
+			pools[pool.poolName] = pool;
 		}
 		internal void Remove(SpawnPool pool)
 		{

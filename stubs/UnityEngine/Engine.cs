@@ -30,6 +30,8 @@ namespace UnityEngine
 		/// <summary>Forgets every object and scene: a fresh start for tests.</summary>
 		public static void Reset()
 		{
+			// What was made before is gone, as a new start's is: the game's singletons see their old objects as null.
+			foreach (var o in objects) { o.destroyed = true; foreach (var c in o.components) c.destroyed = true; }
 			objects.Clear(); awoken.Clear(); started.Clear(); coroutines.Clear(); invokes.Clear(); pendingDestroy.Clear();
 			deferredAwake = null; loadingScene = null; prefabDepth = 0;
 			SceneManager.ResetScenes();

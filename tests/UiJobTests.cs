@@ -1,0 +1,106 @@
+// The UI's jobs as a player does them: taps at screen pixels (and the back key) on the host's scenes, from the
+// title to the map, a level's brief, the game screen and its popups; the game's own messages where a tap would
+// need a played board (win, lose).
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+using GameHost;
+using GameScenes;
+
+public class UiJobTests
+{
+	/// <summary>A fresh start with its own save folder, stepped to the title, then the steps; the platform the host
+	/// sets is put back after.</summary>
+	static void Fresh(Action steps)
+	{
+		var platform = Application.platform;
+		try
+		{
+			Engine.Reset();
+			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "uijob-" + Guid.NewGuid().ToString("N"));
+			Runner.Boot(new string[0]);
+			Runner.Run(180);
+			steps();
+		}
+		finally { Application.platform = platform; }
+	}
+
+	/// <summary>Title's Play → the map of world 1, where a first start opens level 1's brief by itself.</summary>
+	static void ToMap() { Runner.Tap(360, 400); Runner.Run(240); }
+
+	/// <summary>The brief's Play, then a tap on the level's intro flyer, which starts the game.</summary>
+	static void BriefPlayToGame()
+	{
+		Runner.Tap(360, 360); Runner.Run(300);
+		Runner.Tap(360, 640); Runner.Run(120);
+	}
+
+	static void Back() { Runner.Execute("key Escape", TextWriter.Null); Runner.Run(30); }
+	static string Top { get { return PopupInSceneManager.inst.GetLatestPopupName(); } }
+	static int Hearts { get { return UserItemHandler.GetInstance().Controller.Hearts; } }
+	static float CameraY { get { return SceneManager.inst.currentScene.transform.position.y; } }
+	static GameSceneState GameState { get { return GameSceneManager.inst.GameSceneCurrentState; } }
+	/// <summary>The settings as saved: read back from the file.</summary>
+	static GameSetting Saved { get { GameSetting.inst = null; GameSetting.LoadGameSetting(); return GameSetting.inst; } }
+
+	[Fact]
+	public void TitlePlayThenBriefPlayUsesAHeartAndStartsTheGame() => Fresh(() =>
+	{
+		ToMap();
+		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
+		Assert.Equal("BriefPopup", Top);
+		int hearts = Hearts;
+		Runner.Tap(360, 360); Runner.Run(300);
+		Assert.Equal(hearts - 1, Hearts);
+		Assert.Equal("GameScreen", SceneManager.inst.currentSceneName);
+		Assert.Equal("IntroFlyerPopup", Top);
+		Runner.Tap(360, 640); Runner.Run(120);
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		Assert.Equal(GameSceneState.Play, GameState);
+	});
+
+	[Fact]
+	public void MapDragsAndItsLevelNodeOpensTheBrief() => Fresh(() =>
+	{
+		ToMap();
+		Back();
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		Assert.Equal(0f, CameraY);
+		Runner.Drag(360, 900, 360, 600, 10); Runner.Run(30);
+		Assert.True(CameraY > 0, "the map scrolls up");
+		// The node of level 1 at map (250, 200): on screen, less the camera's height.
+		Runner.Tap(250, 200 - CameraY); Runner.Run(60);
+		Assert.Equal("BriefPopup", Top);
+		Assert.Equal("LEVEL 1", PopupInSceneManager.inst.GetPopupByType("BriefPopup").transform.Find("titleText").GetComponent<TextMesh>().text);
+	});
+
+	[Fact]
+	public void GamePausesIntoOptionsWhoseSwitchesAndLanguageAreSaved() => Fresh(() =>
+	{
+		ToMap();
+		BriefPlayToGame();
+		Runner.Tap(663.75f, 56.25f); Runner.Run(60);
+		Assert.Equal("OptionPopup", Top);
+		Assert.IsType<OptionInGamePopup>(PopupInSceneManager.inst.GetPopupByType("OptionPopup"));
+		Assert.Equal(GameSceneState.Pause, GameState);
+		// Music and sound switches at (360, 724) and (547.5, 724).
+		Runner.Tap(360, 724.4f); Runner.Run(10);
+		Runner.Tap(547.5f, 724.4f); Runner.Run(10);
+		Assert.Equal(0f, GameObject.Find("AudioManager/audioSourceBGM").GetComponent<AudioSource>().volume);
+		var saved = Saved;
+		Assert.False(saved.musicOn);
+		Assert.False(saved.soundOn);
+		// Language: fr-FR is the second of the popup's column (en-US, fr-FR), 50 below its centre.
+		Runner.Tap(172.5f, 480.63f); Runner.Run(30);
+		Assert.Equal("LanguagePopup", Top);
+		Runner.Tap(360, 590); Runner.Run(30);
+		Assert.Equal("fr-FR", Saved.languageCode);
+		Assert.Equal("fr-FR", Localization.code);
+		Assert.Equal("OptionPopup", Top);
+		// Close resumes the game.
+		Runner.Tap(172.5f, 358.75f); Runner.Run(60);
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		Assert.Equal(GameSceneState.Play, GameState);
+	});
+}
