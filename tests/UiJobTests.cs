@@ -103,4 +103,56 @@ public class UiJobTests
 		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
 		Assert.Equal(GameSceneState.Play, GameState);
 	});
+
+	static void ToGameManager(int eventType)
+	{
+		SceneManager.inst.PushMessageData(new MessageData { To = (int)SceneStateManager.SceneStateType.GameManager, EventType = eventType });
+	}
+
+	[Fact]
+	public void WinReachesTheGameManagerThenItsSummaryAndTheMapShowsTheStars() => Fresh(() =>
+	{
+		ToMap();
+		BriefPlayToGame();
+		GameSceneManager.boardManager.Score = 100000;
+		ToGameManager((int)GameSceneCommandEvent.Win);
+		Runner.Run(1);
+		Assert.Equal(GameSceneState.Win, GameState);
+		// Through the level-complete message to the summary.
+		Runner.Run(120);
+		Assert.Equal("WinPopup", Top);
+		Assert.Equal(2, UserProgressHandler.GetInstance().Controller.GetLastUnlockedNodeId(false));
+		// Next: back to the map, where level 2's brief opens.
+		Runner.Tap(360, 359.71f); Runner.Run(300);
+		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
+		Assert.Equal("LEVEL 2", PopupInSceneManager.inst.GetPopupByType("BriefPopup").transform.Find("titleText").GetComponent<TextMesh>().text);
+		// A second start with the same save: level 1's node is passed, with its three stars.
+		var save = Application.persistentDataPath;
+		Engine.Reset();
+		Application.persistentDataPath = save;
+		Runner.Boot(new string[0]);
+		Runner.Run(180);
+		ToMap();
+		var node = GameObject.Find("Map/Chapter1/Level1").transform;
+		Assert.Equal("green", node.Find("Anim/Sprite").GetComponent<SpriteRenderer>().sprite.name);
+		for (int s = 1; s <= 3; s++) Assert.True(node.Find("Anim/Stars/Star" + s + "/star" + s).gameObject.activeSelf);
+		Assert.False(GameObject.Find("Map/Chapter1/Level2").transform.Find("Anim/Stars/Star1/star1").gameObject.activeSelf);
+	});
+
+	[Fact]
+	public void LoseReachesTheGameManagerThenFailConfirmFailSummaryAndTheMap() => Fresh(() =>
+	{
+		ToMap();
+		BriefPlayToGame();
+		ToGameManager((int)GameSceneCommandEvent.Lose);
+		Runner.Run(60);
+		Assert.Equal(GameSceneState.Lose, GameState);
+		Assert.Equal("FailConfirmPopup", Top);
+		// No more moves: close → the fail summary; its quit → the map.
+		Runner.Tap(360, 358.75f); Runner.Run(60);
+		Assert.Equal("FailPopup", Top);
+		Runner.Tap(360, 359.71f); Runner.Run(300);
+		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
+		Assert.Equal(1, UserProgressHandler.GetInstance().Controller.GetLastUnlockedNodeId(false));
+	});
 }
