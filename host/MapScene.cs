@@ -50,6 +50,8 @@ namespace GameHost
 				if (chapter.GateId > 0) Node(group, chapter.GateId, NodePosition(levels++));
 				var cloud = P.Path(P.Path(map, "Map Obj"), "Chapter" + chapter.ChapterId + " Cloud");
 				P.Anim(cloud);
+				// The unlock sequence focuses the camera on the chapter's "Focus".
+				P.Path(cloud, "Anim/Focus");
 			}
 			float height = Mathf.Max(Screen.height, FirstY * 2 + Step * levels);
 			var frame = P.Obj("MapFrame", map, Width / 2, height / 2);

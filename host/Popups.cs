@@ -46,7 +46,7 @@ namespace GameHost
 			new[] { "LastLevelPopUp", "CrossPromotePopup" },
 			new[] { "LevelCompletePopup", "LevelCompletePopup" },
 			new[] { "MessageCenterPopup", "MessageCenterPopup", "Anim/Paper/PaperGrp/Paper" },
-			new[] { "NewChapterGatePopup", "ChapterGatePopup", "Anim/Key/key1", "Anim/Sprite/Price" },
+			new[] { "NewChapterGatePopup", "ChapterGatePopup", "Anim/Key/key1", "ButtonBuy/Anim/Sprite/Price" },
 			new[] { "NewbieShopIntro_Fail", "ShopIntroInFailPopup" },
 			new[] { "NoTicketPopup", "SnapCenterPopup" },
 			new[] { "ProgressBarPopup", "ProgressBarPopup" },
@@ -116,6 +116,7 @@ namespace GameHost
 				for (int i = 0; i < 3; i++) P.Button(P.Path(go, "Boosters"), "ButtonBooster" + (i + 1), -160 + 160 * i, -120, "ButtonBooster", 120, 120);
 			var popup = P.Add(go, type);
 			// A field declared as Button2D that the code casts to the subclass.
+			if (cls == "HeartRefillPopup") P.Path(go, "Cube").AddSprite();
 			if (cls == "LanguagePopup") { P.Set(popup, "languageButtonPrefab", P.Button((GameObject)null, "LanguageButton", 0, 0)); go.transform.Find("TransformNode/ButtonClose").localPosition = new Vector3(0, -400, -1); }
 			if (cls == "OptionInGamePopup") foreach (var n in new[] { "buttonMusic", "buttonSound" }) P.Set(popup, n, MapScene.Switch(go, n, n == "buttonMusic" ? 0 : 200, 90));
 			if (cls == "SummaryFailPopup") P.Set(popup, "PermanantBoosterShop", P.Button(go, "PermanantBoosterShop", 0, -450, "Button2DMultiIdle"));

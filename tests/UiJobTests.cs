@@ -19,6 +19,8 @@ public class UiJobTests
 		{
 			Engine.Reset();
 			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "uijob-" + Guid.NewGuid().ToString("N"));
+			// The game reads the data folder once per process: this start's folder.
+			FileManager.Init();
 			Runner.Boot(new string[0]);
 			Runner.Run(180);
 			steps();
@@ -66,9 +68,11 @@ public class UiJobTests
 		ToMap();
 		Back();
 		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
-		Assert.Equal(0f, CameraY);
+		// A drag upwards scrolls the map down to its bottom; a drag downwards scrolls it up.
+		Runner.Drag(360, 300, 360, 1200, 10); Runner.Run(60);
+		float bottom = CameraY;
 		Runner.Drag(360, 900, 360, 600, 10); Runner.Run(30);
-		Assert.True(CameraY > 0, "the map scrolls up");
+		Assert.True(CameraY > bottom, "the map scrolls up");
 		// The node of level 1 at map (250, 200): on screen, less the camera's height.
 		Runner.Tap(250, 200 - CameraY); Runner.Run(60);
 		Assert.Equal("BriefPopup", Top);
@@ -154,5 +158,78 @@ public class UiJobTests
 		Runner.Tap(360, 359.71f); Runner.Run(300);
 		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
 		Assert.Equal(1, UserProgressHandler.GetInstance().Controller.GetLastUnlockedNodeId(false));
+	});
+
+	[Fact]
+	public void MapOptionsSwitchMusicAndOpenHowToPlayThatTheBackKeyCloses() => Fresh(() =>
+	{
+		ToMap();
+		Back();
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		var music = GameObject.Find("Camera/MapGUI/LeftPanel/BtnMusic").GetComponent<BoxCollider2D>();
+		Assert.False(music.enabled);
+		// The option button opens the side bar: sound, music, trophy, how to play...
+		Runner.Tap(75, 1205); Runner.Run(30);
+		Assert.True(music.enabled);
+		Runner.Tap(75, 1055); Runner.Run(10);
+		Assert.False(Saved.musicOn);
+		Assert.True(Saved.soundOn);
+		Runner.Tap(75, 905); Runner.Run(30);
+		Assert.Equal("How2PlayPopup", Top);
+		Back();
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		Assert.Equal(SceneStateManager.SceneStateType.AdventureScene, SceneStateManager.CurrentScene);
+	});
+
+	[Fact]
+	public void OutOfHeartsPlayOpensHeartRefillWhichRefillsForGold() => Fresh(() =>
+	{
+		ToMap();
+		UserItemHandler.GetInstance().Controller.SetHeart(0);
+		Runner.Tap(360, 360); Runner.Run(60);
+		Assert.Equal("HeartRefillPopup", Top);
+		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
+		Assert.Equal(0, Hearts);
+		Back();
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		// Again from level 1's node, now with gold to pay the refill.
+		Runner.Tap(250, 200 - CameraY); Runner.Run(60);
+		Runner.Tap(360, 360); Runner.Run(60);
+		Assert.Equal("HeartRefillPopup", Top);
+		PPLSDK.GoldStore.GiveGold(100);
+		Runner.Tap(360, 359.71f); Runner.Run(60);
+		Assert.Equal(UserItemHandler.GetInstance().Controller.GetHeartSlotCount(), Hearts);
+		Assert.True(PPLSDK.GoldStore.GetGoldLeft() < 100);
+		Assert.Equal("BriefPopup", Top);
+	});
+
+	[Fact]
+	public void ChapterGateOpensItsPopupAndPassingItUnlocksTheNextChapter() => Fresh(() =>
+	{
+		// Chapter 1's levels won, as the game records each win.
+		for (int id = 1; id <= 4; id++) UserProgressHandler.GetInstance().Controller.UnlockNextLevel(id);
+		ToMap();
+		Back();
+		Func<string, Vector3> node = n => GameObject.Find("Map/" + n).transform.position;
+		Action<string> tapNode = n => { Runner.Tap(node(n).x, node(n).y - CameraY); Runner.Run(60); };
+		// The first gate gives free gold first.
+		tapNode("Chapter1/Level10001");
+		Assert.Equal("FreeGoldPrizePopup", Top);
+		Runner.Tap(172.5f, 358.75f); Runner.Run(60);
+		Assert.Equal("BuyFreeGoldPopup", Top);
+		Runner.Tap(173.14f, 359.71f); Runner.Run(60);
+		Assert.Equal("BuyGoldRewardPopup", Top);
+		Runner.Tap(172.5f, 358.75f); Runner.Run(60);
+		tapNode("Chapter1/Level10001");
+		Assert.Equal("NewChapterGatePopup", Top);
+		Assert.Equal(SceneStateManager.SceneStateType.ChapterGatePopup, SceneStateManager.CurrentScene);
+		// No map pieces needed: the back key closes the gate and the map opens chapter 2.
+		Back();
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		Assert.Equal(5, UserProgressHandler.GetInstance().Controller.GetLastUnlockedNodeId(false));
+		Runner.Run(300);
+		Assert.False(GameObject.Find("Map/Chapter2/Level5").GetComponent<ButtonWithStar>().disabled);
+		// Level 5, the last shipped, is the coming-soon node.
+		Assert.Equal("ComingSoonPopup", Top);
 	});
 }
