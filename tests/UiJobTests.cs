@@ -15,6 +15,7 @@ public class UiJobTests
 	static void Fresh(Action steps)
 	{
 		var platform = Application.platform;
+		var data = Application.persistentDataPath;
 		try
 		{
 			Engine.Reset();
@@ -25,7 +26,7 @@ public class UiJobTests
 			Runner.Run(180);
 			steps();
 		}
-		finally { Application.platform = platform; }
+		finally { Application.platform = platform; Application.persistentDataPath = data; FileManager.Init(); }
 	}
 
 	/// <summary>Title's Play → the map of world 1, where a first start opens level 1's brief by itself.</summary>
