@@ -120,6 +120,7 @@ namespace GameHost
 				var c = P.Add(holder, manager);
 				// The game's fonts are art: one blank font stands for all, at size 1.
 				if (manager == "Localization") { P.Set(c, "fontList", new[] { new Font { name = "Default", material = new Material((Shader)null) { name = "Default" } } }); P.Set(c, "fontSizeMultipliers", new[] { 1f }); }
+				if (manager == "TutorialManager") using (Engine.PrefabScope()) P.Set(c, "TutorialAnimationSpritePrefabs", Enum.GetNames(P.T("TutorialAnimSpriteType")).Select(TutorialPanel).ToArray());
 				P.Fill(c, 0);
 			}
 
@@ -166,6 +167,16 @@ namespace GameHost
 			P.Set(title, "OptionButtons", options);
 			var checker = P.Add(P.Obj("ConnectionChecker", go), "InternetChecker");
 			P.Set(title, "ConnectionChecker", checker);
+		}
+
+		/// <summary>A tutorial panel: its animator, a text and the "ButtonNext" that ends an instruction.</summary>
+		static Transform TutorialPanel(string name)
+		{
+			var go = P.Obj(name);
+			P.Animator(go, Controllers.Element);
+			P.Text(P.Obj("TransformNode", go), "Text").AddComponent<tk2dTextMesh>();
+			P.Button(go, "ButtonNext", 0, -200);
+			return go.transform;
 		}
 
 		/// <summary>The SFXManager with a blank effect prefab for every slot of its effect arrays.</summary>

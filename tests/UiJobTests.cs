@@ -19,6 +19,7 @@ public class UiJobTests
 		try
 		{
 			Engine.Reset();
+			FreshStatics();
 			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "uijob-" + Guid.NewGuid().ToString("N"));
 			// The game reads the data folder once per process: this start's folder.
 			FileManager.Init();
@@ -26,7 +27,13 @@ public class UiJobTests
 			Runner.Run(180);
 			steps();
 		}
-		finally { Application.platform = platform; Application.persistentDataPath = data; FileManager.Init(); }
+		finally { Application.platform = platform; Application.persistentDataPath = data; FileManager.Init(); FreshStatics(); }
+	}
+
+	/// <summary>What a fresh start of the game has not loaded yet: the achievements (kept once per process).</summary>
+	static void FreshStatics()
+	{
+		typeof(AchievementManager).GetField("_isInit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 	}
 
 	/// <summary>Title's Play → the map of world 1, where a first start opens level 1's brief by itself.</summary>
@@ -232,5 +239,43 @@ public class UiJobTests
 		Assert.False(GameObject.Find("Map/Chapter2/Level5").GetComponent<ButtonWithStar>().disabled);
 		// Level 5, the last shipped, is the coming-soon node.
 		Assert.Equal("ComingSoonPopup", Top);
+	});
+
+	[Fact]
+	public void BackKeyInTheGameAsksToGiveUpAndClosesThePopupOnTop() => Fresh(() =>
+	{
+		ToMap();
+		BriefPlayToGame();
+		Back();
+		Assert.Equal("GiveupConfirmPopup", Top);
+		Back();
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		// The options, paused, close on the back key and the game goes on.
+		Runner.Tap(663.75f, 56.25f); Runner.Run(60);
+		Assert.Equal("OptionPopup", Top);
+		Back(); Runner.Run(30);
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		Assert.Equal(GameSceneState.Play, GameState);
+		Assert.Equal(SceneStateManager.SceneStateType.GamePlayScene, SceneStateManager.CurrentScene);
+	});
+
+	[Fact]
+	public void LevelFoursTutorialHoldsTheInputUntilItsNextButton() => Fresh(() =>
+	{
+		ToMap();
+		BriefPlayToGame();
+		// Level 4's start makes this call once its board is in; level 4 is a boss level and the host's game screen
+		// holds no boss yet, so the call is made here, on level 1's board.
+		TutorialManager.inst.StartTutorial("Level4GamePlay", GameSceneManager.boardManager.GetCurrentBoardData(), null);
+		Runner.Run(30);
+		Assert.True(TutorialManager.inst.IsOn());
+		// The pause button is not reached while the tutorial holds the input.
+		Runner.Tap(663.75f, 56.25f); Runner.Run(30);
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		// Its panel's Next, at the screen's centre less 187.5, ends it.
+		Runner.Tap(360, 452.5f); Runner.Run(30);
+		Assert.False(TutorialManager.inst.IsOn());
+		Runner.Tap(663.75f, 56.25f); Runner.Run(60);
+		Assert.Equal("OptionPopup", Top);
 	});
 }
