@@ -118,6 +118,7 @@ public class OptionInGamePopup : BasePopup
             // This branch does not return, so the buttons below are still tested for the same
             // event.
             PopupInSceneManager.inst.DespawnPopup(this);
+            SceneStateManager.SwitchToPreviousScene();
             PopupInSceneManager.inst.SpawnPopup(PopupType.HowToPlayPopup);
         }
         if (buttonMore != null && buttonMore.ProcessInput(pressed, hold, released, ray))

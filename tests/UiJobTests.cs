@@ -257,6 +257,16 @@ public class UiJobTests
 		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
 		Assert.Equal(GameSceneState.Play, GameState);
 		Assert.Equal(SceneStateManager.SceneStateType.GamePlayScene, SceneStateManager.CurrentScene);
+		// How to play from the options: the back key closes it, the game goes on and the back key still asks to give up.
+		Runner.Tap(663.75f, 56.25f); Runner.Run(60);
+		Runner.Tap(547.5f, 480.63f); Runner.Run(60);
+		Assert.Equal("How2PlayPopup", Top);
+		Assert.Equal(GameSceneState.Pause, GameState);
+		Back(); Runner.Run(30);
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		Assert.Equal(GameSceneState.Play, GameState);
+		Back();
+		Assert.Equal("GiveupConfirmPopup", Top);
 	});
 
 	[Fact]
