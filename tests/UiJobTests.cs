@@ -57,6 +57,12 @@ public class UiJobTests
 	[Fact]
 	public void TitlePlayThenBriefPlayUsesAHeartAndStartsTheGame() => Fresh(() =>
 	{
+		// The title's settings slide out its music and sound switches.
+		Runner.Tap(640, 80); Runner.Run(30);
+		Runner.Tap(640, 320); Runner.Run(10);
+		Assert.False(Saved.soundOn);
+		Runner.Tap(640, 320); Runner.Run(10);
+		Assert.True(Saved.soundOn);
 		ToMap();
 		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
 		Assert.Equal("BriefPopup", Top);
@@ -81,6 +87,10 @@ public class UiJobTests
 		float bottom = CameraY;
 		Runner.Drag(360, 900, 360, 600, 10); Runner.Run(30);
 		Assert.True(CameraY > bottom, "the map scrolls up");
+		// A locked level's node opens nothing.
+		var locked = GameObject.Find("Map/Chapter1/Level3").transform.position;
+		Runner.Tap(locked.x, locked.y - CameraY); Runner.Run(60);
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
 		// The node of level 1 at map (250, 200): on screen, less the camera's height.
 		Runner.Tap(250, 200 - CameraY); Runner.Run(60);
 		Assert.Equal("BriefPopup", Top);
