@@ -11,11 +11,13 @@ using GameScenes;
 public class UiJobTests
 {
 	/// <summary>A fresh start with its own save folder, stepped to the title, then the steps; the platform the host
-	/// sets is put back after.</summary>
+	/// sets and the game's data folder are put back after, for the tests that follow.</summary>
 	static void Fresh(Action steps)
 	{
 		var platform = Application.platform;
 		var data = Application.persistentDataPath;
+		var folder = typeof(FileManager).GetField("s_ApplicationPersistentDataPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		var files = folder.GetValue(null);
 		try
 		{
 			Engine.Reset();
@@ -27,7 +29,7 @@ public class UiJobTests
 			Runner.Run(180);
 			steps();
 		}
-		finally { Application.platform = platform; Application.persistentDataPath = data; FileManager.Init(); FreshStatics(); }
+		finally { Application.platform = platform; Application.persistentDataPath = data; folder.SetValue(null, files); FreshStatics(); }
 	}
 
 	/// <summary>What a fresh start of the game has not loaded yet: the achievements (kept once per process).</summary>
