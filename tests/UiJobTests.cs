@@ -199,6 +199,10 @@ public class UiJobTests
 		Back();
 		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
 		Assert.Equal(SceneStateManager.SceneStateType.AdventureScene, SceneStateManager.CurrentScene);
+		// With nothing on top, the back key asks whether to leave the game.
+		int calls = Prime31.EtceteraAndroid.Calls.Count;
+		Back();
+		Assert.Contains("showAlert(Warning, Do you want to exit the game?, OK, Cancel)", Prime31.EtceteraAndroid.Calls.GetRange(calls, Prime31.EtceteraAndroid.Calls.Count - calls));
 	});
 
 	[Fact]
