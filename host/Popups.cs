@@ -117,10 +117,11 @@ namespace GameHost
 			if (name == "BriefPopup")
 				for (int i = 0; i < 3; i++) P.Button(P.Path(go, "Boosters"), "ButtonBooster" + (i + 1), -160 + 160 * i, -120, "ButtonBooster", 120, 120);
 			var popup = P.Add(go, type);
-			// A field declared as Button2D that the code casts to the subclass.
+			// The heart refill's face sprite, the language popup's button prefab and close, the option switches.
 			if (cls == "HeartRefillPopup") P.Path(go, "Cube").AddSprite();
 			if (cls == "LanguagePopup") { P.Set(popup, "languageButtonPrefab", P.Button((GameObject)null, "LanguageButton", 0, 0)); go.transform.Find("TransformNode/ButtonClose").localPosition = new Vector3(0, -400, -1); }
 			if (cls == "OptionInGamePopup") foreach (var n in new[] { "buttonMusic", "buttonSound" }) P.Set(popup, n, MapScene.Switch(go, n, n == "buttonMusic" ? 0 : 200, 90));
+			// A field declared as Button2D that the code casts to the subclass.
 			if (cls == "SummaryFailPopup") P.Set(popup, "PermanantBoosterShop", P.Button(go, "PermanantBoosterShop", 0, -450, "Button2DMultiIdle"));
 			if (HasField(type, "friendPanelPrefab") && (name == "BriefPopup" || name == "WinPopup" || name == "FailPopup"))
 				P.Set(popup, "friendPanelPrefab", FriendPanel());
