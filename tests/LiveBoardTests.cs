@@ -15,8 +15,8 @@ static class Live
 
 	/// <summary>The game from its first scene to the map of world 1, then level <paramref name="id"/> on the GameScreen
 	/// scene through the map's level jump (its digits, then Enter); the intro flyer is tapped away and the board waits
-	/// for input. Refills are drawn from the seeded random sequence.</summary>
-	public static void Open(int id, int seed = 1)
+	/// for input. Refills are drawn from a seeded random sequence.</summary>
+	public static void Open(int id)
 	{
 		// The last test's scenes go as on quitting, so that their pools leave the pool manager.
 		foreach (var root in Engine.RootObjects(null)) UnityEngine.Object.DestroyImmediate(root);
@@ -27,7 +27,7 @@ static class Live
 		GameHost.Runner.Tap(360, 400);
 		GameHost.Runner.Run(240);
 		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
-		UnityEngine.Random.seed = seed;
+		UnityEngine.Random.seed = 1;
 		foreach (var key in id.ToString().Select(d => "Alpha" + d).Append("Return")) GameHost.Runner.Execute("key " + key, Console.Out);
 		for (int i = 0; i < 600 && !(Game != null && Game.isDone && SceneManager.inst.state == SceneManager.ScenceState.Normal); i++) Engine.Step();
 		Assert.Equal("GameScreen", SceneManager.inst.currentSceneName);
@@ -54,11 +54,6 @@ static class Live
 	{
 		var c = Tile(x, y).GetCubeData(layer);
 		return c == null ? (CubeType?)null : c.Type;
-	}
-
-	public static string Rows()
-	{
-		return string.Join("\n", Enumerable.Range(0, 7).Select(y => string.Join(" ", Enumerable.Range(0, 6).Select(x => Tile(x, y) == null ? "-" : Cube(x, y)?.ToString() ?? "."))));
 	}
 
 	static Vector2 Screen(int x, int y)
@@ -94,8 +89,9 @@ static class Live
 	}
 
 	/// <summary>A drag path over colour cubes (at most <paramref name="tiles"/> tiles) after which some cube stands in
-	/// lines as <paramref name="want"/> asks (its colour, horizontal and vertical run lengths); null when there is none.</summary>
-	public static (int x, int y)[] FindPath(Func<CubeType, int, int, bool> want, int tiles = 4)
+	/// lines as <paramref name="want"/> asks (its place, colour, horizontal and vertical run lengths); the path crosses
+	/// no wall. Null when there is none.</summary>
+	public static (int x, int y)[] FindPath(Func<int, int, CubeType, int, int, bool> want, int tiles = 4)
 	{
 		var g = new int[6, 7];
 		for (int x = 0; x < 6; x++) for (int y = 0; y < 7; y++)
@@ -109,13 +105,15 @@ static class Live
 		{
 			if (path.Count > 1)
 				for (int x = 0; x < 6; x++) for (int y = 0; y < 7; y++)
-						if (g[x, y] >= 0 && want((CubeType)g[x, y], LineAt(g, x, y, 1, 0), LineAt(g, x, y, 0, 1))) return true;
+						if (g[x, y] >= 0 && want(x, y, (CubeType)g[x, y], LineAt(g, x, y, 1, 0), LineAt(g, x, y, 0, 1))) return true;
 			if (path.Count == tiles) return false;
 			var (px, py) = path[path.Count - 1];
 			foreach (var (dx, dy) in new[] { (1, 0), (-1, 0), (0, 1), (0, -1) })
 			{
 				int nx = px + dx, ny = py + dy;
 				if (nx < 0 || ny < 0 || nx >= 6 || ny >= 7 || g[nx, ny] < 0 || path.Contains((nx, ny))) continue;
+				var here = new Vector2(px, py);
+				if (WallManager.GetWallAtDirection(here, WallManager.GetDirecionFromPosition(here, new Vector2(nx, ny))) != null) continue;
 				(g[px, py], g[nx, ny]) = (g[nx, ny], g[px, py]);
 				path.Add((nx, ny));
 				if (search()) return true;
@@ -132,17 +130,20 @@ static class Live
 			}
 		return null;
 	}
-
-	/// <summary>A tap on a board tile.</summary>
-	public static void Tap(int x, int y)
-	{
-		var p = Screen(x, y);
-		GameHost.Runner.Tap(p.x, p.y);
-	}
 }
 
-public class LiveBoardTests
+public class LiveBoardTests : IDisposable
 {
+	/// <summary>Statics that a fresh start of the game has empty, as the next test's start expects: the selected level
+	/// and the asset bundle manager.</summary>
+	static void FreshStart()
+	{
+		LevelDataManager.ClearSelectedLevleData();
+		typeof(NorneRel.AssetBundle.AssetBundleManager).GetField("inst", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+	}
+	public LiveBoardTests() { FreshStart(); }
+	public void Dispose() { FreshStart(); }
+
 	[Fact]
 	public void DragPathMakesLineOfThreeWhichClearsRefillsScoresAndSpendsMove()
 	{
@@ -169,7 +170,7 @@ public class LiveBoardTests
 	{
 		for (int m = 0; m < moves && GameSceneManager.IsRunning; m++)
 		{
-			var path = Live.FindPath((c, h, v) => c == colour && (h >= 3 || v >= 3)) ?? Live.FindPath((c, h, v) => h >= 3 || v >= 3);
+			var path = Live.FindPath((x, y, c, h, v) => c == colour && (h >= 3 || v >= 3)) ?? Live.FindPath((x, y, c, h, v) => h >= 3 || v >= 3);
 			Assert.NotNull(path);
 			Live.Drag(path);
 		}
@@ -219,11 +220,11 @@ public class LiveBoardTests
 		for (int m = 1; m <= 4; m++)
 		{
 			// Lines of any colour but the bomb's own (ruby), so the bomb stays on the board.
-			Live.Drag(Live.FindPath((c, h, v) => c != CubeType.Ruby && (h >= 3 || v >= 3)));
+			Live.Drag(Live.FindPath((x, y, c, h, v) => c != CubeType.Ruby && (h >= 3 || v >= 3)));
 			Assert.Equal(5 - m, TimeBomb().BombValue);
 			Assert.Equal(GameSceneState.Play, Live.Game.GameSceneCurrentState);
 		}
-		Live.Drag(Live.FindPath((c, h, v) => c != CubeType.Ruby && (h >= 3 || v >= 3)));
+		Live.Drag(Live.FindPath((x, y, c, h, v) => c != CubeType.Ruby && (h >= 3 || v >= 3)));
 		Engine.Run(300);
 		Assert.Equal(GameSceneState.Lose, Live.Game.GameSceneCurrentState);
 		Assert.True(Live.Board.GameConstraint > 0);
@@ -244,5 +245,93 @@ public class LiveBoardTests
 		Assert.Equal(0, (int)bm.GameConstraint);
 		Assert.Equal(GameSceneState.Lose, Live.Game.GameSceneCurrentState);
 		Assert.NotNull(GameObject.Find("FailConfirmPopup(Clone)"));
+	}
+
+	[Fact]
+	public void WallsStopTheDragCagesHoldAndBreakAndThePortalFeedsItsColumn()
+	{
+		Live.Open(3);
+		var bm = Live.Board;
+		Func<int, int, object> at = (x, y) => Live.Tile(x, y).GetCubeData(TileLayer.Mid);
+		Assert.Equal(CubeType.StandardCage, Live.Cube(0, 5, TileLayer.Top));
+		Assert.Equal(CubeType.StandardBlocker2, Live.Cube(5, 5));
+		Assert.IsType<GameScenes.Data.Board.EmptyBoardTile>(Live.Tile(0, 0));
+
+		// A wall right of (4,1): the cube dragged up from (4,2) and on to the right stops at (4,1).
+		object a = at(4, 2), b = at(4, 1), c = at(5, 1);
+		Live.Drag((4, 2), (4, 1), (5, 1));
+		Assert.Same(a, at(4, 1));
+		Assert.Same(b, at(4, 2));
+		Assert.Same(c, at(5, 1));
+		Assert.Equal(24f, bm.GameConstraint);
+
+		// The caged cube does not move and no move is spent.
+		object caged = at(0, 5), beside = at(1, 5);
+		Live.Drag((0, 5), (1, 5));
+		Assert.Same(caged, at(0, 5));
+		Assert.Same(beside, at(1, 5));
+		Assert.Equal(24f, bm.GameConstraint);
+
+		// A line through the caged cube breaks the cage: the level's first target.
+		Assert.Equal(CubeType.Topaz, Live.Cube(1, 3));
+		Live.Drag((1, 3), (1, 4), (0, 4));
+		Assert.Null(Live.Cube(0, 5, TileLayer.Top));
+		Assert.Equal(new[] { 1, 0 }, bm.GameTarget);
+		Assert.Equal(23f, bm.GameConstraint);
+
+		// Column 4 starts at the portal's exit (4,0) and gets no new cubes from above: cubes cleared from it are
+		// replaced through the portal from the bottom of column 1 (1,6), whose cubes move down.
+		var path = Live.FindPath((x, y, colour, h, v) => x == 4 && v >= 3);
+		Assert.DoesNotContain(path, p => p.x == 1);
+		var column1 = Enumerable.Range(0, 7).Select(y => at(1, y)).ToArray();
+		var column4 = Enumerable.Range(0, 7).Select(y => at(4, y)).ToArray();
+		Live.Drag(path);
+		int cleared = column4.Count(o => !Enumerable.Range(0, 7).Any(y => at(4, y) == o));
+		Assert.True(cleared >= 3, "cleared in column 4: " + cleared);
+		Assert.All(Enumerable.Range(0, 7), y => Assert.NotNull(at(4, y)));
+		Assert.DoesNotContain(column1[6], Enumerable.Range(0, 7).Select(y => at(1, y)));
+		Assert.Contains(at(1, 6), column1.Take(6));
+	}
+
+	[Fact]
+	public void LineOfFourMakesTileBombWhoseBlastClearsItsLine()
+	{
+		Live.Open(3);
+		var bm = Live.Board;
+		Live.Drag(Live.FindPath((x, y, c, h, v) => h >= 4 || v >= 4));
+		var bombs = (from x in Enumerable.Range(0, 6) from y in Enumerable.Range(0, 7)
+					 let t = Live.Cube(x, y, TileLayer.TileBomb) where t != null select (x, y, type: t.Value)).ToList();
+		var bomb = Assert.Single(bombs);
+		Assert.Contains(bomb.type, new[] { CubeType.HorizontalTilebomb, CubeType.VerticalTilebomb });
+		bool across = bomb.type == CubeType.HorizontalTilebomb;
+
+		// A line through the bomb's tile sets it off: every plain cube along its row (horizontal) or column (vertical)
+		// is blasted and replaced, well beyond the three of the line.
+		var line = Enumerable.Range(0, across ? 6 : 7).Select(i => across ? (x: i, y: bomb.y) : (x: bomb.x, y: i))
+			.Where(p => Live.Tile(p.x, p.y) is GameScenes.Data.Board.NormalBoardTile && Live.Cube(p.x, p.y) <= CubeType.Topaz && Live.Cube(p.x, p.y, TileLayer.Top) == null).ToList();
+		var before = line.Select(p => Live.Tile(p.x, p.y).GetCubeData(TileLayer.Mid)).ToList();
+		int score = bm.Score;
+		Live.Drag(Live.FindPath((x, y, c, h, v) => x == bomb.x && y == bomb.y && (h >= 3 || v >= 3)));
+		Assert.True(line.Count >= 4);
+		Assert.All(line, p => Assert.DoesNotContain(Live.Tile(p.x, p.y).GetCubeData(TileLayer.Mid), before));
+		Assert.NotEqual(bomb.type, Live.Cube(bomb.x, bomb.y, TileLayer.TileBomb));
+		Assert.True(bm.Score - score > 30 * line.Count / 3, "blast score " + (bm.Score - score));
+	}
+
+	[Fact]
+	public void LinesOnJellyTilesClearTheJelly()
+	{
+		Live.Open(5);
+		var bm = Live.Board;
+		Func<int> jellies = () => Enumerable.Range(0, 42).Count(i => Live.Cube(i % 6, i / 6, TileLayer.Bottom) == CubeType.TargetTile1);
+		Assert.Equal(12, jellies());
+		Assert.Equal(12, bm.JellyCount);
+		for (int m = 1; m <= 3; m++)
+		{
+			Live.Drag(Live.FindPath((x, y, c, h, v) => y >= 5 && Live.Cube(x, y, TileLayer.Bottom) != null && (h >= 3 || v >= 3)));
+			Assert.Equal(jellies(), bm.JellyCount);
+		}
+		Assert.True(bm.JellyCount <= 12 - 3, "jelly left " + bm.JellyCount);
+		Assert.Equal(GameSceneState.Play, Live.Game.GameSceneCurrentState);
 	}
 }
