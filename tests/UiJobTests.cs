@@ -1,0 +1,307 @@
+// The UI's jobs as a player does them: taps at screen pixels (and the back key) on the host's scenes, from the
+// title to the map, a level's brief, the game screen and its popups; the game's own messages where a tap would
+// need a played board (win, lose).
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+using GameHost;
+using GameScenes;
+
+public class UiJobTests
+{
+	/// <summary>A fresh start with its own save folder, stepped to the title, then the steps; the platform the host
+	/// sets and the game's data folder are put back after, for the tests that follow.</summary>
+	static void Fresh(Action steps)
+	{
+		var platform = Application.platform;
+		var data = Application.persistentDataPath;
+		var folder = typeof(FileManager).GetField("s_ApplicationPersistentDataPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		var files = folder.GetValue(null);
+		try
+		{
+			Engine.Reset();
+			FreshStatics();
+			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "uijob-" + Guid.NewGuid().ToString("N"));
+			// The game reads the data folder once per process: this start's folder.
+			FileManager.Init();
+			Runner.Boot(new string[0]);
+			Runner.Run(180);
+			steps();
+		}
+		finally { Application.platform = platform; Application.persistentDataPath = data; folder.SetValue(null, files); FreshStatics(); }
+	}
+
+	/// <summary>What a fresh start of the game has not loaded yet: the achievements (kept once per process).</summary>
+	static void FreshStatics()
+	{
+		typeof(AchievementManager).GetField("_isInit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+	}
+
+	/// <summary>Title's Play → the map of world 1, where a first start opens level 1's brief by itself.</summary>
+	static void ToMap() { Runner.Tap(360, 400); Runner.Run(240); }
+
+	/// <summary>The brief's Play, then a tap on the level's intro flyer, which starts the game.</summary>
+	static void BriefPlayToGame()
+	{
+		Runner.Tap(360, 360); Runner.Run(300);
+		Runner.Tap(360, 640); Runner.Run(120);
+	}
+
+	static void Back() { Runner.Execute("key Escape", TextWriter.Null); Runner.Run(30); }
+	static string Top { get { return PopupInSceneManager.inst.GetLatestPopupName(); } }
+	static int Hearts { get { return UserItemHandler.GetInstance().Controller.Hearts; } }
+	static float CameraY { get { return SceneManager.inst.currentScene.transform.position.y; } }
+	static GameSceneState GameState { get { return GameSceneManager.inst.GameSceneCurrentState; } }
+	/// <summary>The settings as saved: read back from the file.</summary>
+	static GameSetting Saved { get { GameSetting.inst = null; GameSetting.LoadGameSetting(); return GameSetting.inst; } }
+
+	[Fact]
+	public void TitlePlayThenBriefPlayUsesAHeartAndStartsTheGame() => Fresh(() =>
+	{
+		// The title's settings slide out its music and sound switches.
+		Runner.Tap(640, 80); Runner.Run(30);
+		Runner.Tap(640, 320); Runner.Run(10);
+		Assert.False(Saved.soundOn);
+		Runner.Tap(640, 320); Runner.Run(10);
+		Assert.True(Saved.soundOn);
+		ToMap();
+		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
+		Assert.Equal("BriefPopup", Top);
+		int hearts = Hearts;
+		Runner.Tap(360, 360); Runner.Run(300);
+		Assert.Equal(hearts - 1, Hearts);
+		Assert.Equal("GameScreen", SceneManager.inst.currentSceneName);
+		Assert.Equal("IntroFlyerPopup", Top);
+		Runner.Tap(360, 640); Runner.Run(120);
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		Assert.Equal(GameSceneState.Play, GameState);
+	});
+
+	[Fact]
+	public void MapDragsAndItsLevelNodeOpensTheBrief() => Fresh(() =>
+	{
+		ToMap();
+		Back();
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		// A drag upwards scrolls the map down to its bottom; a drag downwards scrolls it up.
+		Runner.Drag(360, 300, 360, 1200, 10); Runner.Run(60);
+		float bottom = CameraY;
+		Runner.Drag(360, 900, 360, 600, 10); Runner.Run(30);
+		Assert.True(CameraY > bottom, "the map scrolls up");
+		// A locked level's node opens nothing.
+		var locked = GameObject.Find("Map/Chapter1/Level3").transform.position;
+		Runner.Tap(locked.x, locked.y - CameraY); Runner.Run(60);
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		// The node of level 1 at map (250, 200): on screen, less the camera's height.
+		Runner.Tap(250, 200 - CameraY); Runner.Run(60);
+		Assert.Equal("BriefPopup", Top);
+		Assert.Equal("LEVEL 1", PopupInSceneManager.inst.GetPopupByType("BriefPopup").transform.Find("titleText").GetComponent<TextMesh>().text);
+	});
+
+	[Fact]
+	public void GamePausesIntoOptionsWhoseSwitchesAndLanguageAreSaved() => Fresh(() =>
+	{
+		ToMap();
+		BriefPlayToGame();
+		Runner.Tap(663.75f, 56.25f); Runner.Run(60);
+		Assert.Equal("OptionPopup", Top);
+		Assert.IsType<OptionInGamePopup>(PopupInSceneManager.inst.GetPopupByType("OptionPopup"));
+		Assert.Equal(GameSceneState.Pause, GameState);
+		// Music and sound switches at (360, 724) and (547.5, 724).
+		Runner.Tap(360, 724.4f); Runner.Run(10);
+		Runner.Tap(547.5f, 724.4f); Runner.Run(10);
+		Assert.Equal(0f, GameObject.Find("AudioManager/audioSourceBGM").GetComponent<AudioSource>().volume);
+		var saved = Saved;
+		Assert.False(saved.musicOn);
+		Assert.False(saved.soundOn);
+		// Language: fr-FR is the second of the popup's column (en-US, fr-FR), 50 below its centre.
+		Runner.Tap(172.5f, 480.63f); Runner.Run(30);
+		Assert.Equal("LanguagePopup", Top);
+		Runner.Tap(360, 590); Runner.Run(30);
+		Assert.Equal("fr-FR", Saved.languageCode);
+		Assert.Equal("fr-FR", Localization.code);
+		Assert.Equal("OptionPopup", Top);
+		// Close resumes the game.
+		Runner.Tap(172.5f, 358.75f); Runner.Run(60);
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		Assert.Equal(GameSceneState.Play, GameState);
+	});
+
+	static void ToGameManager(int eventType)
+	{
+		SceneManager.inst.PushMessageData(new MessageData { To = (int)SceneStateManager.SceneStateType.GameManager, EventType = eventType });
+	}
+
+	[Fact]
+	public void WinReachesTheGameManagerThenItsSummaryAndTheMapShowsTheStars() => Fresh(() =>
+	{
+		ToMap();
+		BriefPlayToGame();
+		GameSceneManager.boardManager.Score = 100000;
+		ToGameManager((int)GameSceneCommandEvent.Win);
+		Runner.Run(1);
+		Assert.Equal(GameSceneState.Win, GameState);
+		// Through the level-complete message to the summary.
+		Runner.Run(120);
+		Assert.Equal("WinPopup", Top);
+		Assert.Equal(2, UserProgressHandler.GetInstance().Controller.GetLastUnlockedNodeId(false));
+		// Next: back to the map, where level 2's brief opens.
+		Runner.Tap(360, 359.71f); Runner.Run(300);
+		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
+		Assert.Equal("LEVEL 2", PopupInSceneManager.inst.GetPopupByType("BriefPopup").transform.Find("titleText").GetComponent<TextMesh>().text);
+		// A second start with the same save: level 1's node is passed, with its three stars.
+		var save = Application.persistentDataPath;
+		Engine.Reset();
+		Application.persistentDataPath = save;
+		Runner.Boot(new string[0]);
+		Runner.Run(180);
+		ToMap();
+		var node = GameObject.Find("Map/Chapter1/Level1").transform;
+		Assert.Equal("green", node.Find("Anim/Sprite").GetComponent<SpriteRenderer>().sprite.name);
+		for (int s = 1; s <= 3; s++) Assert.True(node.Find("Anim/Stars/Star" + s + "/star" + s).gameObject.activeSelf);
+		Assert.False(GameObject.Find("Map/Chapter1/Level2").transform.Find("Anim/Stars/Star1/star1").gameObject.activeSelf);
+	});
+
+	[Fact]
+	public void LoseReachesTheGameManagerThenFailConfirmFailSummaryAndTheMap() => Fresh(() =>
+	{
+		ToMap();
+		BriefPlayToGame();
+		ToGameManager((int)GameSceneCommandEvent.Lose);
+		Runner.Run(60);
+		Assert.Equal(GameSceneState.Lose, GameState);
+		Assert.Equal("FailConfirmPopup", Top);
+		// No more moves: close → the fail summary; its quit → the map.
+		Runner.Tap(360, 358.75f); Runner.Run(60);
+		Assert.Equal("FailPopup", Top);
+		Runner.Tap(360, 359.71f); Runner.Run(300);
+		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
+		Assert.Equal(1, UserProgressHandler.GetInstance().Controller.GetLastUnlockedNodeId(false));
+	});
+
+	[Fact]
+	public void MapOptionsSwitchMusicAndOpenHowToPlayThatTheBackKeyCloses() => Fresh(() =>
+	{
+		ToMap();
+		Back();
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		var music = GameObject.Find("Camera/MapGUI/LeftPanel/BtnMusic").GetComponent<BoxCollider2D>();
+		Assert.False(music.enabled);
+		// The option button opens the side bar: sound, music, trophy, how to play...
+		Runner.Tap(75, 1205); Runner.Run(30);
+		Assert.True(music.enabled);
+		Runner.Tap(75, 1055); Runner.Run(10);
+		Assert.False(Saved.musicOn);
+		Assert.True(Saved.soundOn);
+		Runner.Tap(75, 905); Runner.Run(30);
+		Assert.Equal("How2PlayPopup", Top);
+		Back();
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		Assert.Equal(SceneStateManager.SceneStateType.AdventureScene, SceneStateManager.CurrentScene);
+		// With nothing on top, the back key asks whether to leave the game.
+		int calls = Prime31.EtceteraAndroid.Calls.Count;
+		Back();
+		Assert.Contains("showAlert(Warning, Do you want to exit the game?, OK, Cancel)", Prime31.EtceteraAndroid.Calls.GetRange(calls, Prime31.EtceteraAndroid.Calls.Count - calls));
+	});
+
+	[Fact]
+	public void OutOfHeartsPlayOpensHeartRefillWhichRefillsForGold() => Fresh(() =>
+	{
+		ToMap();
+		UserItemHandler.GetInstance().Controller.SetHeart(0);
+		Runner.Tap(360, 360); Runner.Run(60);
+		Assert.Equal("HeartRefillPopup", Top);
+		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
+		Assert.Equal(0, Hearts);
+		Back();
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		// Again from level 1's node, now with gold to pay the refill.
+		Runner.Tap(250, 200 - CameraY); Runner.Run(60);
+		Runner.Tap(360, 360); Runner.Run(60);
+		Assert.Equal("HeartRefillPopup", Top);
+		PPLSDK.GoldStore.GiveGold(100);
+		Runner.Tap(360, 359.71f); Runner.Run(60);
+		Assert.Equal(UserItemHandler.GetInstance().Controller.GetHeartSlotCount(), Hearts);
+		Assert.True(PPLSDK.GoldStore.GetGoldLeft() < 100);
+		Assert.Equal("BriefPopup", Top);
+	});
+
+	[Fact]
+	public void ChapterGateOpensItsPopupAndPassingItUnlocksTheNextChapter() => Fresh(() =>
+	{
+		// Chapter 1's levels won, as the game records each win.
+		for (int id = 1; id <= 4; id++) UserProgressHandler.GetInstance().Controller.UnlockNextLevel(id);
+		ToMap();
+		Back();
+		Func<string, Vector3> node = n => GameObject.Find("Map/" + n).transform.position;
+		Action<string> tapNode = n => { Runner.Tap(node(n).x, node(n).y - CameraY); Runner.Run(60); };
+		// The first gate gives free gold first.
+		tapNode("Chapter1/Level10001");
+		Assert.Equal("FreeGoldPrizePopup", Top);
+		Runner.Tap(172.5f, 358.75f); Runner.Run(60);
+		Assert.Equal("BuyFreeGoldPopup", Top);
+		Runner.Tap(173.14f, 359.71f); Runner.Run(60);
+		Assert.Equal("BuyGoldRewardPopup", Top);
+		Runner.Tap(172.5f, 358.75f); Runner.Run(60);
+		tapNode("Chapter1/Level10001");
+		Assert.Equal("NewChapterGatePopup", Top);
+		Assert.Equal(SceneStateManager.SceneStateType.ChapterGatePopup, SceneStateManager.CurrentScene);
+		// No map pieces needed: the back key closes the gate and the map opens chapter 2.
+		Back();
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		Assert.Equal(5, UserProgressHandler.GetInstance().Controller.GetLastUnlockedNodeId(false));
+		Runner.Run(300);
+		Assert.False(GameObject.Find("Map/Chapter2/Level5").GetComponent<ButtonWithStar>().disabled);
+		// Level 5, the last shipped, is the coming-soon node.
+		Assert.Equal("ComingSoonPopup", Top);
+	});
+
+	[Fact]
+	public void BackKeyInTheGameAsksToGiveUpAndClosesThePopupOnTop() => Fresh(() =>
+	{
+		ToMap();
+		BriefPlayToGame();
+		Back();
+		Assert.Equal("GiveupConfirmPopup", Top);
+		Back();
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		// The options, paused, close on the back key and the game goes on.
+		Runner.Tap(663.75f, 56.25f); Runner.Run(60);
+		Assert.Equal("OptionPopup", Top);
+		Back(); Runner.Run(30);
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		Assert.Equal(GameSceneState.Play, GameState);
+		Assert.Equal(SceneStateManager.SceneStateType.GamePlayScene, SceneStateManager.CurrentScene);
+		// How to play from the options: the back key closes it, the game goes on and the back key still asks to give up.
+		Runner.Tap(663.75f, 56.25f); Runner.Run(60);
+		Runner.Tap(547.5f, 480.63f); Runner.Run(60);
+		Assert.Equal("How2PlayPopup", Top);
+		Assert.Equal(GameSceneState.Pause, GameState);
+		Back(); Runner.Run(30);
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		Assert.Equal(GameSceneState.Play, GameState);
+		Back();
+		Assert.Equal("GiveupConfirmPopup", Top);
+	});
+
+	[Fact]
+	public void LevelFoursTutorialHoldsTheInputUntilItsNextButton() => Fresh(() =>
+	{
+		ToMap();
+		BriefPlayToGame();
+		// Level 4's start makes this call once its board is in; level 4 is a boss level and the host's game screen
+		// holds no boss yet, so the call is made here, on level 1's board.
+		TutorialManager.inst.StartTutorial("Level4GamePlay", GameSceneManager.boardManager.GetCurrentBoardData(), null);
+		Runner.Run(30);
+		Assert.True(TutorialManager.inst.IsOn());
+		// The pause button is not reached while the tutorial holds the input.
+		Runner.Tap(663.75f, 56.25f); Runner.Run(30);
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		// Its panel's Next, at the screen's centre less 187.5, ends it.
+		Runner.Tap(360, 452.5f); Runner.Run(30);
+		Assert.False(TutorialManager.inst.IsOn());
+		Runner.Tap(663.75f, 56.25f); Runner.Run(60);
+		Assert.Equal("OptionPopup", Top);
+	});
+}
