@@ -141,8 +141,15 @@ public class LiveBoardTests : IDisposable
 		LevelDataManager.ClearSelectedLevleData();
 		typeof(NorneRel.AssetBundle.AssetBundleManager).GetField("inst", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 	}
+	readonly RuntimePlatform platform = Application.platform;
+	readonly string dataPath = Application.persistentDataPath;
 	public LiveBoardTests() { FreshStart(); }
-	public void Dispose() { FreshStart(); }
+	public void Dispose()
+	{
+		FreshStart();
+		Application.platform = platform;
+		Application.persistentDataPath = dataPath;
+	}
 
 	[Fact]
 	public void DragPathMakesLineOfThreeWhichClearsRefillsScoresAndSpendsMove()

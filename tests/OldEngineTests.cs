@@ -8,8 +8,16 @@ using UnityEngine;
 using Xunit;
 using USM = UnityEngine.SceneManagement.SceneManager;
 
-public class OldEngineTests
+public class OldEngineTests : IDisposable
 {
+	readonly RuntimePlatform platform = Application.platform;
+	readonly string dataPath = Application.persistentDataPath;
+	public void Dispose()
+	{
+		Application.platform = platform;
+		Application.persistentDataPath = dataPath;
+	}
+
 	/// <summary>The standalone scene as the host starts it ("AdvScene1": GameScene with StandAlone set on
 	/// BasicLevel, and the virtual player); without <paramref name="autoPlay"/> the host's hand on the virtual
 	/// player's Play button is taken away before it presses.</summary>
