@@ -171,7 +171,7 @@ namespace GameHost
 		static Transform Boss(int level)
 		{
 			var go = P.Obj("Boss" + level);
-			P.Anim(go);
+			P.Anim(go, Controllers.Boss);
 			var bar = P.Path(go, "Health Bar/HP Bar");
 			var slice = P.Add(bar, "Sprite9Slice");
 			var sprite = P.Sprites("HPBar")[0];

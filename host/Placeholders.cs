@@ -313,6 +313,13 @@ namespace GameHost
 		public static readonly RuntimeAnimatorController Fx = new RuntimeAnimatorController { name = "Fx" }
 			.AddTransition("EntryAnimationTrigger", "Finish").AddTransition("ShowBlast", "Finish").AddTransition("TriggerFX", "Finish")
 			.AddTransition("Play", "Finish").AddTransition("play", "Finish").AddTransition("ToFinish", "Finish");
+		/// <summary>Booster effects: "TriggerFX" starts them; the booster acts in the middle ("State2"), then "Finish".</summary>
+		public static readonly RuntimeAnimatorController BoosterFx = new RuntimeAnimatorController { name = "BoosterFx" }
+			.AddTransition("TriggerFX", "State1").AddExitTransition("State1", "State2").AddExitTransition("State2", "Finish");
+		/// <summary>The boss: winds up, attacks ("Attack", then "Attack2", where the blocker lands) and is hit, each back to idle.</summary>
+		public static readonly RuntimeAnimatorController Boss = new RuntimeAnimatorController { name = "Boss" }
+			.AddTransition("ReadyAttack", "ReadyAttack").AddTransition("Damaged", "Damaged").AddExitTransition("Damaged", "idle1")
+			.AddExitTransition("Attack", "Attack2").AddExitTransition("Attack2", "idle1");
 	}
 }
 

@@ -190,6 +190,7 @@ namespace GameHost
 					P.Set(sfx, field, Enumerable.Range(0, 24).Select(i => Fx(field.Replace("Prefabs", "").Replace("Prefab", "") + i)).ToArray());
 				foreach (var field in new[] { "blockBlastPrefab", "thunderPrefab", "TotalCombinationFXPrefab", "GhostFxPrefab" })
 					P.Set(sfx, field, Fx(field.Replace("Prefab", "")));
+				foreach (Transform fx in (Transform[])P.Get(sfx, "boosterFxPrefabs")) P.Animator(fx.Find("Anim").gameObject, Controllers.BoosterFx);
 				// The combo words, each placed by its collider's centre.
 				var words = ((Transform)P.Get(sfx, "TotalCombinationFXPrefab")).Find("Anim");
 				foreach (var word in new[] { "Shiny!", "Radiant!", "Dazzling!", "Brilliant!" }) P.Box(P.Obj(word, words), 300, 80);
@@ -282,13 +283,14 @@ namespace GameHost
 
 	/// <summary>The game's server stand-in, on a free port; the game's server settings (the PPLSDKConfig and
 	/// ServicesConfig assets in Assets/Resources/) are pointed at it, keeping each endpoint's path.</summary>
-	static class Server
+	public static class Server
 	{
-		static global::GameServer running;
+		public static global::GameServer running;
 
 		public static void Start()
 		{
 			running = global::GameServer.Start();
+			running.Price = Price;
 			Debug.Log("host: game server stand-in at " + running.BaseUrl);
 			foreach (var asset in new[] { "PPLSDKConfig", "NorneRel.ServicesConfig" })
 			{
@@ -305,6 +307,17 @@ namespace GameHost
 				}
 				Resources.Register(type.Name, config);
 			}
+		}
+
+		/// <summary>The server's catalogue is the game's own: boosters and charms at the game's booster data cost,
+		/// hearts at its config's cost per heart; anything else is unknown.</summary>
+		static int? Price(string type, Newtonsoft.Json.Linq.JToken item)
+		{
+			if (type == "ticket_slot") return item.Type == Newtonsoft.Json.Linq.JTokenType.Integer && GameConfig.inst != null ? (int)item * GameConfig.inst.CostPerHeartRefill : (int?)null;
+			var names = type == "ingame_booster" ? BoosterData.BoosterDict : type == "charm" ? BoosterData.PermanentBoosterDict : null;
+			if (names == null || BoosterManager.inst == null) return null;
+			foreach (var n in names) if (n.Value == (string)item) return BoosterManager.inst.GetCostFromBoosterType(n.Key);
+			return null;
 		}
 	}
 }

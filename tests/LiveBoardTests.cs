@@ -15,8 +15,8 @@ static class Live
 
 	/// <summary>The game from its first scene to the map of world 1, then level <paramref name="id"/> on the GameScreen
 	/// scene through the map's level jump (its digits, then Enter); the intro flyer is tapped away and the board waits
-	/// for input. Refills are drawn from a seeded random sequence.</summary>
-	public static void Open(int id)
+	/// for input. Refills are drawn from a seeded random sequence. <paramref name="onMap"/> runs on the map first.</summary>
+	public static void Open(int id, Action onMap = null)
 	{
 		// The last test's scenes go as on quitting, so that their pools leave the pool manager.
 		foreach (var root in Engine.RootObjects(null)) UnityEngine.Object.DestroyImmediate(root);
@@ -27,6 +27,7 @@ static class Live
 		GameHost.Runner.Tap(360, 400);
 		GameHost.Runner.Run(240);
 		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
+		onMap?.Invoke();
 		UnityEngine.Random.seed = 1;
 		foreach (var key in id.ToString().Select(d => "Alpha" + d).Append("Return")) GameHost.Runner.Execute("key " + key, Console.Out);
 		for (int i = 0; i < 600 && !(Game != null && Game.isDone && SceneManager.inst.state == SceneManager.ScenceState.Normal); i++) Engine.Step();
@@ -56,7 +57,7 @@ static class Live
 		return c == null ? (CubeType?)null : c.Type;
 	}
 
-	static Vector2 Screen(int x, int y)
+	public static Vector2 Screen(int x, int y)
 	{
 		var p = GameObject.Find("Camera").GetComponent<Camera>().WorldToScreenPoint(Tile(x, y).TileSceneObject.position);
 		return new Vector2(p.x, p.y);
@@ -341,5 +342,63 @@ public class LiveBoardTests : IDisposable
 		}
 		Assert.True(bm.JellyCount <= 12 - 3, "jelly left " + bm.JellyCount);
 		Assert.Equal(GameSceneState.Play, Live.Game.GameSceneCurrentState);
+	}
+}
+
+/// <summary>Boosters on the live board, bought with gold from the game's server stand-in at the game's own prices.</summary>
+public class BoosterTests : IDisposable
+{
+	readonly LiveBoardTests fresh = new LiveBoardTests();
+	public void Dispose() { fresh.Dispose(); }
+
+	static GameServer.User Me { get { return GameHost.Server.running.Users.First(u => u.Id.ToString() == PPLSDK.AccountId); } }
+
+	/// <summary>Levels 1-9 won, as the game saves each win (the in-game boosters come after levels 2-8), and gold
+	/// given as a reward is, on the device and the server.</summary>
+	static void Progress()
+	{
+		for (int id = 1; id <= 9; id++) UserProgressHandler.GetInstance().Controller.SetLevelUnlocked(id + 1, true);
+		PPLSDK.GoldStore.GiveGold(100);
+		PPLSDK.GoldStore.GoldSyncController.reportAddGold(100, "test reward");
+		for (int i = 0; i < 600 && Me.Gold < 100; i++) Engine.Step();
+		Assert.Equal(100, Me.Gold);
+	}
+
+	/// <summary>Taps the in-game booster button that holds the type, then the board tile it aims at.</summary>
+	static void Use(BoosterTypeDef type, int x, int y)
+	{
+		var button = GameObject.Find("GUIManager").GetComponentsInChildren<ButtonBooster>().First(b => b.BoosterType == type);
+		var at = GameObject.Find("Camera").GetComponent<Camera>().WorldToScreenPoint(button.transform.position);
+		GameHost.Runner.Tap(at.x, at.y);
+		Assert.Equal(type, BoosterManager.inst.CurrentActiveIngameBooster.BoosterType);
+		Live.Settle();
+		var p = Live.Screen(x, y);
+		GameHost.Runner.Tap(p.x, p.y);
+	}
+
+	/// <summary>The cost the game's booster data gives, charged on the device and on the server.</summary>
+	static void Charged(BoosterTypeDef type)
+	{
+		int cost = BoosterManager.inst.GetCostFromBoosterType(type);
+		Assert.True(cost > 0);
+		Assert.Equal(100 - cost, PPLSDK.GoldStore.GetGoldLeft());
+		for (int i = 0; i < 600 && Me.Gold != 100 - cost; i++) Engine.Step();
+		Assert.Equal(100 - cost, Me.Gold);
+	}
+
+	static CubeType?[] Cubes() { return Enumerable.Range(0, 42).Select(i => Live.Cube(i % 6, i / 6)).ToArray(); }
+
+	[Fact]
+	public void ShuffleBoosterRearrangesTheSameCubes()
+	{
+		Live.Open(1, Progress);
+		var before = Cubes();
+		Use(BoosterTypeDef.ShuffleBoard, 2, 3);
+		Live.Settle();
+		var after = Cubes();
+		Assert.NotEqual(before, after);
+		Assert.Equal(before.OrderBy(c => c), after.OrderBy(c => c));
+		Charged(BoosterTypeDef.ShuffleBoard);
+		Assert.Equal(20f, Live.Board.GameConstraint);
 	}
 }

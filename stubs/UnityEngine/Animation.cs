@@ -8,13 +8,20 @@ using System.Text;
 namespace UnityEngine
 {
 	/// <summary>The controller asset's art is missing; a placeholder may carry the transitions the code waits for:
-	/// setting that bool true, or that trigger, enters the state on the layer.</summary>
+	/// setting that bool true, or that trigger, enters the state on the layer; an exit transition leaves a state for
+	/// the next once it has been current for a frame.</summary>
 	public class RuntimeAnimatorController : Object
 	{
 		internal readonly List<KeyValuePair<string, KeyValuePair<string, int>>> transitions = new List<KeyValuePair<string, KeyValuePair<string, int>>>();
 		public RuntimeAnimatorController AddTransition(string parameter, string state, int layer = 0)
 		{
 			transitions.Add(new KeyValuePair<string, KeyValuePair<string, int>>(parameter, new KeyValuePair<string, int>(state, layer)));
+			return this;
+		}
+		internal readonly List<KeyValuePair<string, KeyValuePair<string, int>>> exits = new List<KeyValuePair<string, KeyValuePair<string, int>>>();
+		public RuntimeAnimatorController AddExitTransition(string fromState, string toState, int layer = 0)
+		{
+			exits.Add(new KeyValuePair<string, KeyValuePair<string, int>>(fromState, new KeyValuePair<string, int>(toState, layer)));
 			return this;
 		}
 	}
@@ -28,7 +35,7 @@ namespace UnityEngine
 
 	public struct AnimatorStateInfo
 	{
-		internal int fullHash, shortHash;
+		internal int fullHash, shortHash, frame;
 		internal bool played;
 		public int fullPathHash { get { return fullHash; } }
 		/// <summary>Both "State" and "Layer.State" name the state.</summary>
@@ -77,10 +84,16 @@ namespace UnityEngine
 		}
 		void Settle(int layer)
 		{
-			if (layer >= pending.Count || pending[layer].Value == null || Time.frameCount <= pending[layer].Key + 1) return;
-			var state = pending[layer].Value;
-			pending[layer] = new KeyValuePair<int, string>(-1, null);
-			Play(state, layer);
+			if (layer < pending.Count && pending[layer].Value != null)
+			{
+				if (Time.frameCount <= pending[layer].Key + 1) return;
+				var state = pending[layer].Value;
+				pending[layer] = new KeyValuePair<int, string>(-1, null);
+				Play(state, layer);
+			}
+			if (runtimeAnimatorController == null || layer >= layers.Count || Time.frameCount <= layers[layer].frame + 1) return;
+			foreach (var t in runtimeAnimatorController.exits)
+				if (t.Value.Value == layer && layers[layer].IsName(t.Key)) { Play(t.Value.Key, layer); return; }
 		}
 		public void ResetTrigger(string name) { var p = Get(StringToHash(name)); p.b = false; Put(p); }
 
@@ -98,7 +111,7 @@ namespace UnityEngine
 		void Enter(int layer, int fullHash, int shortHash)
 		{
 			while (layers.Count <= layer) layers.Add(new AnimatorStateInfo());
-			layers[layer] = new AnimatorStateInfo { fullHash = fullHash, shortHash = shortHash, played = true };
+			layers[layer] = new AnimatorStateInfo { fullHash = fullHash, shortHash = shortHash, played = true, frame = Time.frameCount };
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { Settle(layerIndex); return layerIndex < layers.Count ? layers[layerIndex] : new AnimatorStateInfo(); }
