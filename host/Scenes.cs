@@ -289,8 +289,12 @@ namespace GameHost
 
 		public static void Start()
 		{
-			running = global::GameServer.Start();
-			running.Price = Price;
+			// One server per process, as the game's services, once started, keep its address.
+			if (running == null)
+			{
+				running = global::GameServer.Start();
+				running.Price = Price;
+			}
 			Debug.Log("host: game server stand-in at " + running.BaseUrl);
 			foreach (var asset in new[] { "PPLSDKConfig", "NorneRel.ServicesConfig" })
 			{

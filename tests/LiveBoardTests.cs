@@ -351,17 +351,24 @@ public class BoosterTests : IDisposable
 	readonly LiveBoardTests fresh = new LiveBoardTests();
 	public void Dispose() { fresh.Dispose(); }
 
-	static GameServer.User Me { get { return GameHost.Server.running.Users.First(u => u.Id.ToString() == PPLSDK.AccountId); } }
+	static GameServer.User Me { get { return GameHost.Server.running.Users.FirstOrDefault(u => u.Id.ToString() == PPLSDK.AccountId); } }
 
-	/// <summary>Levels 1-9 won, as the game saves each win (the in-game boosters come after levels 2-8), and gold
-	/// given as a reward is, on the device and the server.</summary>
+	/// <summary>The player's gold on the server and on the device before the test's own.</summary>
+	static int serverGold, deviceGold;
+
+	/// <summary>Levels 1-9 won, as the game saves each win (the in-game boosters come after levels 2-8), and 100
+	/// gold given as a reward is, on the device and the server.</summary>
 	static void Progress()
 	{
 		for (int id = 1; id <= 9; id++) UserProgressHandler.GetInstance().Controller.SetLevelUnlocked(id + 1, true);
+		for (int i = 0; i < 600 && Me == null; i++) Engine.Step();
+		serverGold = Me.Gold;
+		deviceGold = PPLSDK.GoldStore.GetGoldLeft();
 		PPLSDK.GoldStore.GiveGold(100);
 		PPLSDK.GoldStore.GoldSyncController.reportAddGold(100, "test reward");
-		for (int i = 0; i < 600 && Me.Gold < 100; i++) Engine.Step();
-		Assert.Equal(100, Me.Gold);
+		for (int i = 0; i < 600 && Me.Gold < serverGold + 100; i++) Engine.Step();
+		Assert.Equal(serverGold + 100, Me.Gold);
+		Assert.Equal(deviceGold + 100, PPLSDK.GoldStore.GetGoldLeft());
 	}
 
 	/// <summary>Taps the in-game booster button that holds the type, then the board tile it aims at.</summary>
@@ -381,9 +388,9 @@ public class BoosterTests : IDisposable
 	{
 		int cost = BoosterManager.inst.GetCostFromBoosterType(type);
 		Assert.True(cost > 0);
-		Assert.Equal(100 - cost, PPLSDK.GoldStore.GetGoldLeft());
-		for (int i = 0; i < 600 && Me.Gold != 100 - cost; i++) Engine.Step();
-		Assert.Equal(100 - cost, Me.Gold);
+		Assert.Equal(deviceGold + 100 - cost, PPLSDK.GoldStore.GetGoldLeft());
+		for (int i = 0; i < 600 && Me.Gold != serverGold + 100 - cost; i++) Engine.Step();
+		Assert.Equal(serverGold + 100 - cost, Me.Gold);
 	}
 
 	static CubeType?[] Cubes() { return Enumerable.Range(0, 42).Select(i => Live.Cube(i % 6, i / 6)).ToArray(); }
@@ -400,5 +407,67 @@ public class BoosterTests : IDisposable
 		Assert.Equal(before.OrderBy(c => c), after.OrderBy(c => c));
 		Charged(BoosterTypeDef.ShuffleBoard);
 		Assert.Equal(20f, Live.Board.GameConstraint);
+	}
+
+	static object At(int x, int y) { return Live.Tile(x, y).GetCubeData(TileLayer.Mid); }
+
+	[Fact]
+	public void DestroyObjectBoosterRemovesTheCubeItAimsAt()
+	{
+		Live.Open(1, Progress);
+		object aimed = At(2, 3), beside = At(5, 6);
+		Use(BoosterTypeDef.DestroyObject, 2, 3);
+		Live.Settle();
+		Assert.NotSame(aimed, At(2, 3));
+		Assert.NotNull(At(2, 3));
+		Assert.Same(beside, At(5, 6));
+		Charged(BoosterTypeDef.DestroyObject);
+		Assert.Equal(20f, Live.Board.GameConstraint);
+	}
+
+	[Fact]
+	public void RemoveColourBoosterClearsEveryCubeOfTheAimedColour()
+	{
+		Live.Open(1, Progress);
+		var colour = Live.Cube(2, 3).Value;
+		var ofColour = Enumerable.Range(0, 42).Where(i => Live.Cube(i % 6, i / 6) == colour).Select(i => At(i % 6, i / 6)).ToList();
+		Assert.True(ofColour.Count >= 3);
+		Use(BoosterTypeDef.RemoveColorCube, 2, 3);
+		Live.Settle();
+		var now = Enumerable.Range(0, 42).Select(i => At(i % 6, i / 6)).ToList();
+		Assert.All(ofColour, c => Assert.DoesNotContain(c, now));
+		Assert.All(now, Assert.NotNull);
+		Charged(BoosterTypeDef.RemoveColorCube);
+	}
+
+	/// <summary>Presses the cube on the first tile of a path that makes a line, drags it to the second and holds it
+	/// there for 4 seconds; whether the board still holds it then; then drags it on through the rest, lets go and
+	/// settles.</summary>
+	static bool SlowDrag()
+	{
+		var path = Live.FindPath((x, y, c, h, v) => h >= 3 || v >= 3).Select(t => Live.Screen(t.x, t.y)).ToArray();
+		Action<Vector2, Vector2> move = (from, to) => { for (int k = 1; k <= 8; k++) Input.Enqueue(new Input.Frame { pointerDown = true, position = from + (to - from) * (k / 8f) }); };
+		Input.Enqueue(new Input.Frame { pointerDown = true, position = path[0] });
+		move(path[0], path[1]);
+		for (int k = 0; k < 240; k++) Input.Enqueue(new Input.Frame { pointerDown = true, position = path[1] });
+		Engine.Run(250);
+		bool holding = Live.Board.IsHoldingCubeExist();
+		for (int i = 2; i < path.Length; i++) move(path[i - 1], path[i]);
+		Input.Enqueue(new Input.Frame { pointerDown = false, position = path[path.Length - 1] });
+		Engine.Run(path.Length * 8 + 2);
+		Live.Settle();
+		return holding;
+	}
+
+	[Fact]
+	public void NoTimeLimitBoosterLiftsTheDragTimeLimitUntilALineClears()
+	{
+		// Level 2 lets the player hold a dragged cube for 2 seconds.
+		Live.Open(2, Progress);
+		Use(BoosterTypeDef.NoTimeLimitation, 0, 3);
+		Live.Settle();
+		Charged(BoosterTypeDef.NoTimeLimitation);
+		Assert.True(SlowDrag());
+		Assert.False(SlowDrag());
 	}
 }
