@@ -18,15 +18,7 @@ static class Live
 	/// for input. Refills are drawn from a seeded random sequence. <paramref name="onMap"/> runs on the map first.</summary>
 	public static void Open(int id, Action onMap = null)
 	{
-		// The last test's scenes go as on quitting, so that their pools leave the pool manager.
-		foreach (var root in Engine.RootObjects(null)) UnityEngine.Object.DestroyImmediate(root);
-		Engine.Reset();
-		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "live-board-" + Guid.NewGuid().ToString("N"));
-		GameHost.Runner.Boot(new string[0]);
-		GameHost.Runner.Run(180);
-		GameHost.Runner.Tap(360, 400);
-		GameHost.Runner.Run(240);
-		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
+		Map();
 		onMap?.Invoke();
 		UnityEngine.Random.seed = 1;
 		foreach (var key in id.ToString().Select(d => "Alpha" + d).Append("Return")) GameHost.Runner.Execute("key " + key, Console.Out);
@@ -37,6 +29,20 @@ static class Live
 		Settle();
 		Assert.True(GameSceneManager.IsRunning);
 		Assert.Equal(id, Game.CurrentLevelData.id);
+	}
+
+	/// <summary>The game from its first scene to the map of world 1.</summary>
+	public static void Map()
+	{
+		// The last test's scenes go as on quitting, so that their pools leave the pool manager.
+		foreach (var root in Engine.RootObjects(null)) UnityEngine.Object.DestroyImmediate(root);
+		Engine.Reset();
+		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "live-board-" + Guid.NewGuid().ToString("N"));
+		GameHost.Runner.Boot(new string[0]);
+		GameHost.Runner.Run(180);
+		GameHost.Runner.Tap(360, 400);
+		GameHost.Runner.Run(240);
+		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
 	}
 
 	/// <summary>Steps until the board has waited for input for 20 frames (at most 900 frames).</summary>
@@ -356,11 +362,12 @@ public class BoosterTests : IDisposable
 	/// <summary>The player's gold on the server and on the device before the test's own.</summary>
 	static int serverGold, deviceGold;
 
-	/// <summary>Levels 1-9 won, as the game saves each win (the in-game boosters come after levels 2-8), and 100
-	/// gold given as a reward is, on the device and the server.</summary>
-	static void Progress()
+	/// <summary>Levels 1-9 won (or as many as asked), as the game saves each win (the in-game boosters come after
+	/// levels 2-8, the start-game ones after 10-14), and 100 gold given as a reward is, on the device and the server.</summary>
+	static void Progress() { Progress(9); }
+	static void Progress(int won)
 	{
-		for (int id = 1; id <= 9; id++) UserProgressHandler.GetInstance().Controller.SetLevelUnlocked(id + 1, true);
+		for (int id = 1; id <= won; id++) UserProgressHandler.GetInstance().Controller.SetLevelUnlocked(id + 1, true);
 		for (int i = 0; i < 600 && Me == null; i++) Engine.Step();
 		serverGold = Me.Gold;
 		deviceGold = PPLSDK.GoldStore.GetGoldLeft();
@@ -469,5 +476,32 @@ public class BoosterTests : IDisposable
 		Charged(BoosterTypeDef.NoTimeLimitation);
 		Assert.True(SlowDrag());
 		Assert.False(SlowDrag());
+	}
+
+	[Fact]
+	public void StartGameBoostersChosenOnTheBriefArePaidAndPlacedOnTheBoard()
+	{
+		Live.Map();
+		// The first start's brief (level 1's) goes; with 14 levels won and gold, level 1's node opens it again.
+		GameHost.Runner.Execute("key Escape", TextWriter.Null);
+		GameHost.Runner.Run(30);
+		Progress(14);
+		GameHost.Runner.Tap(250, 200 - SceneManager.inst.currentScene.transform.position.y);
+		GameHost.Runner.Run(60);
+		Assert.Equal("BriefPopup", PopupInSceneManager.inst.GetLatestPopupName());
+		var button = GameObject.FindObjectsOfType<ButtonBooster>().First(b => b.BoosterType == BoosterTypeDef.Random_Line_Tilebombs);
+		var at = Camera.main.WorldToScreenPoint(button.transform.position);
+		GameHost.Runner.Tap(at.x, at.y);
+		Assert.Equal(BoosterState.Selected, BoosterManager.inst.GetBoosterStatus(BoosterTypeDef.Random_Line_Tilebombs).CurrentState);
+		// Play, then the intro flyer.
+		GameHost.Runner.Tap(360, 360);
+		GameHost.Runner.Run(300);
+		Assert.Equal("GameScreen", SceneManager.inst.currentSceneName);
+		GameHost.Runner.Tap(360, 600);
+		Live.Settle();
+		var bombs = Enumerable.Range(0, 42).Select(i => Live.Cube(i % 6, i / 6, TileLayer.TileBomb)).Where(c => c != null).ToList();
+		// The line booster is a horizontal and a vertical tile bomb.
+		Assert.Equal(new CubeType?[] { CubeType.HorizontalTilebomb, CubeType.VerticalTilebomb }, bombs.OrderBy(c => c));
+		Charged(BoosterTypeDef.Random_Line_Tilebombs);
 	}
 }
