@@ -504,4 +504,38 @@ public class BoosterTests : IDisposable
 		Assert.Equal(new CubeType?[] { CubeType.HorizontalTilebomb, CubeType.VerticalTilebomb }, bombs.OrderBy(c => c));
 		Charged(BoosterTypeDef.Random_Line_Tilebombs);
 	}
+
+	/// <summary>Taps an object's centre on the screen.</summary>
+	static void TapOn(Component c)
+	{
+		var at = Camera.main.WorldToScreenPoint(c.transform.position);
+		GameHost.Runner.Tap(at.x, at.y);
+		GameHost.Runner.Run(60);
+	}
+
+	[Fact]
+	public void PermanentGoldIdolBoughtInTheShopLengthensTheDrag()
+	{
+		Live.Open(1, () =>
+		{
+			// The first start's brief goes; the map's shop sells the idol, confirmed with OK.
+			GameHost.Runner.Execute("key Escape", TextWriter.Null);
+			GameHost.Runner.Run(30);
+			Progress();
+			TapOn(GameObject.Find("BtnShop").transform);
+			TapOn(GameObject.FindObjectsOfType<PanelPermanantBooster>().First(p => p.BoosterType == BoosterTypeDef.GoldIdol).PurchaseIcon);
+			TapOn(GameObject.FindObjectOfType<ShopConfirmPopup>().ButtonOK);
+			Assert.Contains("goldTouch", UserProgressHandler.GetInstance().Controller.GetPermanentBoosters());
+			Charged(BoosterTypeDef.GoldIdol);
+			for (int i = 0; i < 4 && !PopupInSceneManager.inst.IsNoPopupOpen(); i++) { GameHost.Runner.Execute("key Escape", TextWriter.Null); GameHost.Runner.Run(30); }
+		});
+		// The level's paths hold 4 tiles; with the idol the cube dragged along row 3 goes one tile further, to (4,3).
+		var row = Enumerable.Range(0, 6).Select(x => Live.Screen(x, 3)).ToArray();
+		var before = Enumerable.Range(0, 6).Select(x => At(x, 3)).ToList();
+		Input.Enqueue(new Input.Frame { pointerDown = true, position = row[0] });
+		for (int i = 1; i < 6; i++) for (int k = 1; k <= 8; k++) Input.Enqueue(new Input.Frame { pointerDown = true, position = row[i - 1] + (row[i] - row[i - 1]) * (k / 8f) });
+		Engine.Run(50);
+		Assert.Equal(new[] { 1, 2, 3, 4 }, Enumerable.Range(0, 4).Select(x => before.IndexOf(At(x, 3))));
+		Assert.Same(before[5], At(5, 3));
+	}
 }
