@@ -538,4 +538,23 @@ public class BoosterTests : IDisposable
 		Assert.Equal(new[] { 1, 2, 3, 4 }, Enumerable.Range(0, 4).Select(x => before.IndexOf(At(x, 3))));
 		Assert.Same(before[5], At(5, 3));
 	}
+
+	[Fact]
+	public void MoreTimeBoughtOnTheFailConfirmPopupResumesTheLevel()
+	{
+		Live.Open(2, Progress);
+		Engine.Run(60 * 70);
+		Assert.Equal(GameSceneState.Lose, Live.Game.GameSceneCurrentState);
+		Assert.Equal(0, (int)Live.Board.GameConstraint);
+		TapOn(GameObject.FindObjectOfType<FailConfirmPopup>().ButtonAddMore);
+		Engine.Run(120);
+		// The popup goes (message 9 to the board) and the clock runs again with the added seconds.
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		Assert.Equal(GameSceneState.Play, Live.Game.GameSceneCurrentState);
+		float left = Live.Board.GameConstraint;
+		Assert.True(left > 20f, "time left " + left);
+		Engine.Run(120);
+		Assert.True(Live.Board.GameConstraint < left);
+		Charged(BoosterTypeDef.AddMoreTime);
+	}
 }
