@@ -557,4 +557,27 @@ public class BoosterTests : IDisposable
 		Assert.True(Live.Board.GameConstraint < left);
 		Charged(BoosterTypeDef.AddMoreTime);
 	}
+
+	[Fact]
+	public void TheBossAttacksWithABlockerAndTheBoardPlaysOn()
+	{
+		Live.Open(4);
+		var bm = Live.Board;
+		// The level's tutorial ends with its Next button.
+		Assert.True(TutorialManager.inst.IsOn());
+		GameHost.Runner.Tap(360, 452.5f);
+		Live.Settle();
+		Func<int> blockers = () => Enumerable.Range(0, 42).Count(i => Live.Cube(i % 6, i / 6) == CubeType.StandardBlocker1);
+		int before = blockers();
+		for (int m = 1; m <= 3; m++)
+		{
+			Live.Drag(Live.FindPath((x, y, c, h, v) => h >= 3 || v >= 3));
+			Engine.Run(120);
+			Live.Settle();
+			// It winds up after the first turn and attacks after the second (Attack, then Attack2 drops the blocker);
+			// then it goes back to idle and the board takes the third move.
+			Assert.Equal(30f - m, bm.GameConstraint);
+			Assert.Equal(before + (m >= 2 ? 1 : 0), blockers());
+		}
+	}
 }
