@@ -25,7 +25,7 @@ namespace UnityEngine
 
 		public const string DontDestroyOnLoadScene = "DontDestroyOnLoad";
 
-		class InvokeEntry { public MonoBehaviour target; public string method; public float time; public float repeat; }
+		class InvokeEntry { public MonoBehaviour target; public string method; public float time; }
 
 		/// <summary>Forgets every object and scene: a fresh start for tests.</summary>
 		public static void Reset()
@@ -184,22 +184,21 @@ namespace UnityEngine
 				}
 				var y = top.Current;
 				if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
-				co.wait = y is WaitForSeconds ws ? new WaitUntilTime(Time.time + ws.seconds, false)
-					: y is WaitForSecondsRealtime wr ? new WaitUntilTime(Time.realtimeSinceStartup + wr.waitTime, true)
+				co.wait = y is WaitForSeconds ws ? new WaitUntilTime(Time.time + ws.seconds)
 					: y is YieldInstruction || y is CustomYieldInstruction ? y : new NextFrame(Time.frameCount);
 				return;
 			}
 			coroutines.Remove(co);
 		}
 		sealed class NextFrame { public readonly int frame; public NextFrame(int f) { frame = f; } }
-		sealed class WaitUntilTime { public readonly float t; public readonly bool real; public WaitUntilTime(float t, bool real) { this.t = t; this.real = real; } }
+		sealed class WaitUntilTime { public readonly float t; public WaitUntilTime(float t) { this.t = t; } }
 
 		static bool Ready(object w, bool endOfFrame)
 		{
 			switch (w)
 			{
 				case NextFrame nf: return Time.frameCount > nf.frame;
-				case WaitUntilTime wt: return (wt.real ? Time.realtimeSinceStartup : Time.time) >= wt.t - 1e-5f;
+				case WaitUntilTime wt: return Time.time >= wt.t - 1e-5f;
 				case WaitForEndOfFrame _: return endOfFrame;
 				case WaitForFixedUpdate _: return true;
 				case Coroutine c: return c.done;
@@ -210,12 +209,11 @@ namespace UnityEngine
 		}
 
 		// ---- Invoke ----
-		internal static void AddInvoke(MonoBehaviour mb, string method, float t, float repeat)
+		internal static void AddInvoke(MonoBehaviour mb, string method, float t)
 		{
-			invokes.Add(new InvokeEntry { target = mb, method = method, time = Time.time + t, repeat = repeat });
+			invokes.Add(new InvokeEntry { target = mb, method = method, time = Time.time + t });
 		}
 		internal static void CancelInvoke(MonoBehaviour mb, string method) { invokes.RemoveAll(i => i.target == mb && (method == null || i.method == method)); }
-		internal static bool IsInvoking(MonoBehaviour mb, string method) { return invokes.Any(i => i.target == mb && (method == null || i.method == method)); }
 
 		// ---- destroy ----
 		internal static void ScheduleDestroy(Object obj, float t)
@@ -379,8 +377,8 @@ namespace UnityEngine
 			{
 				if (!invokes.Contains(inv) || Time.time < inv.time - 1e-5f) continue;
 				if (!inv.target) { invokes.Remove(inv); continue; }
-				if (inv.repeat >= 0f) inv.time += Math.Max(inv.repeat, Time.deltaTime); else invokes.Remove(inv);
-				if (inv.target.isActiveAndEnabled || inv.repeat < 0f) CallMessage(inv.target, inv.method, null);
+				invokes.Remove(inv);
+				CallMessage(inv.target, inv.method, null);
 			}
 			RunPendingStarts();
 			foreach (var mb in LiveBehaviours())
@@ -416,12 +414,11 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour owner;
-		internal readonly IEnumerator root;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object wait;
 		internal bool done;
 		internal string methodName;
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; root = routine; stack.Push(routine); }
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
 	}
 	public sealed class WaitForSeconds : YieldInstruction { internal readonly float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
@@ -433,34 +430,12 @@ namespace UnityEngine
 		public bool MoveNext() { return keepWaiting; }
 		public virtual void Reset() { }
 	}
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		public float waitTime;
-		readonly float until;
-		public WaitForSecondsRealtime(float time) { waitTime = time; until = Time.realtimeSinceStartup + time; }
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-	}
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
-	}
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool finished;
 		internal Action onFinish;
 		public bool isDone { get { return finished; } }
 		public float progress { get { return finished ? 1f : 0f; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
-		public event Action<AsyncOperation> completed;
-		internal void Finish() { if (finished) return; onFinish?.Invoke(); finished = true; completed?.Invoke(this); }
+		internal void Finish() { if (finished) return; onFinish?.Invoke(); finished = true; }
 	}
 }
