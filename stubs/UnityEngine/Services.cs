@@ -16,8 +16,6 @@ namespace UnityEngine
 		public static float unscaledTime { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
 		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 		public static int frameCount { get; private set; }
@@ -39,9 +37,7 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	/// <summary>Input fed by the host: each queued frame holds the pointer state and the keys pressed in that frame.</summary>
@@ -59,12 +55,9 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 
 		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool simulateMouseWithTouches { get; set; } = true;
-		public static Vector3 acceleration { get { return Vector3.zero; } }
 
 		/// <summary>Queues one frame of input (stand-in API for the host and tests).</summary>
 		public static void Enqueue(Frame f) { queue.Enqueue(f); }
-		public static int Pending { get { return queue.Count; } }
 		internal static void Reset() { queue.Clear(); wasDown = isDown = false; keysDown.Clear(); pos = lastPos = Vector2.zero; }
 		internal static void BeginFrame()
 		{
@@ -83,7 +76,6 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) { return button == 0 && isDown; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && !isDown && wasDown; }
 		public static int touchCount { get { return touches.Length; } }
-		public static Touch GetTouch(int index) { return touches[index]; }
 		/// <summary>The pointer is also reported as one finger while it is down, and in the frame it lifts.</summary>
 		public static Touch[] touches
 		{
@@ -91,11 +83,10 @@ namespace UnityEngine
 			{
 				if (!isDown && !wasDown) return new Touch[0];
 				var phase = isDown && !wasDown ? TouchPhase.Began : !isDown ? TouchPhase.Ended : pos != lastPos ? TouchPhase.Moved : TouchPhase.Stationary;
-				return new[] { new Touch { fingerId = 0, position = pos, deltaPosition = pos - lastPos, phase = phase, tapCount = 1 } };
+				return new[] { new Touch { fingerId = 0, position = pos, phase = phase } };
 			}
 		}
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-		public static bool GetKey(KeyCode key) { return keysDown.Contains(key); }
 		/// <summary>Unity's key names: "a", "1", "[1]" (keypad), "escape", "space", "return"...</summary>
 		public static bool GetKeyDown(string name)
 		{
@@ -105,8 +96,6 @@ namespace UnityEngine
 			else if (!Enum.TryParse(name.Replace(" ", ""), true, out k)) throw new ArgumentException("Input Key named: " + name + " is unknown");
 			return GetKeyDown(k);
 		}
-		public static bool GetKeyUp(KeyCode key) { return false; }
-		public static bool anyKeyDown { get { return keysDown.Count > 0 || GetMouseButtonDown(0); } }
 		public static void ResetInputAxes() { }
 	}
 
@@ -123,11 +112,11 @@ namespace UnityEngine
 	public enum RuntimePlatform
 	{
 		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, WindowsWebPlayer = 5, WindowsEditor = 7,
-		IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, MetroPlayerARM = 20, WP8Player = 21
+		IPhonePlayer = 8, Android = 11, WebGLPlayer = 17, MetroPlayerARM = 20, WP8Player = 21
 	}
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum SystemLanguage { English = 10, French = 14, German = 15, Spanish = 34, Thai = 36, Unknown = 42 }
-	public enum LogType { Error, Assert, Warning, Log, Exception }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
+	public enum SystemLanguage { English = 10 }
+	public enum LogType { Error, Warning, Log, Exception }
 
 	public static class Application
 	{
@@ -170,30 +159,18 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static bool isWebPlayer { get { return false; } }
 		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-		public static string version { get; set; } = "1.0";
-		public static string bundleIdentifier { get; set; } = "com.example.match3";
-		public static string identifier { get { return bundleIdentifier; } }
-		public static string unityVersion { get { return "5.6.0-standin"; } }
 		public static int targetFrameRate { get; set; } = 30;
-		public static bool runInBackground { get; set; }
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		/// <summary>The stand-in is online unless a test says otherwise.</summary>
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static bool HasProLicense() { return false; }
-		public static readonly List<string> OpenedUrls = new List<string>();
-		public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("OpenURL " + url); }
-		public static bool QuitRequested { get; private set; }
-		public static void Quit() { QuitRequested = true; Engine.SendToAll("OnApplicationQuit"); }
+		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
+		public static void Quit() { Engine.SendToAll("OnApplicationQuit"); }
 
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 		public static event LogCallback logMessageReceived;
 		internal static void RaiseLog(string msg, LogType type) { logMessageReceived?.Invoke(msg, "", type); }
-
-		public static string loadedLevelName { get { return SceneManager.GetActiveScene().name; } }
-		public static int loadedLevel { get { return SceneManager.GetActiveScene().buildIndex; } }
-		public static void LoadLevel(string name) { SceneManager.LoadScene(name); }
 		public static void LoadLevelAdditive(string name) { SceneManager.LoadScene(name, LoadSceneMode.Additive); }
-		public static AsyncOperation LoadLevelAsync(string name) { return SceneManager.LoadSceneAsync(name); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return SceneManager.LoadSceneAsync(name, LoadSceneMode.Additive); }
 	}
 
@@ -229,11 +206,9 @@ namespace UnityEngine
 		public static string GetString(string key, string defaultValue) { return Data.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Data.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
 		public static float GetFloat(string key, float defaultValue) { return Data.TryGetValue(key, out var v) ? (v is float f ? f : v is int i ? i : defaultValue) : defaultValue; }
 		public static bool HasKey(string key) { return Data.ContainsKey(key); }
 		public static void DeleteKey(string key) { Data.Remove(key); Save(); }
-		public static void DeleteAll() { Data.Clear(); Save(); }
 		public static void Save() { File.WriteAllText(FilePath, Newtonsoft.Json.JsonConvert.SerializeObject(Data)); }
 	}
 
@@ -243,12 +218,8 @@ namespace UnityEngine
 		public static int height { get; set; } = 1280;
 		public static float dpi { get; set; } = 320f;
 		public static int sleepTimeout { get; set; }
-		public static bool fullScreen { get; set; } = true;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
 	}
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+	public static class SleepTimeout { public const int NeverSleep = -1; }
 
 	public static class Debug
 	{
@@ -257,24 +228,10 @@ namespace UnityEngine
 		public static Action<LogType, string> Sink = (t, m) => Console.WriteLine((t == LogType.Log ? "" : "[" + t + "] ") + m);
 		static void Write(LogType t, object m) { var s = m == null ? "Null" : m.ToString(); Sink?.Invoke(t, s); Application.RaiseLog(s, t); }
 		public static void Log(object message) { Write(LogType.Log, message); }
-		public static void Log(object message, Object context) { Write(LogType.Log, message); }
 		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message); }
-		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
-		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
-		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
 		public static void LogException(Exception e) { Write(LogType.Exception, e); }
-		public static void LogException(Exception e, Object context) { Write(LogType.Exception, e); }
-		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
-		public static void DrawLine(Vector3 a, Vector3 b) { }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c, float d) { }
-		public static void DrawRay(Vector3 a, Vector3 b) { }
-		public static void DrawRay(Vector3 a, Vector3 b, Color c) { }
-		public static void Break() { }
 	}
 
 	/// <summary>Loads from Assets/Resources: text files as TextAsset, registered placeholders for prefabs and art.</summary>
@@ -298,7 +255,7 @@ namespace UnityEngine
 				if (Directory.Exists(dirName))
 				{
 					var file = Directory.GetFiles(dirName, Path.GetFileName(full) + ".*").FirstOrDefault();
-					if (file != null) return new TextAsset(File.ReadAllText(file), File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
+					if (file != null) return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
 				}
 			}
 			if (typeof(ScriptableObject).IsAssignableFrom(type)) return LoadScriptable(path, type);
@@ -322,20 +279,14 @@ namespace UnityEngine
 			so.name = Path.GetFileName(path);
 			return so;
 		}
-		public static T[] LoadAll<T>(string path) where T : Object { return registered.Where(p => p.Key.StartsWith(path)).Select(p => p.Value).OfType<T>().ToArray(); }
 		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
-		public static void UnloadAsset(Object asset) { }
 	}
 
 	public class TextAsset : Object
 	{
 		readonly string content;
-		readonly byte[] data;
-		public TextAsset() : this("", new byte[0]) { }
-		public TextAsset(string text) : this(text, System.Text.Encoding.UTF8.GetBytes(text)) { }
-		internal TextAsset(string text, byte[] bytes) { content = text; data = bytes; }
+		internal TextAsset(string text) { content = text; }
 		public string text { get { return content; } }
-		public byte[] bytes { get { return data; } }
 	}
 
 	public class ScriptableObject : Object
@@ -354,11 +305,6 @@ namespace UnityEngine.SceneManagement
 		readonly string sceneName;
 		internal Scene(string name) { sceneName = name; }
 		public string name { get { return sceneName; } }
-		public bool IsValid() { return sceneName != null; }
-		public bool isLoaded { get { return sceneName != null && SceneManager.IsLoaded(sceneName); } }
-		public int buildIndex { get { return SceneManager.BuildIndex(sceneName); } }
-		public int rootCount { get { return GetRootGameObjects().Length; } }
-		public GameObject[] GetRootGameObjects() { return Engine.RootObjects(sceneName).ToArray(); }
 		public static bool operator ==(Scene a, Scene b) { return a.sceneName == b.sceneName; }
 		public static bool operator !=(Scene a, Scene b) { return a.sceneName != b.sceneName; }
 		public override bool Equals(object o) { return o is Scene s && s == this; }
@@ -375,25 +321,14 @@ namespace UnityEngine.SceneManagement
 		static readonly List<AsyncOperation> pending = new List<AsyncOperation>();
 		static string active;
 
-		public static event Action<Scene, LoadSceneMode> sceneLoaded;
-		public static event Action<Scene> sceneUnloaded;
 
 		/// <summary>Registers the code that creates a scene's root objects (stand-in API for the host).</summary>
 		public static void RegisterBuilder(string name, Action build) { builders[name] = build; if (!buildOrder.Contains(name)) buildOrder.Add(name); }
 		internal static void ResetScenes() { loaded.Clear(); pending.Clear(); active = null; }
-		internal static bool IsLoaded(string name) { return loaded.Contains(name); }
-		internal static int BuildIndex(string name) { return buildOrder.IndexOf(name); }
-
-		public static int sceneCount { get { return loaded.Count; } }
-		public static int sceneCountInBuildSettings { get { return buildOrder.Count; } }
 		public static Scene GetActiveScene() { return new Scene(active ?? "Untitled"); }
-		public static bool SetActiveScene(Scene s) { if (!loaded.Contains(s.name)) return false; active = s.name; return true; }
-		public static Scene GetSceneAt(int i) { return new Scene(loaded[i]); }
-		public static Scene GetSceneByName(string name) { return loaded.Contains(name) ? new Scene(name) : default(Scene); }
 
 		public static void LoadScene(string name) { LoadScene(name, LoadSceneMode.Single); }
 		public static void LoadScene(string name, LoadSceneMode mode) { DoLoad(name, mode); }
-		public static void LoadScene(int index) { LoadScene(buildOrder[index]); }
 		public static AsyncOperation LoadSceneAsync(string name) { return LoadSceneAsync(name, LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode)
 		{
@@ -415,16 +350,12 @@ namespace UnityEngine.SceneManagement
 			pending.Add(op);
 			return op;
 		}
-		public static AsyncOperation UnloadSceneAsync(Scene scene) { return UnloadSceneAsync(scene.name); }
-		public static bool UnloadScene(string name) { Unload(name); return true; }
-		public static bool UnloadScene(Scene scene) { return UnloadScene(scene.name); }
 
 		static void Unload(string name)
 		{
 			if (!loaded.Remove(name)) return;
 			Engine.DestroyScene(name);
 			if (active == name) active = loaded.FirstOrDefault();
-			sceneUnloaded?.Invoke(new Scene(name));
 		}
 		static void DoLoad(string name, LoadSceneMode mode)
 		{
@@ -435,7 +366,6 @@ namespace UnityEngine.SceneManagement
 			if (mode == LoadSceneMode.Single || active == null) active = name;
 			using (Engine.SceneScope(name)) build();
 			Time.LevelLoaded();
-			sceneLoaded?.Invoke(new Scene(name), mode);
 		}
 	}
 }
