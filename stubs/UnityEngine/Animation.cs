@@ -39,7 +39,7 @@ namespace UnityEngine
 	/// the controller placeholder carries (the controllers' graphs are engine assets that are not here).</summary>
 	public sealed class Animator : Behaviour
 	{
-		struct Param { public int hash; public float f; public int i; public bool b; }
+		struct Param { public int hash; public int i; public bool b; }
 		// Lists, not dictionaries: Instantiate gives each clone its own copy of a component's lists.
 		List<Param> parameters = new List<Param>();
 		List<AnimatorStateInfo> layers = new List<AnimatorStateInfo>();
@@ -58,8 +58,7 @@ namespace UnityEngine
 		public bool GetBool(string name) { return Get(StringToHash(name)).b; }
 		public void SetInteger(string name, int value) { var p = Get(StringToHash(name)); p.i = value; Put(p); }
 		public int GetInteger(string name) { return Get(StringToHash(name)).i; }
-		public void SetFloat(string name, float value) { var p = Get(StringToHash(name)); p.f = value; Put(p); }
-		public float GetFloat(string name) { return Get(StringToHash(name)).f; }
+		public void SetFloat(string name, float value) { }
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
 		public void SetTrigger(int id) { var p = Get(id); p.b = true; Put(p); Follow(id); }
 		/// <summary>A transition the controller carries takes this frame and the next: meanwhile its state is the next
@@ -112,8 +111,8 @@ namespace UnityEngine
 		public bool IsInTransition(int layerIndex) { Settle(layerIndex); return layerIndex < pending.Count && pending[layerIndex].Value != null; }
 	}
 
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+	public enum WrapMode { Once = 1, Loop = 2 }
+	public enum PlayMode { StopAll = 4 }
 
 	public sealed class AnimationClip : Object
 	{

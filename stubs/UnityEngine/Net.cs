@@ -25,7 +25,6 @@ namespace UnityEngine
 		string cacheFile;
 
 		public WWW(string url) : this(url, (byte[])null, null) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, headers, null) { }
 		WWW(string url, byte[] postData, Dictionary<string, string> headers, string cacheFile)
 		{

@@ -6,7 +6,6 @@ namespace UnityEngine
 {
 	public class Collider : Component
 	{
-		public bool enabled { get; set; } = true;
 		/// <summary>The world-space box around the collider's shape.</summary>
 		public Bounds bounds { get { return Physics2D.WorldBox(transform, LocalCenter, LocalSize); } }
 		internal virtual Vector3 LocalCenter { get { return Vector3.zero; } }

@@ -23,7 +23,7 @@ namespace UnityEngine
 
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
-		public float fieldOfView { get; set; } = 60f;
+		const float fieldOfView = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
 		/// <summary>The normalized viewport rectangle on the screen.</summary>
@@ -58,7 +58,6 @@ namespace UnityEngine
 			}
 			set { customProjection = value; }
 		}
-		public void ResetProjectionMatrix() { customProjection = null; }
 		bool IsOrtho { get { return customProjection.HasValue || orthographic; } }
 
 		/// <summary>Camera-space x, y (Unity's view: x right, y up, distance z forward) for a viewport point.</summary>
@@ -74,8 +73,6 @@ namespace UnityEngine
 		Vector3 ViewportToWorldPoint(Vector3 v) { var c = ViewportToCamera(v.x, v.y, v.z); return CameraToWorld(c.x, c.y, v.z); }
 		Vector3 ScreenToViewportPoint(Vector3 s) { var r = pixelRect; return new Vector3((s.x - r.x) / r.width, (s.y - r.y) / r.height, s.z); }
 		Vector3 ViewportToScreenPoint(Vector3 v) { var r = pixelRect; return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z); }
-		/// <summary>For an orthographic camera at p with size s: p + ((sx - W/2) * 2s/H, (sy - H/2) * 2s/H, z) when unrotated.</summary>
-		public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(ScreenToViewportPoint(s)); }
 		Vector3 WorldToViewportPoint(Vector3 w)
 		{
 			var c = Quaternion.Inverse(transform.rotation) * (w - transform.position);
@@ -151,9 +148,7 @@ namespace UnityEngine
 		public Material(Material source) { name = source.name; foreach (var p in source.props) props[p.Key] = p.Value; }
 		public Color color { get { return props.TryGetValue("_Color", out var v) && v is Color c ? c : Color.white; } set { props["_Color"] = value; } }
 		public Texture mainTexture { get { return props.TryGetValue("_MainTex", out var v) ? v as Texture : null; } set { props["_MainTex"] = value; } }
-		public void SetColor(string n, Color c) { props[n] = c; }
 		public void SetFloat(string n, float f) { props[n] = f; }
-		public float GetFloat(string n) { return props.TryGetValue(n, out var v) && v is float f ? f : 0f; }
 		public void SetVector(string n, Vector4 v) { props[n] = v; }
 	}
 
@@ -292,8 +287,8 @@ namespace UnityEngine
 		public int fontSize { get; set; }
 	}
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+	public enum TextAnchor { UpperLeft, UpperRight = 2, MiddleCenter = 4 }
+	public enum FontStyle { Bold = 1 }
 
 	public sealed class TextMesh : Component
 	{

@@ -7,9 +7,7 @@ namespace UnityEngine
 {
 	public sealed class GUIContent
 	{
-		public string text;
-		public GUIContent() { }
-		public GUIContent(string text) { this.text = text; }
+		public GUIContent(string text) { }
 	}
 	public sealed class GUIStyleState { public Color textColor { get; set; } = new Color(0f, 0f, 0f, 1f); }
 	public sealed class GUIStyle
@@ -36,13 +34,10 @@ namespace UnityEngine
 			return x >= r.x && x < r.x + r.width && y >= r.y && y < r.y + r.height;
 		}
 		public static void Label(Rect position, string text) { }
-		public static void Label(Rect position, string text, GUIStyle style) { }
-		public static void Label(Rect position, GUIContent content) { }
 		public static void Label(Rect position, GUIContent content, GUIStyle style) { }
 		public static void Box(Rect position, string text) { }
 		public static bool Button(Rect position, string text) { return Clicked(position); }
 		public static bool Button(Rect position, GUIContent content) { return Clicked(position); }
-		public static bool Button(Rect position, string text, GUIStyle style) { return Clicked(position); }
 	}
 
 	/// <summary>Automatic layout has no rectangles here, so its buttons are never clicked.</summary>
@@ -55,7 +50,6 @@ namespace UnityEngine
 		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
 		public static void BeginArea(Rect screenRect) { }
 		public static void EndArea() { }
-		public static void BeginHorizontal(params GUILayoutOption[] options) { }
 		public static void BeginHorizontal(string style, params GUILayoutOption[] options) { }
 		public static void EndHorizontal() { }
 		public static void BeginVertical(params GUILayoutOption[] options) { }
@@ -81,7 +75,6 @@ namespace UnityEngine.Events
 	[Serializable] public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { listeners.Remove(call); }
 		public void Invoke() { foreach (UnityAction a in Snapshot()) a(); }
 	}
 	[Serializable] public abstract class UnityEvent<T0> : UnityEventBase
