@@ -6,7 +6,6 @@ namespace JsonFx.Json
 	/// <summary>Thrown when an object graph cannot be written (e.g. MaxDepth exceeded).</summary>
 	public class JsonSerializationException : InvalidOperationException
 	{
-		public JsonSerializationException() { }
 		public JsonSerializationException(string message) : base(message) { }
 		public JsonSerializationException(string message, Exception innerException) : base(message, innerException) { }
 	}
@@ -14,25 +13,15 @@ namespace JsonFx.Json
 	/// <summary>Thrown when the input text is not valid JSON. Index is the character position, or -1.</summary>
 	public class JsonDeserializationException : JsonSerializationException
 	{
-		private readonly int index = -1;
 
-		public JsonDeserializationException(string message, int index) : base(message)
+		public JsonDeserializationException(string message, Exception innerException) : base(message, innerException)
 		{
-			this.index = index;
 		}
-
-		public JsonDeserializationException(string message, Exception innerException, int index) : base(message, innerException)
-		{
-			this.index = index;
-		}
-
-		public int Index { get { return this.index; } }
 	}
 
 	/// <summary>Thrown when a JSON value cannot be turned into the requested .NET type.</summary>
 	public class JsonTypeCoercionException : ArgumentException
 	{
-		public JsonTypeCoercionException() { }
 		public JsonTypeCoercionException(string message) : base(message) { }
 		public JsonTypeCoercionException(string message, Exception innerException) : base(message, innerException) { }
 	}

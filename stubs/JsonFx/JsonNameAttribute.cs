@@ -10,9 +10,6 @@ namespace JsonFx.Json
 	[AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
 	public class JsonNameAttribute : Attribute
 	{
-		public JsonNameAttribute()
-		{
-		}
 
 		public JsonNameAttribute(string jsonName)
 		{

@@ -133,27 +133,8 @@ namespace JsonFx.Json
 			}
 			catch (NJ.JsonReaderException ex)
 			{
-				throw new JsonDeserializationException(ex.Message, ex, IndexOf(ex.LineNumber, ex.LinePosition));
+				throw new JsonDeserializationException(ex.Message, ex);
 			}
-		}
-
-		private int IndexOf(int line, int position)
-		{
-			if (line <= 0)
-			{
-				return -1;
-			}
-			int index = 0;
-			for (int l = 1; l < line && index < this.source.Length; l++)
-			{
-				int next = this.source.IndexOf('\n', index);
-				if (next < 0)
-				{
-					return -1;
-				}
-				index = next + 1;
-			}
-			return Math.Min(this.source.Length, index + Math.Max(0, position - 1));
 		}
 
 		// ---------------------------------------------------------------- untyped

@@ -36,11 +36,6 @@ namespace JsonFx.Json
 		// to the output.
 		private List<JToken> capture;
 
-		public JsonWriter(TextWriter output)
-			: this(output, new JsonWriterSettings())
-		{
-		}
-
 		public JsonWriter(TextWriter output, JsonWriterSettings settings)
 		{
 			if (output == null)
