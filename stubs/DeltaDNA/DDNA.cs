@@ -18,7 +18,7 @@ namespace DeltaDNA
 {
 	public static class Logger
 	{
-		public enum Level { DEBUG, INFO, WARN, ERROR }
+		public enum Level { DEBUG, WARN }
 	}
 
 	public class Params
@@ -67,7 +67,6 @@ namespace DeltaDNA
 		public string DecisionPoint { get; private set; }
 		public Params Parameters { get; private set; } = new Params();
 		public int StatusCode { get; internal set; }
-		public string Raw { get; internal set; }
 		public Dictionary<string, object> JSON { get; internal set; }
 		public string Error { get; internal set; }
 
@@ -87,7 +86,6 @@ namespace DeltaDNA
 		Logger.Level logLevel = Logger.Level.WARN;
 
 		public bool HasStarted { get; private set; }
-		public string UserID { get; private set; }
 		public string ClientVersion { get; set; }
 		public readonly List<GameEvent> RecordedEvents = new List<GameEvent>();
 		static readonly JsonSerializerSettings settings = new JsonSerializerSettings { DateParseHandling = DateParseHandling.None };
@@ -97,15 +95,8 @@ namespace DeltaDNA
 
 		public void SetLoggingLevel(Logger.Level level) { logLevel = level; }
 
-		/// <summary>Without a user id the SDK makes one up and keeps it for later runs.</summary>
 		public void StartSDK(string envKey, string collectURL, string engageURL, string userID)
 		{
-			if (string.IsNullOrEmpty(userID))
-			{
-				userID = PlayerPrefs.GetString("DDSDK_USER_ID", null);
-				if (string.IsNullOrEmpty(userID)) PlayerPrefs.SetString("DDSDK_USER_ID", userID = Guid.NewGuid().ToString());
-			}
-			UserID = userID;
 			HasStarted = true;
 		}
 
@@ -146,7 +137,6 @@ namespace DeltaDNA
 				return;
 			}
 			engagement.StatusCode = 200;
-			engagement.Raw = reply.ToString(Formatting.None);
 			engagement.JSON = (Dictionary<string, object>)Plain(reply);
 			onCompleted(engagement);
 		}

@@ -37,8 +37,6 @@ namespace DeltaDNA
 			ready = true;
 			OnDidReceiveResources?.Invoke();
 		}
-
-		public bool IsReady() { return ready; }
 		public bool IsShowing() { return showing; }
 
 		public void Show()
