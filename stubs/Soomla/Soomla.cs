@@ -1,6 +1,5 @@
 // Stand-in for the Soomla Store SDK: store assets, in-memory balances and a market that answers unpaid.
-// Billing: a market (real-money) purchase ends in StoreEvents.OnMarketPurchaseCancelled, unless the test itself
-// called SoomlaStore.TestApprovePurchase(productId, extra) first (test-only); then it is paid once.
+// Billing: a market (real-money) purchase ends in StoreEvents.OnMarketPurchaseCancelled (unpaid).
 // Market item details (price text, currency, micros) come from the prices the store assets give, in USD.
 using System;
 using System.Collections.Generic;
@@ -12,8 +11,8 @@ namespace Soomla
 {
 	public abstract class SoomlaEntity
 	{
-		public string Name, Description, ID;
-		protected SoomlaEntity(string name, string description, string id) { Name = name; Description = description; ID = id; }
+		public string Name, ID;
+		protected SoomlaEntity(string name, string description, string id) { Name = name; ID = id; }
 	}
 }
 
@@ -145,14 +144,11 @@ namespace Soomla.Store
 		}
 
 		public static void TakeItem(string itemId, int amount) { Find(itemId).Take(amount); }
-
-		internal static void Clear() { balances.Clear(); }
 	}
 
 	public static class SoomlaStore
 	{
 		static bool initialized;
-		static readonly Dictionary<string, Dictionary<string, string>> approved = new Dictionary<string, Dictionary<string, string>>();
 
 		public static bool Initialize(IStoreAssets storeAssets)
 		{
@@ -185,28 +181,7 @@ namespace Soomla.Store
 		{
 			var purchase = StoreInfo.MarketPurchases.FirstOrDefault(p => p.MarketItem.ProductId == productId);
 			if (purchase == null) throw new KeyNotFoundException("Soomla: no market item with product id " + productId);
-			var item = purchase.AssociatedItem;
-			if (!approved.TryGetValue(productId, out var extra))
-			{
-				StoreEvents.OnMarketPurchaseCancelled(item);
-				return;
-			}
-			approved.Remove(productId);
-			item.Give(1);
-			StoreEvents.OnMarketPurchase(item, payload, extra);
-		}
-
-		/// <summary>Test-only: the next market purchase of productId is paid; extra is what the store hands back (token etc.).</summary>
-		public static void TestApprovePurchase(string productId, Dictionary<string, string> extra) { approved[productId] = extra ?? new Dictionary<string, string>(); }
-
-		/// <summary>Test-only: forgets the store assets, balances and approvals so Initialize may run again.</summary>
-		public static void TestReset()
-		{
-			initialized = false;
-			approved.Clear();
-			StoreInventory.Clear();
-			StoreInfo.CurrencyPacks = new List<VirtualCurrencyPack>();
-			StoreInfo.Items = new Dictionary<string, VirtualItem>();
+			StoreEvents.OnMarketPurchaseCancelled(purchase.AssociatedItem);
 		}
 	}
 }
