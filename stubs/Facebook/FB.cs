@@ -2,7 +2,7 @@
 // Sign-in: nobody is logged in until a test calls FB.TestLogIn (test-only); log-in calls then sign that user in again,
 // otherwise they answer cancelled. Graph calls answer from FB.TestGraph (test-only, keyed by the query exactly as
 // passed to FB.API, e.g. "v2.0/me/friends") or with an error. Request dialogs send to the given ids; a friend
-// picker picks FB.TestPickedFriends (test-only), none means the dialog was closed. App events go to FB.LoggedAppEvents.
+// picker picks nobody, which means the dialog was closed.
 // As in the SDK, calls other than IsInitialized/IsLoggedIn throw until FB.Init has run.
 using System;
 using System.Collections.Generic;
@@ -97,10 +97,6 @@ namespace Facebook.Unity
 
 		/// <summary>Test-only: Graph answers (JSON text) keyed by the query as passed to FB.API.</summary>
 		public static readonly Dictionary<string, string> TestGraph = new Dictionary<string, string>();
-		/// <summary>Test-only: the friends the user picks when a request dialog shows the friend picker.</summary>
-		public static readonly List<string> TestPickedFriends = new List<string>();
-		/// <summary>Every app event logged: name, value to sum, parameters.</summary>
-		public static readonly List<(string Name, float? ValueToSum, Dictionary<string, object> Parameters)> LoggedAppEvents = new List<(string, float?, Dictionary<string, object>)>();
 
 		public static bool IsInitialized { get; private set; }
 		public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null && AccessToken.CurrentAccessToken.ExpirationTime > DateTime.UtcNow; } }
@@ -109,14 +105,6 @@ namespace Facebook.Unity
 		public static void TestLogIn(string userId, string tokenString, IEnumerable<string> permissions, DateTime? expirationTime = null)
 		{
 			AccessToken.CurrentAccessToken = testUser = new AccessToken(tokenString, userId, expirationTime ?? DateTime.UtcNow.AddDays(60), permissions ?? new string[0]);
-		}
-
-		/// <summary>Test-only: back to a fresh process: not initialized, nobody logged in, no test answers or events.</summary>
-		public static void TestReset()
-		{
-			IsInitialized = false;
-			AccessToken.CurrentAccessToken = testUser = null;
-			TestGraph.Clear(); TestPickedFriends.Clear(); LoggedAppEvents.Clear();
 		}
 
 		static void CheckInit()
@@ -170,25 +158,24 @@ namespace Facebook.Unity
 
 		public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<string> to, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
 		{
-			Request(to, null, null, callback);
+			Request(to, callback);
 		}
 
 		public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
 		{
-			Request(null, excludeIds, maxRecipients, callback);
+			Request(null, callback);
 		}
 
 		public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
 		{
-			Request(to, excludeIds, maxRecipients, callback);
+			Request(to, callback);
 		}
 
-		/// <summary>Sends to the given ids, or else to the friends picked (less the excluded, at most maxRecipients).</summary>
-		static void Request(IEnumerable<string> to, IEnumerable<string> excludeIds, int? maxRecipients, FacebookDelegate<IAppRequestResult> callback)
+		/// <summary>Sends to the given ids; without any, the friend picker picks nobody.</summary>
+		static void Request(IEnumerable<string> to, FacebookDelegate<IAppRequestResult> callback)
 		{
 			CheckInit();
-			var recipients = to != null && to.Any() ? to.ToList()
-				: TestPickedFriends.Except(excludeIds ?? new string[0]).Take(maxRecipients ?? int.MaxValue).ToList();
+			var recipients = to?.ToList() ?? new List<string>();
 			var wire = new Dictionary<string, object>();
 			if (!IsLoggedIn) wire["error"] = "User is not logged in";
 			else if (recipients.Count == 0) wire["cancelled"] = true;
@@ -199,14 +186,11 @@ namespace Facebook.Unity
 		public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
 		{
 			CheckInit();
-			LoggedAppEvents.Add((logEvent, valueToSum, parameters));
 		}
 
 		public static void LogPurchase(float logPurchase, string currency = null, Dictionary<string, object> parameters = null)
 		{
-			var p = parameters == null ? new Dictionary<string, object>() : new Dictionary<string, object>(parameters);
-			p["fb_currency"] = currency ?? "USD";
-			LogAppEvent("fb_mobile_purchase", logPurchase, p);
+			CheckInit();
 		}
 
 		public static void ActivateApp() { LogAppEvent("fb_mobile_activate_app"); }
