@@ -1,8 +1,7 @@
 // Stand-in for the Prime31 Android plugins (Etcetera, Google Cloud Messaging, Flurry, Play Game Services):
-// records what the game asks; no dialog is answered, no push registration or sign-in ever completes.
+// Etcetera records what the game asks; no dialog is answered, no push registration or sign-in ever completes.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Prime31
 {
@@ -52,9 +51,8 @@ namespace Prime31
 
 	public static class GoogleCloudMessaging
 	{
-		public static readonly List<string> Calls = new List<string>();
 		/// <summary>There is no GCM server, so registrationSucceededEvent never fires.</summary>
-		public static void register(string gcmSenderId) { Calls.Add("register(" + gcmSenderId + ")"); }
+		public static void register(string gcmSenderId) { }
 	}
 
 	public static class GoogleCloudMessagingManager
@@ -64,31 +62,26 @@ namespace Prime31
 
 	public static class FlurryAnalytics
 	{
-		public static readonly List<string> Calls = new List<string>();
-		public static void startSession(string apiKey, bool enableLogging) { Calls.Add("startSession(" + apiKey + ", " + enableLogging + ")"); }
-		public static void logEvent(string eventName, bool isTimed) { Calls.Add("logEvent(" + eventName + ", " + isTimed + ")"); }
-		public static void logEvent(string eventName, Dictionary<string, string> parameters, bool isTimed)
-		{
-			Calls.Add("logEvent(" + eventName + ", {" + string.Join(", ", parameters.Select(p => p.Key + ": " + p.Value)) + "}, " + isTimed + ")");
-		}
-		public static void endTimedEvent(string eventName) { Calls.Add("endTimedEvent(" + eventName + ")"); }
+		public static void startSession(string apiKey, bool enableLogging) { }
+		public static void logEvent(string eventName, bool isTimed) { }
+		public static void logEvent(string eventName, Dictionary<string, string> parameters, bool isTimed) { }
+		public static void endTimedEvent(string eventName) { }
 	}
 
-	public enum GPGToastPlacement { Top, Bottom, Center }
+	public enum GPGToastPlacement { Top }
 
 	/// <summary>Nobody is signed in; authenticate starts a sign-in that never completes.</summary>
 	public static class PlayGameServices
 	{
-		public static readonly List<string> Calls = new List<string>();
-		public static void setWelcomeBackToastSettings(GPGToastPlacement placement, int offset) { Calls.Add("setWelcomeBackToastSettings(" + placement + ", " + offset + ")"); }
-		public static void setAchievementToastSettings(GPGToastPlacement placement, int offset) { Calls.Add("setAchievementToastSettings(" + placement + ", " + offset + ")"); }
-		public static void enableDebugLog(bool shouldEnable) { Calls.Add("enableDebugLog(" + shouldEnable + ")"); }
+		public static void setWelcomeBackToastSettings(GPGToastPlacement placement, int offset) { }
+		public static void setAchievementToastSettings(GPGToastPlacement placement, int offset) { }
+		public static void enableDebugLog(bool shouldEnable) { }
 		public static bool isSignedIn() { return false; }
-		public static void authenticate() { Calls.Add("authenticate()"); }
-		public static void signOut() { Calls.Add("signOut()"); }
-		public static void showAchievements() { Calls.Add("showAchievements()"); }
-		public static void unlockAchievement(string achievementId, bool showCompletionBanner) { Calls.Add("unlockAchievement(" + achievementId + ", " + showCompletionBanner + ")"); }
-		public static void incrementAchievement(string achievementId, int incrementAmount) { Calls.Add("incrementAchievement(" + achievementId + ", " + incrementAmount + ")"); }
+		public static void authenticate() { }
+		public static void signOut() { }
+		public static void showAchievements() { }
+		public static void unlockAchievement(string achievementId, bool showCompletionBanner) { }
+		public static void incrementAchievement(string achievementId, int incrementAmount) { }
 	}
 
 	public static class GPGManager
