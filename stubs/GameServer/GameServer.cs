@@ -41,7 +41,6 @@ public sealed class GameServer : IDisposable
 
 	/// <summary>http://127.0.0.1:PORT, no trailing slash: the Game endpoint address (DataCubes: BaseUrl + "/datacubes").</summary>
 	public string BaseUrl { get; private set; }
-	public int Port { get; private set; }
 	/// <summary>Gold price of one item of a "buy" (itemType, item as sent); null: unknown item, answered 422.</summary>
 	public Func<string, JToken, int?> Price = (type, item) => null;
 	public TimeSpan TokenLifetime = TimeSpan.FromDays(30);
@@ -65,7 +64,6 @@ public sealed class GameServer : IDisposable
 
 	void Listen(int port)
 	{
-		Port = port;
 		BaseUrl = "http://127.0.0.1:" + port;
 		listener.Prefixes.Add(BaseUrl + "/");
 		listener.Prefixes.Add("http://localhost:" + port + "/");
