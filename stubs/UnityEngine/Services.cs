@@ -13,20 +13,17 @@ namespace UnityEngine
 		public static float frameStep = 1f / 30f;
 		public static float timeScale = 1f;
 		public static float time { get; private set; }
-		public static float unscaledTime { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
-		public static float realtimeSinceStartup { get { return unscaledTime; } }
+		public static float realtimeSinceStartup { get; private set; }
 		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 		public static int frameCount { get; private set; }
 		static float levelLoadTime;
-		internal static void Reset() { time = unscaledTime = deltaTime = unscaledDeltaTime = 0f; frameCount = 0; levelLoadTime = 0f; timeScale = 1f; }
+		internal static void Reset() { time = realtimeSinceStartup = deltaTime = 0f; frameCount = 0; levelLoadTime = 0f; timeScale = 1f; }
 		internal static void BeginFrame()
 		{
 			frameCount++;
-			unscaledDeltaTime = frameStep;
 			deltaTime = frameStep * timeScale;
-			unscaledTime += unscaledDeltaTime;
+			realtimeSinceStartup += frameStep;
 			time += deltaTime;
 		}
 		internal static void LevelLoaded() { levelLoadTime = time; }
