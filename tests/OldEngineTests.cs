@@ -52,6 +52,13 @@ public class OldEngineTests : IDisposable
 		}
 	}
 
+	static int Moves(GameScene scene)
+	{
+		int n = 0;
+		scene.FindAllPossibleMoves(m => n++);
+		return n;
+	}
+
 	static Dictionary<string, int> Stats(GameScene scene)
 	{
 		var list = new List<VirtualPlayer.CollectedStat>();
@@ -131,5 +138,34 @@ public class OldEngineTests : IDisposable
 			int moves = (int)(float)game["Move Count"];
 			Assert.True(moves > 0 && moves <= 10 && ((bool)game["Win"] || moves == 10), game.ToString());
 		});
+	}
+
+	[Fact]
+	public void StuckBoardShufflesOnPress()
+	{
+		// NoMoveLevel, on a 4x4 board: the one move swaps (3,0) with (3,1) to clear 0,0,0 in row 0; its fixed drops refill a
+		// board with no move left.
+		var scene = Open(false);
+		Settle(scene);
+		scene.BoardWidth = scene.BoardHeight = 4;
+		scene.LoadLevel("NoMoveLevel");
+		Settle(scene);
+		Assert.Equal(1, Moves(scene));
+		Assert.True(scene.EmulatePlayerMove(scene.GameBoard[3, 0], scene.GameBoard[3, 1]));
+		Settle(scene);
+		Func<string> cubes = () => string.Concat(Enumerable.Range(0, 16).Select(i => TypeAt(scene, i % 4, i / 4)).OrderBy(t => t));
+		var before = cubes();
+		Assert.Equal("0000111112222233", before);
+		Assert.Equal(0, Moves(scene));
+		Assert.Equal(0, Stats(scene)["Shuffle Count"]);
+
+		// A stuck board waits for a press, then shuffles the same cubes into a board with a move.
+		Input.Enqueue(new Input.Frame { pointerDown = true });
+		Input.Enqueue(new Input.Frame());
+		Engine.Run(200);
+		Settle(scene);
+		Assert.Equal(1, Stats(scene)["Shuffle Count"]);
+		Assert.True(Moves(scene) > 0);
+		Assert.Equal(before, cubes());
 	}
 }
