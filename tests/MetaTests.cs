@@ -15,12 +15,7 @@ public class MetaTests
 	readonly GameServer server;
 	public MetaTests(GameServerFixture fixture) { server = fixture.Server; }
 
-	static void RunUntil(Func<bool> done, int ms = 15000)
-	{
-		var clock = Stopwatch.StartNew();
-		while (!done() && clock.ElapsedMilliseconds < ms) { Engine.Step(); Thread.Sleep(2); }
-		Assert.True(done(), "timed out");
-	}
+	static void RunUntil(Func<bool> done, int ms = 15000) { ServicesTests.RunUntil(done, ms); }
 
 	/// <summary>A new device signs in, as Main starts the SDK.</summary>
 	static void SignIn()

@@ -69,7 +69,7 @@ public class ServicesTests
 	public ServicesTests(GameServerFixture fixture) { server = fixture.Server; }
 
 	/// <summary>Steps frames until the condition holds (HTTP runs on real time).</summary>
-	static void RunUntil(Func<bool> done, int ms = 15000)
+	internal static void RunUntil(Func<bool> done, int ms = 15000)
 	{
 		var clock = Stopwatch.StartNew();
 		while (!done() && clock.ElapsedMilliseconds < ms) { Engine.Step(); Thread.Sleep(2); }
