@@ -524,7 +524,7 @@ public class BoosterTests : IDisposable
 			Progress();
 			TapOn(GameObject.Find("BtnShop").transform);
 			TapOn(GameObject.FindObjectsOfType<PanelPermanantBooster>().First(p => p.BoosterType == BoosterTypeDef.GoldIdol).PurchaseIcon);
-			TapOn(GameObject.FindObjectOfType<ShopConfirmPopup>().ButtonOK);
+			TapOn(GameObject.FindObjectsOfType<ShopConfirmPopup>().Single().ButtonOK);
 			Assert.Contains("goldTouch", UserProgressHandler.GetInstance().Controller.GetPermanentBoosters());
 			Charged(BoosterTypeDef.GoldIdol);
 			for (int i = 0; i < 4 && !PopupInSceneManager.inst.IsNoPopupOpen(); i++) { GameHost.Runner.Execute("key Escape", TextWriter.Null); GameHost.Runner.Run(30); }
@@ -546,7 +546,7 @@ public class BoosterTests : IDisposable
 		Engine.Run(60 * 70);
 		Assert.Equal(GameSceneState.Lose, Live.Game.GameSceneCurrentState);
 		Assert.Equal(0, (int)Live.Board.GameConstraint);
-		TapOn(GameObject.FindObjectOfType<FailConfirmPopup>().ButtonAddMore);
+		TapOn(GameObject.FindObjectsOfType<FailConfirmPopup>().Single().ButtonAddMore);
 		Engine.Run(120);
 		// The popup goes (message 9 to the board) and the clock runs again with the added seconds.
 		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
