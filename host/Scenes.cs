@@ -191,6 +191,11 @@ namespace GameHost
 				foreach (var field in new[] { "blockBlastPrefab", "thunderPrefab", "TotalCombinationFXPrefab", "GhostFxPrefab" })
 					P.Set(sfx, field, Fx(field.Replace("Prefab", "")));
 				foreach (Transform fx in (Transform[])P.Get(sfx, "boosterFxPrefabs")) P.Animator(fx.Find("Anim").gameObject, Controllers.BoosterFx);
+				// The ghost flies on a four-point spline (as the editor's Reset lays it out) in a quarter to half a second.
+				var ghost = P.Add(((Transform)P.Get(sfx, "GhostFxPrefab")).gameObject, "GhostEffect");
+				P.Fill(ghost);
+				((Component)P.Get(ghost, "curve")).gameObject.SendMessage("Reset");
+				P.Set(ghost, "moveDuration", new Vector2(0.25f, 0.5f));
 				// The combo words, each placed by its collider's centre.
 				var words = ((Transform)P.Get(sfx, "TotalCombinationFXPrefab")).Find("Anim");
 				foreach (var word in new[] { "Shiny!", "Radiant!", "Dazzling!", "Brilliant!" }) P.Box(P.Obj(word, words), 300, 80);

@@ -349,6 +349,34 @@ public class LiveBoardTests : IDisposable
 		Assert.True(bm.JellyCount <= 12 - 3, "jelly left " + bm.JellyCount);
 		Assert.Equal(GameSceneState.Play, Live.Game.GameSceneCurrentState);
 	}
+
+	[Fact]
+	public void GhostHoldsItsCubeOutOfPathsAndLinesAndFliesToATargetAfterAMove()
+	{
+		Live.Open(6);
+		var bm = Live.Board;
+		Func<(int x, int y)[]> possessed = () => (from x in Enumerable.Range(0, 6) from y in Enumerable.Range(0, 7)
+			where Live.Tile(x, y).GetCubeData(TileLayer.Mid).Status == GameScenes.Data.GameObject.Cubes.GenericCube.CubeStatus.Possessed select (x, y)).ToArray();
+		// The ghost blocker leaves the top layer at setup and possesses the amethyst below it.
+		Assert.Null(Live.Cube(0, 0, TileLayer.Top));
+		Assert.Equal(new[] { (0, 0) }, possessed());
+		var ghostCube = Live.Tile(0, 0).GetCubeData(TileLayer.Mid);
+		// A possessed cube cannot start a path: dragging it moves nothing and spends no move.
+		Live.Drag((0, 0), (1, 0));
+		Assert.Equal(0, bm.MoveUsed);
+		Assert.Same(ghostCube, Live.Tile(0, 0).GetCubeData(TileLayer.Mid));
+		Assert.Equal(CubeType.Sapphire, Live.Cube(1, 0));
+		// Level 1's line: the amethyst goes to (0,1), between the possessed one and the one at (0,2). The possessed cube
+		// is left out, so the move makes no line; after the move the ghost flies to a ruby (the level's target) and
+		// the cube it leaves now completes the line of three, which clears: one line's score.
+		Live.Drag((2, 1), (1, 1), (0, 1));
+		Assert.Equal(1, bm.MoveUsed);
+		var now = Assert.Single(possessed());
+		Assert.Equal(CubeType.Ruby, Live.Cube(now.x, now.y));
+		Assert.Equal(GameScenes.Data.GameObject.Cubes.GenericCube.CubeStatus.Normal, ghostCube.Status);
+		Assert.NotSame(ghostCube, Live.Tile(0, 0).GetCubeData(TileLayer.Mid));
+		Assert.Equal(30, bm.Score);
+	}
 }
 
 /// <summary>Boosters on the live board, bought with gold from the game's server stand-in at the game's own prices.</summary>
