@@ -104,7 +104,8 @@ public enum GameManagerEvent
 public enum BasicMessageEvent
 {
 	CLOSE_POPUP = (int)SceneStateManager.SceneEvent.Close,
-	CONFIRM_POPUP = (int)E.ADDGAMECONSTRAINT,
+	/// <summary>Sent on every close of the fail popup; the game manager has no case for it.</summary>
+	CONFIRM_POPUP = (int)E.QUIT,
 	CONFIRM_POPUP_VIDEO = (int)E.ADDGAMECONSTRAINT
 }
 

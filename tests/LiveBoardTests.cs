@@ -576,14 +576,22 @@ public class BoosterTests : IDisposable
 		Assert.Equal(0, (int)Live.Board.GameConstraint);
 		TapOn(GameObject.FindObjectsOfType<FailConfirmPopup>().Single().ButtonAddMore);
 		Engine.Run(120);
-		// The popup goes (message 9 to the board) and the clock runs again with the added seconds.
+		// The popup goes (message 9 to the board) and the clock runs again with the 15 seconds bought, once.
 		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
 		Assert.Equal(GameSceneState.Play, Live.Game.GameSceneCurrentState);
 		float left = Live.Board.GameConstraint;
-		Assert.True(left > 20f, "time left " + left);
+		Assert.True(left > 5f && left <= 15f, "time left " + left);
 		Engine.Run(120);
 		Assert.True(Live.Board.GameConstraint < left);
 		Charged(BoosterTypeDef.AddMoreTime);
+		// When it runs out again, the popup's Close gives up: no time is added.
+		Engine.Run(30 * 20);
+		Assert.Equal(GameSceneState.Lose, Live.Game.GameSceneCurrentState);
+		TapOn(GameObject.FindObjectsOfType<FailConfirmPopup>().Single().ButtonClose);
+		Engine.Run(120);
+		Assert.Equal(0, (int)Live.Board.GameConstraint);
+		Assert.Equal(GameSceneState.Lose, Live.Game.GameSceneCurrentState);
+		Assert.Equal("FailPopup", PopupInSceneManager.inst.GetLatestPopupName());
 	}
 
 	[Fact]
