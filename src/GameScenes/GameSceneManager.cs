@@ -927,7 +927,7 @@ namespace GameScenes
             List<MessageData> tutorialMessages = TutorialManager.inst.OutputMessageList;
             if (tutorialMessages != null && tutorialMessages.Count > 0)
             {
-                foreach (MessageData message in tutorialMessages)
+                foreach (MessageData message in tutorialMessages.ToArray())
                 {
                     //Send message to other manager
                     switch ((GameSceneCommandEvent)message.EventType)
