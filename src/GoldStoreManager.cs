@@ -65,7 +65,7 @@ public class GoldStoreManager : MonoBehaviour
                 // Null when no market pack has this product id, and that null is still passed to
                 // BuyItem.
                 string itemIdFromProductId = GetItemIdFromProductId(productId);
-                PPLSDK.Backend.GoldStore.BuyItem(itemIdFromProductId, purchaseSuccessful, verifyPurchase);
+                PPLSDK.GoldStore.BuyItem(itemIdFromProductId, purchaseSuccessful, verifyPurchase);
                 return;
             }
             Debug.LogWarning("connection failed: " + status);
@@ -90,8 +90,8 @@ public class GoldStoreManager : MonoBehaviour
     // Token: 0x0601F118 RID: 127192 RVA: 0x0019C2E4 File Offset: 0x0019A6E4
     private void mockPurchase()
     {
-        PPLSDK.Backend.GoldStore.GiveGold(560);
-        PPLSDK.Backend.GoldStore.GoldSyncController.reportAddGold(560, "Editor Debug");
+        PPLSDK.GoldStore.GiveGold(560);
+        PPLSDK.GoldStore.GoldSyncController.reportAddGold(560, "Editor Debug");
         SoomlaGoldItem soomlaGoldItem = new SoomlaGoldItem(560, "hard.currency." + 560, 0.0, new Dictionary<string, string>());
         PurchaseResult result = PurchaseResultFactory.CreateSuccess(soomlaGoldItem);
         purchaseSuccessful(result);
@@ -124,7 +124,7 @@ public class GoldStoreManager : MonoBehaviour
                 });
                 OnGoldAdded.Invoke(result.goldItem.ProductId, result.goldItem.CurrencyAmount);
                 VideoAdsController.GetInstance().SetIAPAmount((float)result.goldItem.Price);
-                MarketItem marketItemForProductId = PPLSDK.Backend.GoldStore.GetMarketItemForProductId(result.goldItem.ProductId);
+                MarketItem marketItemForProductId = PPLSDK.GoldStore.GetMarketItemForProductId(result.goldItem.ProductId);
                 // Throws if no market item is found for the product id, which skips the processing
                 // flag reset below.
                 StandardEventWrapper.GetInstance().PurchaseGold(result.goldItem.CurrencyAmount, result.goldItem.ProductId, marketItemForProductId.MarketCurrencyCode, result.goldItem.Price, result.goldItem.ExtraData);

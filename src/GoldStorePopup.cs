@@ -16,7 +16,7 @@ public class GoldStorePopup : SnapCenterPopup
         closeButton.Start();
         closeButton.EnableButton(true);
         closeButton.Initialize();
-        goldAmount.text = PPLSDK.Backend.GoldStore.GetGoldLeft().ToString();
+        goldAmount.text = PPLSDK.GoldStore.GetGoldLeft().ToString();
         AdsEventCenter.GetInstance().ViewedScreen("GoldScreen");
         SceneStateManager.SetCurrentSceneState(SceneStateManager.SceneStateType.GoldStorePopup);
     }

@@ -38,11 +38,6 @@ public class PPLSDK
 	#endregion
 	
 	public PPLSDK() {}
-
-	// Names older callers reach through the facade: PPLSDK.Backend is the facade itself.
-	public class Backend : PPLSDK { }
-	public class Main : global::Main { }
-	public class PurchaseResultFactory : global::PurchaseResultFactory { }
 	
 	private static string gameId, gameToken, gameVersion;
     private static string hostName;

@@ -77,7 +77,7 @@ public class SocialReengagementPopup : SnapSidePopup
         
         // Also re-lay out when the SDK flags a layout change, even if the screen size check later
         // finds no difference.
-        if( PPLSDK.Main.doUpdateLayout)
+        if( Main.doUpdateLayout)
         {
             UpdateLayout();
         }

@@ -87,7 +87,7 @@ public class StandardEventWrapper
 
     public void SetSocialInfo()
     {
-        identifierData = new FacebookIdentifierData(PPLSDK.Backend.SocialUserId);
+        identifierData = new FacebookIdentifierData(PPLSDK.SocialUserId);
         // The Graph request is asynchronous; the social info on the next line is sent before
         // fbPropertiesResult runs.
         Facebook.Unity.FB.API(FacebookUserProperties.GetAPIUserPropertyQuery(), Facebook.Unity.HttpMethod.GET, fbPropertiesResult);
@@ -177,7 +177,7 @@ public class StandardEventWrapper
 
         foreach (var messageId in messageIdList) { 
             // One event per message id, each with a count of 1.
-            AnalyticsGenericEventHelper.GetInstance().Social.SendSocialMessageSentEvent(PPLSDK.Backend.SocialUserId, messageId, 1, type, null);
+            AnalyticsGenericEventHelper.GetInstance().Social.SendSocialMessageSentEvent(PPLSDK.SocialUserId, messageId, 1, type, null);
         }
     }
 
@@ -186,7 +186,7 @@ public class StandardEventWrapper
         Debug.LogWarning("StandardEventWrapper:AcceptMessages SceneID: " + SceneID + " MessageIdList Count: "+ messageIdList.Length);
 
         foreach (var messageId in messageIdList) {
-            AnalyticsGenericEventHelper.GetInstance().Social.SendSocialMessageAcceptedEvent(PPLSDK.Backend.SocialUserId, messageId, type);
+            AnalyticsGenericEventHelper.GetInstance().Social.SendSocialMessageAcceptedEvent(PPLSDK.SocialUserId, messageId, type);
         }
     }
 

@@ -187,7 +187,7 @@ public class StarterPackagePopup : SnapCenterPopup
         PPLSDK.GoldStore.GiveGold(92);
         PPLSDK.GoldStore.GoldSyncController.reportAddGold(92, "Editor Test");
         SoomlaGoldItem soomlagold = new SoomlaGoldItem(92, "hard.currency.starter", 0, new System.Collections.Generic.Dictionary<string, string>{});
-        PurchaseResult result = PPLSDK.PurchaseResultFactory.CreateSuccess(soomlagold);
+        PurchaseResult result = PurchaseResultFactory.CreateSuccess(soomlagold);
         goldPurchaseSuccessful(result);
     }
 

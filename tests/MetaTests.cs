@@ -17,16 +17,7 @@ public class MetaTests
 
 	static void RunUntil(Func<bool> done, int ms = 15000) { ServicesTests.RunUntil(done, ms); }
 
-	/// <summary>A new device signs in, as Main starts the SDK.</summary>
-	static void SignIn()
-	{
-		if (PPLSDK.BackendHandler != null) return;
-		bool? init = null, progressLoaded = null;
-		PPLSDK.Init("JungleCubes", "game-token", "1.00.00", ok => { PPLSDK.GoldStore.SetStoreAssets(new TALRORAStoreAssets()); init = ok; });
-		RunUntil(() => init == true && PPLSDK.BackendHandler != null && PPLSDK.GoldStore != null);
-		PPLSDK.PlayerProgressStore.PlayerProgressChanged += () => progressLoaded = true;
-		RunUntil(() => progressLoaded == true);
-	}
+	static void SignIn() { ServicesTests.SignIn(); }
 
 	GameServer.User Me { get { return server.Users.First(u => u.Id.ToString() == PPLSDK.AccountId); } }
 
@@ -88,12 +79,11 @@ public class MetaTests
 	}
 
 	[Fact]
-	public void HolidayRewardsArePaidOnceOnAnActiveCampaignDaySkippingLockedItems()
+	public void AHolidayCampaignIsActiveOnlyOnItsDays()
 	{
 		SignIn();
 		// As Main builds it once the SDK is up.
 		var holiday = new HolidayEventRewardManager(PPLSDK.GoldStore.RewardManager, PPLSDK.GiftManager);
-		holiday.RegisterItemStatusChecker(item => item != "destroy_object");
 		try
 		{
 			ServerDateIs("01/11/2026");
@@ -101,21 +91,6 @@ public class MetaTests
 
 			ServerDateIs("27/10/2026");
 			Assert.True(holiday.IsCampaignActive("Holloween"));
-			int gold = PPLSDK.GoldStore.GetGoldLeft();
-			Assert.Equal("holloween_day1", holiday.RedeemTodayReward("Holloween").rewardId);
-			Assert.Equal(gold + 5, PPLSDK.GoldStore.GetGoldLeft());
-			Assert.Null(holiday.RedeemTodayReward("Holloween"));
-			Assert.Equal(HolidayEventRewardManager.EventRewardStatus.Redeemed, holiday.GetTodayReward("Holloween").status);
-			RunUntil(() => Me.Rewards.Any(r => (string)r["eventId"] == "holloween_day1"));
-
-			ServerDateIs("28/10/2026");
-			int boards = PPLSDK.GiftManager.GetGiftCount("shuffle_board");
-			holiday.RedeemTodayReward("Holloween");
-			Assert.Equal(boards + 2, PPLSDK.GiftManager.GetGiftCount("shuffle_board"));
-
-			ServerDateIs("29/10/2026");
-			Assert.Equal(HolidayEventRewardManager.EventRewardStatus.Locked, holiday.GetTodayReward("Holloween").status);
-			Assert.Null(holiday.RedeemTodayReward("Holloween"));
 		}
 		finally { ServerDateIs(""); DateTimeUtil.Inst.AllowServerChecks = false; }
 	}

@@ -35,7 +35,7 @@ public enum TileFeature
 
 public enum BoosterTypeDef
 {
-	None, NoBooster, Undefined, ShuffleBoard, DestroyObject, RemoveColorCube, NoTimeLimitation,
+	None, NoBooster, ShuffleBoard, DestroyObject, RemoveColorCube, NoTimeLimitation,
 	Random_Color_Tilebombs, Random_Line_Tilebombs, Random_Surround_Tilebombs, FiveMoreMove, AddMoreTime, StunBoss,
 	PlusMaxHeart, FastHeartCooldown, GoldIdol, DiamondIdol
 }
