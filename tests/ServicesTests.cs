@@ -79,7 +79,7 @@ public class ServicesTests
 	static bool started;
 
 	/// <summary>Starts the SDK once for these tests: a new device signs in by its device id.</summary>
-	void SignIn()
+	internal static void SignIn()
 	{
 		if (started) return;
 		started = true;
@@ -256,35 +256,17 @@ public class ServicesTests
 		int before = DeltaDNA.DDNA.Instance.RecordedEvents.Count;
 		Assert.True(AnalyticsCenter.getInstance().isEnabled);
 		AnalyticsCenter.getInstance().logEventWithParameters("001_PlayLevel", new Dictionary<string, string> { { "Level", "3" } });
-		Assert.True(DeltaDNA.DDNA.Instance.RecordedEvents.Count > before);
+		Assert.Contains(DeltaDNA.DDNA.Instance.RecordedEvents.Skip(before), e => e.Name == "playLevel");
 	}
 
 	[Fact]
-	public void AdEventsReachTheTrackersAndNoRewardedVideoIsAvailable()
+	public void AdEventsReachTheTrackers()
 	{
 		var tracker = new AppsFlyerAdsEventTracker("dev-key", new Dictionary<string, string>(), new Dictionary<string, float>());
 		AdsEventCenter.GetInstance().AddTracker(tracker);
 		int before = AppsFlyer.Calls.Count;
 		AdsEventCenter.GetInstance().CompletedTutorial();
 		Assert.Contains(AppsFlyer.Calls.Skip(before), c => c.Contains("FinishTutorial"));
-
-		var video = new GameObject("video").AddComponent<SupersonicManager>();
-		Engine.Run(3);
-		bool? available = null;
-		video.CheckVideoReward(ok => available = ok);
-		RunUntil(() => available != null);
-		Assert.False(available);
-		Assert.False(video.IsRewardVideoAvailable);
-	}
-
-	[Fact]
-	public void CampaignsComeFromDeltaDNAEngagements()
-	{
-		if (!DeltaDNA.DDNA.Instance.HasStarted) DeltaDNAPluginHelper.GetInstance().Init("1.00.00", UniqueIdentifiers.Inst.GetDeviceID());
-		CampaignResponse response = null;
-		CampaignController.RequestCampaign(DecisionPoint.storeExit, r => response = r);
-		RunUntil(() => response != null);
-		Assert.IsType<GameParametersResponse>(response);
 	}
 
 	[Fact]

@@ -289,11 +289,12 @@ public class UiJobTests
 	public void LevelFoursTutorialHoldsTheInputUntilItsNextButton() => Fresh(() =>
 	{
 		ToMap();
-		BriefPlayToGame();
-		// Level 4's start makes this call once its board is in; level 4 is a boss level and the host's game screen
-		// holds no boss yet, so the call is made here, on level 1's board.
-		TutorialManager.inst.StartTutorial("Level4GamePlay", GameSceneManager.boardManager.GetCurrentBoardData(), null);
-		Runner.Run(30);
+		// Level 1's brief goes; the map's level jump opens level 4, whose flyer a tap takes away.
+		Back();
+		foreach (var key in new[] { "Alpha4", "Return" }) Runner.Execute("key " + key, TextWriter.Null);
+		Runner.Run(300);
+		Runner.Tap(360, 640); Runner.Run(120);
+		Assert.Equal(4, GameSceneManager.inst.CurrentLevelData.id);
 		Assert.True(TutorialManager.inst.IsOn());
 		// The pause button is not reached while the tutorial holds the input.
 		Runner.Tap(663.75f, 56.25f); Runner.Run(30);
@@ -303,5 +304,31 @@ public class UiJobTests
 		Assert.False(TutorialManager.inst.IsOn());
 		Runner.Tap(663.75f, 56.25f); Runner.Run(60);
 		Assert.Equal("OptionPopup", Top);
+	});
+
+	[Fact]
+	public void LevelThreeFromTheMapStartsWithTheBoosterUnlockedAfterLevelTwo() => Fresh(() =>
+	{
+		ToMap();
+		for (int level = 1; level <= 2; level++)
+		{
+			BriefPlayToGame();
+			GameSceneManager.boardManager.Score = 100000;
+			ToGameManager((int)GameSceneCommandEvent.Win);
+			Runner.Run(120);
+			// Next: back to the map, which unlocks the next level and opens its brief.
+			Runner.Tap(360, 359.71f); Runner.Run(600);
+		}
+		Assert.Equal(BoosterTypeDef.ShuffleBoard, BoosterManager.inst.LatestInGameBoosterUnlock);
+		var errors = new System.Collections.Generic.List<string>();
+		Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) errors.Add(text); };
+		Application.logMessageReceived += log;
+		try { BriefPlayToGame(); Runner.Run(120); }
+		finally { Application.logMessageReceived -= log; }
+		Assert.Empty(errors);
+		Assert.Equal(3, GameSceneManager.inst.CurrentLevelData.id);
+		// The unlocked booster's tutorial was asked for once, at the start.
+		Assert.Equal(BoosterTypeDef.NoBooster, BoosterManager.inst.LatestInGameBoosterUnlock);
+		Assert.True(GameSceneManager.IsRunning);
 	});
 }
