@@ -249,7 +249,9 @@ public class MessageCenterPopup : SnapSidePopup
     {
         if (result)
         {
-            StandardEventWrapper.GetInstance().AcceptMessages(messageIdList, RequestData.RequestActionType.Ask.ToString());
+            // The accepted messages' own action type, from their bars (message id = request id + "_" + sender).
+            var accepted = messageList.First(m => messageIdList.Contains(m.Request.requestId + "_" + m.Request.fromSocialId)).Request;
+            StandardEventWrapper.GetInstance().AcceptMessages(messageIdList, accepted.actionType.ToString());
         }
 
         // Closes the inbox once the remembered gate can be passed; otherwise the list is reloaded.
