@@ -207,6 +207,7 @@ namespace GameHost
 					Text(go, "Name");
 					Text(Path(go, "Button/Anim/Sprite"), "Price");
 					Add(go.transform.Find("Button").gameObject, "Button2D");
+					Anim(Path(go, "Button/Anim"));
 					Anim(Path(go, "InfoButton"));
 					Obj("Pay_Check", go).SetActive(false);
 				} },

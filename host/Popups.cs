@@ -113,7 +113,13 @@ namespace GameHost
 			}
 			foreach (var path in paths.Where(p => p.EndsWith("/Sprite"))) P.SwitchSprite(go.transform.Find(path).gameObject);
 			if (name == "ShopPopup")
-				for (int i = 0; i < 4; i++) P.Fill(P.Add(P.Obj("PanelPermanantBooster" + (i + 1), P.Path(go, "Panels"), -240 + 160 * i, 0), "PanelPermanantBooster"), 1);
+				for (int i = 0; i < 4; i++)
+				{
+					var panel = P.Add(P.Obj("PanelPermanantBooster" + (i + 1), P.Path(go, "Panels"), -240 + 160 * i, 0), "PanelPermanantBooster");
+					P.Fill(panel, 1);
+					// Each panel's info icon stands above its purchase icon, inside the panel's column.
+					((Component)P.Get(panel, "TutorialIcon")).transform.localPosition = new Vector3(0, -170, -1);
+				}
 			if (name == "BriefPopup")
 				for (int i = 0; i < 3; i++) P.Button(P.Path(go, "Boosters"), "ButtonBooster" + (i + 1), -160 + 160 * i, -120, "ButtonBooster", 120, 120);
 			var popup = P.Add(go, type);
@@ -126,6 +132,11 @@ namespace GameHost
 			if (HasField(type, "friendPanelPrefab") && (name == "BriefPopup" || name == "WinPopup" || name == "FailPopup"))
 				P.Set(popup, "friendPanelPrefab", FriendPanel());
 			P.Fill(popup, 1);
+			// A side popup's root sits at the screen's bottom-left (SnapSidePopup.UpdateLayout), not at its centre as the
+			// others do: its buttons go up from the screen's lower middle, not around that corner.
+			if (IsA(type, "SnapSidePopup"))
+				foreach (Transform child in go.transform)
+					if (child.GetComponent(P.T("Button2D")) != null) child.localPosition += new Vector3(Screen.width / 2, Screen.height / 2 - 240, 0);
 			if (cls == "SummaryWinPopup") WinStars(popup);
 			if (cls == "WorldTransitionPopup") P.Set(popup, "WorldTransitionSlot", WorldCard());
 			if (cls == "GoldStorePopup")
@@ -133,6 +144,8 @@ namespace GameHost
 				var slot = P.Obj("GoldStoreSlot");
 				P.Fill(P.Add(slot, "GoldStoreSlot"), 1);
 				P.Set(popup, "slotPrefab", slot.transform);
+				// The offers' list starts near the popup's top and runs down (GoldStorePopup.AddOfferItem).
+				((Transform)P.Get(popup, "contentGrp")).localPosition = new Vector3(0, 300, 0);
 			}
 			// The level-complete banner's animation has ended at once, in its last stage.
 			if (cls == "LevelCompletePopup") anim.GetComponent<Animator>().Play("LevelComplete_Stage4");
