@@ -1,5 +1,5 @@
 // The older board engine's standalone scene ("AdvScene1"): "Camera" and "SceneHolder" with GameScene in standalone
-// mode on the shipped JSON level, and the virtual player, which the host starts playing once the board is up.
+// mode on a shipped JSON level (BasicLevel unless the start names another), and the virtual player, which the host starts playing once the board is up.
 // This file only names the old engine's classes as text, so the host builds whether or not they are in the build.
 using System.Collections.Generic;
 using System.Linq;
@@ -10,11 +10,17 @@ namespace GameHost
 {
 	public static class OldEngine
 	{
-		public const string Scene = "AdvScene1", Level = "BasicLevel";
+		public const string Scene = "AdvScene1", DefaultLevel = "BasicLevel";
+		static string level = DefaultLevel;
 
 		public static void Register() { USM.RegisterBuilder(Scene, Build); }
 
-		public static void Start() { USM.LoadScene(Scene); }
+		/// <summary>Loads the scene on the named level of StreamingAssets/BoardData (BasicLevel when none is named).</summary>
+		public static void Start(string name)
+		{
+			level = name ?? DefaultLevel;
+			USM.LoadScene(Scene);
+		}
 
 		static void Build()
 		{
@@ -30,7 +36,12 @@ namespace GameHost
 			if (scene == null) return;
 			P.Set(scene, "MainCamera", cam);
 			P.Set(scene, "StandAlone", true);
-			P.Set(scene, "LevelName", Level);
+			P.Set(scene, "LevelName", level);
+			// The scene is set up for its level: the board is as many tiles wide and high as the level's rows say.
+			var load = P.T("GameBoardData").GetMethod("LoadFromJsonFile").MakeGenericMethod(P.T("GameScene+BasicLevelData"));
+			var rows = (string[])P.Get(load.Invoke(null, new object[] { level }), "boardTilesData");
+			P.Set(scene, "BoardHeight", rows.Length);
+			P.Set(scene, "BoardWidth", rows[0].Split(',', System.StringSplitOptions.RemoveEmptyEntries).Length);
 			using (Engine.PrefabScope())
 			{
 				var tile = P.Obj("Tile");
@@ -67,7 +78,7 @@ namespace GameHost
 			if (ruleType != null)
 			{
 				var rule = System.Activator.CreateInstance(ruleType);
-				P.Set(rule, "m_BoardName", Level);
+				P.Set(rule, "m_BoardName", level);
 				P.Set(rule, "m_Attempts", 3);
 				P.Set(rule, "m_CollectForWins", true);
 				P.Set(rule, "m_CollectForLoses", true);

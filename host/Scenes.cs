@@ -27,14 +27,15 @@ namespace GameHost
 		}
 
 		/// <summary>Starts the game's server stand-in and loads the first scene: LoaderScene, or with the argument
-		/// "oldengine" the older engine's standalone scene with the virtual player.</summary>
+		/// "oldengine" [LEVEL] the older engine's standalone scene on that level with the virtual player.</summary>
 		public static void LoadFirst(string[] args)
 		{
 			// The game's own platform: app files come from the package's assets (Assets/StreamingAssets here), user
 			// files go to the persistent data folder.
 			Application.platform = RuntimePlatform.Android;
 			Server.Start();
-			if (args.Any(a => a.Equals("oldengine", StringComparison.OrdinalIgnoreCase))) OldEngine.Start();
+			int old = Array.FindIndex(args, a => a.Equals("oldengine", StringComparison.OrdinalIgnoreCase));
+			if (old >= 0) OldEngine.Start(old + 1 < args.Length ? args[old + 1] : null);
 			else USM.LoadScene("LoaderScene");
 		}
 

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using USM = UnityEngine.SceneManagement.SceneManager;
 
 public class OldEngineTests : IDisposable
 {
@@ -18,10 +17,10 @@ public class OldEngineTests : IDisposable
 		Application.persistentDataPath = dataPath;
 	}
 
-	/// <summary>The standalone scene as the host starts it ("AdvScene1": GameScene with StandAlone set on
-	/// BasicLevel, and the virtual player); without <paramref name="autoPlay"/> the host's hand on the virtual
-	/// player's Play button is taken away before it presses.</summary>
-	static GameScene Open(bool autoPlay)
+	/// <summary>The standalone scene as the host starts it with "oldengine [LEVEL]" ("AdvScene1": GameScene with
+	/// StandAlone set on the level, BasicLevel unless named, and the virtual player); without <paramref name="autoPlay"/>
+	/// the host's hand on the virtual player's Play button is taken away before it presses.</summary>
+	static GameScene Open(bool autoPlay, string level = null)
 	{
 		foreach (var root in Engine.RootObjects(null)) UnityEngine.Object.DestroyImmediate(root);
 		Engine.Reset();
@@ -29,8 +28,7 @@ public class OldEngineTests : IDisposable
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "old-engine-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(Application.persistentDataPath);
 		UnityEngine.Random.seed = 1;
-		GameHost.Scenes.Register(new string[0]);
-		USM.LoadScene(GameHost.OldEngine.Scene);
+		GameHost.Runner.Boot(level == null ? new[] { "oldengine" } : new[] { "oldengine", level });
 		Engine.Step();
 		var holder = GameObject.Find("SceneHolder");
 		if (!autoPlay) UnityEngine.Object.DestroyImmediate(holder.GetComponent<GameHost.StartVirtualPlayer>());
@@ -143,12 +141,10 @@ public class OldEngineTests : IDisposable
 	[Fact]
 	public void StuckBoardShufflesOnPress()
 	{
-		// NoMoveLevel, on a 4x4 board: the one move swaps (3,0) with (3,1) to clear 0,0,0 in row 0; its fixed drops refill a
-		// board with no move left.
-		var scene = Open(false);
-		Settle(scene);
-		scene.BoardWidth = scene.BoardHeight = 4;
-		scene.LoadLevel("NoMoveLevel");
+		// NoMoveLevel, on its 4x4 board: the one move swaps (3,0) with (3,1) to clear 0,0,0 in row 0; its fixed drops refill
+		// a board with no move left.
+		var scene = Open(false, "NoMoveLevel");
+		Assert.Equal(new[] { 4, 4 }, new[] { scene.BoardWidth, scene.BoardHeight });
 		Settle(scene);
 		Assert.Equal(1, Moves(scene));
 		Assert.True(scene.EmulatePlayerMove(scene.GameBoard[3, 0], scene.GameBoard[3, 1]));
