@@ -59,6 +59,10 @@ namespace GameHost
 			P.Set(mf, "Width", Width); P.Set(mf, "Height", height);
 			P.Set(mf, "MaxWidth", Width); P.Set(mf, "MaxHeight", height);
 			P.Set(levelSelect, "MapFrame", mf);
+			// The portals between worlds, on the map above its last node and below its first: the first world has no way
+			// back, the last map no way forth.
+			if (world < Scenes.Worlds) P.Set(levelSelect, "ButtonGoForth", Portal(map, "ButtonGoForth", Width / 2, height - FirstY + 40));
+			if (world > 1) P.Set(levelSelect, "ButtonGoBack", Portal(map, "ButtonGoBack", Width / 2, FirstY - 120));
 			P.Fill(levelSelect, 0, "ButtonGoForth", "ButtonGoBack");
 
 			Scenes.PopupManager(false);
@@ -87,6 +91,14 @@ namespace GameHost
 				star.SetActive(false);
 				P.Set(button, "star" + s, star);
 			}
+		}
+
+		/// <summary>A world portal: a ButtonMapPortal whose animator's fly-in ends back in its layer-1 "Idle".</summary>
+		static Component Portal(GameObject map, string name, float x, float y)
+		{
+			var b = P.Button(map, name, x, y, "ButtonMapPortal", 150, 150);
+			P.Anim(b.gameObject, new RuntimeAnimatorController { name = "MapPortal" }.AddTransition("FlyIn", "Idle", 1));
+			return b;
 		}
 
 		/// <summary>The map's user or friend marker: a Transition to move it, "Anim/Sprite/holder" for the picture.</summary>
