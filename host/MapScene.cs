@@ -85,7 +85,8 @@ namespace GameHost
 			for (int s = 1; s <= 3; s++)
 			{
 				var holder = P.Obj("Star" + s, stars, -40 + 40 * (s - 1), -60);
-				holder.AddComponent<Animation>();
+				// The holder's clip reveals its star.
+				holder.AddComponent<Animation>().clip = new AnimationClip { name = "StarShow" }.EndsActive("star" + s, true);
 				var star = P.Obj("star" + s, holder);
 				star.AddSprite();
 				star.SetActive(false);
@@ -131,7 +132,8 @@ namespace GameHost
 			var go = P.Obj("MapGUI", cam, 0, 0, -10);
 			var topPanel = P.Obj("TopPanel", go);
 			var top = P.Obj("Anim", topPanel);
-			top.AddComponent<Animation>();
+			// "BARtop-In" slides the bar down into its place.
+			top.AddComponent<Animation>().AddClip(new AnimationClip { name = "BARtop-In" }.EndsAt("", Vector3.zero), "BARtop-In");
 			var right = P.Obj("RightPanel", go);
 			var left = P.Obj("LeftPanel", go);
 			var heart = P.Obj("NormalHeartBar", top, 0, -60);

@@ -150,6 +150,8 @@ public class UiJobTests
 		Runner.Tap(360, 359.71f); Runner.Run(300);
 		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
 		Assert.Equal("LEVEL 2", PopupInSceneManager.inst.GetPopupByType("BriefPopup").transform.Find("titleText").GetComponent<TextMesh>().text);
+		// Level 1's node has shown its three stars again (its star holders' clips).
+		for (int s = 1; s <= 3; s++) Assert.True(GameObject.Find("Map/Chapter1/Level1/Anim/Stars/Star" + s + "/star" + s).activeSelf);
 		// A second start with the same save: level 1's node is passed, with its three stars.
 		var save = Application.persistentDataPath;
 		Engine.Reset();
@@ -225,6 +227,21 @@ public class UiJobTests
 		Assert.Equal(UserItemHandler.GetInstance().Controller.GetHeartSlotCount(), Hearts);
 		Assert.True(PPLSDK.GoldStore.GetGoldLeft() < 100);
 		Assert.Equal("BriefPopup", Top);
+	});
+
+	[Fact]
+	public void MapHeartBarsPlusBuysAHeartForGold() => Fresh(() =>
+	{
+		ToMap();
+		Back();
+		UserItemHandler.GetInstance().Controller.SetHeart(0);
+		// The heart bar has slid down into the screen's top; its "+" at (172.5, 942.5).
+		Runner.Tap(172.5f, 942.5f); Runner.Run(60);
+		Assert.Equal("HeartRefillPopup", Top);
+		PPLSDK.GoldStore.GiveGold(100);
+		Runner.Tap(360, 359.71f); Runner.Run(60);
+		Assert.Equal(UserItemHandler.GetInstance().Controller.GetHeartSlotCount(), Hearts);
+		Assert.True(PPLSDK.GoldStore.GetGoldLeft() < 100);
 	});
 
 	[Fact]

@@ -127,9 +127,21 @@ namespace UnityEngine
 	public enum WrapMode { Once = 1, Loop = 2 }
 	public enum PlayMode { StopAll = 4 }
 
+	/// <summary>The clip asset's curves are missing; a placeholder may carry the end state that the code waits for:
+	/// objects (by path under the animated object, "" for itself) shown or hidden, and local positions.</summary>
 	public sealed class AnimationClip : Object
 	{
 		public float length { get; set; }
+		readonly List<KeyValuePair<string, bool>> actives = new List<KeyValuePair<string, bool>>();
+		readonly List<KeyValuePair<string, Vector3>> positions = new List<KeyValuePair<string, Vector3>>();
+		public AnimationClip EndsActive(string path, bool active) { actives.Add(new KeyValuePair<string, bool>(path, active)); return this; }
+		public AnimationClip EndsAt(string path, Vector3 localPosition) { positions.Add(new KeyValuePair<string, Vector3>(path, localPosition)); return this; }
+		/// <summary>Puts the animated object's parts in the clip's end state.</summary>
+		internal void Apply(Transform root)
+		{
+			foreach (var a in actives) { var t = a.Key == "" ? root : root.Find(a.Key); if (t != null) t.gameObject.SetActive(a.Value); }
+			foreach (var p in positions) { var t = p.Key == "" ? root : root.Find(p.Key); if (t != null) t.localPosition = p.Value; }
+		}
 	}
 
 	public sealed class AnimationState
@@ -168,9 +180,9 @@ namespace UnityEngine
 			if (s != null) states.Remove(s);
 			states.Add(new AnimationState(clip, newName));
 		}
-		/// <summary>True when there is such a clip to play (then it has already finished).</summary>
-		public bool Play() { return clip != null; }
-		public bool Play(string animation) { return this[animation] != null; }
+		/// <summary>True when there is such a clip to play: it has already finished, leaving its end state.</summary>
+		public bool Play() { if (clip != null) clip.Apply(transform); return clip != null; }
+		public bool Play(string animation) { var s = this[animation]; if (s != null && s.clip != null) s.clip.Apply(transform); return s != null; }
 		public bool Play(string animation, PlayMode mode) { return Play(animation); }
 		public void Stop() { }
 	}
