@@ -136,6 +136,8 @@ namespace GameHost
 			top.AddComponent<Animation>().AddClip(new AnimationClip { name = "BARtop-In" }.EndsAt("", Vector3.zero), "BARtop-In");
 			var right = P.Obj("RightPanel", go);
 			var left = P.Obj("LeftPanel", go);
+			// The slots for started bundles' and promotions' icons, a column beside the side bar.
+			for (int i = 1; i <= 4; i++) P.Obj("Package_" + i, P.Path(left, "Anim"), 220, -200 - 130 * (i - 1));
 			var heart = P.Obj("NormalHeartBar", top, 0, -60);
 			var heartBar = P.Add(heart, "HeartBar");
 			var extra = P.Obj("ExtraHearBar", top, 0, -60);
@@ -150,6 +152,10 @@ namespace GameHost
 			P.Set(gui, "ExtraHearBar", extra.transform);
 			P.Set(gui, "HeartBarUI", heartBar);
 			P.Set(gui, "HeartBarExtraUI", heartExtra);
+			// The bundle and promotion icon prefabs: a button with its time-left text.
+			using (Engine.PrefabScope())
+				foreach (var icon in new[] { "StarterBundleIcon", "HeartBucketBundleIcon", "FirstTimeBuyBundleIcon", "PromoPackageIcon" })
+					P.Set(gui, icon, P.Button((GameObject)null, icon, 0, 0, w: 120, h: 120).transform);
 			P.Set(gui, "BtnOption", P.Button(left, "BtnOption", 80, -80));
 			P.Set(gui, "BtnShop", P.Button(left, "BtnShop", 80, -200, "Button2DMultiIdle"));
 			P.Set(gui, "BtnGold", P.Button(right, "BtnGold", -80, -80));

@@ -245,6 +245,19 @@ public class UiJobTests
 	});
 
 	[Fact]
+	public void AStartedBundlesIconOnTheMapOpensItsOffer() => Fresh(() =>
+	{
+		BundlePackagemanager.StartBundle(BundleEventData.BundleType.StarterPack);
+		ToMap();
+		Back();
+		// The starter pack's icon in the left panel's first package slot, at (206.25, 1092.5).
+		Assert.NotNull(GameObject.Find("Camera/MapGUI/LeftPanel/Anim/Package_1/StarterBundleIcon(Clone)"));
+		Runner.Tap(206.25f, 1092.5f); Runner.Run(60);
+		Assert.Equal("GoldPackage", Top);
+		Assert.IsType<StarterPackagePopup>(PopupInSceneManager.inst.GetPopupByType("GoldPackage"));
+	});
+
+	[Fact]
 	public void ChapterGateOpensItsPopupAndPassingItUnlocksTheNextChapter() => Fresh(() =>
 	{
 		// Chapter 1's levels won, as the game records each win.
