@@ -138,6 +138,24 @@ namespace GameHost
 				foreach (Transform child in go.transform)
 					if (child.GetComponent(P.T("Button2D")) != null) child.localPosition += new Vector3(Screen.width / 2, Screen.height / 2 - 240, 0);
 			if (cls == "SummaryWinPopup") WinStars(popup);
+			// A message row of the inbox or of the friends' re-engagement list: a checkbox button with the friend's name,
+			// the message, its icon (by action and item) and the friend's picture.
+			if (cls == "MessageCenterPopup" || cls == "SocialReengagementPopup")
+			{
+				var bar = P.Button((GameObject)null, "MessageBar", 0, 0, cls == "MessageCenterPopup" ? "Button2DMessageBar" : "Button2DReengageBar", 540, 120);
+				P.Fill(bar, 0);
+				P.SwitchSprite(((Component)P.Get(bar, "Icon")).gameObject, "MSG_SendMap", "MSG_SendHeart", "MSG_SendMove", "MSG_SendGotTime", "MSG_GotMap",
+					"MSG_GotHeart", "MSG_GotMove", "MSG_GotGotTime", "Social_InviteFriend", "Social_SendHeart", "Social_SendMove", "Social_SendTime");
+				P.Set(popup, "MessageBarPerfab", bar.transform);
+			}
+			// The weekly progress panel's clips, one a step: a win from a level to the next, or a fail at one (1 s each).
+			if (cls == "ProgressBarPopup")
+			{
+				var panel = P.Add(go, "WeeklyProgressPanel");
+				P.Fill(panel, 0);
+				var clips = (Animation)P.Get(panel, "progressAnim");
+				foreach (var step in new[] { "1winto2", "2winto3", "3wintoX", "1fail", "2fail", "3fail" }) clips.AddClip(new AnimationClip { name = step, length = 1f }, step);
+			}
 			if (cls == "WorldTransitionPopup") P.Set(popup, "WorldTransitionSlot", WorldCard());
 			if (cls == "GoldStorePopup")
 			{
