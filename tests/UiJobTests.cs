@@ -195,6 +195,25 @@ public class UiJobTests
 	});
 
 	[Fact]
+	public void AWeekendLevelLostShowsTheProgressBarThenTheChallengesEntry() => Fresh(() =>
+	{
+		ToMap();
+		BriefPlayToGame();
+		WeekendEventManager.GetInstance().IsUserInEvent = true;
+		ToGameManager((int)GameSceneCommandEvent.Lose);
+		Runner.Run(60);
+		Runner.Tap(360, 358.75f); Runner.Run(60);
+		Assert.Equal("FailPopup", Top);
+		// In the event Next (at (173.14, 481.17)) stands for Retry and Quit: the progress bar plays its step ("1fail", a
+		// second), then the event is left and its entry offered again.
+		Runner.Tap(173.14f, 481.17f); Runner.Run(10);
+		Assert.Equal("ProgressBarPopup", Top);
+		Runner.Run(60);
+		Assert.Equal("EntryWeeklyChallengePopup", Top);
+		Assert.False(WeekendEventManager.GetInstance().IsUserInEvent);
+	});
+
+	[Fact]
 	public void MapOptionsSwitchMusicAndOpenHowToPlayThatTheBackKeyCloses() => Fresh(() =>
 	{
 		ToMap();
