@@ -147,6 +147,8 @@ namespace GameHost
 				P.SwitchSprite(((Component)P.Get(bar, "Icon")).gameObject, "MSG_SendMap", "MSG_SendHeart", "MSG_SendMove", "MSG_SendGotTime", "MSG_GotMap",
 					"MSG_GotHeart", "MSG_GotMove", "MSG_GotGotTime", "Social_InviteFriend", "Social_SendHeart", "Social_SendMove", "Social_SendTime");
 				P.Set(popup, "MessageBarPerfab", bar.transform);
+				// The rows' list scrolls inside the content, which hangs from the screen's top (SnapSidePopup.UpdateLayout).
+				((Component)P.Get(popup, "Slider")).transform.SetParent((Transform)P.Get(popup, "contentGrp"), false);
 			}
 			// The weekly progress panel's clips, one a step: a win from a level to the next, or a fail at one (1 s each).
 			if (cls == "ProgressBarPopup")
