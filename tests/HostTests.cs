@@ -38,4 +38,18 @@ public class HostTests
 		Assert.Contains("text=\"LEVEL 1\"", screens[2]);
 		Assert.DoesNotContain("[Exception]", output);
 	}
+
+	[Fact]
+	public void TitleLoginThatFailsShowsAnErrorWhoseCloseGivesTheTitleBack()
+	{
+		// Nobody signs in to Facebook here: the login is cancelled and the error slides in, its close on screen.
+		var data = Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
+		var output = Run(data, "wait 6\ntap 360 200\nwait 2\nscreen\ntap 160 100\nwait 2\nscreen\ntap 360 400\nwait 8\nscreen\nquit\n");
+		var screens = output.Split("== screen");
+		Assert.Equal(4, screens.Length);
+		Assert.Contains("ErrorPopup(Clone)", screens[1]);
+		Assert.Contains("buttonClose @(160,100)", screens[1]);
+		Assert.DoesNotContain("ErrorPopup(Clone)", screens[2]);
+		Assert.Contains("Level1 @(250,200)", screens[3]);
+	}
 }

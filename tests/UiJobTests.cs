@@ -79,18 +79,6 @@ public class UiJobTests
 	});
 
 	[Fact]
-	public void TitleLoginThatFailsShowsAnErrorWhoseCloseGivesTheTitleBack() => Fresh(() =>
-	{
-		// Nobody signs in to Facebook here: the login is cancelled and the error slides in, its close at (150, 93.75).
-		Runner.Tap(360, 200); Runner.Run(60);
-		Assert.Equal("ErrorPopup", Top);
-		Runner.Tap(150, 93.75f); Runner.Run(60);
-		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
-		ToMap();
-		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
-	});
-
-	[Fact]
 	public void MapDragsAndItsLevelNodeOpensTheBrief() => Fresh(() =>
 	{
 		ToMap();
