@@ -59,6 +59,10 @@ namespace GameHost
 			P.Set(mf, "Width", Width); P.Set(mf, "Height", height);
 			P.Set(mf, "MaxWidth", Width); P.Set(mf, "MaxHeight", height);
 			P.Set(levelSelect, "MapFrame", mf);
+			// The portals between worlds, on the map above its last node and below its first: the first world has no way
+			// back, the last map no way forth.
+			if (world < Scenes.Worlds) P.Set(levelSelect, "ButtonGoForth", Portal(map, "ButtonGoForth", Width / 2, height - FirstY + 40));
+			if (world > 1) P.Set(levelSelect, "ButtonGoBack", Portal(map, "ButtonGoBack", Width / 2, FirstY - 120));
 			P.Fill(levelSelect, 0, "ButtonGoForth", "ButtonGoBack");
 
 			Scenes.PopupManager(false);
@@ -81,12 +85,21 @@ namespace GameHost
 			for (int s = 1; s <= 3; s++)
 			{
 				var holder = P.Obj("Star" + s, stars, -40 + 40 * (s - 1), -60);
-				holder.AddComponent<Animation>();
+				// The holder's clip reveals its star.
+				holder.AddComponent<Animation>().clip = new AnimationClip { name = "StarShow" }.EndsActive("star" + s, true);
 				var star = P.Obj("star" + s, holder);
 				star.AddSprite();
 				star.SetActive(false);
 				P.Set(button, "star" + s, star);
 			}
+		}
+
+		/// <summary>A world portal: a ButtonMapPortal whose animator's fly-in ends back in its layer-1 "Idle".</summary>
+		static Component Portal(GameObject map, string name, float x, float y)
+		{
+			var b = P.Button(map, name, x, y, "ButtonMapPortal", 150, 150);
+			P.Anim(b.gameObject, new RuntimeAnimatorController { name = "MapPortal" }.AddTransition("FlyIn", "Idle", 1));
+			return b;
 		}
 
 		/// <summary>The map's user or friend marker: a Transition to move it, "Anim/Sprite/holder" for the picture.</summary>
@@ -119,9 +132,12 @@ namespace GameHost
 			var go = P.Obj("MapGUI", cam, 0, 0, -10);
 			var topPanel = P.Obj("TopPanel", go);
 			var top = P.Obj("Anim", topPanel);
-			top.AddComponent<Animation>();
+			// "BARtop-In" slides the bar down into its place.
+			top.AddComponent<Animation>().AddClip(new AnimationClip { name = "BARtop-In" }.EndsAt("", Vector3.zero), "BARtop-In");
 			var right = P.Obj("RightPanel", go);
 			var left = P.Obj("LeftPanel", go);
+			// The slots for started bundles' and promotions' icons, a column beside the side bar.
+			for (int i = 1; i <= 4; i++) P.Obj("Package_" + i, P.Path(left, "Anim"), 220, -200 - 130 * (i - 1));
 			var heart = P.Obj("NormalHeartBar", top, 0, -60);
 			var heartBar = P.Add(heart, "HeartBar");
 			var extra = P.Obj("ExtraHearBar", top, 0, -60);
@@ -136,6 +152,10 @@ namespace GameHost
 			P.Set(gui, "ExtraHearBar", extra.transform);
 			P.Set(gui, "HeartBarUI", heartBar);
 			P.Set(gui, "HeartBarExtraUI", heartExtra);
+			// The bundle and promotion icon prefabs: a button with its time-left text.
+			using (Engine.PrefabScope())
+				foreach (var icon in new[] { "StarterBundleIcon", "HeartBucketBundleIcon", "FirstTimeBuyBundleIcon", "PromoPackageIcon" })
+					P.Set(gui, icon, P.Button((GameObject)null, icon, 0, 0, w: 120, h: 120).transform);
 			P.Set(gui, "BtnOption", P.Button(left, "BtnOption", 80, -80));
 			P.Set(gui, "BtnShop", P.Button(left, "BtnShop", 80, -200, "Button2DMultiIdle"));
 			P.Set(gui, "BtnGold", P.Button(right, "BtnGold", -80, -80));

@@ -150,6 +150,8 @@ public class UiJobTests
 		Runner.Tap(360, 359.71f); Runner.Run(300);
 		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
 		Assert.Equal("LEVEL 2", PopupInSceneManager.inst.GetPopupByType("BriefPopup").transform.Find("titleText").GetComponent<TextMesh>().text);
+		// Level 1's node has shown its three stars again (its star holders' clips).
+		for (int s = 1; s <= 3; s++) Assert.True(GameObject.Find("Map/Chapter1/Level1/Anim/Stars/Star" + s + "/star" + s).activeSelf);
 		// A second start with the same save: level 1's node is passed, with its three stars.
 		var save = Application.persistentDataPath;
 		Engine.Reset();
@@ -178,6 +180,25 @@ public class UiJobTests
 		Runner.Tap(360, 359.71f); Runner.Run(300);
 		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
 		Assert.Equal(1, UserProgressHandler.GetInstance().Controller.GetLastUnlockedNodeId(false));
+	});
+
+	[Fact]
+	public void AWeekendLevelLostShowsTheProgressBarThenTheChallengesEntry() => Fresh(() =>
+	{
+		ToMap();
+		BriefPlayToGame();
+		WeekendEventManager.GetInstance().IsUserInEvent = true;
+		ToGameManager((int)GameSceneCommandEvent.Lose);
+		Runner.Run(60);
+		Runner.Tap(360, 358.75f); Runner.Run(60);
+		Assert.Equal("FailPopup", Top);
+		// In the event Next (at (173.14, 481.17)) stands for Retry and Quit: the progress bar plays its step ("1fail", a
+		// second), then the event is left and its entry offered again.
+		Runner.Tap(173.14f, 481.17f); Runner.Run(10);
+		Assert.Equal("ProgressBarPopup", Top);
+		Runner.Run(60);
+		Assert.Equal("EntryWeeklyChallengePopup", Top);
+		Assert.False(WeekendEventManager.GetInstance().IsUserInEvent);
 	});
 
 	[Fact]
@@ -225,6 +246,34 @@ public class UiJobTests
 		Assert.Equal(UserItemHandler.GetInstance().Controller.GetHeartSlotCount(), Hearts);
 		Assert.True(PPLSDK.GoldStore.GetGoldLeft() < 100);
 		Assert.Equal("BriefPopup", Top);
+	});
+
+	[Fact]
+	public void MapHeartBarsPlusBuysAHeartForGold() => Fresh(() =>
+	{
+		ToMap();
+		Back();
+		UserItemHandler.GetInstance().Controller.SetHeart(0);
+		// The heart bar has slid down into the screen's top; its "+" at (172.5, 942.5).
+		Runner.Tap(172.5f, 942.5f); Runner.Run(60);
+		Assert.Equal("HeartRefillPopup", Top);
+		PPLSDK.GoldStore.GiveGold(100);
+		Runner.Tap(360, 359.71f); Runner.Run(60);
+		Assert.Equal(UserItemHandler.GetInstance().Controller.GetHeartSlotCount(), Hearts);
+		Assert.True(PPLSDK.GoldStore.GetGoldLeft() < 100);
+	});
+
+	[Fact]
+	public void AStartedBundlesIconOnTheMapOpensItsOffer() => Fresh(() =>
+	{
+		BundlePackagemanager.StartBundle(BundleEventData.BundleType.StarterPack);
+		ToMap();
+		Back();
+		// The starter pack's icon in the left panel's first package slot, at (206.25, 1092.5).
+		Assert.NotNull(GameObject.Find("Camera/MapGUI/LeftPanel/Anim/Package_1/StarterBundleIcon(Clone)"));
+		Runner.Tap(206.25f, 1092.5f); Runner.Run(60);
+		Assert.Equal("GoldPackage", Top);
+		Assert.IsType<StarterPackagePopup>(PopupInSceneManager.inst.GetPopupByType("GoldPackage"));
 	});
 
 	[Fact]
