@@ -206,9 +206,8 @@ namespace GameHost
 		{
 			var go = P.Obj(type);
 			P.Add(go, "Transition");
-			var anim = P.Anim(go);
-			// The cube controller's default state.
-			anim.GetComponent<Animator>().Play("idle");
+			// The cube controller starts in its default state, "idle".
+			var anim = P.Anim(go, new RuntimeAnimatorController { name = "Cube" }.AddTransition("Show", "Idle").AddTransition("Initialized", "Idle").AddEntryState("idle"));
 			var sprite = P.Obj("Sprite", anim);
 			var sr = sprite.AddSprite();
 			sr.sprite = P.Sprites(type)[0];

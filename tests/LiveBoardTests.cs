@@ -309,6 +309,27 @@ public class LiveBoardTests : IDisposable
 	}
 
 	[Fact]
+	public void PortalBoardKeepsTakingMovesWithPooledCubesBackIdle()
+	{
+		Live.Open(3);
+		var bm = Live.Board;
+		Func<GameScenes.Data.GameObject.Cubes.GenericCube[]> cubes = () => Enumerable.Range(0, 42).Select(i => Live.Tile(i % 6, i / 6))
+			.Where(t => t != null && !(t is GameScenes.Data.Board.EmptyBoardTile)).Select(t => t.GetCubeData(TileLayer.Mid)).Where(c => c != null).ToArray();
+		// Cubes cleared go back to the pool and come out again for the refill: each comes back idle, so the ones that
+		// reach the portal warp and every drag is taken, until the level ends.
+		for (int m = 1; m <= 30 && GameSceneManager.IsRunning; m++)
+		{
+			var before = cubes();
+			Live.Drag(Live.FindPath((x, y, c, h, v) => h >= 3 || v >= 3));
+			if (!GameSceneManager.IsRunning) break;
+			Assert.Equal(m, bm.MoveUsed);
+			Assert.Equal(Match3Flow.GameState.WaitForUserInput, bm.GetCurrentGameState());
+			Assert.All(cubes().Except(before).Where(c => c.IsNormalCube()), c => Assert.True(c.IsInIdleState()));
+		}
+		Assert.True(bm.MoveUsed >= 20, "moves taken " + bm.MoveUsed);
+	}
+
+	[Fact]
 	public void LineOfFourMakesTileBombWhoseBlastClearsItsLine()
 	{
 		Live.Open(3);

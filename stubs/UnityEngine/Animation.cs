@@ -9,9 +9,16 @@ namespace UnityEngine
 {
 	/// <summary>The controller asset's art is missing; a placeholder may carry the transitions the code waits for:
 	/// setting that bool true, or that trigger, enters the state on the layer; an exit transition leaves a state for
-	/// the next once it has been current for a frame.</summary>
+	/// the next once it has been current for a frame. Its entry (default) state on a layer is where the Animator
+	/// starts, and starts again each time its GameObject is enabled.</summary>
 	public class RuntimeAnimatorController : Object
 	{
+		internal readonly List<KeyValuePair<string, int>> entries = new List<KeyValuePair<string, int>>();
+		public RuntimeAnimatorController AddEntryState(string state, int layer = 0)
+		{
+			entries.Add(new KeyValuePair<string, int>(state, layer));
+			return this;
+		}
 		internal readonly List<KeyValuePair<string, KeyValuePair<string, int>>> transitions = new List<KeyValuePair<string, KeyValuePair<string, int>>>();
 		public RuntimeAnimatorController AddTransition(string parameter, string state, int layer = 0)
 		{
@@ -52,7 +59,8 @@ namespace UnityEngine
 		List<AnimatorStateInfo> layers = new List<AnimatorStateInfo>();
 		List<KeyValuePair<int, string>> pending = new List<KeyValuePair<int, string>>();
 
-		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+		RuntimeAnimatorController controller;
+		public RuntimeAnimatorController runtimeAnimatorController { get { return controller; } set { controller = value; Rebind(); } }
 		public float speed { get; set; } = 1f;
 
 		public static int StringToHash(string name) { return (int)Crc32.Of(Encoding.UTF8.GetBytes(name ?? "")); }
@@ -93,6 +101,13 @@ namespace UnityEngine
 			if (runtimeAnimatorController == null || layer >= layers.Count || Time.frameCount <= layers[layer].frame + 1) return;
 			foreach (var t in runtimeAnimatorController.exits)
 				if (t.Value.Value == layer && layers[layer].IsName(t.Key)) { Play(t.Value.Key, layer); return; }
+		}
+		/// <summary>As the engine does when the Animator is enabled: parameters back to their defaults, no transition
+		/// pending, each layer in the controller's entry state.</summary>
+		internal void Rebind()
+		{
+			parameters.Clear(); layers.Clear(); pending.Clear();
+			if (controller != null) foreach (var e in controller.entries) Play(e.Key, e.Value);
 		}
 		public void ResetTrigger(string name) { var p = Get(StringToHash(name)); p.b = false; Put(p); }
 

@@ -98,6 +98,7 @@ namespace UnityEngine
 		{
 			var behaviours = new List<MonoBehaviour>();
 			Collect(go.transform, behaviours);
+			if (nowActive) foreach (var a in go.GetComponentsInChildren<Animator>()) a.Rebind();
 			foreach (var mb in behaviours)
 			{
 				if (nowActive)
