@@ -100,7 +100,8 @@ public class SnapSidePopup : BasePopup
 		
 		AnimatorStateInfo state = animator.GetNextAnimatorStateInfo (0);
 		
-		// Destroyed counts as reached as the next state of a transition or the current one.
-		return state.IsName ("Destroyed") || animator.GetCurrentAnimatorStateInfo (0).IsName ("Destroyed");
+		// Only the next state is checked, so completion is seen during the transition into
+		// Destroyed.
+		return state.IsName ("Destroyed");
 	}   
 }

@@ -92,6 +92,8 @@ namespace UnityEngine
 			if (!awoken.Add(mb)) return;
 			CallMessage(mb, "Awake", null);
 			if (mb && mb.enabled && mb.gameObject.activeInHierarchy) CallMessage(mb, "OnEnable", null);
+			// Each behaviour hears that the application runs while it initialises, as the engine tells it.
+			if (mb) CallMessage(mb, "OnApplicationPause", false);
 		}
 
 		internal static void ActivationChanged(GameObject go, bool nowActive)
