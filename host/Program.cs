@@ -119,6 +119,7 @@ namespace GameHost
 			var sb = new StringBuilder();
 			sb.AppendLine("== screen (frame " + Time.frameCount + ", scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + ")");
 			foreach (var root in Engine.RootObjects(null)) Print(root.transform, 0, sb);
+			foreach (var drawn in GUI.Drawn) sb.AppendLine("GUI " + drawn);
 			return sb.ToString();
 		}
 

@@ -158,6 +158,7 @@ public class OldEngineTests : IDisposable
 		Assert.Equal("0000111112222233", before);
 		Assert.Equal(0, Moves(scene));
 		Assert.Equal(0, Stats(scene)["Shuffle Count"]);
+		Assert.Contains(GUI.Drawn, d => d.EndsWith("\"NO MORE MOVES!\\nClick to shuffle.\""));
 
 		// A stuck board waits for a press, then shuffles the same cubes into a board with a move.
 		Input.Enqueue(new Input.Frame { pointerDown = true });

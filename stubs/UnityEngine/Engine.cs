@@ -367,7 +367,7 @@ namespace UnityEngine
 		}
 
 		// ---- the frame ----
-		/// <summary>Runs one frame: input, Start, Update, coroutines, Invoke, LateUpdate, end of frame, deferred destroys.</summary>
+		/// <summary>Runs one frame: input, Start, Update, coroutines, Invoke, LateUpdate, OnGUI, end of frame, deferred destroys.</summary>
 		public static void Step()
 		{
 			Time.BeginFrame();
@@ -388,6 +388,10 @@ namespace UnityEngine
 			RunPendingStarts();
 			foreach (var mb in LiveBehaviours())
 				if (mb && mb.isActiveAndEnabled && started.Contains(mb)) CallMessage(mb, "LateUpdate", null);
+			// After rendering, the immediate-mode GUI: one pass a frame, that keeps what it draws until the next.
+			GUI.BeginFrame();
+			foreach (var mb in LiveBehaviours())
+				if (mb && mb.isActiveAndEnabled && started.Contains(mb)) CallMessage(mb, "OnGUI", null);
 			foreach (var co in coroutines.ToArray()) if (!co.done) Advance(co, true);
 			foreach (var pd in pendingDestroy.ToArray())
 				if (Time.time >= pd.Value - 1e-5f) { pendingDestroy.Remove(pd); DestroyNow(pd.Key); }

@@ -7,7 +7,8 @@ namespace UnityEngine
 {
 	public sealed class GUIContent
 	{
-		public GUIContent(string text) { }
+		internal readonly string text;
+		public GUIContent(string text) { this.text = text; }
 	}
 	public sealed class GUIStyleState { public Color textColor { get; set; } = new Color(0f, 0f, 0f, 1f); }
 	public sealed class GUIStyle
@@ -19,11 +20,20 @@ namespace UnityEngine
 	}
 	public sealed class GUILayoutOption { internal GUILayoutOption() { } }
 
-	/// <summary>Draws nothing. A button reports a click when the pointer is released inside its rectangle (GUI space:
-	/// y down from the top of the screen, through GUI.matrix's scale and offset).</summary>
+	/// <summary>Draws nothing, but keeps what was drawn in this frame's OnGUI calls (the host prints it). A button
+	/// reports a click when the pointer is released inside its rectangle (GUI space: y down from the top of the
+	/// screen, through GUI.matrix's scale and offset).</summary>
 	public static class GUI
 	{
 		public static Matrix4x4 matrix { get; set; } = new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
+		static readonly List<string> drawn = new List<string>();
+		/// <summary>This frame's labels, boxes and buttons: kind, rectangle (GUI space) and text (stand-in API for the host).</summary>
+		public static string[] Drawn { get { return drawn.ToArray(); } }
+		internal static void BeginFrame() { drawn.Clear(); }
+		static void Draw(string kind, Rect r, string text)
+		{
+			drawn.Add(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} ({1:0.##},{2:0.##} {3:0.##}x{4:0.##}) \"{5}\"", kind, r.x, r.y, r.width, r.height, (text ?? "").Replace("\n", "\\n")));
+		}
 		static bool Clicked(Rect r)
 		{
 			if (!Input.GetMouseButtonUp(0)) return false;
@@ -33,11 +43,11 @@ namespace UnityEngine
 			if (m.m11 != 0f) y = (y - m.m13) / m.m11;
 			return x >= r.x && x < r.x + r.width && y >= r.y && y < r.y + r.height;
 		}
-		public static void Label(Rect position, string text) { }
-		public static void Label(Rect position, GUIContent content, GUIStyle style) { }
-		public static void Box(Rect position, string text) { }
-		public static bool Button(Rect position, string text) { return Clicked(position); }
-		public static bool Button(Rect position, GUIContent content) { return Clicked(position); }
+		public static void Label(Rect position, string text) { Draw("label", position, text); }
+		public static void Label(Rect position, GUIContent content, GUIStyle style) { Draw("label", position, content.text); }
+		public static void Box(Rect position, string text) { Draw("box", position, text); }
+		public static bool Button(Rect position, string text) { Draw("button", position, text); return Clicked(position); }
+		public static bool Button(Rect position, GUIContent content) { Draw("button", position, content.text); return Clicked(position); }
 	}
 
 	/// <summary>Automatic layout has no rectangles here, so its buttons are never clicked.</summary>
