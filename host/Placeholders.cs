@@ -326,28 +326,32 @@ namespace GameHost
 namespace GameHost
 {
 	/// <summary>A placeholder animation clip's events (clips are engine assets): when the Animator here gets the named
-	/// bool or trigger set, the clip it starts has ended at once, so the clip's event message is sent to this object.</summary>
+	/// bool or trigger set, the clip it starts runs for its placeholder length, then the clip's event message is sent
+	/// to this object.</summary>
 	public sealed class ClipEvents : MonoBehaviour
 	{
 		public List<string> parameters = new List<string>(), messages = new List<string>();
+		public List<float> lengths = new List<float>();
 		List<bool> seen;
+		List<float> due;
 
-		public static void On(GameObject go, string parameter, string message)
+		public static void On(GameObject go, string parameter, string message, float length)
 		{
 			var ce = go.GetComponent<ClipEvents>() ?? go.AddComponent<ClipEvents>();
-			ce.parameters.Add(parameter); ce.messages.Add(message);
+			ce.parameters.Add(parameter); ce.messages.Add(message); ce.lengths.Add(length);
 		}
 
 		void Update()
 		{
 			var animator = GetComponent<Animator>();
 			if (animator == null) return;
-			if (seen == null) seen = parameters.Select(p => false).ToList();
+			if (seen == null) { seen = parameters.Select(p => false).ToList(); due = parameters.Select(p => float.NaN).ToList(); }
 			for (int i = 0; i < parameters.Count; i++)
 			{
 				bool now = animator.GetBool(parameters[i]);
-				if (now && !seen[i]) SendMessage(messages[i]);
+				if (now && !seen[i]) due[i] = Time.time + lengths[i];
 				seen[i] = now;
+				if (Time.time >= due[i]) { due[i] = float.NaN; SendMessage(messages[i]); }
 			}
 		}
 	}

@@ -140,7 +140,8 @@ namespace GameHost
 		}
 
 		/// <summary>The win popup's star and gold-reward animations call back into the popup when they end (clip events):
-		/// each star's reveal ("isShow"), then the gold reward ("Show", which ends in its "Finish" state).</summary>
+		/// each star's reveal ("isShow", half a second), then the gold reward ("Show", which goes to its "Finish" state,
+		/// where the gold flies to the panel; the clip runs a second and a half).</summary>
 		static void WinStars(Component popup)
 		{
 			var gold = (Animator)P.Get(popup, "GoldRewardSequenceAnimator");
@@ -152,8 +153,8 @@ namespace GameHost
 				var helper = P.Add(target.gameObject, "AnimationHelper_WinpopupReference");
 				P.Set(helper, "popup", popup);
 				P.Set(helper, "GoldReward", gold);
-				if (target == gold.transform) ClipEvents.On(target.gameObject, "Show", "GoldRewardCallback");
-				else ClipEvents.On(target.gameObject, "isShow", "ShowButtonCallback");
+				if (target == gold.transform) ClipEvents.On(target.gameObject, "Show", "GoldRewardCallback", 1.5f);
+				else ClipEvents.On(target.gameObject, "isShow", "ShowButtonCallback", 0.5f);
 			}
 		}
 

@@ -46,7 +46,7 @@ namespace GameHost
 	public static class Runner
 	{
 		public const string Help =
-			"commands: frames N | tap X Y | drag X1 Y1 X2 Y2 [STEPS] | key NAME (Escape is Android's back) | screen | wait SECONDS | quit";
+			"commands: frames N | tap X Y | drag X1 Y1 X2 Y2 [STEPS] | key NAME (Escape is Android's back) | type TEXT | screen | wait SECONDS | quit";
 
 		/// <summary>Registers the scenes and loads the first one, as the engine does at start.</summary>
 		public static void Boot(string[] args)
@@ -77,6 +77,7 @@ namespace GameHost
 					if (!Enum.TryParse(parts[1], true, out key)) { output.WriteLine("unknown key " + parts[1]); break; }
 					var f = new Input.Frame(); f.keys.Add(key); Input.Enqueue(f); Run(2);
 					break;
+				case "type": var t = new Input.Frame { text = line.Trim().Substring(4).Trim() }; Input.Enqueue(t); Run(2); break;
 				case "screen": output.Write(Screen()); break;
 				default: output.WriteLine(Help); break;
 			}

@@ -130,10 +130,38 @@ namespace GameHost
 			hud.AddComponent<GUIText>();
 			P.Add(hud, "HUDFPS");
 
+			DebugCanvas();
+
 			// Main is made last, so that the managers above have set their instances when its start-up runs.
 			var main = P.Obj("Main");
 			var ga = main.AddComponent<GoogleAnalyticsV3>();
 			P.Set(P.Add(main, "Main"), "GoogleAnalytics", ga);
+		}
+
+		/// <summary>The development build's debug canvas (uGUI, screen pixels): its toggle at the top of the screen opens
+		/// the panel, whose groups are shown by the scene they are named after: the map's (hearts, gold, level unlocks
+		/// with the level's number typed into the input field) and the game screen's (win with one to three stars, lose).</summary>
+		static void DebugCanvas()
+		{
+			var go = P.Obj("DebugCanvas");
+			Func<Transform, string, float, float, float, float, GameObject> ui = (parent, name, x, y, w, h) =>
+			{
+				var e = new GameObject(name, typeof(RectTransform));
+				e.transform.SetParent(parent, false);
+				e.transform.localPosition = new Vector3(x, y, 0);
+				((RectTransform)e.transform).sizeDelta = new Vector2(w, h);
+				return e;
+			};
+			var dc = P.Add(go, "DebugCanvas");
+			P.Set(dc, "toggleButton", ui(go.transform, "ToggleButton", 360, 1250, 160, 60).AddComponent<UnityEngine.UI.Button>());
+			var panel = ui(go.transform, "DebugPanel", 360, 640, 720, 1280);
+			P.Set(dc, "debugPanel", panel);
+			var map = ui(panel.transform, "LevelSelect", 0, 0, 720, 1280).transform;
+			var game = ui(panel.transform, "GameScreen", 0, 0, 720, 1280).transform;
+			string[] mapButtons = { "clearCache", "loseHeart", "getHeart", "gold", "unlockAll", "unlock" }, gameButtons = { "win1", "win2", "win3", "lose" };
+			for (int i = 0; i < mapButtons.Length; i++) P.Set(dc, mapButtons[i], ui(map, mapButtons[i], 0, 450 - 110 * i, 300, 90).AddComponent<UnityEngine.UI.Button>());
+			P.Set(dc, "unlockInput", ui(map, "unlockInput", 0, 450 - 110 * mapButtons.Length, 300, 90).AddComponent<UnityEngine.UI.InputField>());
+			for (int i = 0; i < gameButtons.Length; i++) P.Set(dc, gameButtons[i], ui(game, gameButtons[i], 0, 450 - 110 * i, 300, 90).AddComponent<UnityEngine.UI.Button>());
 		}
 
 		/// <summary>A mini loader prefab: the class's Animator (IsReady, then layer 2 "Destroy" after IsFinishLoading)

@@ -66,11 +66,12 @@ namespace UnityEngine
 		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
-			transformRef = new Transform();
+			// Named among the components, a RectTransform stands in place of the Transform, as in Unity.
+			transformRef = Array.IndexOf(components, typeof(RectTransform)) >= 0 ? new RectTransform() : new Transform();
 			transformRef.Attach(this);
 			this.components.Add(transformRef);
 			Engine.Register(this);
-			foreach (var t in components) AddComponent(t);
+			foreach (var t in components) if (t != typeof(RectTransform)) AddComponent(t);
 		}
 
 		public Transform transform { get { return transformRef; } }

@@ -92,8 +92,6 @@ namespace UnityEngine
 			if (!awoken.Add(mb)) return;
 			CallMessage(mb, "Awake", null);
 			if (mb && mb.enabled && mb.gameObject.activeInHierarchy) CallMessage(mb, "OnEnable", null);
-			// Each behaviour hears that the application runs while it initialises, as the engine tells it.
-			if (mb) CallMessage(mb, "OnApplicationPause", false);
 		}
 
 		internal static void ActivationChanged(GameObject go, bool nowActive)
@@ -400,7 +398,12 @@ namespace UnityEngine
 		static void RunPendingStarts()
 		{
 			foreach (var mb in LiveBehaviours())
-				if (mb && mb.isActiveAndEnabled && started.Add(mb)) CallMessage(mb, "Start", null);
+				if (mb && mb.isActiveAndEnabled && started.Add(mb))
+				{
+					CallMessage(mb, "Start", null);
+					// Each behaviour hears, as it starts, that the application runs (not paused).
+					if (mb) CallMessage(mb, "OnApplicationPause", false);
+				}
 		}
 		static List<MonoBehaviour> LiveBehaviours()
 		{

@@ -45,6 +45,7 @@ namespace UnityEngine
 			public bool pointerDown;
 			public Vector2 position;
 			public readonly List<KeyCode> keys = new List<KeyCode>();
+			public string text = "";
 		}
 		static readonly Queue<Frame> queue = new Queue<Frame>();
 		static bool wasDown, isDown;
@@ -55,19 +56,23 @@ namespace UnityEngine
 
 		/// <summary>Queues one frame of input (stand-in API for the host and tests).</summary>
 		public static void Enqueue(Frame f) { queue.Enqueue(f); }
-		internal static void Reset() { queue.Clear(); wasDown = isDown = false; keysDown.Clear(); pos = lastPos = Vector2.zero; }
+		internal static void Reset() { queue.Clear(); wasDown = isDown = false; keysDown.Clear(); inputString = ""; pos = lastPos = Vector2.zero; }
 		internal static void BeginFrame()
 		{
 			wasDown = isDown;
 			lastPos = pos;
 			keysDown.Clear();
+			inputString = "";
 			if (queue.Count == 0) return;
 			var f = queue.Dequeue();
+			inputString = f.text;
 			isDown = f.pointerDown;
 			if (f.pointerDown || wasDown) pos = f.position;
 			foreach (var k in f.keys) keysDown.Add(k);
 		}
 
+		/// <summary>The characters typed in this frame.</summary>
+		public static string inputString { get; private set; } = "";
 		public static Vector3 mousePosition { get { return new Vector3(pos.x, pos.y, 0f); } }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && isDown && !wasDown; }
 		public static bool GetMouseButton(int button) { return button == 0 && isDown; }

@@ -101,16 +101,65 @@ namespace UnityEngine.Events
 	}
 }
 
+namespace UnityEngine
+{
+	/// <summary>A uGUI element's transform on a screen-space overlay canvas: its position is the centre of its
+	/// rectangle in screen pixels, sizeDelta the rectangle's size.</summary>
+	public sealed class RectTransform : Transform
+	{
+		public Vector2 sizeDelta { get; set; }
+	}
+}
+
 namespace UnityEngine.UI
 {
-	public class Button : MonoBehaviour
+	/// <summary>What the event system does for an element: a press and release inside its RectTransform's rectangle
+	/// is a click on it; a click elsewhere deselects it.</summary>
+	public class Selectable : MonoBehaviour
+	{
+		bool pressed;
+		bool Inside()
+		{
+			var rt = transform as RectTransform;
+			if (rt == null) return false;
+			Vector3 p = Input.mousePosition, c = transform.position;
+			return Mathf.Abs(p.x - c.x) <= rt.sizeDelta.x / 2 && Mathf.Abs(p.y - c.y) <= rt.sizeDelta.y / 2;
+		}
+		/// <summary>Called once a frame: true when this frame's release ends a click on the element.</summary>
+		internal bool Clicked()
+		{
+			if (Input.GetMouseButtonDown(0)) pressed = Inside();
+			if (!Input.GetMouseButtonUp(0)) return false;
+			bool click = pressed && Inside();
+			pressed = false;
+			return click;
+		}
+	}
+
+	public class Button : Selectable
 	{
 		[Serializable] public class ButtonClickedEvent : UnityEvent { }
 		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+		void Update() { if (Clicked()) onClick.Invoke(); }
 	}
 
-	public class InputField : MonoBehaviour
+	/// <summary>A click focuses the field and a click elsewhere ends the editing; while focused, typed characters
+	/// (Input.inputString) go into its text, a backspace takes the last one off, Return ends the editing.</summary>
+	public class InputField : Selectable
 	{
 		public string text { get; set; } = "";
+		bool focused;
+		void Update()
+		{
+			bool released = Input.GetMouseButtonUp(0), click = Clicked();
+			if (released) focused = click;
+			if (!focused) return;
+			foreach (char ch in Input.inputString)
+			{
+				if (ch == '\b') { if (text.Length > 0) text = text.Substring(0, text.Length - 1); }
+				else if (ch == '\n' || ch == '\r') focused = false;
+				else text += ch;
+			}
+		}
 	}
 }
