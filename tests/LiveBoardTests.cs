@@ -330,6 +330,21 @@ public class LiveBoardTests : IDisposable
 	}
 
 	[Fact]
+	public void DebugCanvasWinsWithThreeStarsAndTheGoldRewardLandsBeforeNextIsTaken()
+	{
+		Live.Open(1);
+		int gold = PPLSDK.GoldStore.GetGoldLeft();
+		// The development build's debug canvas: its toggle opens the panel, whose game-screen group wins with three stars.
+		GameHost.Runner.Tap(360, 1250);
+		GameHost.Runner.Tap(360, 870);
+		// Next is tapped again and again from the start: it is taken only once the three-star gold has landed.
+		for (int i = 0; i < 100 && SceneManager.inst.currentSceneName == "GameScreen"; i++) GameHost.Runner.Tap(360, 360);
+		Engine.Run(200);
+		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
+		Assert.Equal(gold + 1, PPLSDK.GoldStore.GetGoldLeft());
+	}
+
+	[Fact]
 	public void LineOfFourMakesTileBombWhoseBlastClearsItsLine()
 	{
 		Live.Open(3);
