@@ -309,6 +309,42 @@ public class LiveBoardTests : IDisposable
 	}
 
 	[Fact]
+	public void PortalBoardKeepsTakingMovesWithPooledCubesBackIdle()
+	{
+		Live.Open(3);
+		var bm = Live.Board;
+		Func<GameScenes.Data.GameObject.Cubes.GenericCube[]> cubes = () => Enumerable.Range(0, 42).Select(i => Live.Tile(i % 6, i / 6))
+			.Where(t => t != null && !(t is GameScenes.Data.Board.EmptyBoardTile)).Select(t => t.GetCubeData(TileLayer.Mid)).Where(c => c != null).ToArray();
+		// Cubes cleared go back to the pool and come out again for the refill: each comes back idle, so the ones that
+		// reach the portal warp and every drag is taken, until the level ends.
+		for (int m = 1; m <= 30 && GameSceneManager.IsRunning; m++)
+		{
+			var before = cubes();
+			Live.Drag(Live.FindPath((x, y, c, h, v) => h >= 3 || v >= 3));
+			if (!GameSceneManager.IsRunning) break;
+			Assert.Equal(m, bm.MoveUsed);
+			Assert.Equal(Match3Flow.GameState.WaitForUserInput, bm.GetCurrentGameState());
+			Assert.All(cubes().Except(before).Where(c => c.IsNormalCube()), c => Assert.True(c.IsInIdleState()));
+		}
+		Assert.True(bm.MoveUsed >= 20, "moves taken " + bm.MoveUsed);
+	}
+
+	[Fact]
+	public void DebugCanvasWinsWithThreeStarsAndTheGoldRewardLandsBeforeNextIsTaken()
+	{
+		Live.Open(1);
+		int gold = PPLSDK.GoldStore.GetGoldLeft();
+		// The development build's debug canvas: its toggle opens the panel, whose game-screen group wins with three stars.
+		GameHost.Runner.Tap(360, 1250);
+		GameHost.Runner.Tap(360, 870);
+		// Next is tapped again and again from the start: it is taken only once the three-star gold has landed.
+		for (int i = 0; i < 100 && SceneManager.inst.currentSceneName == "GameScreen"; i++) GameHost.Runner.Tap(360, 360);
+		Engine.Run(200);
+		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
+		Assert.Equal(gold + 1, PPLSDK.GoldStore.GetGoldLeft());
+	}
+
+	[Fact]
 	public void LineOfFourMakesTileBombWhoseBlastClearsItsLine()
 	{
 		Live.Open(3);

@@ -98,6 +98,7 @@ namespace UnityEngine
 		{
 			var behaviours = new List<MonoBehaviour>();
 			Collect(go.transform, behaviours);
+			if (nowActive) foreach (var a in go.GetComponentsInChildren<Animator>()) a.Rebind();
 			foreach (var mb in behaviours)
 			{
 				if (nowActive)
@@ -364,7 +365,7 @@ namespace UnityEngine
 		}
 
 		// ---- the frame ----
-		/// <summary>Runs one frame: input, Start, Update, coroutines, Invoke, LateUpdate, end of frame, deferred destroys.</summary>
+		/// <summary>Runs one frame: input, Start, Update, coroutines, Invoke, LateUpdate, OnGUI, end of frame, deferred destroys.</summary>
 		public static void Step()
 		{
 			Time.BeginFrame();
@@ -385,6 +386,10 @@ namespace UnityEngine
 			RunPendingStarts();
 			foreach (var mb in LiveBehaviours())
 				if (mb && mb.isActiveAndEnabled && started.Contains(mb)) CallMessage(mb, "LateUpdate", null);
+			// After rendering, the immediate-mode GUI: one pass a frame, that keeps what it draws until the next.
+			GUI.BeginFrame();
+			foreach (var mb in LiveBehaviours())
+				if (mb && mb.isActiveAndEnabled && started.Contains(mb)) CallMessage(mb, "OnGUI", null);
 			foreach (var co in coroutines.ToArray()) if (!co.done) Advance(co, true);
 			foreach (var pd in pendingDestroy.ToArray())
 				if (Time.time >= pd.Value - 1e-5f) { pendingDestroy.Remove(pd); DestroyNow(pd.Key); }
@@ -393,7 +398,12 @@ namespace UnityEngine
 		static void RunPendingStarts()
 		{
 			foreach (var mb in LiveBehaviours())
-				if (mb && mb.isActiveAndEnabled && started.Add(mb)) CallMessage(mb, "Start", null);
+				if (mb && mb.isActiveAndEnabled && started.Add(mb))
+				{
+					CallMessage(mb, "Start", null);
+					// Each behaviour hears, as it starts, that the application runs (not paused).
+					if (mb) CallMessage(mb, "OnApplicationPause", false);
+				}
 		}
 		static List<MonoBehaviour> LiveBehaviours()
 		{
