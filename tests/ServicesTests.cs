@@ -224,6 +224,8 @@ public class ServicesTests
 		Assert.Equal("200", ask.fromSocialId);
 		Assert.Equal(RequestData.RequestActionType.Ask, ask.actionType);
 		Assert.Equal(RequestData.ItemType.Heart, ask.itemType);
+		// The tests after this one start with nobody logged in to Facebook.
+		FB.LogOut();
 	}
 
 	[Fact]
