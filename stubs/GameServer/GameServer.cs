@@ -1,7 +1,8 @@
 // Stand-in for the game's server: HTTP on 127.0.0.1 serving the /api/v2 endpoints the game calls (login, progress,
 // messages, gold, gifts, rewards, tokens), the receipt check (answers not valid) and the DataCubes documents. It keeps
-// what it is sent in memory and answers from it; with X-Unity-Response: True the reply is the JSON envelope
-// {"status","headers","body"} sent as HTTP 200, as NorneRel.WWWData reads it, otherwise the plain body and status.
+// what it is sent in memory (and in a state file, when given one) and answers from it; with X-Unity-Response: True the
+// reply is the JSON envelope {"status","headers","body"} sent as HTTP 200, as NorneRel.WWWData reads it, otherwise
+// the plain body and status.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -43,6 +44,8 @@ public sealed class GameServer : IDisposable
 	public string BaseUrl { get; private set; }
 	/// <summary>Gold price of one item of a "buy" (itemType, item as sent); null: unknown item, answered 422.</summary>
 	public Func<string, JToken, int?> Price = (type, item) => null;
+	/// <summary>Gold a reward pays, by its eventId; null: unknown reward, answered 422.</summary>
+	public Func<string, int?> Reward = eventId => null;
 	public TimeSpan TokenLifetime = TimeSpan.FromDays(30);
 	/// <summary>Requests answered, as "METHOD path status" (method after the override header).</summary>
 	public readonly List<string> Log = new List<string>();
@@ -69,9 +72,101 @@ public sealed class GameServer : IDisposable
 		listener.Prefixes.Add("http://localhost:" + port + "/");
 		listener.Start();
 		new Thread(Serve) { IsBackground = true, Name = "GameServer" }.Start();
+		proxy.Start();
+		ProxyUrl = "http://127.0.0.1:" + ((IPEndPoint)proxy.LocalEndpoint).Port;
+		new Thread(ServeProxy) { IsBackground = true, Name = "GameServer proxy" }.Start();
 	}
 
-	public void Dispose() { listener.Close(); }
+	public void Dispose() { listener.Close(); proxy.Stop(); }
+
+	readonly TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
+	/// <summary>http://127.0.0.1:PORT: a web proxy that reaches no other host. It answers a plain GET of a probe site
+	/// (a connectivity check: ProbeSites) with an empty page and refuses everything else (403), tunnels too.</summary>
+	public string ProxyUrl { get; private set; }
+	public readonly List<string> ProbeSites = new List<string>();
+
+	void ServeProxy()
+	{
+		while (true)
+		{
+			TcpClient client;
+			try { client = proxy.AcceptTcpClient(); } catch (Exception) { return; }
+			new Thread(() => Proxy(client)) { IsBackground = true, Name = "GameServer proxy" }.Start();
+		}
+	}
+
+	void Proxy(TcpClient client)
+	{
+		using (client)
+		using (var stream = client.GetStream())
+		{
+			var reader = new StreamReader(stream, Encoding.ASCII);
+			string[] request = (reader.ReadLine() ?? "").Split(' ');
+			while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+			bool probe = request.Length == 3 && request[0] == "GET" && Uri.TryCreate(request[1], UriKind.Absolute, out Uri url)
+				&& url.Scheme == "http" && url.AbsolutePath == "/" && ProbeSites.Contains(url.Host);
+			lock (gate) Log.Add("PROXY " + string.Join(" ", request.Take(2)) + (probe ? " 200" : " 403"));
+			byte[] reply = Encoding.ASCII.GetBytes((probe ? "HTTP/1.1 200 OK" : "HTTP/1.1 403 Forbidden") + "\r\nContent-Type: text/html\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+			stream.Write(reply, 0, reply.Length);
+		}
+	}
+
+	/// <summary>Where the users, sessions and DataCubes documents are kept; null: in memory only.</summary>
+	string stateFile;
+
+	/// <summary>Keeps the state in this file from now on, starting from what it holds (none: a new server's state).</summary>
+	public void KeepStateIn(string file)
+	{
+		lock (gate)
+		{
+			stateFile = file;
+			users.Clear(); sessions.Clear(); cubes.Clear();
+			if (!File.Exists(file)) return;
+			var state = JObject.Parse(File.ReadAllText(file));
+			foreach (JObject j in state["users"])
+			{
+				var u = new User { Id = (int)j["id"], ItemId = (int)j["itemId"], Tickets = (int)j["tickets"], LastUnlocked = (int)j["lastUnlocked"], DeviceId = (string)j["deviceId"],
+					FacebookId = (string)j["facebookId"], Name = (string)j["name"], LastPlayed = (DateTime)j["lastPlayed"], LastTicketAdded = (DateTime)j["lastTicketAdded"] };
+				foreach (var x in (JObject)j["scores"]) u.Scores[int.Parse(x.Key)] = (int)x.Value;
+				foreach (JObject c in j["chapters"])
+				{
+					var chapter = u.Chapters[(int)c["id"]] = new Chapter { Unlocked = (bool)c["unlocked"], BoughtMapPieces = (int)c["boughtMapPieces"] };
+					chapter.Friends.AddRange(c["friends"].Select(f => (string)f));
+				}
+				u.Charms.AddRange(j["charms"].Select(x => (string)x));
+				u.AdvertisingTokens.AddRange(j["advertisingTokens"].Select(x => (string)x));
+				u.Ledger.AddRange(j["ledger"].Select(l => ((int)l["change"], l["sent"])));
+				u.Inbox.AddRange(j["inbox"].OfType<JObject>()); u.Rewards.AddRange(j["rewards"].OfType<JObject>()); u.Devices.AddRange(j["devices"].OfType<JObject>());
+				foreach (JObject g in j["gifts"]) u.Gifts[((string)g["giftType"], (int?)g["levelNumber"])] = (int)g["count"];
+				users.Add(u);
+			}
+			foreach (JObject s in state["sessions"]) sessions[(string)s["token"]] = (users.First(u => u.Id == (int)s["user"]), (DateTime)s["expiry"]);
+			foreach (var c in (JObject)state["cubes"]) cubes[c.Key] = (JObject)c.Value;
+		}
+	}
+
+	void SaveState()
+	{
+		if (stateFile == null) return;
+		var state = new JObject
+		{
+			["users"] = new JArray(users.Select(u => new JObject
+			{
+				["id"] = u.Id, ["itemId"] = u.ItemId, ["tickets"] = u.Tickets, ["lastUnlocked"] = u.LastUnlocked, ["deviceId"] = u.DeviceId, ["facebookId"] = u.FacebookId,
+				["name"] = u.Name, ["lastPlayed"] = u.LastPlayed, ["lastTicketAdded"] = u.LastTicketAdded,
+				["scores"] = new JObject(u.Scores.Select(x => new JProperty(x.Key.ToString(), x.Value))),
+				["chapters"] = new JArray(u.Chapters.Select(c => new JObject { ["id"] = c.Key, ["unlocked"] = c.Value.Unlocked, ["boughtMapPieces"] = c.Value.BoughtMapPieces, ["friends"] = new JArray(c.Value.Friends) })),
+				["charms"] = new JArray(u.Charms), ["advertisingTokens"] = new JArray(u.AdvertisingTokens),
+				["ledger"] = new JArray(u.Ledger.Select(l => new JObject { ["change"] = l.Change, ["sent"] = l.Sent })),
+				["inbox"] = new JArray(u.Inbox), ["rewards"] = new JArray(u.Rewards), ["devices"] = new JArray(u.Devices),
+				["gifts"] = new JArray(u.Gifts.Select(g => new JObject { ["giftType"] = g.Key.Type, ["levelNumber"] = g.Key.Level, ["count"] = g.Value })),
+			})),
+			["sessions"] = new JArray(sessions.Select(s => new JObject { ["token"] = s.Key, ["user"] = s.Value.User.Id, ["expiry"] = s.Value.Expiry })),
+			["cubes"] = new JObject(cubes.Select(c => new JProperty(c.Key, c.Value))),
+		};
+		Directory.CreateDirectory(Path.GetDirectoryName(stateFile));
+		File.WriteAllText(stateFile, state.ToString());
+	}
 
 	public IReadOnlyList<User> Users { get { lock (gate) return users.ToList(); } }
 
@@ -105,6 +200,7 @@ public sealed class GameServer : IDisposable
 			string[] path = req.Url.AbsolutePath.Trim('/').Split('/').Select(Uri.UnescapeDataString).ToArray();
 			(status, reply) = body == null ? Error(400, "body is not JSON") : Route(method, path, body, req.Headers["Authorization"]);
 			Log.Add(method + " " + req.Url.AbsolutePath + " " + status);
+			if (method != "GET") SaveState();
 		}
 		bool envelope = string.Equals(req.Headers["X-Unity-Response"], "True", StringComparison.OrdinalIgnoreCase);
 		JToken output = envelope ? new JObject { ["status"] = status, ["headers"] = new JObject { ["Content-Type"] = "application/json" }, ["body"] = reply } : reply;
@@ -161,7 +257,7 @@ public sealed class GameServer : IDisposable
 			case "GET user_items/gifts":
 				return (200, new JObject { ["gifts"] = new JArray(u.Gifts.Where(g => g.Value > 0).Select(g => new JObject { ["levelNumber"] = g.Key.Level, ["giftType"] = g.Key.Type, ["giftAmount"] = g.Value })) });
 			case "POST user_items/gifts": return GiftTransactions(u, body);
-			case "POST user_items/redeem_rewards": u.Rewards.AddRange(List(body, "rewards").OfType<JObject>()); return Ok();
+			case "POST user_items/redeem_rewards": return RedeemRewards(u, body);
 			case "GET user_items/rewards":
 				return (200, new JObject { ["rewards"] = new JArray(u.Rewards.Select(r => new JObject { ["eventId"] = r["eventId"], ["level"] = r["level"]?.Type == JTokenType.Integer ? r["level"] : 0, ["redeemedAt"] = r["redeemedAt"] })) });
 			case "POST user_items/advertising_tokens": u.AdvertisingTokens.Add((string)body["advertisingToken"]); return Ok();
@@ -306,6 +402,16 @@ public sealed class GameServer : IDisposable
 			if (type == "ticket_slot" && item.Type == JTokenType.Integer) { u.Tickets += (int)item; u.LastTicketAdded = DateTime.UtcNow; }
 		}
 		return (200, Items(u));
+	}
+
+	/// <summary>Keeps the redeemed rewards and credits the gold each pays; 422 (nothing kept) for an unknown reward.</summary>
+	(int, JToken) RedeemRewards(User u, JToken body)
+	{
+		var rewards = List(body, "rewards").OfType<JObject>().ToList();
+		var unknown = rewards.FirstOrDefault(r => Reward((string)r["eventId"]) == null);
+		if (unknown != null) return Error(422, "no reward " + unknown["eventId"]);
+		foreach (JObject r in rewards) { u.Rewards.Add(r); u.Ledger.Add((Reward((string)r["eventId"]).Value, r)); }
+		return Ok();
 	}
 
 	/// <summary>Adds one of each added gift and takes one of each used gift; a gift the player lacks comes back in useFailed.</summary>

@@ -12,10 +12,17 @@ namespace UnityEngine
 {
 	/// <summary>Reads file://, jar:file://...!/assets/X (StreamingAssets/X) and plain paths at once; fetches http(s) on a
 	/// background task (POST when there is data). Headers come back under case-insensitive names, with the status line
-	/// as "STATUS"; a status of 400 or more is also an error, as in Unity. Only loopback hosts are reached.</summary>
+	/// as "STATUS"; a status of 400 or more is also an error, as in Unity. Only loopback hosts are reached, directly or
+	/// through the process's default proxy (HttpClient.DefaultProxy, read at each request) when that is on loopback.</summary>
 	public class WWW : CustomYieldInstruction, IDisposable
 	{
-		static readonly HttpClient client = new HttpClient();
+		static readonly HttpClient client = new HttpClient(new HttpClientHandler { Proxy = new DefaultProxy() });
+		sealed class DefaultProxy : System.Net.IWebProxy
+		{
+			public System.Net.ICredentials Credentials { get; set; }
+			public Uri GetProxy(Uri destination) { return HttpClient.DefaultProxy.GetProxy(destination); }
+			public bool IsBypassed(Uri host) { return HttpClient.DefaultProxy.IsBypassed(host); }
+		}
 		readonly object gate = new object();
 		volatile bool done;
 		byte[] data;
@@ -37,7 +44,7 @@ namespace UnityEngine
 				return;
 			}
 			// The device here reaches this machine only: no request goes to a host the code names.
-			if (!IsLoopback(url)) { Finish(null, "Cannot resolve destination host"); return; }
+			if (!IsLoopback(url) && !ViaLoopbackProxy(url)) { Finish(null, "Cannot resolve destination host"); return; }
 			Task.Run(() => Fetch(postData, headers));
 		}
 		static bool IsLoopback(string url)
@@ -46,6 +53,12 @@ namespace UnityEngine
 			if (!Uri.TryCreate(url, UriKind.Absolute, out u)) return false;
 			System.Net.IPAddress ip;
 			return u.IsLoopback || (System.Net.IPAddress.TryParse(u.Host, out ip) && System.Net.IPAddress.IsLoopback(ip));
+		}
+
+		static bool ViaLoopbackProxy(string url)
+		{
+			var proxy = HttpClient.DefaultProxy;
+			return Uri.TryCreate(url, UriKind.Absolute, out Uri u) && !proxy.IsBypassed(u) && proxy.GetProxy(u) is Uri through && IsLoopback(through.ToString());
 		}
 
 		/// <summary>Reads a cached copy for this url and hash, else downloads the bundle and keeps it in the cache.</summary>
