@@ -302,12 +302,12 @@ namespace GameHost
 				var rewards = FileManager.LoadJson<RewardDetailList>("RewardDetailList");
 				running.Reward = id => rewards.ContentList.FirstOrDefault(r => r.RewardId == id)?.GoldAmount;
 				// The device reaches this machine only: the process's web proxy is the stand-in, which answers the
-				// connectivity checks' sites (InternetChecker, the backend handlers) and no other outside host.
-				running.ProbeSites.AddRange(new[] { "www.google.com", "www.facebook.com" });
+				// connectivity checks' plain-HTTP site (InternetChecker, the backend handlers) and no other outside host.
+				running.ProbeSites.Add("www.google.com");
 				System.Net.Http.HttpClient.DefaultProxy = System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy(running.ProxyUrl, true);
+				// Its state is kept with the saves, so a second start finds the account, its gold and progress there.
+				running.KeepStateIn(System.IO.Path.Combine(Application.persistentDataPath, "GameServer.json"));
 			}
-			// The server's state is kept with the saves, so a second start finds its account, gold and progress there.
-			running.KeepStateIn(System.IO.Path.Combine(Application.persistentDataPath, "GameServer.json"));
 			Debug.Log("host: game server stand-in at " + running.BaseUrl);
 			foreach (var asset in new[] { "PPLSDKConfig", "NorneRel.ServicesConfig" })
 			{

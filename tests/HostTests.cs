@@ -38,4 +38,18 @@ public class HostTests
 		Assert.Contains("text=\"LEVEL 1\"", screens[2]);
 		Assert.DoesNotContain("[Exception]", output);
 	}
+
+	[Fact]
+	public void ASecondStartKeepsTheAccountAndItsGoldOnTheServer()
+	{
+		var data = Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
+		// The first start's map shows the welcome message, whose gold button (its middle at 360,515) gives 5 gold.
+		var first = Run(data, "wait 6\ntap 360 400\nwait 8\ntap 360 515\nwait 20\nscreen\nquit\n");
+		Assert.Contains("TxtGoldCount @(570,1205) text=\"5\"", first);
+		// The second start's session is the server's still: no new login, and the server's balance is the 5 gold.
+		var second = Run(data, "wait 6\ntap 360 400\nwait 8\nscreen\nquit\n");
+		Assert.DoesNotContain("login/mobile_device", second);
+		Assert.Contains("TxtGoldCount @(570,1205) text=\"5\"", second);
+		Assert.DoesNotContain("[Exception]", second);
+	}
 }

@@ -1,5 +1,5 @@
 // The meta jobs on the shipped data (Assets/StreamingAssets): achievements, the weekend challenge, holiday rewards,
-// the chapter-gate lotto, gold rewards, localization, config, booster chests, bundle offers, DeltaDNA image messages.
+// the chapter-gate lotto, gold rewards, localization, config, booster chests, bundle offers.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -182,22 +182,6 @@ public class MetaTests
 		BundlePackagemanager.StartBundle(bundle.BundlePackageType);
 		var left = BundlePackagemanager.GetTimeDifferentFromStartTime(bundle.BundlePackageType);
 		Assert.InRange(left.TotalHours, 47.9, 48);
-	}
-
-	[Fact]
-	public void ADeltaDNAImageMessageActsOnItsButton()
-	{
-		SignIn();
-		StartDeltaDNA();
-		CampaignResponse response = null;
-		CampaignController.RequestCampaign(DecisionPoint.showWelcomeMessage, r => response = r);
-		RunUntil(() => response != null);
-		var message = Assert.IsType<ImageMessageResponse>(response).ImageMessage;
-		Assert.True(message.IsShowing());
-		int gold = PPLSDK.GoldStore.GetGoldLeft();
-		message.TestPressButton(0);
-		Assert.Equal(gold + 5, PPLSDK.GoldStore.GetGoldLeft());
-		Assert.False(message.IsShowing());
 	}
 
 	[Fact]

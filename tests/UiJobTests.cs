@@ -3,6 +3,7 @@
 // need a played board (win, lose).
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using GameHost;
@@ -133,10 +134,15 @@ public class UiJobTests
 		SceneManager.inst.PushMessageData(new MessageData { To = (int)SceneStateManager.SceneStateType.GameManager, EventType = eventType });
 	}
 
+	static GameServer.User Me { get { return Server.running.Users.FirstOrDefault(u => u.Id.ToString() == PPLSDK.AccountId); } }
+
 	[Fact]
 	public void WinReachesTheGameManagerThenItsSummaryAndTheMapShowsTheStars() => Fresh(() =>
 	{
 		ToMap();
+		// One gold earned before, on the device and the server.
+		PPLSDK.GoldStore.GiveGold(1);
+		PPLSDK.GoldStore.GoldSyncController.reportAddGold(1, "earlier");
 		BriefPlayToGame();
 		GameSceneManager.boardManager.Score = 100000;
 		ToGameManager((int)GameSceneCommandEvent.Win);
@@ -150,6 +156,16 @@ public class UiJobTests
 		Runner.Tap(360, 359.71f); Runner.Run(300);
 		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
 		Assert.Equal("LEVEL 2", PopupInSceneManager.inst.GetPopupByType("BriefPopup").transform.Find("titleText").GetComponent<TextMesh>().text);
+		// The summary paid the three-star reward (1 gold), which the server credits too: a heart for 2 gold goes
+		// through on the server, and the balance stays 0.
+		ServicesTests.RunUntil(() => Me.Gold == 2);
+		Assert.Equal(2, PPLSDK.GoldStore.GetGoldLeft());
+		bool? bought = null;
+		GoldBuyHelper.BuyHeart(1, ok => bought = ok, Analytics.ScreenType.MapScreen);
+		Assert.True(bought);
+		ServicesTests.RunUntil(() => Me.Gold == 0);
+		Runner.Run(30);
+		Assert.Equal(0, PPLSDK.GoldStore.GetGoldLeft());
 		// A second start with the same save: level 1's node is passed, with its three stars.
 		var save = Application.persistentDataPath;
 		Engine.Reset();
@@ -303,5 +319,50 @@ public class UiJobTests
 		Assert.False(TutorialManager.inst.IsOn());
 		Runner.Tap(663.75f, 56.25f); Runner.Run(60);
 		Assert.Equal("OptionPopup", Top);
+	});
+
+	[Fact]
+	public void TheMapsWelcomeImageMessageTappedGivesItsGold() => Fresh(() =>
+	{
+		// A fresh start asks for the welcome message on its first map (once a process).
+		typeof(LevelSelect).GetField("hasShownWelcomeMessage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+		ToMap();
+		var button = GameObject.Find("DeltaDNA Image Message").transform.GetChild(0).position;
+		int gold = PPLSDK.GoldStore.GetGoldLeft();
+		Runner.Tap(button.x, button.y - CameraY); Runner.Run(10);
+		Assert.Equal(gold + 5, PPLSDK.GoldStore.GetGoldLeft());
+		Assert.Null(GameObject.Find("DeltaDNA Image Message"));
+		ServicesTests.RunUntil(() => Me.Gold == gold + 5);
+	});
+
+	[Fact]
+	public void GoldPacksFromTheShopPassTheInternetCheckAndTheStoreAnswersCancelled() => Fresh(() =>
+	{
+		ToMap();
+		Back();
+		var cancelled = new System.Collections.Generic.List<string>();
+		Action<Soomla.Store.PurchasableVirtualItem> seen = item => cancelled.Add(item.ItemId);
+		Soomla.Store.StoreEvents.OnMarketPurchaseCancelled += seen;
+		try
+		{
+			Runner.Tap(645, 1205); Runner.Run(30);
+			Assert.Equal("GoldStorePopup", Top);
+			var packs = GameObject.FindObjectsOfType<GoldStoreSlot>().OrderByDescending(p => p.transform.position.y).Take(2).ToList();
+			foreach (var pack in packs)
+			{
+				var at = pack.Button.transform.position;
+				int before = cancelled.Count;
+				Runner.Tap(at.x, at.y - CameraY);
+				// The reconnect popup checks the connection (through the proxy to this machine), then the order goes to
+				// the store, which answers cancelled.
+				ServicesTests.RunUntil(() => cancelled.Count > before);
+				Runner.Run(30);
+				Assert.Equal("GoldStorePopup", Top);
+			}
+		}
+		finally { Soomla.Store.StoreEvents.OnMarketPurchaseCancelled -= seen; }
+		Assert.Equal(2, cancelled.Distinct().Count());
+		Assert.Contains("PROXY GET http://www.google.com/ 200", Server.running.Log);
+		Assert.Equal(0, PPLSDK.GoldStore.GetGoldLeft());
 	});
 }
