@@ -78,12 +78,14 @@ namespace DeltaDNA
 		{
 			ImageMessage message;
 			Rect[] rects;
-			public void Init(ImageMessage message, Rect[] rects) { this.message = message; this.rects = rects; Update(); }
-
-			Vector2 World(float x, float y) { return Camera.main.ScreenPointToRay(new Vector3(x, y, 0f)).origin; }
+			public void Init(ImageMessage message, Rect[] rects) { this.message = message; this.rects = rects; }
 
 			void Update()
 			{
+				// No camera (between scenes): nothing is on screen to tap.
+				var cam = Camera.main;
+				if (cam == null) return;
+				Func<float, float, Vector2> World = (x, y) => cam.ScreenPointToRay(new Vector3(x, y, 0f)).origin;
 				for (int i = 0; i < rects.Length; i++)
 				{
 					var button = transform.GetChild(i);
