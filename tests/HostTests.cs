@@ -52,4 +52,18 @@ public class HostTests
 		Assert.DoesNotContain("ErrorPopup(Clone)", screens[2]);
 		Assert.Contains("Level1 @(250,200)", screens[3]);
 	}
+
+	[Fact]
+	public void ASecondStartKeepsTheAccountAndItsGoldOnTheServer()
+	{
+		var data = Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
+		// The first start's map shows the welcome message, whose gold button (its middle at 360,515) gives 5 gold.
+		var first = Run(data, "wait 6\ntap 360 400\nwait 8\ntap 360 515\nwait 20\nscreen\nquit\n");
+		Assert.Contains("TxtGoldCount @(570,1205) text=\"5\"", first);
+		// The second start's session is the server's still: no new login, and the server's balance is the 5 gold.
+		var second = Run(data, "wait 6\ntap 360 400\nwait 8\nscreen\nquit\n");
+		Assert.DoesNotContain("login/mobile_device", second);
+		Assert.Contains("TxtGoldCount @(570,1205) text=\"5\"", second);
+		Assert.DoesNotContain("[Exception]", second);
+	}
 }
