@@ -3,6 +3,7 @@
 // need a played board (win, lose).
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using GameHost;
@@ -32,10 +33,12 @@ public class UiJobTests
 		finally { Application.platform = platform; Application.persistentDataPath = data; folder.SetValue(null, files); FreshStatics(); }
 	}
 
-	/// <summary>What a fresh start of the game has not loaded yet: the achievements (kept once per process).</summary>
+	/// <summary>What a fresh start of the game has not loaded yet: the achievements and the bundle list (kept once per
+	/// process).</summary>
 	static void FreshStatics()
 	{
 		typeof(AchievementManager).GetField("_isInit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+		typeof(SceneBundleManager).GetField("_isInit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 	}
 
 	/// <summary>Title's Play → the map of world 1, where a first start opens level 1's brief by itself.</summary>
@@ -253,8 +256,8 @@ public class UiJobTests
 		Assert.Equal(5, UserProgressHandler.GetInstance().Controller.GetLastUnlockedNodeId(false));
 		Runner.Run(300);
 		Assert.False(GameObject.Find("Map/Chapter2/Level5").GetComponent<ButtonWithStar>().disabled);
-		// Level 5, the last shipped, is the coming-soon node.
-		Assert.Equal("ComingSoonPopup", Top);
+		// The map walks on to chapter 2's first level and opens its brief.
+		Assert.Equal("BriefPopup", Top);
 	});
 
 	[Fact]
@@ -303,5 +306,55 @@ public class UiJobTests
 		Assert.False(TutorialManager.inst.IsOn());
 		Runner.Tap(663.75f, 56.25f); Runner.Run(60);
 		Assert.Equal("OptionPopup", Top);
+	});
+
+	/// <summary>A second start of the game with the same save.</summary>
+	static void Restart()
+	{
+		var save = Application.persistentDataPath;
+		Engine.Reset();
+		FreshStatics();
+		Application.persistentDataPath = save;
+		Runner.Boot(new string[0]);
+		Runner.Run(180);
+	}
+
+	/// <summary>A tap on an object's position on screen: its world position less the camera's.</summary>
+	static void TapOn(Component c) { var p = c.transform.position; Runner.Tap(p.x, p.y - CameraY); Runner.Run(60); }
+
+	[Fact]
+	public void WorldOnesLastGateLeadsThroughTheBundleDownloadToWorldTwosMap() => Fresh(() =>
+	{
+		// World 1 won up to its last gate, as the game records each win and passed gate.
+		var progress = UserProgressHandler.GetInstance().Controller;
+		int lastGate = LevelDataManager.GetGateIdsByWorldId(1).Max();
+		foreach (var chapter in LevelDataManager.adventureData.Where(c => c.WorldId == 1))
+		{
+			for (int id = chapter.FirstLevelId; id <= chapter.LastLevelId; id++) progress.UnlockNextLevel(id);
+			if (chapter.GateId != lastGate) progress.UnlockNextLevel(chapter.GateId);
+		}
+		ToMap();
+		Back();
+		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
+		Assert.Equal(lastGate, UserProgressHandler.GetInstance().Controller.GetLastUnlockedNodeId(false));
+		// The last gate needs world 2's bundle: its warning leads to the download, then back to the map.
+		TapOn(GameObject.Find("Map/Chapter6/Level" + lastGate).transform);
+		Assert.Equal("AssetBundleWarningPopup", Top);
+		TapOn(PopupInSceneManager.inst.GetPopupByType("AssetBundleWarningPopup").GetComponent<AssetBundleWarningPopup>().ButtonOk);
+		Runner.Run(600);
+		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
+		Assert.True(SceneBundleManager.inst.CheckAssetsBundleLoaded());
+		// Now the gate itself: it needs no map piece, and closing it passes it to world 2's first level.
+		TapOn(GameObject.Find("Map/Chapter6/Level" + lastGate).transform);
+		Assert.Equal("NewChapterGatePopup", Top);
+		Back(); Runner.Run(300);
+		int first = LevelDataManager.GetMinLevelIdByWorldId(2);
+		Assert.Equal(first, UserProgressHandler.GetInstance().Controller.GetLastUnlockedNodeId(false));
+		// The map flies on by its forward button (ButtonGoForth, which the host does not build yet); a new start
+		// goes on in world 2: its map, with its nodes from the adventure data.
+		Restart();
+		ToMap();
+		Assert.Equal("LevelSelect2", SceneManager.inst.currentSceneName);
+		Assert.False(GameObject.Find("Map/Chapter" + LevelDataManager.GetChapterNo(first) + "/Level" + first).GetComponent<ButtonWithStar>().disabled);
 	});
 }
