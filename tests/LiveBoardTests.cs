@@ -574,7 +574,11 @@ public class BoosterTests : IDisposable
 		Engine.Run(60 * 70);
 		Assert.Equal(GameSceneState.Lose, Live.Game.GameSceneCurrentState);
 		Assert.Equal(0, (int)Live.Board.GameConstraint);
-		TapOn(GameObject.FindObjectsOfType<FailConfirmPopup>().Single().ButtonAddMore);
+		var popup = GameObject.FindObjectsOfType<FailConfirmPopup>().Single();
+		// Its title, and its offer of the seconds that the game adds (15).
+		Assert.Equal("Out of time!", popup.TextTitle.Text);
+		Assert.Equal("Add +15 Seconds for", popup.TextDescription.Text);
+		TapOn(popup.ButtonAddMore);
 		Engine.Run(120);
 		// The popup goes (message 9 to the board) and the clock runs again with the added seconds.
 		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
