@@ -357,4 +357,32 @@ public class UiJobTests
 		Assert.Equal("LevelSelect2", SceneManager.inst.currentSceneName);
 		Assert.False(GameObject.Find("Map/Chapter" + LevelDataManager.GetChapterNo(first) + "/Level" + first).GetComponent<ButtonWithStar>().disabled);
 	});
+
+	[Fact]
+	public void TheWeekendChallengeIsEnteredFromTheMapOnceLevelTenIsCleared() => Fresh(() =>
+	{
+		ToMap();
+		Back();
+		var weekendButton = GameObject.Find("Camera/MapGUI/RightPanel/BtnWeekend").GetComponent<Button2D>();
+		Func<EntryWeeklyChallengePopup> entry = () => PopupInSceneManager.inst.GetPopupByType("EntryWeeklyChallengePopup").GetComponent<EntryWeeklyChallengePopup>();
+		// Before level 10 is cleared the challenge is locked: its OK only closes it.
+		TapOn(weekendButton);
+		Assert.Equal("EntryWeeklyChallengePopup", Top);
+		TapOn(entry().BtnOK);
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
+		// Levels 1 to 10 won and their gates passed, as the game records them: now OK enters its first level.
+		var progress = UserProgressHandler.GetInstance().Controller;
+		for (int id = 1; id <= 10; id++)
+		{
+			progress.UnlockNextLevel(id);
+			if (UserProgress.IsGateLevel(progress.GetLastUnlockedNodeId(false))) progress.UnlockNextLevel(progress.GetLastUnlockedNodeId(false));
+		}
+		TapOn(weekendButton);
+		TapOn(entry().BtnOK);
+		Runner.Run(300);
+		Assert.Equal("GameScreen", SceneManager.inst.currentSceneName);
+		Assert.True(WeekendEventManager.GetInstance().IsUserInEvent);
+		Assert.Same(WeekendLevelDataManager.GetLevelDataByName(LevelDataManager.GetSelectedLevelData().name), LevelDataManager.GetSelectedLevelData());
+	});
 }
