@@ -385,4 +385,27 @@ public class UiJobTests
 		Assert.True(WeekendEventManager.GetInstance().IsUserInEvent);
 		Assert.Same(WeekendLevelDataManager.GetLevelDataByName(LevelDataManager.GetSelectedLevelData().name), LevelDataManager.GetSelectedLevelData());
 	});
+
+	[Fact]
+	public void TheSecondGateAsksForAMapPieceAndItsSearchRunsTheLotto() => Fresh(() =>
+	{
+		// Chapters 1 and 2 won and the first gate passed, as the game records them.
+		var progress = UserProgressHandler.GetInstance().Controller;
+		for (int id = 1; id <= 8; id++)
+		{
+			progress.UnlockNextLevel(id);
+			if (id == 4) progress.UnlockNextLevel(10001);
+		}
+		Assert.Equal(10002, progress.GetLastUnlockedNodeId(false));
+		ToMap();
+		Back();
+		TapOn(GameObject.Find("Map/Chapter2/Level10002").transform);
+		Assert.Equal("NewChapterGatePopup", Top);
+		Assert.False(progress.CanPassGate(10002));
+		// No video to watch: the search button draws the lotto, whose result comes when its time is up.
+		var gate = PopupInSceneManager.inst.GetPopupByType("NewChapterGatePopup").GetComponent<ChapterGatePopup>();
+		TapOn(gate.ButtonSearch);
+		Assert.Equal(LottoResult.LottoStatus.Pending, progress.GetLottoResult().Status);
+		Assert.True(progress.GetLottoResult().EndTime > DateTime.UtcNow);
+	});
 }
