@@ -408,4 +408,28 @@ public class UiJobTests
 		Assert.Equal(LottoResult.LottoStatus.Pending, progress.GetLottoResult().Status);
 		Assert.True(progress.GetLottoResult().EndTime > DateTime.UtcNow);
 	});
+
+	[Fact]
+	public void WinningLevelThreeOpensTheBoosterChestOnLevelFoursNode() => Fresh(() =>
+	{
+		var progress = UserProgressHandler.GetInstance().Controller;
+		progress.UnlockNextLevel(1);
+		progress.UnlockNextLevel(2);
+		ToMap();
+		Back();
+		TapOn(GameObject.Find("Map/Chapter1/Level3").transform);
+		BriefPlayToGame();
+		GameSceneManager.boardManager.Score = 100000;
+		ToGameManager((int)GameSceneCommandEvent.Win);
+		Runner.Run(120);
+		int boosters = BoosterManager.inst.GetNumberBooster(BoosterTypeDef.ShuffleBoard);
+		// The summary's Next: the map walks on to level 4, whose chest opens and gives its booster.
+		Runner.Tap(360, 359.71f); Runner.Run(360);
+		Assert.Equal("BoosterChestPopup", Top);
+		Assert.Equal(boosters + 1, BoosterManager.inst.GetNumberBooster(BoosterTypeDef.ShuffleBoard));
+		TapOn((Component)P.Get(PopupInSceneManager.inst.GetPopupByType("BoosterChestPopup"), "buttonOK"));
+		Runner.Run(120);
+		// Then level 4's brief.
+		Assert.Equal("LEVEL 4", PopupInSceneManager.inst.GetPopupByType("BriefPopup").transform.Find("titleText").GetComponent<TextMesh>().text);
+	});
 }
