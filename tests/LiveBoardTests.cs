@@ -38,6 +38,8 @@ static class Live
 		foreach (var root in Engine.RootObjects(null)) UnityEngine.Object.DestroyImmediate(root);
 		Engine.Reset();
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "live-board-" + Guid.NewGuid().ToString("N"));
+		// The game reads the data folder once per process: this start's folder, so no test's progress carries over.
+		FileManager.Init();
 		GameHost.Runner.Boot(new string[0]);
 		GameHost.Runner.Run(180);
 		GameHost.Runner.Tap(360, 400);
@@ -141,12 +143,13 @@ static class Live
 
 public class LiveBoardTests : IDisposable
 {
-	/// <summary>Statics that a fresh start of the game has empty, as the next test's start expects: the selected level
-	/// and the asset bundle manager.</summary>
+	/// <summary>Statics that a fresh start of the game has empty, as the next test's start expects: the selected level,
+	/// the asset bundle manager and the last start's guest data, which the SDK keeps to merge into a later login.</summary>
 	static void FreshStart()
 	{
 		LevelDataManager.ClearSelectedLevleData();
 		typeof(NorneRel.AssetBundle.AssetBundleManager).GetField("inst", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		typeof(PPLSDK).GetField("previousOBRAVOLocalStroage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 	}
 	readonly RuntimePlatform platform = Application.platform;
 	readonly string dataPath = Application.persistentDataPath;
@@ -156,6 +159,7 @@ public class LiveBoardTests : IDisposable
 		FreshStart();
 		Application.platform = platform;
 		Application.persistentDataPath = dataPath;
+		FileManager.Init();
 	}
 
 	[Fact]

@@ -53,6 +53,8 @@ public sealed class GameServerFixture : IDisposable
 		Set(typeof(BackendURL), null, "hostName", string.Empty);
 		Set(typeof(PPLSDKConfig), null, "_inst", null);
 		Set(typeof(NorneRel.ServicesConfig), null, "_inst", null);
+		// A test's Facebook login is its own: a later start has nobody logged in.
+		if (FB.IsInitialized) FB.LogOut();
 		Application.platform = platform;
 		Application.persistentDataPath = dataPath;
 		FileManager.Init();

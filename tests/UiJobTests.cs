@@ -33,12 +33,13 @@ public class UiJobTests
 		finally { Application.platform = platform; Application.persistentDataPath = data; folder.SetValue(null, files); FreshStatics(); }
 	}
 
-	/// <summary>What a fresh start of the game has not loaded yet: the achievements and the bundle list (kept once per
-	/// process).</summary>
+	/// <summary>What a fresh start of the game has not loaded yet: the achievements, the bundle list and the last start's
+	/// guest data, which the SDK keeps to merge into a later login (kept once per process).</summary>
 	static void FreshStatics()
 	{
 		typeof(AchievementManager).GetField("_isInit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 		typeof(SceneBundleManager).GetField("_isInit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+		typeof(PPLSDK).GetField("previousOBRAVOLocalStroage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 	}
 
 	/// <summary>Title's Play → the map of world 1, where a first start opens level 1's brief by itself.</summary>
