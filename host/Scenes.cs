@@ -314,6 +314,8 @@ namespace GameHost
 					P.Set(endpoint, "address", running.BaseUrl + address.PathAndQuery.TrimEnd('/'));
 					endpoints[i] = endpoint;
 				}
+				// The addresses it had already looked up (an earlier start in this process) are looked up again.
+				P.Set(config, "cachedEndpoints", null);
 				Resources.Register(type.Name, config);
 			}
 		}
