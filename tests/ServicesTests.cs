@@ -56,6 +56,8 @@ public sealed class GameServerFixture : IDisposable
 		Set(typeof(BackendURL), null, "hostName", string.Empty);
 		Set(typeof(PPLSDKConfig), null, "_inst", null);
 		Set(typeof(NorneRel.ServicesConfig), null, "_inst", null);
+		// A test's Facebook login is its own: a later start has nobody logged in.
+		if (FB.IsInitialized) FB.LogOut();
 		Application.platform = platform;
 		Application.persistentDataPath = dataPath;
 		FileManager.Init();
@@ -227,8 +229,6 @@ public class ServicesTests
 		Assert.Equal("200", ask.fromSocialId);
 		Assert.Equal(RequestData.RequestActionType.Ask, ask.actionType);
 		Assert.Equal(RequestData.ItemType.Heart, ask.itemType);
-		// The tests after this one start with nobody logged in to Facebook.
-		FB.LogOut();
 	}
 
 	[Fact]

@@ -33,10 +33,13 @@ public class UiJobTests
 		finally { Application.platform = platform; Application.persistentDataPath = data; folder.SetValue(null, files); FreshStatics(); }
 	}
 
-	/// <summary>What a fresh start of the game has not loaded yet: the achievements (kept once per process).</summary>
+	/// <summary>What a fresh start of the game has not loaded yet: the achievements, the bundle list and the last start's
+	/// guest data, which the SDK keeps to merge into a later login (kept once per process).</summary>
 	static void FreshStatics()
 	{
 		typeof(AchievementManager).GetField("_isInit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+		typeof(SceneBundleManager).GetField("_isInit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+		typeof(PPLSDK).GetField("previousOBRAVOLocalStroage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 	}
 
 	/// <summary>Title's Play → the map of world 1, where a first start opens level 1's brief by itself.</summary>
@@ -318,8 +321,8 @@ public class UiJobTests
 		Assert.Equal(5, UserProgressHandler.GetInstance().Controller.GetLastUnlockedNodeId(false));
 		Runner.Run(300);
 		Assert.False(GameObject.Find("Map/Chapter2/Level5").GetComponent<ButtonWithStar>().disabled);
-		// Level 5, the last shipped, is the coming-soon node.
-		Assert.Equal("ComingSoonPopup", Top);
+		// The map walks on to chapter 2's first level and opens its brief.
+		Assert.Equal("BriefPopup", Top);
 	});
 
 	[Fact]
@@ -440,5 +443,130 @@ public class UiJobTests
 		Assert.Equal(2, cancelled.Distinct().Count());
 		Assert.Contains("PROXY GET http://www.google.com/ 200", Server.running.Log);
 		Assert.Equal(0, PPLSDK.GoldStore.GetGoldLeft());
+	});
+
+	/// <summary>A second start of the game with the same save.</summary>
+	static void Restart()
+	{
+		var save = Application.persistentDataPath;
+		Engine.Reset();
+		FreshStatics();
+		Application.persistentDataPath = save;
+		Runner.Boot(new string[0]);
+		Runner.Run(180);
+	}
+
+	/// <summary>A tap on an object's position on screen: its world position less the camera's.</summary>
+	static void TapOn(Component c) { var p = c.transform.position; Runner.Tap(p.x, p.y - CameraY); Runner.Run(60); }
+
+	[Fact]
+	public void WorldOnesLastGateLeadsThroughTheBundleDownloadToWorldTwosMap() => Fresh(() =>
+	{
+		// World 1 won up to its last gate, as the game records each win and passed gate.
+		var progress = UserProgressHandler.GetInstance().Controller;
+		int lastGate = LevelDataManager.GetGateIdsByWorldId(1).Max();
+		foreach (var chapter in LevelDataManager.adventureData.Where(c => c.WorldId == 1))
+		{
+			for (int id = chapter.FirstLevelId; id <= chapter.LastLevelId; id++) progress.UnlockNextLevel(id);
+			if (chapter.GateId != lastGate) progress.UnlockNextLevel(chapter.GateId);
+		}
+		ToMap();
+		Back();
+		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
+		Assert.Equal(lastGate, UserProgressHandler.GetInstance().Controller.GetLastUnlockedNodeId(false));
+		// The last gate needs world 2's bundle: its warning leads to the download, then back to the map.
+		TapOn(GameObject.Find("Map/Chapter6/Level" + lastGate).transform);
+		Assert.Equal("AssetBundleWarningPopup", Top);
+		TapOn(PopupInSceneManager.inst.GetPopupByType("AssetBundleWarningPopup").GetComponent<AssetBundleWarningPopup>().ButtonOk);
+		Runner.Run(600);
+		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
+		Assert.True(SceneBundleManager.inst.CheckAssetsBundleLoaded());
+		// Now the gate itself: it needs no map piece, and closing it passes it to world 2's first level.
+		TapOn(GameObject.Find("Map/Chapter6/Level" + lastGate).transform);
+		Assert.Equal("NewChapterGatePopup", Top);
+		Back(); Runner.Run(300);
+		int first = LevelDataManager.GetMinLevelIdByWorldId(2);
+		Assert.Equal(first, UserProgressHandler.GetInstance().Controller.GetLastUnlockedNodeId(false));
+		// The map flies on by its forward button (ButtonGoForth, which the host does not build yet); a new start
+		// goes on in world 2: its map, with its nodes from the adventure data.
+		Restart();
+		ToMap();
+		Assert.Equal("LevelSelect2", SceneManager.inst.currentSceneName);
+		Assert.False(GameObject.Find("Map/Chapter" + LevelDataManager.GetChapterNo(first) + "/Level" + first).GetComponent<ButtonWithStar>().disabled);
+	});
+
+	[Fact]
+	public void TheWeekendChallengeIsEnteredFromTheMapOnceLevelTenIsCleared() => Fresh(() =>
+	{
+		ToMap();
+		Back();
+		var weekendButton = GameObject.Find("Camera/MapGUI/RightPanel/BtnWeekend").GetComponent<Button2D>();
+		Func<EntryWeeklyChallengePopup> entry = () => PopupInSceneManager.inst.GetPopupByType("EntryWeeklyChallengePopup").GetComponent<EntryWeeklyChallengePopup>();
+		// Before level 10 is cleared the challenge is locked: its OK only closes it.
+		TapOn(weekendButton);
+		Assert.Equal("EntryWeeklyChallengePopup", Top);
+		TapOn(entry().BtnOK);
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
+		// Levels 1 to 10 won and their gates passed, as the game records them: now OK enters its first level.
+		var progress = UserProgressHandler.GetInstance().Controller;
+		for (int id = 1; id <= 10; id++)
+		{
+			progress.UnlockNextLevel(id);
+			if (UserProgress.IsGateLevel(progress.GetLastUnlockedNodeId(false))) progress.UnlockNextLevel(progress.GetLastUnlockedNodeId(false));
+		}
+		TapOn(weekendButton);
+		TapOn(entry().BtnOK);
+		Runner.Run(300);
+		Assert.Equal("GameScreen", SceneManager.inst.currentSceneName);
+		Assert.True(WeekendEventManager.GetInstance().IsUserInEvent);
+		Assert.Same(WeekendLevelDataManager.GetLevelDataByName(LevelDataManager.GetSelectedLevelData().name), LevelDataManager.GetSelectedLevelData());
+	});
+
+	[Fact]
+	public void TheSecondGateAsksForAMapPieceAndItsSearchRunsTheLotto() => Fresh(() =>
+	{
+		// Chapters 1 and 2 won and the first gate passed, as the game records them.
+		var progress = UserProgressHandler.GetInstance().Controller;
+		for (int id = 1; id <= 8; id++)
+		{
+			progress.UnlockNextLevel(id);
+			if (id == 4) progress.UnlockNextLevel(10001);
+		}
+		Assert.Equal(10002, progress.GetLastUnlockedNodeId(false));
+		ToMap();
+		Back();
+		TapOn(GameObject.Find("Map/Chapter2/Level10002").transform);
+		Assert.Equal("NewChapterGatePopup", Top);
+		Assert.False(progress.CanPassGate(10002));
+		// No video to watch: the search button draws the lotto, whose result comes when its time is up.
+		var gate = PopupInSceneManager.inst.GetPopupByType("NewChapterGatePopup").GetComponent<ChapterGatePopup>();
+		TapOn(gate.ButtonSearch);
+		Assert.Equal(LottoResult.LottoStatus.Pending, progress.GetLottoResult().Status);
+		Assert.True(progress.GetLottoResult().EndTime > DateTime.UtcNow);
+	});
+
+	[Fact]
+	public void WinningLevelThreeOpensTheBoosterChestOnLevelFoursNode() => Fresh(() =>
+	{
+		var progress = UserProgressHandler.GetInstance().Controller;
+		progress.UnlockNextLevel(1);
+		progress.UnlockNextLevel(2);
+		ToMap();
+		Back();
+		TapOn(GameObject.Find("Map/Chapter1/Level3").transform);
+		BriefPlayToGame();
+		GameSceneManager.boardManager.Score = 100000;
+		ToGameManager((int)GameSceneCommandEvent.Win);
+		Runner.Run(120);
+		int boosters = BoosterManager.inst.GetNumberBooster(BoosterTypeDef.ShuffleBoard);
+		// The summary's Next: the map walks on to level 4, whose chest opens and gives its booster.
+		Runner.Tap(360, 359.71f); Runner.Run(360);
+		Assert.Equal("BoosterChestPopup", Top);
+		Assert.Equal(boosters + 1, BoosterManager.inst.GetNumberBooster(BoosterTypeDef.ShuffleBoard));
+		TapOn((Component)P.Get(PopupInSceneManager.inst.GetPopupByType("BoosterChestPopup"), "buttonOK"));
+		Runner.Run(120);
+		// Then level 4's brief.
+		Assert.Equal("LEVEL 4", PopupInSceneManager.inst.GetPopupByType("BriefPopup").transform.Find("titleText").GetComponent<TextMesh>().text);
 	});
 }
