@@ -159,6 +159,14 @@ namespace GameHost
 				foreach (var step in new[] { "1winto2", "2winto3", "3wintoX", "1fail", "2fail", "3fail" }) clips.AddClip(new AnimationClip { name = step, length = 1f }, step);
 			}
 			if (cls == "WorldTransitionPopup") P.Set(popup, "WorldTransitionSlot", WorldCard());
+			// The gate's unlock animations (the search's result, the gold purchase) end in the helper's SeqFinish event.
+			if (cls == "ChapterGatePopup")
+			{
+				var helper = ((Component)P.Get(popup, "animHelper")).gameObject;
+				P.Animator(helper, new RuntimeAnimatorController { name = "ChapterGate" });
+				ClipEvents.On(helper, "RollResult", "SeqFinish", 2f);
+				ClipEvents.On(helper, "PlayGoldUnlock", "SeqFinish", 2f);
+			}
 			if (cls == "GoldStorePopup")
 			{
 				var slot = P.Obj("GoldStoreSlot");

@@ -358,9 +358,17 @@ namespace GameHost
 		}
 
 		/// <summary>The server's catalogue is the game's own: boosters and charms at the game's booster data cost,
-		/// hearts at its config's cost per heart; anything else is unknown.</summary>
-		static int? Price(string type, Newtonsoft.Json.Linq.JToken item)
+		/// hearts at its config's cost per heart, a gate's unlock at its config's price for the map pieces the gate
+		/// still needs (its adventure data's count less the pieces the server has for the buyer); anything else is unknown.</summary>
+		static int? Price(string type, Newtonsoft.Json.Linq.JToken item, global::GameServer.User user)
 		{
+			if (type == "unlock_chapter")
+			{
+				var chapter = LevelDataManager.adventureData?.Find(c => c.GateId == (int)item);
+				if (chapter == null || GameConfig.inst == null) return null;
+				user.Chapters.TryGetValue((int)item, out var had);
+				return GameConfig.inst.GetMapPiecePrice(chapter.NumberOfPassportRequired - (had == null ? 0 : had.BoughtMapPieces + had.Friends.Count));
+			}
 			if (type == "ticket_slot") return item.Type == Newtonsoft.Json.Linq.JTokenType.Integer && GameConfig.inst != null ? (int)item * GameConfig.inst.CostPerHeartRefill : (int?)null;
 			var names = type == "ingame_booster" ? BoosterData.BoosterDict : type == "charm" ? BoosterData.PermanentBoosterDict : null;
 			if (names == null || BoosterManager.inst == null) return null;

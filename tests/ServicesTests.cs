@@ -38,7 +38,7 @@ public sealed class GameServerFixture : IDisposable
 		Set(typeof(NorneRel.ServicesConfig), services, "cachedEndpoints", null);
 		Set(typeof(NorneRel.ServicesConfig), services, "dataServer", null);
 		// As the game prices hearts (GameConfig.CostPerHeartRefill a heart); "ticket_slot" items are heart counts.
-		Server.Price = (type, item) => type == "ticket_slot" && item.Type == Newtonsoft.Json.Linq.JTokenType.Integer ? 2 * (int)item : (int?)null;
+		Server.Price = (type, item, user) => type == "ticket_slot" && item.Type == Newtonsoft.Json.Linq.JTokenType.Integer ? 2 * (int)item : (int?)null;
 		// The rewards pay as the game's RewardDetailList says.
 		var rewards = FileManager.LoadJson<RewardDetailList>("RewardDetailList");
 		Server.Reward = id => rewards.ContentList.FirstOrDefault(r => r.RewardId == id)?.GoldAmount;

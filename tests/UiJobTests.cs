@@ -445,17 +445,6 @@ public class UiJobTests
 		Assert.Equal(0, PPLSDK.GoldStore.GetGoldLeft());
 	});
 
-	/// <summary>A second start of the game with the same save.</summary>
-	static void Restart()
-	{
-		var save = Application.persistentDataPath;
-		Engine.Reset();
-		FreshStatics();
-		Application.persistentDataPath = save;
-		Runner.Boot(new string[0]);
-		Runner.Run(180);
-	}
-
 	/// <summary>A tap on an object's position on screen: its world position less the camera's.</summary>
 	static void TapOn(Component c) { var p = c.transform.position; Runner.Tap(p.x, p.y - CameraY); Runner.Run(60); }
 
@@ -487,10 +476,8 @@ public class UiJobTests
 		Back(); Runner.Run(300);
 		int first = LevelDataManager.GetMinLevelIdByWorldId(2);
 		Assert.Equal(first, UserProgressHandler.GetInstance().Controller.GetLastUnlockedNodeId(false));
-		// The map flies on by its forward button (ButtonGoForth, which the host does not build yet); a new start
-		// goes on in world 2: its map, with its nodes from the adventure data.
-		Restart();
-		ToMap();
+		// The map flies on by its forward button to world 2's map, with its nodes from the adventure data.
+		Runner.Run(300);
 		Assert.Equal("LevelSelect2", SceneManager.inst.currentSceneName);
 		Assert.False(GameObject.Find("Map/Chapter" + LevelDataManager.GetChapterNo(first) + "/Level" + first).GetComponent<ButtonWithStar>().disabled);
 	});
@@ -544,6 +531,19 @@ public class UiJobTests
 		TapOn(gate.ButtonSearch);
 		Assert.Equal(LottoResult.LottoStatus.Pending, progress.GetLottoResult().Status);
 		Assert.True(progress.GetLottoResult().EndTime > DateTime.UtcNow);
+		// Or the piece is bought with gold, at the game's price for the one piece still needed (on the device and
+		// the server): the gate passes and closes, and its next chapter opens.
+		int price = GameConfig.inst.GetMapPiecePrice(1);
+		PPLSDK.GoldStore.GiveGold(price);
+		PPLSDK.GoldStore.GoldSyncController.reportAddGold(price, "earlier");
+		ServicesTests.RunUntil(() => Me.Gold >= price);
+		int gold = Me.Gold;
+		TapOn(gate.ButtonBuy);
+		Runner.Run(300);
+		Assert.True(progress.CanPassGate(10002));
+		Assert.Equal(9, progress.GetLastUnlockedNodeId(false));
+		ServicesTests.RunUntil(() => Me.Gold == gold - price);
+		Assert.Equal(gold - price, Me.Gold);
 	});
 
 	[Fact]

@@ -42,8 +42,8 @@ public sealed class GameServer : IDisposable
 
 	/// <summary>http://127.0.0.1:PORT, no trailing slash: the Game endpoint address (DataCubes: BaseUrl + "/datacubes").</summary>
 	public string BaseUrl { get; private set; }
-	/// <summary>Gold price of one item of a "buy" (itemType, item as sent); null: unknown item, answered 422.</summary>
-	public Func<string, JToken, int?> Price = (type, item) => null;
+	/// <summary>Gold price of one item of a "buy" (itemType, item as sent, the buyer); null: unknown item, answered 422.</summary>
+	public Func<string, JToken, User, int?> Price = (type, item, user) => null;
 	/// <summary>Gold a reward pays, by its eventId; null: unknown reward, answered 422.</summary>
 	public Func<string, int?> Reward = eventId => null;
 	public TimeSpan TokenLifetime = TimeSpan.FromDays(30);
@@ -389,7 +389,7 @@ public sealed class GameServer : IDisposable
 		int cost = 0;
 		foreach (JToken item in items)
 		{
-			int? price = Price(type, item);
+			int? price = Price(type, item, u);
 			if (price == null) return Error(422, "no price for " + type + " " + item);
 			cost += price.Value;
 		}
