@@ -166,6 +166,8 @@ namespace GameHost
 				P.Animator(helper, new RuntimeAnimatorController { name = "ChapterGate" });
 				ClipEvents.On(helper, "RollResult", "SeqFinish", 2f);
 				ClipEvents.On(helper, "PlayGoldUnlock", "SeqFinish", 2f);
+				// The search's key: a won search shows the first sprite, a lost one another.
+				P.SwitchSprite(go.transform.Find("Anim/Key/key1").gameObject, "key0", "key1", "key2", "key3", "key4");
 			}
 			if (cls == "GoldStorePopup")
 			{
