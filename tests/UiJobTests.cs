@@ -488,6 +488,8 @@ public class UiJobTests
 		ToMap();
 		Back();
 		var weekendButton = GameObject.Find("Camera/MapGUI/RightPanel/BtnWeekend").GetComponent<Button2D>();
+		// The challenge runs until this weekend's end, not years on.
+		Assert.Matches(@"^([1-6] DAYS?|\d+ HOURS|\d+ MINS?)$", GameObject.Find("Camera/MapGUI/RightPanel/TxtWeekendTimeCount").GetComponent<TextCtrl>().Text);
 		Func<EntryWeeklyChallengePopup> entry = () => PopupInSceneManager.inst.GetPopupByType("EntryWeeklyChallengePopup").GetComponent<EntryWeeklyChallengePopup>();
 		// Before level 10 is cleared the challenge is locked: its OK only closes it.
 		TapOn(weekendButton);

@@ -5,6 +5,8 @@
 // optional (its format is described in ImageMessage.cs). Example:
 //   { "GameStarted": { "parameters": { "responseType": "ShopOffer", "productId": "hard.currency.15" } } }
 // A missing file or decision point answers { "parameters": {} }; a file that is not such JSON answers through onError.
+// A reply may name weekly dates, { "weekly": { "someEndDate": "Monday" } }: as a campaign run anew each week, each named
+// parameter gets the date ("dd-MM-yyyy") of the next such day after today.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -130,8 +132,14 @@ namespace DeltaDNA
 				var path = Application.streamingAssetsPath + "/DeltaDNA/Engagements.json";
 				var all = File.Exists(path) ? JsonConvert.DeserializeObject<JObject>(File.ReadAllText(path), settings) ?? new JObject() : new JObject();
 				reply = all[engagement.DecisionPoint] as JObject ?? new JObject { ["parameters"] = new JObject() };
+				if (reply["weekly"] is JObject weekly && reply.Remove("weekly"))
+					foreach (var day in weekly.Properties())
+					{
+						int ahead = ((int)Enum.Parse<DayOfWeek>((string)day.Value) - (int)DateTime.Today.DayOfWeek + 6) % 7 + 1;
+						reply["parameters"][day.Name] = DateTime.Today.AddDays(ahead).ToString("dd-MM-yyyy", CultureInfo.InvariantCulture);
+					}
 			}
-			catch (Exception e) when (e is JsonException || e is IOException)
+			catch (Exception e) when (e is JsonException || e is IOException || e is ArgumentException)
 			{
 				onError(e);
 				return;
