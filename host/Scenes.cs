@@ -139,7 +139,7 @@ namespace GameHost
 			P.Set(P.Add(main, "Main"), "GoogleAnalytics", ga);
 		}
 
-		/// <summary>The development build's debug canvas (uGUI, screen pixels): its toggle at the top of the screen opens
+		/// <summary>The development build's debug canvas (uGUI, screen pixels): its toggle in the top-right corner opens
 		/// the panel, whose groups are shown by the scene they are named after: the map's (hearts, gold, level unlocks
 		/// with the level's number typed into the input field) and the game screen's (win with one to three stars, lose).</summary>
 		static void DebugCanvas()
@@ -154,7 +154,7 @@ namespace GameHost
 				return e;
 			};
 			var dc = P.Add(go, "DebugCanvas");
-			P.Set(dc, "toggleButton", ui(go.transform, "ToggleButton", 360, 1250, 160, 60).AddComponent<UnityEngine.UI.Button>());
+			P.Set(dc, "toggleButton", ui(go.transform, "ToggleButton", 640, 1265, 160, 30).AddComponent<UnityEngine.UI.Button>());
 			var panel = ui(go.transform, "DebugPanel", 360, 640, 720, 1280);
 			P.Set(dc, "debugPanel", panel);
 			var map = ui(panel.transform, "LevelSelect", 0, 0, 720, 1280).transform;

@@ -339,7 +339,7 @@ public class LiveBoardTests : IDisposable
 		Live.Open(1);
 		int gold = PPLSDK.GoldStore.GetGoldLeft();
 		// The development build's debug canvas: its toggle opens the panel, whose game-screen group wins with three stars.
-		GameHost.Runner.Tap(360, 1250);
+		GameHost.Runner.Tap(640, 1265);
 		GameHost.Runner.Tap(360, 870);
 		// Next is tapped again and again from the start: it is taken only once the three-star gold has landed.
 		for (int i = 0; i < 100 && SceneManager.inst.currentSceneName == "GameScreen"; i++) GameHost.Runner.Tap(360, 360);
