@@ -56,7 +56,7 @@ namespace GameHost
 			new[] { "ShopPopup", "ShopPopup" },
 			new[] { "ShopSuccessPopup", "ShopConfirmPopup" },
 			new[] { "SocialInterationPopup", "SocialReengagementPopup", "Anim/Paper/PaperGrp/Paper" },
-			new[] { "WeekendRewardPopup", "WeekendRewardPopup", "Anim/Amount", "Anim/Reward" },
+			new[] { "WeekendRewardPopup", "WeekendRewardPopup" },
 			new[] { "WinPopup", "SummaryWinPopup", "MainBot" },
 			new[] { "WorldTransitionPopup", "WorldTransitionPopup", "ButtonSelectionGrp/Current", "ButtonSelectionGrp/Next", "ButtonSelectionGrp/Previous" },
 		};
@@ -159,6 +159,27 @@ namespace GameHost
 				foreach (var step in new[] { "1winto2", "2winto3", "3wintoX", "1fail", "2fail", "3fail" }) clips.AddClip(new AnimationClip { name = step, length = 1f }, step);
 			}
 			if (cls == "WorldTransitionPopup") P.Set(popup, "WorldTransitionSlot", WorldCard());
+			// The weekend's reward boxes (each its idle clip, reward picture and amount), laid out side by side for one to
+			// three rewards, and the popup's clip per count ("reward1".."reward3", a second each).
+			if (cls == "WeekendRewardPopup")
+			{
+				P.Set(popup, "rewardPanel", Enumerable.Range(1, 3).Select(i =>
+				{
+					var anim = P.Path(go, "RewardBox" + i + "/Anim");
+					anim.AddComponent<Animation>().AddClip(new AnimationClip { name = "rewardbox_idle" }, "rewardbox_idle");
+					P.Path(anim, "Reward").AddSprite();
+					P.Text(anim, "Amount");
+					return anim.transform.parent;
+				}).ToArray());
+				P.Set(popup, "boosterPanelPos", Enumerable.Range(0, 4).Select(n => new PresetPosition
+				{
+					pos = Enumerable.Range(0, 3).Select(i => new Vector3((i - (n - 1) / 2f) * 200, 0, 0)).ToArray(),
+					active = Enumerable.Range(0, 3).Select(i => i < n).ToArray(),
+				}).ToArray());
+				P.Set(popup, "rewardAnimSprites", Enumerable.Range(1, 3).Select(i => P.Obj("RewardSprite" + i, go).AddSprite()).ToArray());
+				var clips = (Animation)P.Get(popup, "mainAnim");
+				for (int n = 1; n <= 3; n++) clips.AddClip(new AnimationClip { name = "reward" + n, length = 1f }, "reward" + n);
+			}
 			// The gate's unlock animations (the search's result, the gold purchase) end in the helper's SeqFinish event.
 			if (cls == "ChapterGatePopup")
 			{

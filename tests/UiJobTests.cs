@@ -510,6 +510,19 @@ public class UiJobTests
 		Assert.Equal("GameScreen", SceneManager.inst.currentSceneName);
 		Assert.True(WeekendEventManager.GetInstance().IsUserInEvent);
 		Assert.Same(WeekendLevelDataManager.GetLevelDataByName(LevelDataManager.GetSelectedLevelData().name), LevelDataManager.GetSelectedLevelData());
+		// Its three levels, each started from its flyer and won, the summary's Next going on through the progress bar:
+		// then the reward popup shows the challenge's reward.
+		var reward = WeekendEventManager.GetInstance().SelectedReward.Single();
+		for (int level = 1; level <= 3; level++)
+		{
+			Runner.Tap(360, 640); Runner.Run(120);
+			GameSceneManager.boardManager.Score = 100000;
+			ToGameManager((int)GameSceneCommandEvent.Win);
+			Runner.Run(120);
+			Runner.Tap(360, 359.71f); Runner.Run(300);
+		}
+		Assert.Equal("WeekendRewardPopup", Top);
+		Assert.Equal("x" + reward.Value, PopupInSceneManager.inst.GetPopupByType("WeekendRewardPopup").transform.Find("RewardBox1/Anim/Amount").GetComponent<TextMesh>().text);
 	});
 
 	[Fact]
