@@ -126,10 +126,11 @@ namespace GameHost
 		static Transform Blank(string name) { var go = P.Obj(name); go.AddSprite(); return go.transform; }
 
 		/// <summary>The map's GUI under the camera: the three panels, the heart bars, the side-bar buttons and the gold
-		/// and mail counters. The option button is at the top-left, the heart bar at the top.</summary>
+		/// and mail counters. The option button is at the top-left, the heart bar at the top. Its object is named
+		/// "LevelSelectGUI": the shop opened from it is told that name, which its purchases check.</summary>
 		static Component Gui(GameObject cam)
 		{
-			var go = P.Obj("MapGUI", cam, 0, 0, -10);
+			var go = P.Obj("LevelSelectGUI", cam, 0, 0, -10);
 			var topPanel = P.Obj("TopPanel", go);
 			var top = P.Obj("Anim", topPanel);
 			// "BARtop-In" slides the bar down into its place.

@@ -132,6 +132,8 @@ namespace GameHost
 			if (HasField(type, "friendPanelPrefab") && (name == "BriefPopup" || name == "WinPopup" || name == "FailPopup"))
 				P.Set(popup, "friendPanelPrefab", FriendPanel());
 			P.Fill(popup, 1);
+			// The shop's close stands below its panels' buy buttons.
+			if (cls == "ShopPopup") ((Component)P.Get(popup, "ButtonClose")).transform.localPosition = new Vector3(0, -450, -1);
 			// A side popup's root sits at the screen's bottom-left (SnapSidePopup.UpdateLayout), not at its centre as the
 			// others do: its buttons go up from the screen's lower middle, not around that corner.
 			if (IsA(type, "SnapSidePopup"))
@@ -159,6 +161,10 @@ namespace GameHost
 				foreach (var step in new[] { "1winto2", "2winto3", "3wintoX", "1fail", "2fail", "3fail" }) clips.AddClip(new AnimationClip { name = step, length = 1f }, step);
 			}
 			if (cls == "WorldTransitionPopup") P.Set(popup, "WorldTransitionSlot", WorldCard());
+			// The bought booster's icon plays its purchase clip ("StartAnim"), which ends in "Finish", where the popup closes.
+			if (cls == "ShopConfirmPopup")
+				foreach (var icon in new[] { "Icon_PlusMaxHeart", "Icon_GoldIdol", "Icon_DiamondIdol", "Icon_FastHeartCoolDown" })
+					P.Animator(((Component)P.Get(popup, icon)).gameObject, new RuntimeAnimatorController { name = "ShopIcon" }.AddTransition("StartAnim", "Finish"));
 			// The weekend's reward boxes (each its idle clip, reward picture and amount), laid out side by side for one to
 			// three rewards, and the popup's clip per count ("reward1".."reward3", a second each).
 			if (cls == "WeekendRewardPopup")

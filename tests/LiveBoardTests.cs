@@ -586,15 +586,25 @@ public class BoosterTests : IDisposable
 	{
 		Live.Open(1, () =>
 		{
-			// The first start's brief goes; the map's shop sells the idol, confirmed with OK.
+			// The first start's brief goes; the map's shop sells the Heart Bucket (more heart slots, filled at once), then with 100 gold
+			// more the idol, each through its own buy button and confirmed with OK, whose popup closes by itself once the
+			// icon's purchase animation has ended.
 			GameHost.Runner.Execute("key Escape", TextWriter.Null);
 			GameHost.Runner.Run(30);
 			Progress();
 			TapOn(GameObject.Find("BtnShop").transform);
-			TapOn(GameObject.FindObjectsOfType<PanelPermanantBooster>().First(p => p.BoosterType == BoosterTypeDef.GoldIdol).PurchaseIcon);
-			TapOn(GameObject.FindObjectsOfType<ShopConfirmPopup>().Single().ButtonOK);
+			Action<BoosterTypeDef> buy = type =>
+			{
+				TapOn(GameObject.FindObjectsOfType<PanelPermanantBooster>().First(p => p.BoosterType == type).PurchaseIcon);
+				TapOn(GameObject.FindObjectsOfType<ShopConfirmPopup>().Single().ButtonOK);
+				Assert.Equal("ShopPopup", PopupInSceneManager.inst.GetLatestPopupName());
+				Charged(type);
+			};
+			buy(BoosterTypeDef.PlusMaxHeart);
+			Assert.Equal(PPLSDKConfig.inst.ExtraHeartSlot, UserItemHandler.GetInstance().Controller.Hearts);
+			Progress();
+			buy(BoosterTypeDef.GoldIdol);
 			Assert.Contains("goldTouch", UserProgressHandler.GetInstance().Controller.GetPermanentBoosters());
-			Charged(BoosterTypeDef.GoldIdol);
 			for (int i = 0; i < 4 && !PopupInSceneManager.inst.IsNoPopupOpen(); i++) { GameHost.Runner.Execute("key Escape", TextWriter.Null); GameHost.Runner.Run(30); }
 		});
 		// The level's paths hold 4 tiles; with the idol the cube dragged along row 3 goes one tile further, to (4,3).

@@ -226,7 +226,7 @@ public class UiJobTests
 		ToMap();
 		Back();
 		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
-		var music = GameObject.Find("Camera/MapGUI/LeftPanel/BtnMusic").GetComponent<BoxCollider2D>();
+		var music = GameObject.Find("Camera/LevelSelectGUI/LeftPanel/BtnMusic").GetComponent<BoxCollider2D>();
 		Assert.False(music.enabled);
 		// The option button opens the side bar: sound, music, trophy, how to play...
 		Runner.Tap(75, 1205); Runner.Run(30);
@@ -289,7 +289,7 @@ public class UiJobTests
 		ToMap();
 		Back();
 		// The starter pack's icon in the left panel's first package slot, at (206.25, 1092.5).
-		Assert.NotNull(GameObject.Find("Camera/MapGUI/LeftPanel/Anim/Package_1/StarterBundleIcon(Clone)"));
+		Assert.NotNull(GameObject.Find("Camera/LevelSelectGUI/LeftPanel/Anim/Package_1/StarterBundleIcon(Clone)"));
 		Runner.Tap(206.25f, 1092.5f); Runner.Run(60);
 		Assert.Equal("GoldPackage", Top);
 		Assert.IsType<StarterPackagePopup>(PopupInSceneManager.inst.GetPopupByType("GoldPackage"));
@@ -487,9 +487,9 @@ public class UiJobTests
 	{
 		ToMap();
 		Back();
-		var weekendButton = GameObject.Find("Camera/MapGUI/RightPanel/BtnWeekend").GetComponent<Button2D>();
+		var weekendButton = GameObject.Find("Camera/LevelSelectGUI/RightPanel/BtnWeekend").GetComponent<Button2D>();
 		// The challenge runs until this weekend's end, not years on.
-		Assert.Matches(@"^([1-6] DAYS?|\d+ HOURS|\d+ MINS?)$", GameObject.Find("Camera/MapGUI/RightPanel/TxtWeekendTimeCount").GetComponent<TextCtrl>().Text);
+		Assert.Matches(@"^([1-6] DAYS?|\d+ HOURS|\d+ MINS?)$", GameObject.Find("Camera/LevelSelectGUI/RightPanel/TxtWeekendTimeCount").GetComponent<TextCtrl>().Text);
 		Func<EntryWeeklyChallengePopup> entry = () => PopupInSceneManager.inst.GetPopupByType("EntryWeeklyChallengePopup").GetComponent<EntryWeeklyChallengePopup>();
 		// Before level 10 is cleared the challenge is locked: its OK only closes it.
 		TapOn(weekendButton);
