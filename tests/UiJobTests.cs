@@ -298,14 +298,20 @@ public class UiJobTests
 	[Fact]
 	public void ChapterGateOpensItsPopupAndPassingItUnlocksTheNextChapter() => Fresh(() =>
 	{
-		// Chapter 1's levels won, as the game records each win.
-		for (int id = 1; id <= 4; id++) UserProgressHandler.GetInstance().Controller.UnlockNextLevel(id);
+		// Chapter 1's first levels won, as the game records each win; then level 4 from its node.
+		for (int id = 1; id <= 3; id++) UserProgressHandler.GetInstance().Controller.UnlockNextLevel(id);
 		ToMap();
 		Back();
 		Func<string, Vector3> node = n => GameObject.Find("Map/" + n).transform.position;
 		Action<string> tapNode = n => { Runner.Tap(node(n).x, node(n).y - CameraY); Runner.Run(60); };
-		// The first gate gives free gold first.
-		tapNode("Chapter1/Level10001");
+		tapNode("Chapter1/Level4");
+		BriefPlayToGame();
+		Runner.Tap(360, 452.5f); Runner.Run(30);
+		GameSceneManager.boardManager.Score = 100000;
+		ToGameManager((int)GameSceneCommandEvent.Win);
+		Runner.Run(120);
+		// The summary's Next: the map walks on to the first gate, which gives free gold first.
+		Runner.Tap(360, 359.71f); Runner.Run(600);
 		Assert.Equal("FreeGoldPrizePopup", Top);
 		Runner.Tap(172.5f, 358.75f); Runner.Run(60);
 		Assert.Equal("BuyFreeGoldPopup", Top);
