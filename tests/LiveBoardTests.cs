@@ -260,8 +260,9 @@ public class LiveBoardTests : IDisposable
 		Engine.Run(600);
 		Assert.True(bm.GameConstraint < start - 5f, "time left " + bm.GameConstraint);
 		Assert.Equal(GameSceneState.Play, Live.Game.GameSceneCurrentState);
-		Engine.Run(60 * 70);
-		Assert.Equal(0, (int)bm.GameConstraint);
+		// A move released just after the clock stopped spends one more, -0.03 becomes -1.03: the level ends.
+		bm.GameConstraint = -1.03f;
+		Engine.Run(60);
 		Assert.Equal(GameSceneState.Lose, Live.Game.GameSceneCurrentState);
 		Assert.NotNull(GameObject.Find("FailConfirmPopup(Clone)"));
 	}

@@ -357,7 +357,7 @@ namespace GameScenes
             var passScoreRequirement = isPassScoreRequirement();
             // The constraint is a float holding moves left or time left; the truncating cast
             // treats anything under 1.0 as out of moves, so a timer at 0.7 already counts as zero.
-            var isOutOfMove = (int)boardManager.GameConstraint == 0;
+            var isOutOfMove = (int)boardManager.GameConstraint <= 0;
             // While a time bomb is counting down the score check is forced to fail, so the level
             // cannot be won until the bomb sequence has resolved, even if the score target is
             // already met.
