@@ -410,6 +410,7 @@ public partial class LevelSelect : BaseScene
         }
 
         setupGiftChests();
+        SyncDataWithAchievementManager();
         drawMoreMoveIndicator();
 
         currentChapter = LevelDataManager.GetChapterData(lastUnlockedLevel);

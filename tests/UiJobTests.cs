@@ -171,7 +171,16 @@ public class UiJobTests
 		ServicesTests.RunUntil(() => Me.Gold == 0);
 		Runner.Run(30);
 		Assert.Equal(0, PPLSDK.GoldStore.GetGoldLeft());
-		// A second start with the same save: level 1's node is passed, with its three stars.
+		// Nine more levels won with three stars (and the gates between passed), as the game records each win.
+		var progress = UserProgressHandler.GetInstance().Controller;
+		for (int id = 2; id <= 10; id++)
+		{
+			progress.SetLevelHighScore(id, 100000);
+			int next = progress.UnlockNextLevel(id);
+			if (UserProgress.IsGateLevel(next)) progress.UnlockNextLevel(next);
+		}
+		// A second start with the same save: level 1's node is passed, with its three stars, and the map counts ten
+		// levels with three stars for Star Collector.
 		var save = Application.persistentDataPath;
 		Engine.Reset();
 		Application.persistentDataPath = save;
@@ -181,7 +190,8 @@ public class UiJobTests
 		var node = GameObject.Find("Map/Chapter1/Level1").transform;
 		Assert.Equal("green", node.Find("Anim/Sprite").GetComponent<SpriteRenderer>().sprite.name);
 		for (int s = 1; s <= 3; s++) Assert.True(node.Find("Anim/Stars/Star" + s + "/star" + s).gameObject.activeSelf);
-		Assert.False(GameObject.Find("Map/Chapter1/Level2").transform.Find("Anim/Stars/Star1/star1").gameObject.activeSelf);
+		Assert.False(GameObject.Find("Map/Chapter3/Level11").transform.Find("Anim/Stars/Star1/star1").gameObject.activeSelf);
+		Assert.True(AchievementManager.AchievementList.First(a => a.Id == "achievement_star_collector").IsAchievementComplete);
 	});
 
 	[Fact]
