@@ -121,7 +121,7 @@ public class MetaTests
 		Assert.Equal(1, rewards.RedeemReward("threeStars", 3));
 		Assert.Equal(0, rewards.RedeemReward("threeStars", 3));
 		Assert.Equal(1, rewards.RedeemReward("threeStars", 4));
-		Assert.Equal(10, rewards.RedeemReward("firstGate"));
+		Assert.Equal(8, rewards.RedeemReward("firstGate"));
 		Assert.False(rewards.IsRewardAvailable("firstGate"));
 		Assert.Equal(2, rewards.RedeemReward("dailyGold"));
 		Assert.False(rewards.IsRewardAvailable("dailyGold"));
