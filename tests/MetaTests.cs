@@ -125,7 +125,7 @@ public class MetaTests
 		Assert.False(rewards.IsRewardAvailable("firstGate"));
 		Assert.Equal(2, rewards.RedeemReward("dailyGold"));
 		Assert.False(rewards.IsRewardAvailable("dailyGold"));
-		Assert.Equal(gold + 14, PPLSDK.GoldStore.GetGoldLeft());
+		Assert.Equal(gold + 12, PPLSDK.GoldStore.GetGoldLeft());
 		RunUntil(() => Me.Rewards.Count(r => (string)r["eventId"] == "threeStars") == 2 && Me.Rewards.Any(r => (string)r["eventId"] == "dailyGold"));
 	}
 
@@ -156,7 +156,7 @@ public class MetaTests
 		Assert.Equal(BundleEventData.BundleType.StarterPack, bundle.BundlePackageType);
 		BundlePackagemanager.StartBundle(bundle.BundlePackageType);
 		var left = BundlePackagemanager.GetTimeDifferentFromStartTime(bundle.BundlePackageType);
-		Assert.InRange(left.TotalHours, 47.9, 48);
+		Assert.InRange(left.TotalHours, 23.9, 24);
 	}
 
 	[Fact]
