@@ -200,6 +200,7 @@ public class AdsPromotionPopup : SnapCenterPopup
 
     private void goldPurchaseSuccessful(PurchaseResult result)
     {
+        if (result.status != PurchaseStatus.SUCCESS) return;
         int amount = result.goldItem.CurrencyAmount;
         Debug.LogWarning("AdsPromotionPopup goldPurchaseSuccessful: " + amount);
         TimeSpan ts = AdsPromoManager.GetInstance().GetTimeDifferentFromStartTime(promotionData.Name);

@@ -203,6 +203,7 @@ public class HeartOfferPackPopup : SnapCenterPopup
 
     private void goldPurchaseSuccessful(PurchaseResult result)
     {
+        if (result.status != PurchaseStatus.SUCCESS) return;
         System.TimeSpan ts = BundlePackagemanager.GetTimeDifferentFromStartTime(bundleData.BundlePackageType);
         StandardEventWrapper.GetInstance().SpecialOfferAccept(result.goldItem.ProductId, (int)ts.TotalSeconds);
         // The booster step runs as a coroutine so the analytics calls below are not delayed by its

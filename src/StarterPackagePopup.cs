@@ -216,6 +216,7 @@ public class StarterPackagePopup : SnapCenterPopup
 
     private void goldPurchaseSuccessful(PurchaseResult result)
     {
+        if (result.status != PurchaseStatus.SUCCESS) return;
         TimeSpan end = BundlePackagemanager.GetTimeDifferentFromStartTime(this.bundleData.BundlePackageType);
 
         StandardEventWrapper.GetInstance().SpecialOfferAccept(result.goldItem.ProductId, (int)end.TotalSeconds);

@@ -302,7 +302,21 @@ public class UiJobTests
 		Assert.NotNull(GameObject.Find("Camera/MapGUI/LeftPanel/Anim/Package_1/StarterBundleIcon(Clone)"));
 		Runner.Tap(206.25f, 1092.5f); Runner.Run(60);
 		Assert.Equal("GoldPackage", Top);
-		Assert.IsType<StarterPackagePopup>(PopupInSceneManager.inst.GetPopupByType("GoldPackage"));
+		var offer = Assert.IsType<StarterPackagePopup>(PopupInSceneManager.inst.GetPopupByType("GoldPackage"));
+		// Its Buy: the store answers unpaid (cancelled), and nothing is bought.
+		int gold = PPLSDK.GoldStore.GetGoldLeft();
+		bool cancelled = false;
+		var errors = new System.Collections.Generic.List<string>();
+		Action<Soomla.Store.PurchasableVirtualItem> seen = item => cancelled = true;
+		Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) errors.Add(text); };
+		Soomla.Store.StoreEvents.OnMarketPurchaseCancelled += seen;
+		Application.logMessageReceived += log;
+		try { TapOn(offer.ButtonBuy); ServicesTests.RunUntil(() => cancelled || errors.Count > 0); Runner.Run(60); }
+		finally { Soomla.Store.StoreEvents.OnMarketPurchaseCancelled -= seen; Application.logMessageReceived -= log; }
+		Assert.Empty(errors);
+		Assert.Equal("GoldPackage", Top);
+		Assert.Equal(gold, PPLSDK.GoldStore.GetGoldLeft());
+		Assert.Contains(BundleEventData.BundleType.StarterPack, BundlePackagemanager.GetAllAvaliableBundleInSaveData());
 	});
 
 	[Fact]
