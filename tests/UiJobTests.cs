@@ -330,6 +330,7 @@ public class UiJobTests
 		Action<string> tapNode = n => { Runner.Tap(node(n).x, node(n).y - CameraY); Runner.Run(60); };
 		tapNode("Chapter1/Level4");
 		BriefPlayToGame();
+		// Its tutorial's Next, then the win.
 		Runner.Tap(360, 452.5f); Runner.Run(30);
 		GameSceneManager.boardManager.Score = 100000;
 		ToGameManager((int)GameSceneCommandEvent.Win);
