@@ -171,7 +171,16 @@ public class UiJobTests
 		ServicesTests.RunUntil(() => Me.Gold == 0);
 		Runner.Run(30);
 		Assert.Equal(0, PPLSDK.GoldStore.GetGoldLeft());
-		// A second start with the same save: level 1's node is passed, with its three stars.
+		// Nine more levels won with three stars (and the gates between passed), as the game records each win.
+		var progress = UserProgressHandler.GetInstance().Controller;
+		for (int id = 2; id <= 10; id++)
+		{
+			progress.SetLevelHighScore(id, 100000);
+			int next = progress.UnlockNextLevel(id);
+			if (UserProgress.IsGateLevel(next)) progress.UnlockNextLevel(next);
+		}
+		// A second start with the same save: level 1's node is passed, with its three stars, and the map counts ten
+		// levels with three stars for Star Collector.
 		var save = Application.persistentDataPath;
 		Engine.Reset();
 		Application.persistentDataPath = save;
@@ -181,7 +190,8 @@ public class UiJobTests
 		var node = GameObject.Find("Map/Chapter1/Level1").transform;
 		Assert.Equal("green", node.Find("Anim/Sprite").GetComponent<SpriteRenderer>().sprite.name);
 		for (int s = 1; s <= 3; s++) Assert.True(node.Find("Anim/Stars/Star" + s + "/star" + s).gameObject.activeSelf);
-		Assert.False(GameObject.Find("Map/Chapter1/Level2").transform.Find("Anim/Stars/Star1/star1").gameObject.activeSelf);
+		Assert.False(GameObject.Find("Map/Chapter3/Level11").transform.Find("Anim/Stars/Star1/star1").gameObject.activeSelf);
+		Assert.True(AchievementManager.AchievementList.First(a => a.Id == "achievement_star_collector").IsAchievementComplete);
 	});
 
 	[Fact]
@@ -292,20 +302,41 @@ public class UiJobTests
 		Assert.NotNull(GameObject.Find("Camera/LevelSelectGUI/LeftPanel/Anim/Package_1/StarterBundleIcon(Clone)"));
 		Runner.Tap(206.25f, 1092.5f); Runner.Run(60);
 		Assert.Equal("GoldPackage", Top);
-		Assert.IsType<StarterPackagePopup>(PopupInSceneManager.inst.GetPopupByType("GoldPackage"));
+		var offer = Assert.IsType<StarterPackagePopup>(PopupInSceneManager.inst.GetPopupByType("GoldPackage"));
+		// Its Buy: the store answers unpaid (cancelled), and nothing is bought.
+		int gold = PPLSDK.GoldStore.GetGoldLeft();
+		bool cancelled = false;
+		var errors = new System.Collections.Generic.List<string>();
+		Action<Soomla.Store.PurchasableVirtualItem> seen = item => cancelled = true;
+		Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) errors.Add(text); };
+		Soomla.Store.StoreEvents.OnMarketPurchaseCancelled += seen;
+		Application.logMessageReceived += log;
+		try { TapOn(offer.ButtonBuy); ServicesTests.RunUntil(() => cancelled || errors.Count > 0); Runner.Run(60); }
+		finally { Soomla.Store.StoreEvents.OnMarketPurchaseCancelled -= seen; Application.logMessageReceived -= log; }
+		Assert.Empty(errors);
+		Assert.Equal("GoldPackage", Top);
+		Assert.Equal(gold, PPLSDK.GoldStore.GetGoldLeft());
+		Assert.Contains(BundleEventData.BundleType.StarterPack, BundlePackagemanager.GetAllAvaliableBundleInSaveData());
 	});
 
 	[Fact]
 	public void ChapterGateOpensItsPopupAndPassingItUnlocksTheNextChapter() => Fresh(() =>
 	{
-		// Chapter 1's levels won, as the game records each win.
-		for (int id = 1; id <= 4; id++) UserProgressHandler.GetInstance().Controller.UnlockNextLevel(id);
+		// Chapter 1's first levels won, as the game records each win; then level 4 from its node.
+		for (int id = 1; id <= 3; id++) UserProgressHandler.GetInstance().Controller.UnlockNextLevel(id);
 		ToMap();
 		Back();
 		Func<string, Vector3> node = n => GameObject.Find("Map/" + n).transform.position;
 		Action<string> tapNode = n => { Runner.Tap(node(n).x, node(n).y - CameraY); Runner.Run(60); };
-		// The first gate gives free gold first.
-		tapNode("Chapter1/Level10001");
+		tapNode("Chapter1/Level4");
+		BriefPlayToGame();
+		// Its tutorial's Next, then the win.
+		Runner.Tap(360, 452.5f); Runner.Run(30);
+		GameSceneManager.boardManager.Score = 100000;
+		ToGameManager((int)GameSceneCommandEvent.Win);
+		Runner.Run(120);
+		// The summary's Next: the map walks on to the first gate, which gives free gold first.
+		Runner.Tap(360, 359.71f); Runner.Run(600);
 		Assert.Equal("FreeGoldPrizePopup", Top);
 		Runner.Tap(172.5f, 358.75f); Runner.Run(60);
 		Assert.Equal("BuyFreeGoldPopup", Top);
