@@ -100,6 +100,7 @@ public class WeekendEventManager
     public void ExitEvent()
     {
         isUserInEvent = false;
+        LevelDataManager.ClearSelectedLevleData();
     }
 
     private void FinishEvent()

@@ -190,7 +190,7 @@ public class UiJobTests
 		var node = GameObject.Find("Map/Chapter1/Level1").transform;
 		Assert.Equal("green", node.Find("Anim/Sprite").GetComponent<SpriteRenderer>().sprite.name);
 		for (int s = 1; s <= 3; s++) Assert.True(node.Find("Anim/Stars/Star" + s + "/star" + s).gameObject.activeSelf);
-		Assert.False(GameObject.Find("Map/Chapter3/Level11").transform.Find("Anim/Stars/Star1/star1").gameObject.activeSelf);
+		Assert.False(GameObject.Find("Map/Chapter3/Level" + progress.GetLastUnlockedNodeId(false)).transform.Find("Anim/Stars/Star1/star1").gameObject.activeSelf);
 		Assert.True(AchievementManager.AchievementList.First(a => a.Id == "achievement_star_collector").IsAchievementComplete);
 	});
 
@@ -554,6 +554,11 @@ public class UiJobTests
 		}
 		Assert.Equal("WeekendRewardPopup", Top);
 		Assert.Equal("x" + reward.Value, PopupInSceneManager.inst.GetPopupByType("WeekendRewardPopup").transform.Find("RewardBox1/Anim/Amount").GetComponent<TextMesh>().text);
+		// Its OK leaves the challenge for the map, which looks at the player's own next level.
+		TapOn(PopupInSceneManager.inst.GetPopupByType("WeekendRewardPopup").transform.Find("ButtonOK"));
+		Runner.Run(300);
+		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
+		Assert.InRange(GameObject.Find("Map/Chapter3/Level" + progress.GetLastUnlockedNodeId(false)).transform.position.y - CameraY, 0, 1280);
 	});
 
 	[Fact]
