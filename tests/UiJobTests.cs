@@ -136,6 +136,13 @@ public class UiJobTests
 	{
 		SceneManager.inst.PushMessageData(new MessageData { To = (int)SceneStateManager.SceneStateType.GameManager, EventType = eventType });
 	}
+	/// <summary>The level on the game screen won (its score past the targets), up to its summary.</summary>
+	static void WinLevel()
+	{
+		GameSceneManager.boardManager.Score = 100000;
+		ToGameManager((int)GameSceneCommandEvent.Win);
+		Runner.Run(120);
+	}
 
 	static GameServer.User Me { get { return Server.running.Users.FirstOrDefault(u => u.Id.ToString() == PPLSDK.AccountId); } }
 
@@ -332,9 +339,7 @@ public class UiJobTests
 		BriefPlayToGame();
 		// Its tutorial's Next, then the win.
 		Runner.Tap(360, 452.5f); Runner.Run(30);
-		GameSceneManager.boardManager.Score = 100000;
-		ToGameManager((int)GameSceneCommandEvent.Win);
-		Runner.Run(120);
+		WinLevel();
 		// The summary's Next: the map walks on to the first gate, which gives free gold first.
 		Runner.Tap(360, 359.71f); Runner.Run(600);
 		Assert.Equal("FreeGoldPrizePopup", Top);
@@ -412,9 +417,7 @@ public class UiJobTests
 		for (int level = 1; level <= 2; level++)
 		{
 			BriefPlayToGame();
-			GameSceneManager.boardManager.Score = 100000;
-			ToGameManager((int)GameSceneCommandEvent.Win);
-			Runner.Run(120);
+			WinLevel();
 			// Next: back to the map, which unlocks the next level and opens its brief.
 			Runner.Tap(360, 359.71f); Runner.Run(600);
 		}
@@ -547,9 +550,7 @@ public class UiJobTests
 		for (int level = 1; level <= 3; level++)
 		{
 			Runner.Tap(360, 640); Runner.Run(120);
-			GameSceneManager.boardManager.Score = 100000;
-			ToGameManager((int)GameSceneCommandEvent.Win);
-			Runner.Run(120);
+			WinLevel();
 			Runner.Tap(360, 359.71f); Runner.Run(300);
 		}
 		Assert.Equal("WeekendRewardPopup", Top);
@@ -607,9 +608,7 @@ public class UiJobTests
 		Back();
 		TapOn(GameObject.Find("Map/Chapter1/Level3").transform);
 		BriefPlayToGame();
-		GameSceneManager.boardManager.Score = 100000;
-		ToGameManager((int)GameSceneCommandEvent.Win);
-		Runner.Run(120);
+		WinLevel();
 		int boosters = BoosterManager.inst.GetNumberBooster(BoosterTypeDef.ShuffleBoard);
 		// The summary's Next: the map walks on to level 4, whose chest opens and gives its booster.
 		Runner.Tap(360, 359.71f); Runner.Run(360);
