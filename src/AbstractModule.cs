@@ -97,6 +97,7 @@ public abstract class AbstractModule<T> : IModule where T : IUserData, new()
         if (result.Success)
         {
             this.pendingTransactionList.Remove(this.sendingTransaction);
+            this.sendingTransaction = null;
             this.saveLocally();
 
             if (this.pendingTransactionList.IsEmpty() == false)
@@ -114,9 +115,8 @@ public abstract class AbstractModule<T> : IModule where T : IUserData, new()
             // A failed transaction stays at the head of the queue. Nothing retries here; the next
             // send attempt posts it again.
             this.saveLocally();
+            this.sendingTransaction = null;
         }
-
-        this.sendingTransaction = null;
     }
 
     protected void loadRemotely()
