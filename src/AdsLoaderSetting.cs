@@ -63,6 +63,7 @@ public class AdsLoaderManager : MonoBehaviour
 
 		if(adsSetting != null){
 			currentAdsSetting = adsSetting;
+			currentPage = 0;
 			try{
 				if(adsSetting.multiPage){
 					// Multi-page entries must name a Transform array field. A pageNo outside the
