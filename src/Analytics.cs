@@ -157,7 +157,7 @@ public class Analytics
             var lastSessionDate = DateTime.Parse(lastSessionDateTemp);
             // Stored dates on or after today count as the same day, so a clock moved backwards
             // never logs a second daily event.
-            if (dateNow.CompareTo(lastSessionDate) <= 0 || dateNow.Day == lastSessionDate.Day)
+            if (dateNow.CompareTo(lastSessionDate.Date) <= 0)
             {
                 isNewDay = false;
             }
