@@ -415,7 +415,11 @@ public class AnalyticsHelper : Analytics {
 		{
 			// Parses a string written with DateTime.Now.ToString() in the current culture; a
 			// culture change between runs can make this parse fail.
-			DateTime priorTime = DateTime.Parse(PersistentStorage.GetString("DailyReportGoldDate"));
+			DateTime priorTime;
+			if (!DateTime.TryParse(PersistentStorage.GetString("DailyReportGoldDate"), out priorTime))
+			{
+				priorTime = DateTime.MinValue;
+			}
 			TimeSpan timespan = DateTime.Now - priorTime;
 
 			//have we passed 1 day?
@@ -439,7 +443,11 @@ public class AnalyticsHelper : Analytics {
 	{
 		if (PersistentStorage.Exists("DailyReportMaxLevel"))
 		{
-			DateTime priorTime = DateTime.Parse(PersistentStorage.GetString("DailyReportMaxLevel"));
+			DateTime priorTime;
+			if (!DateTime.TryParse(PersistentStorage.GetString("DailyReportMaxLevel"), out priorTime))
+			{
+				priorTime = DateTime.MinValue;
+			}
 			TimeSpan timespan = DateTime.Now - priorTime;
 			
 			//have we passed 1 day?

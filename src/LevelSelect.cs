@@ -1545,7 +1545,11 @@ public partial class LevelSelect : BaseScene
             string lastReengagementTimeStr = PersistentStorage.GetString("LastReengagementTime");
             if (!string.IsNullOrEmpty(lastReengagementTimeStr))
             {
-                System.DateTime lastReengagementTime = System.DateTime.Parse(lastReengagementTimeStr);
+                System.DateTime lastReengagementTime;
+                if (!System.DateTime.TryParse(lastReengagementTimeStr, out lastReengagementTime))
+                {
+                    lastReengagementTime = System.DateTime.MinValue;
+                }
                 //check date difference from Now.
                 double thresHoldDiffDayCount = UnityEngine.Debug.isDebugBuild ? (double)TimeSpan.FromMinutes(0).TotalDays : (double)TimeSpan.FromDays(1).TotalDays;
                 if ((System.DateTime.Now - lastReengagementTime).TotalDays < thresHoldDiffDayCount)

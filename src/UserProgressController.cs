@@ -343,7 +343,11 @@ public class UserProgressController{
             string formattedTime = resultData[0];
             // Parsing uses the current culture and gives an unspecified kind, so the text must
             // come from SetupLotto on the same culture.
-            DateTime resultTime = DateTime.Parse(formattedTime);
+            DateTime resultTime;
+            if (!DateTime.TryParse(formattedTime, out resultTime))
+            {
+                resultTime = DateTime.MinValue;
+            }
             lottoResult.Result = bool.Parse(resultData[1]);
             if(resultTime > DateTime.UtcNow){
                 lottoResult.Status = LottoResult.LottoStatus.Pending;
