@@ -71,9 +71,9 @@ public class AppsFlyerAdsEventTracker : IAdsEventTracker {
 
 		//Fetching price
 		float price_local = productIdDefaultPriceDict [productId];
-		// Uses the current culture, so on some locales the revenue is written with a comma, e.g.
-		// "0,99".
-		var price_str = price_local.ToString ();
+		// Uses the invariant culture, so the revenue is always written with a dot, e.g.
+		// "0.99".
+		var price_str = price_local.ToString (System.Globalization.CultureInfo.InvariantCulture);
 
 		string eventName = "af_purchase";
 		Dictionary<string, string>	eventValues = new Dictionary<string, string>();

@@ -33,7 +33,7 @@ public class AppsFlyerUtil
 			Debug.LogWarning ("AppsFlyerUtil:TrackPurchaseEvent Price: " + pricefromPriductId);
 
 			// The gold amount parameter is not sent; only name and price are reported.
-			AppsFlyer.trackEvent ("Purchase_Product_" + simpleName, pricefromPriductId.ToString ());
+			AppsFlyer.trackEvent ("Purchase_Product_" + simpleName, pricefromPriductId.ToString (System.Globalization.CultureInfo.InvariantCulture));
 		}
 	}
 	

@@ -39,7 +39,7 @@ namespace NorneRel.AdEvents {
 
             // Revenue comes from the default-price table, not from the price argument, and is
             // always reported as USD. For example, a stored 4.99f is sent as the string "4.99".
-            string valueStr = productIdDefaultPriceDict[productId].ToString();
+            string valueStr = productIdDefaultPriceDict[productId].ToString(System.Globalization.CultureInfo.InvariantCulture);
             AppsFlyer.trackRichEvent("af_purchase", new Dictionary<string,string>{
                 { "af_revenue", valueStr },
                 { "af_content_id", productId },
