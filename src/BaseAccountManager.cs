@@ -738,9 +738,12 @@ public abstract class BaseAccountManager<T> : IAccountManager where T : IUserDat
 							
 							// Login by token
 							this.LoginTriesByToken (3, this.ReloginCompleteCallback, this.ReloginFailedCallback);
-						});
+						}, this.ReloginFailedCallback);
 					}
 				});
+			}
+			else {
+				this.isRelogin = false;
 			}
 		}
 	}
