@@ -230,6 +230,14 @@ public class BezierSpline : MonoBehaviour {
 		System.Array.Resize(ref points, points.Length - 3);
 		
 		System.Array.Resize(ref modes, modes.Length - 1);
+		
+		if (loop) {
+			
+			points[points.Length - 1] = points[0];
+			modes[modes.Length - 1] = modes[0];
+			
+			EnforceMode(0);
+		}
 		ClearLUT();
 	}
 
@@ -394,7 +402,7 @@ public class BezierSpline : MonoBehaviour {
 		{
 			// Each endpoint passed between two samples gets a length interpolated from those two
 			// entries.
-			while(!((i - step) >= controlPointProgress) && i >= controlPointProgress)
+			while(pointIndex < segmentLengthTable.Length && !((i - step) >= controlPointProgress) && i >= controlPointProgress)
 			{
 				//Do linear interpolation
 				float weighedMid = (controlPointProgress - (i-step))/step;
