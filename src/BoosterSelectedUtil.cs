@@ -53,13 +53,14 @@ public class SelectedBriefBoosterData
 
     /// <summary>
     /// Copies the given elements, so later changes to the caller's list are not stored. Passing the
-    /// stored list itself would clear it before copying, leaving it empty.
+    /// stored list itself keeps its elements.
     /// </summary>
     public void SetUpLevel(int level, List<BoosterTypeDef> BoosterList)
     {
         LevelID = level;
+        List<BoosterTypeDef> copy = new List<BoosterTypeDef>(BoosterList);
         SelectedBoosterList.Clear();
-        SelectedBoosterList.AddRange(BoosterList);
+        SelectedBoosterList.AddRange(copy);
     }
 }
 
