@@ -102,17 +102,19 @@ public class Button2DReengageBar : Button2DCheckbox
 	{
 		WWW www = new WWW (url);
 		yield return www;
-		if (www.texture != null) {
+		Texture2D texture = www.texture;
+		www.Dispose();
+		if (texture != null) {
 			
 			GameObject imageIcon = new GameObject("image");
 			SpriteRenderer spriteRenderer = imageIcon.AddComponent<SpriteRenderer>();
-			spriteRenderer.sprite = Sprite.Create (www.texture, new Rect(0,0,www.texture.width,www.texture.height), new Vector2(0.5f,0.5f), 1f);
+			spriteRenderer.sprite = Sprite.Create (texture, new Rect(0,0,texture.width,texture.height), new Vector2(0.5f,0.5f), 1f);
 			spriteRenderer.sprite.name = "image";
 			
 			imageIcon.transform.parent = target;
 			// Scales the picture so its height is 100 local units whatever its pixel size, e.g. a
 			// 50 px tall texture gets scale 2.
-			imageIcon.transform.localScale = Vector3.one*100/www.texture.height;
+			imageIcon.transform.localScale = Vector3.one*100/texture.height;
 
 			imageIcon.transform.localPosition = Vector3.zero;
 			imageIcon.transform.localRotation = Quaternion.identity;

@@ -234,17 +234,19 @@ public class FriendSlot : Button2D
     {
         WWW www = new WWW(url);
         yield return www;
+        Texture2D texture = www.texture;
+        www.Dispose();
 
-        if (www.texture != null)
+        if (texture != null)
         {
             GameObject go = new GameObject("image");
             SpriteRenderer rs = go.AddComponent<SpriteRenderer>();
-            rs.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 1f);
+            rs.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f), 1f);
             rs.sprite.name = "image";
             go.transform.parent = target;
             // Scaled so the picture is 100 units high whatever its pixel height. For example, a
             // 200 px image gets a scale of 0.5.
-            go.transform.localScale = Vector3.one * 100.0f / www.texture.height;
+            go.transform.localScale = Vector3.one * 100.0f / texture.height;
             go.transform.localPosition = Vector3.zero;
             go.transform.localRotation = Quaternion.identity;
             // Uses the holder's layer, so the picture is drawn by the same camera.
