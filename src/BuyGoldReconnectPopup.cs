@@ -10,12 +10,13 @@ public class BuyGoldReconnectPopup : SnapSidePopup
   public InternetChecker ConnectionChecker;
 
   private bool isOpen = true;
+  private Coroutine checkerRoutine;
 
   public override void Start()
   {
     base.Start();
     toShow = true;
-    StartCoroutine(internetConnectionChecker());
+    checkerRoutine = StartCoroutine(internetConnectionChecker());
   }
 
   public override bool ProcessInput(bool pressed, bool hold, bool released, Ray ray)
@@ -40,15 +41,24 @@ public class BuyGoldReconnectPopup : SnapSidePopup
   {
     if (pauseStatus)
     {
-      StartCoroutine(internetConnectionChecker());
+      RestartChecker();
     }
     else
     {
       if (ConnectionChecker.ConnectivityStatus != InternetStatus.Connected)
       {
-        StartCoroutine(internetConnectionChecker());
+        RestartChecker();
       }
     }
+  }
+
+  private void RestartChecker()
+  {
+    if (checkerRoutine != null)
+    {
+      StopCoroutine(checkerRoutine);
+    }
+    checkerRoutine = StartCoroutine(internetConnectionChecker());
   }
 
 
