@@ -36,9 +36,8 @@ public class CallbackAddSuccessTest : MonoBehaviour
     {
         // Rounding allows for frame timing, e.g. 2.03 s becomes 2.
         actualDelayFunc1 = Mathf.RoundToInt(Time.time - func1Timer);
-        // Reset to 0, so the next delay is measured from the start of play time and not from this
-        // call.
-        func1Timer = 0f;
+        // Reset to the current time, so the next delay is measured from this call.
+        func1Timer = Time.time;
     }
 
     private void Func2()
@@ -48,6 +47,6 @@ public class CallbackAddSuccessTest : MonoBehaviour
         // Func2 first fires at 3 s, after Func1's first call at 2 s, so both delays are known
         // here.
         IntegrationTest.Assert(actualDelayFunc1 == func1Interval && actualDelayFunc2 == func2Interval);
-        func2Timer = 0f;
+        func2Timer = Time.time;
     }
 }
