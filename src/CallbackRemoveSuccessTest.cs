@@ -32,8 +32,8 @@ public class CallbackRemoveSuccessTest : MonoBehaviour
 
         mono.RegisterForRepeatedCallback(() =>
         {
-            // Runs at 5 s and passes only if both counters are 0 at that point.
-            IntegrationTest.Assert(func1CallCounter == 0 && func2CallCounter == 0);
+            // Runs at 5 s and passes only if both counters still hold their single-call values.
+            IntegrationTest.Assert(func1CallCounter == func1Interval && func2CallCounter == func2Interval);
         },
             5.0f);
     }
