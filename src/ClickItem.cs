@@ -73,7 +73,7 @@ public class ClickItem : AnimatedSprite
 			{
 				// holdTouch lets a finger that slid off and back on re-enter DOWN without a new
 				// press.
-				if(pressed || holdTouch)
+				if((pressed || holdTouch) && state != CLICK_STATE.DISABLED)
 				{
 					touch = true;
 					state = CLICK_STATE.DOWN;
@@ -110,7 +110,7 @@ public class ClickItem : AnimatedSprite
 			{
 				// Leaving while held marks holdTouch so re-entry resumes the press; a release
 				// elsewhere clears it.
-				holdTouch = true;
+				holdTouch = !released;
 				state = CLICK_STATE.UP;
 				
 				OnStateUp();
