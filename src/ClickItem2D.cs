@@ -52,7 +52,7 @@ public class ClickItem2D : AnimatedSprite2D
 
     public bool IntersectRay(Ray ray)
     {
-        return sprite.GetComponent<Collider2D>().GetComponent<Collider>().bounds.IntersectRay(ray);
+        return sprite.GetComponent<Collider2D>().bounds.IntersectRay(ray);
     }
 
     public virtual bool ProcessInput(bool pressed, bool hold, bool released, Ray ray)
@@ -78,7 +78,7 @@ public class ClickItem2D : AnimatedSprite2D
                 {
                     // holdTouch lets a finger that slid off and back re-enter DOWN without a new
                     // press.
-                    if (pressed || holdTouch)
+                    if ((pressed || holdTouch) && state != CLICK_STATE.DISABLED)
                     {
                         touch = true;
                         state = CLICK_STATE.DOWN;
@@ -109,7 +109,7 @@ public class ClickItem2D : AnimatedSprite2D
                 // resumes it.
                 if (state == CLICK_STATE.DOWN)
                 {
-                    holdTouch = true;
+                    holdTouch = !released;
                     state = CLICK_STATE.UP;
                     OnStateUp();
                 }
