@@ -38,13 +38,13 @@ public class ComingSoonPopup : SnapCenterPopup
         if (buttonConnect != null && buttonConnect.ProcessInput(pressed, hold, released, ray))
         {
             AnalyticsHelper.getInstance().VisitLink(Analytics.ScreenType.ComingSoonScreen);
-            // Level time is sampled before the first OpenURL so the time spent inside that call
+            // Real time is sampled before the first OpenURL so the time spent inside that call
             // can be measured.
-            float timeLocalLevel = Time.timeSinceLevelLoad;
+            float timeLocalLevel = Time.realtimeSinceStartup;
             ApplicationHelper.OpenURL(GameConfig.inst.FacebookID, true);
-            // If one second or less of level time passed while opening FacebookID, the web
+            // If one second or less of real time passed while opening FacebookID, the web
             // FacebookUrl is opened as well. If more time passed, only the first link is used.
-            if ((Time.timeSinceLevelLoad - timeLocalLevel) <= 1f)
+            if ((Time.realtimeSinceStartup - timeLocalLevel) <= 1f)
             {
                 ApplicationHelper.OpenURL(GameConfig.inst.FacebookUrl, true);
             }
