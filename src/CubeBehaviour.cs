@@ -53,8 +53,8 @@ public class CubeBehaviour : MonoBehaviour
 		
 		if (spriteRenderer) {
 			spriteRenderer.gameObject.SetActive(true);
-			// Colour is set to opaque black on reset.
-			var col = new Color(0, 0, 0, 1);
+			// Colour is set to opaque white on reset.
+			var col = new Color(1, 1, 1, 1);
 			spriteRenderer.color = col;
 		}
 		
