@@ -66,12 +66,14 @@ public class DropAISettings
 		// With nothing required, the level counts as complete (1).
 		float percentComplete = numRequired != 0 ? (float) numCollected / numRequired : 1;
 
-		// All four checks run no matter which logic is selected. Each one writes adjustment, so
-		// the value returned comes from heuristicD.
-		bool evalA = CheckHeuristic(heuristicA, cubeRatio, optimalRatio, combineChance, movesLeftPercent, percentComplete, out adjustment);
-		bool evalB = CheckHeuristic(heuristicB, cubeRatio, optimalRatio, combineChance, movesLeftPercent, percentComplete, out adjustment);
-		bool evalC = CheckHeuristic(heuristicC, cubeRatio, optimalRatio, combineChance, movesLeftPercent, percentComplete, out adjustment);
-		bool evalD = CheckHeuristic(heuristicD, cubeRatio, optimalRatio, combineChance, movesLeftPercent, percentComplete, out adjustment);
+		// All four checks run no matter which logic is selected. The value returned comes from
+		// the first check, in order A to D, that is true.
+		float adjA, adjB, adjC, adjD;
+		bool evalA = CheckHeuristic(heuristicA, cubeRatio, optimalRatio, combineChance, movesLeftPercent, percentComplete, out adjA);
+		bool evalB = CheckHeuristic(heuristicB, cubeRatio, optimalRatio, combineChance, movesLeftPercent, percentComplete, out adjB);
+		bool evalC = CheckHeuristic(heuristicC, cubeRatio, optimalRatio, combineChance, movesLeftPercent, percentComplete, out adjC);
+		bool evalD = CheckHeuristic(heuristicD, cubeRatio, optimalRatio, combineChance, movesLeftPercent, percentComplete, out adjD);
+		adjustment = evalA ? adjA : evalB ? adjB : evalC ? adjC : adjD;
 
 		switch (logic)
 		{
