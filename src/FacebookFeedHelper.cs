@@ -18,9 +18,9 @@ public class FacebookFeedHelper
     }
     /// <summary>
     /// A null social name becomes empty, so the check below also blocks posting when no name is
-    /// known.
+    /// known. The name is escaped for the links' query strings.
     /// </summary>
-    private static string playerName{get{return (PPLSDK.SocialName == null) ? string.Empty : PPLSDK.SocialName;}}
+    private static string playerName{get{return (PPLSDK.SocialName == null) ? string.Empty : System.Uri.EscapeDataString(PPLSDK.SocialName);}}
     /// <summary>
     /// Posting needs both a logged-in session and a non-empty name; otherwise every Post method
     /// returns without posting or logging.
@@ -42,7 +42,7 @@ public class FacebookFeedHelper
     private static Dictionary<string,string> getUnlockWorldParam(int worldNo)
     {
         Dictionary<string,string> param = new Dictionary<string, string>();
-        // Values are joined into the URL as given. For example, worldNo 3 gives
+        // The name is escaped before being joined into the URL. For example, worldNo 3 gives
         // "...world_unlocked?playerName=<name>&worldNo=3".
         param.Add("world",  baseUrl +  
             "world_unlocked?"                       +
@@ -90,7 +90,7 @@ public class FacebookFeedHelper
         param.Add("profile",  baseUrl + 
             "passed_friend?"                    +
             "playerName="   + playerName        +
-            "&friendName="  + friendName        +
+            "&friendName="  + System.Uri.EscapeDataString(friendName == null ? string.Empty : friendName) +
             "&friendFbId="  + friendId          +
             "&levelNo="     + levelNo);
         return param;
