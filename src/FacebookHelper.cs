@@ -67,8 +67,8 @@ public class FacebookHelper : ISocialHelper
         }
         else
         {
-            // The joined permission string is only logged; the login below always asks for
-            // public_profile, email and user_friends, whatever extraPermissions holds.
+            // The joined permission string is only logged; the login below asks for
+            // public_profile, email and user_friends plus any extraPermissions.
             string fbPermissions = GetPermissionsCSV();
             if (extraPermissions != null)
             {
@@ -78,7 +78,7 @@ public class FacebookHelper : ISocialHelper
             Debug.Log("FbPermissions:" + fbPermissions);
 
             FB.LogInWithReadPermissions(
-                new string[] { "public_profile", "email", "user_friends" },
+                new string[] { "public_profile", "email", "user_friends" }.Concat(extraPermissions ?? new string[0]),
                 facebookDelegateForLogin);
         }
 
@@ -290,7 +290,12 @@ public class FacebookHelper : ISocialHelper
                 }
 
                 Debug.Log("[FacebookHelper] onSendRequestCallback: " + result.RawResult);
-                // A cancelled dialog with no error still lands here and reports success.
+                // A cancelled dialog, or one that names no recipients, reports failure.
+                if (result.Cancelled || result.To == null)
+                {
+                    sendRequestDelegate(false, null, null);
+                    return;
+                }
                 sendRequestDelegate(true, result.RequestID, result.To.ToArray());
             }
 
@@ -316,14 +321,14 @@ public class FacebookHelper : ISocialHelper
     //    This allows the app to post on behalf of the player to their Facebook profile.
     public void PostActivityFeed(string actionString, Dictionary<string, string> parameters, Action<bool> callback = null)
     {
-        // The first call only requests publish_actions and then calls itself again without the
-        // callback, so the caller's callback is not invoked on that first call.
+        // The first call requests publish_actions and then calls itself again with the same
+        // callback.
         if (!permissionsCacheFlag)
         {
             permissionsCacheFlag = true;
             CachePermissions(delegate ()
                 {
-                    this.PostActivityFeed(actionString, parameters);
+                    this.PostActivityFeed(actionString, parameters, callback);
                 });
         }
         else
