@@ -58,6 +58,7 @@ public class GUIManager : MonoBehaviour
     private bool isDisableBoosterButton = false;
     private bool isIdolBoosterActive = false;
 	private float lastBarpercent = 1f;
+	private Vector3 timeBarBaseScale;
     private int collectStateHash;
     private bool isAdShow;
     private int currentHourGlassIdleState;
@@ -605,6 +606,7 @@ public class GUIManager : MonoBehaviour
                         
             yield return 0;
         }
+        this.timeBar.transform.localScale = this.timeBarBaseScale;
         this.isPlayingBonus = false;
     }
 
@@ -1181,6 +1183,7 @@ public class GUIManager : MonoBehaviour
     {
         this.timerText = this.TimeCountGauge.Find("Anim").Find("Text").GetComponent<TextCtrl>();
         this.timeBar = this.TimeCountGauge.Find("Anim/Container/Bar").GetComponent<SpriteRenderer>();
+        this.timeBarBaseScale = this.timeBar.transform.localScale;
         this.bar = this.TimeCountGauge.Find("Anim/Container/Bar").GetComponent<Transition>();
 		if(this.selectedLevelData.constraint == TALRORALevelData.CONSTRAINT.TimeAttack){
 			this.timebarAnim.SetBool ("IsTimeLevel", true);
