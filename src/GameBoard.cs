@@ -2075,7 +2075,7 @@ public class GameBoard<T> : IGameBoard
 
         int mergeWidth = 1;
 
-        // Counts every tile to the right of x that canMerge accepts; a refusal does not end the
+        // Counts the tiles to the right of x that canMerge accepts; the first refusal ends the
         // loop.
         for (int nx = (x + 1); nx < width; ++nx)
         {
@@ -2088,6 +2088,10 @@ public class GameBoard<T> : IGameBoard
             if (canMerge(tiles[y][x], tiles[y][nx]))
             {
                 ++mergeWidth;
+            }
+            else
+            {
+                break;
             }
         }
         return mergeWidth;
@@ -2109,6 +2113,10 @@ public class GameBoard<T> : IGameBoard
             if (canMerge(tiles[y][x], tiles[ny][x]))
             {
                 ++mergeHeight;
+            }
+            else
+            {
+                break;
             }
         }
 
