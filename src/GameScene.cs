@@ -428,10 +428,9 @@ public class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
                     if (bottomCubesLine[x] == cube.name)
                         bottomCubesIndexData[y, x] = iCheck;
 
-                    // The loop stops at the first prefab that matches any of the three layers. A
-                    // cell whose cage and lower entries name different prefabs only records
-                    // whichever comes first.
-                    if (cagesIndexData[y,x] == iCheck || lowerCubesIndexData[y,x] == iCheck || bottomCubesIndexData[y,x] == iCheck)
+                    // The loop stops once all three layers have matched a prefab, so a cell whose
+                    // layers name different prefabs records each of them.
+                    if (cagesIndexData[y,x] >= 0 && lowerCubesIndexData[y,x] >= 0 && bottomCubesIndexData[y,x] >= 0)
                         break;                    
                 }
             }
@@ -466,7 +465,7 @@ public class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
                 foreach(string cube in line)
                 {
                     // An obstacle name or "r"/"e" enqueues an index that spawnNewCubesCallback
-                    // later uses directly as a cubePrefabs index.
+                    // later replaces with a random cube.
                     cubeDropsQueue[x].Enqueue( GetCubeIndexFromPrefabName( cube ) );
                 }
             }
@@ -1758,6 +1757,10 @@ public class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
             // Fixed drop queues take priority per column. Random picks start only after a column's
             // queue empties.
             var nextCubeIndex = isFixedCubeStack ? cubeDropsQueue[x].Dequeue() : getRandomCubeType();
+            if ( nextCubeIndex < 0 || nextCubeIndex >= cubePrefabs.Length )
+            {
+                nextCubeIndex = getRandomCubeType();
+            }
 
             outOffset++;
             spawnCube(cubePrefabs[nextCubeIndex], tile, new Vector3(x, getDropHeightForRow(x) - outOffset, TILE_LAYER_CUBE));
@@ -2704,13 +2707,13 @@ public class GameScene : M3BaseScene, VirtualPlayer.VPlayerBridge
             var screenPos = M3InputManager.GetInstance().GetScreenInputPosition();
             var dragVec = screenPos - swipeStartPoint;
 
-            if (dragVec.x > SWIPE_THRESHOLD && dragVec.x > dragVec.y)
+            if (Mathf.Abs(dragVec.x) > SWIPE_THRESHOLD && Mathf.Abs(dragVec.x) > Mathf.Abs(dragVec.y))
             {
-                dirX = System.Math.Sign(screenPos.x - dragVec.x);
+                dirX = System.Math.Sign(dragVec.x);
             }
-            else if (dragVec.y > SWIPE_THRESHOLD && dragVec.y > dragVec.x)
+            else if (Mathf.Abs(dragVec.y) > SWIPE_THRESHOLD && Mathf.Abs(dragVec.y) > Mathf.Abs(dragVec.x))
             {
-                dirY = System.Math.Sign(-screenPos.y + dragVec.y);
+                dirY = System.Math.Sign(-dragVec.y);
             }
             else
             {
