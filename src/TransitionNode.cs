@@ -80,10 +80,10 @@ public class TransitionNode
                 offset = MathUtils.ParseVector4(xmlNode.InnerText);
                 break;
             case "startTime":
-                startTime = float.Parse(xmlNode.InnerText);
+                startTime = float.Parse(xmlNode.InnerText, System.Globalization.CultureInfo.InvariantCulture);
                 break;
             case "duration":
-                duration = float.Parse(xmlNode.InnerText);
+                duration = float.Parse(xmlNode.InnerText, System.Globalization.CultureInfo.InvariantCulture);
                 break;
             case "appScale":
                 appScale = bool.Parse(xmlNode.InnerText);

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 
 using UnityEngine;
 using UnityEngine.UI;
@@ -95,7 +96,7 @@ namespace GameScenes.Utils.Board
 				}
 
 				if (xmlDoc.ChildNodes[1]["BombSpawnMultiple"] != null) {
-					boardDataTemp.BombSpawnMultiple = Convert.ToSingle(xmlDoc.ChildNodes[1]["BombSpawnMultiple"].InnerXml);
+					boardDataTemp.BombSpawnMultiple = Convert.ToSingle(xmlDoc.ChildNodes[1]["BombSpawnMultiple"].InnerXml, CultureInfo.InvariantCulture);
 				} else {
 					// With no BombSpawnMultiple tag, the multiplier defaults to 1.0.
 					boardDataTemp.BombSpawnMultiple = 1.0f;
@@ -347,7 +348,7 @@ namespace GameScenes.Utils.Board
 			if(nodeList != null) {
 				foreach (XmlElement node in nodeList.ChildNodes)
 				{
-					var val = Convert.ToSingle(node.InnerText);
+					var val = Convert.ToSingle(node.InnerText, CultureInfo.InvariantCulture);
 					timeBombChangeList.Add( val );
 				}
 			}
