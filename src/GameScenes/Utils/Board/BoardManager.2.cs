@@ -355,9 +355,8 @@ public partial class BoardManager : MonoBehaviour {
 					AnalyticsHelper.getInstance().SelectItem(AnalyticsHelper.ItemType.RemoveObj);
 					if (tile.GetCubeData(TileLayer.Mid) != null || tile.GetCubeData(TileLayer.Top) != null)
 					{
-						// Reads the Mid type even when only the Top cube exists, so a Top-only
-						// tile depends on a null Mid being handled here.
-						if(!CubeManager.IsObjectiveCube(tile.GetCubeData(TileLayer.Mid).Type))
+						// A Top-only tile has no Mid type to check, so it is accepted as it is.
+						if(tile.GetCubeData(TileLayer.Mid) == null || !CubeManager.IsObjectiveCube(tile.GetCubeData(TileLayer.Mid).Type))
 						{
 						BoosterManager.inst.UseBooster(BoosterManager.inst.CurrentActiveIngameBooster.BoosterType, (bool purchaseSuccessful) => {
 							if (purchaseSuccessful) {
@@ -384,7 +383,7 @@ public partial class BoardManager : MonoBehaviour {
 						
 						// Same target rules as shuffle: movable Mid cube, not a blast blocker and
 						// not an objective cube.
-						if((tile.GetCubeData(TileLayer.Mid) != null && !CubeManager.inst.cubeConfigList[tile.GetCubeData(TileLayer.Mid).Type].IsMovable) 
+						if((tile.GetCubeData(TileLayer.Mid) == null || !CubeManager.inst.cubeConfigList[tile.GetCubeData(TileLayer.Mid).Type].IsMovable) 
 							|| tile.GetCubeData(TileLayer.Mid).Type == CubeType.BlastBlocker || CubeManager.IsObjectiveCube(tile.GetCubeData(TileLayer.Mid).Type)){
 							return returnResult;
 						}	

@@ -55,12 +55,11 @@ namespace GameScenes.Utils.Board
                         Transform tileCageTransform = currentCubeData.SceneObject;
                         SFXManager.inst.PlayWebBreak(tileCageTransform.position.x, tileCageTransform.position.y);
                     }
-                    else if (layer == TileLayer.Bottom)
+                    else if (layer == TileLayer.TileBomb)
                     {
-                        // The bottom layer starts a bomb chain keyed on the mid cube's type, so
-                        // this branch assumes a mid cube is still present; if it was already
-                        // removed, the call throws.
-                        CheckTileBombSequence(currentTile, (int)currentTile.GetCubeData(TileLayer.Mid).Type, null);
+                        // The tile bomb starts a bomb chain keyed on the mid cube's type, or -1
+                        // when the tile has no mid cube.
+                        CheckTileBombSequence(currentTile, currentTile.GetCubeData(TileLayer.Mid) != null ? (int)currentTile.GetCubeData(TileLayer.Mid).Type : -1, null);
                         // The chain built by CheckTileBombSequence into the temporary pool becomes
                         // the live pool before the originating entry is queued.
                         BombSequencePool = TempBombSequencePool;
@@ -75,9 +74,8 @@ namespace GameScenes.Utils.Board
                         None.WallList.Add(null);
                         ProcessBombList.Add(None);
                     }
-                    // Bottom-layer cubes feed the bomb chain above instead of being destroyed
-                    // here.
-                    if (layer != TileLayer.Bottom)
+                    // Tile bombs feed the bomb chain above instead of being destroyed here.
+                    if (layer != TileLayer.TileBomb)
                     {
                         // A StandardBlocker1 also removes the mid cube beneath it, without running
                         // the target-cube processing.
