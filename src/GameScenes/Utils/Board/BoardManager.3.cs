@@ -127,9 +127,9 @@ namespace GameScenes.Utils.Board
                 if (GameSceneManager.inst.CurrentLevelData.objective == TALRORALevelData.OBJECTIVE.DestroyGel)
                 {
                     int currentTargetTileCount = boardData.CountTotalCubeTypeInboard(CubeType.TargetTile1);
-                    // Both counts query TargetTile1, so the sum is twice that count and is zero
-                    // exactly when no TargetTile1 remains.
-                    int currentPortalTileCount = boardData.CountTotalCubeTypeInboard(CubeType.TargetTile1);
+                    // The counts cover TargetTile1 and TargetTile2, so the sum is zero exactly
+                    // when no target tile of either type remains.
+                    int currentPortalTileCount = boardData.CountTotalCubeTypeInboard(CubeType.TargetTile2);
                     if ((currentTargetTileCount + currentPortalTileCount) == 0)
                     {
                         GameSceneManager.inst.IsTriggerBonusTime = true;
