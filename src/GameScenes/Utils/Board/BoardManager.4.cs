@@ -301,14 +301,15 @@ namespace GameScenes.Utils.Board
 
 						GenericCube targetCube = surroundTileData.GetCubeData(layer);
 
-						// This rewrites the type on the cube itself, so after this call a
-						// SurroundTileBombChild stays a SurroundTileBomb for every later lookup.
-						if (targetCube.Type == CubeType.SurroundTileBombChild)
+						// A SurroundTileBombChild is looked up with the SurroundTileBomb config;
+						// the cube itself keeps its type.
+						CubeType lookupType = targetCube.Type;
+						if (lookupType == CubeType.SurroundTileBombChild)
 						{
-							targetCube.Type = CubeType.SurroundTileBomb;
+							lookupType = CubeType.SurroundTileBomb;
 						}
 
-						CubeConfig config = CubeManager.inst.cubeConfigList[targetCube.Type];
+						CubeConfig config = CubeManager.inst.cubeConfigList[lookupType];
 
 						if (config.IsDesCombineRd == false)
 						{
@@ -648,9 +649,12 @@ namespace GameScenes.Utils.Board
 				if (isAddNewTile)
 				{
 					MoveSwapCube(_currentHoldTileData, newBoardTile);
-					_previousSwaptileData = _currentHoldTileData;
-					_currentHoldTileData = newBoardTile;
-					_currentHoldTileData.SetCubeData(TileLayer.Mid, _currentHoldCubeData);
+					if (newBoardTile.GetCubeData(TileLayer.Mid) == _currentHoldCubeData)
+					{
+						_previousSwaptileData = _currentHoldTileData;
+						_currentHoldTileData = newBoardTile;
+						_currentHoldTileData.SetCubeData(TileLayer.Mid, _currentHoldCubeData);
+					}
 				}
 				else
 				{
