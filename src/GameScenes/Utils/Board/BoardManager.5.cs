@@ -198,10 +198,9 @@ namespace GameScenes.Utils.Board
 						// has no predecessor and stores a null wall.
 						if ( i != 0 )
 						{
-							// Indexing by i into TileList assumes no earlier tile was skipped as a
-							// duplicate.
-							Vector2 previousTilePosition = tempBombSequence.TileList[i-1].PositionInBoard;
-							Vector2 currentTilePosition = tempBombSequence.TileList[i].PositionInBoard;
+							// The previous tile is taken from this run's own tile list.
+							Vector2 previousTilePosition = currentCombineCubeData.TileList[i-1].PositionInBoard;
+							Vector2 currentTilePosition = tile.PositionInBoard;
 
 							GenericWall tempWall = WallManager.GetWallInBetweenPosition(previousTilePosition, currentTilePosition);
 
