@@ -211,7 +211,7 @@ namespace GameScenes.Utils.Board
 				AllBlastListForCheck.Add (tile);
 				List<GenericBoardTileData> blastedTile = new List<GenericBoardTileData> ();
 				if (currentCubeList != -1) {
-					CubeType type = tile.GetCubeData (TileLayer.Mid).Type;
+					CubeType type = (CubeType)currentCubeList;
 					// Time bombs are compared by their normal colour, so a time bomb of one colour
 					// matches plain cubes of that colour.
 					if (CubeManager.IsTimeBomb (type)) {
@@ -275,7 +275,7 @@ namespace GameScenes.Utils.Board
 						// Each tile hit by the same-colour bomb becomes a surround-bomb child at
 						// its own position, passing the origin's colour and a null combine so none
 						// of its blast is filtered out.
-						CheckTileBombSequence ((NormalBoardTile)tempData, (int)tile.GetCubeData (TileLayer.Mid).Type/*color type*/, null);
+						CheckTileBombSequence ((NormalBoardTile)tempData, currentCubeList/*color type*/, null);
 					}
 				}
 			}else if(tileBomb.Type == CubeType.CrossTilebomb){
