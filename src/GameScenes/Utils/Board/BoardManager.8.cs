@@ -628,10 +628,24 @@ namespace GameScenes.Utils.Board
 				return;
 			}
 			GenericBoardTileData tile = new EmptyBlockBoardTile();
+			bool hasDropTile = false;
+			for(int i = 0; i < 6; i++)
+			{
+				if(cubeDropPointDictionary.ContainsKey(i) && cubeDropPointDictionary[i] != -1
+					&& boardData.TileList[cubeDropPointDictionary[i]][i].GetCubeData(TileLayer.Top) == null)
+				{
+					hasDropTile = true;
+					break;
+				}
+			}
+			if(!hasDropTile)
+			{
+				return;
+			}
             while (true)
             {
-                // Picks a column from 0 to 5 at random. The loop never ends if none of those
-                // columns has a drop point that is not -1 with a free top layer.
+                // Picks a column from 0 to 5 at random. At least one of those columns has a
+                // drop point that is not -1 with a free top layer, so the loop ends.
                 int key = Random.Range(0, 6);
                 if (cubeDropPointDictionary.ContainsKey(key) && cubeDropPointDictionary[key] != -1)
                 {
