@@ -494,6 +494,7 @@ namespace GameScenes.Utils.Board
                 {
                     NormalBoardTile checkTile = (NormalBoardTile)boardData.TileList[(int)((Vector2)message.Data[0]).y][(int)((Vector2)message.Data[0]).x];
                     CubeManager.inst.SpawnCubeInTile((CubeType)message.Data[1], checkTile);
+                    boardMessageToBeRemove.Add(message);
                 }
                 if (message.From == (int)Module.PortalManager && message.EventType == (int)BoardEvents.SpawnCubeToPosition)
                 {
