@@ -30,6 +30,7 @@ public class GhostManager : MonoBehaviour {
 
       ob.Play(cubes[currentCubeIndex], cubes[nextCubeIndex], OnReachTarget);
       Transform nowPlaying = cubes[currentCubeIndex];
+      currentCubeIndex = nextCubeIndex;
     }
 	}
 
