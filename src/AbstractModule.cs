@@ -80,7 +80,7 @@ public abstract class AbstractModule<T> : IModule where T : IUserData, new()
         {
             // The first remote load runs only when the queue is empty or cannot be sent. This
             // keeps server data from replacing local changes still waiting in the queue.
-            if (this.isFirstStart)
+            if (this.isFirstStart && string.IsNullOrEmpty(this.sendingTransaction))
             {
                 this.isFirstStart = false;
                 this.loadRemotely();

@@ -112,7 +112,7 @@ public class GiftManager
     {
         if (backendHandler == null || sendingGiftTransectionList != null || pendingGiftTransectionList.IsEmpty) {
             // Check if it has call for load gift or not
-            if (isFirstStart) {
+            if (isFirstStart && sendingGiftTransectionList == null) {
                 isFirstStart = false;
                 loadGift (); // Have to call for load gift if this is the first start and we already attemp to send pending gift
             }
