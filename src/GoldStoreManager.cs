@@ -41,7 +41,7 @@ public class GoldStoreManager : MonoBehaviour
     {
         goldStorePopup = CreateGoldStorePopup();
         goldStorePopup.OnBuyButtonClicked = OnBuyItem;
-        PopulateOffers();
+        PopulateOffers(goldStorePopup);
     }
 
     // Token: 0x0601F116 RID: 127190 RVA: 0x0019C230 File Offset: 0x0019A630
