@@ -10,7 +10,7 @@ public class GoldStorePopup : SnapCenterPopup
     {
         base.Start();
         // Offers are filled by the manager into this popup; when opened through OpenPopup they are
-        // populated again.
+        // populated again, and an offer already shown is not added a second time.
         GoldStoreManager.Instance.PopulateOffers(this);
         OnBuyButtonClicked = GoldStoreManager.Instance.OnBuyItem;
         closeButton.Start();
@@ -68,6 +68,10 @@ public class GoldStorePopup : SnapCenterPopup
     // Token: 0x06023F26 RID: 147238 RVA: 0x001D0824 File Offset: 0x001CEC24
     public void AddOfferItem(string productId, int goldAmount, string mainImgKey, string bonusGrpKey, string bonusColorKey, string bonusTextColorHex, string bonusTextString, string promotionGrpKey, string promotionColorKey, string promotionTextColorHex, string promotionTextString, string buttonColorKey, string price, string oldPrice, string discountTagString, bool doLeadingButton, bool doEmphasize)
     {
+        if (itemSlots.Exists(slot => slot.ProductId == productId))
+        {
+            return;
+        }
         Transform transform = Object.Instantiate<Transform>(slotPrefab);
         transform.SetParent(contentGrp, false);
         // Each slot sits 130 units below the previous one; the first child is at y = -50, the
