@@ -297,8 +297,8 @@ public class GridData
             }
         }
 
-        // A copy is cached because wallList is reused on every call. On a cache miss the shared
-        // buffer is returned, and on a hit the cached copy is returned.
+        // A copy is cached because wallList is reused on every call. The cached copy is returned
+        // on both a cache miss and a hit.
         List<GenericWall> cached;
         if (wallCached[(int)positionInBoard.x, (int)(positionInBoard.y * 10) + (int)direction] == null)
         {
@@ -308,7 +308,7 @@ public class GridData
             wallCached[(int)positionInBoard.x, (int)(positionInBoard.y * 10) + (int)direction] = cached;
         }
 
-        return wallList;
+        return wallCached[(int)positionInBoard.x, (int)(positionInBoard.y * 10) + (int)direction];
     }
 
     /// <summary>
