@@ -56,6 +56,8 @@ public class HowToPlayPopup : SnapSidePopup
 		}
 		if (this.ButtonOk != null && this.ButtonOk.ProcessInput(pressed, hold, released, ray))
 		{
+			SceneStateManager.SwitchToPreviousScene();
+
 			PopupInSceneManager.inst.DespawnPopup (this);
 			
 			MessageData message = new MessageData ()
