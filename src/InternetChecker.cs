@@ -86,7 +86,7 @@ public class InternetChecker : MonoBehaviour, IInternetChecker
 			float timeElapsed = 0f;
 			float timeout = 6f;
 			DebugEx.Print(Channel.InternetChecker, "Start to test connection");
-			WWW www = new WWW("https://www.facebook.com");
+			WWW www = new WWW("http://www.google.com");
 			// Waits at most about 6 seconds of frame time, then continues whether or not www has
 			// finished.
 			while (!www.isDone && timeElapsed < timeout)
@@ -94,8 +94,8 @@ public class InternetChecker : MonoBehaviour, IInternetChecker
 				timeElapsed += Time.deltaTime;
 				yield return null;
 			}
-			// The result comes from this call, which blocks until its request finishes or throws.
-			if (CheckForInternetConnection())
+			// The result comes from the www request, which must have finished without an error.
+			if (www.isDone && string.IsNullOrEmpty(www.error))
 			{
 				DebugEx.Print(Channel.InternetChecker, "Connected Yaay!");
 				UnityEngine.Debug.LogWarning("InternetChecker Connected Yaay!");
