@@ -33,6 +33,7 @@ public class JsonFXSerializer : ISerializer {
 	public string Encode (object obj)
 	{
 		// The writer appends to one StringBuilder that is shared across every call to Encode.
+		this.stringBuilder.Length = 0;
 		writer.Write(obj);
 		return this.stringBuilder.ToString();
 	}
