@@ -272,7 +272,10 @@ public partial class LevelSelect : BaseScene
                         if (UserProgress.IsGateLevel(levelId))
                         {
                             ButtonWithStar gate = this.findNodeButton(levelId);
-                            this.OnClickLevelNode(gate);
+                            if (gate != null)
+                            {
+                                this.OnClickLevelNode(gate);
+                            }
                         }
                         else
                         {
