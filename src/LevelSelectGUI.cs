@@ -549,7 +549,7 @@ public class LevelSelectGUI : MonoBehaviour {
 
         if ( isUpdateTimeForBundleIcon && bundleTimeCountMap != null && bundleLastTime != null)
         {
-            foreach (var packageType in bundleTimeCountMap.Keys)
+            foreach (var packageType in bundleTimeCountMap.Keys.ToList())
             {
                 if (bundleTimeCountMap.ContainsKey(packageType) && bundleLastTime.ContainsKey(packageType)) {
 
@@ -569,7 +569,7 @@ public class LevelSelectGUI : MonoBehaviour {
                     else if (timeDiffer.TotalSeconds <= 0)
                     {
                         // May call back into ShowBundleIcon(type, false), which removes keys from
-                        // the dictionaries being enumerated here.
+                        // these dictionaries, so the loop walks a copy of the keys.
                         BundlePackagemanager.CheckTimeAndUpdateStatus(packageType, false);
                     }
                 }
@@ -1099,10 +1099,9 @@ public class LevelSelectGUI : MonoBehaviour {
         {
             Vector3 initialPosition = new Vector3(0f, 0f, 0f);
             Transform iconObject = initialBundleIcon(type);
-            // The slot is derived from the current bundle count. For example, two bundle icons
-            // place the new one in Package_3, which may already hold a promo icon, since promos
-            // start after bundles.
-            string parentName = "Anim/Package_" + (bundleIconMap.Keys.Count + 1);
+            // The slot is the total number of icons plus one, so the new bundle follows any promo
+            // icons. For example, 2 bundles and 1 promo give Package_4.
+            string parentName = "Anim/Package_" + (promoIconMap.Keys.Count + bundleIconMap.Keys.Count + 1);
             Transform parentTransform = LeftPanel.Find(parentName);
             if (parentTransform != null && iconObject != null)
             {
