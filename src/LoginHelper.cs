@@ -58,10 +58,11 @@ public class LoginHelper : MonoBehaviour
                 OnLoginSucessEvent();
         }
         
-        // The caller is notified on both success and failure. The callback is then cleared, ending
-        // IsLoggingIn.
-        loginCallback.Invoke( success);
+        // The caller is notified on both success and failure. The callback is cleared just before,
+        // ending IsLoggingIn.
+        System.Action<bool> callback = loginCallback;
         loginCallback = null;
+        callback.Invoke( success);
     }
     
     private void updateUserProgressData()
