@@ -179,7 +179,7 @@ public class MessageCenterPopup : SnapSidePopup
                     // runs with result false so the list gets rebuilt.
                     if (result && selectedAskRequests != null && selectedAskRequests.Count > 0)
                     {
-                        PPLSDK.RequestCenter.AcceptSendRequest(selectedAskRequests, acceptRequestCallback);
+                        PPLSDK.RequestCenter.AcceptAskRequest(selectedAskRequests, acceptRequestCallback);
                     }
                     else
                     {
