@@ -56,6 +56,7 @@ public class MonkeyKingBhv : BossBhv {
         if (!animator.GetCurrentAnimatorStateInfo(0).IsName("LosingTheMask") && !animator.IsInTransition(0) && timeSinceLostMask > 0.5f)
         {
             isLoosingMask = false;
+            animator.SetBool("IsWearMask", false);
         }
 
         if (timeSinceLostMask > 1f)
