@@ -17,6 +17,7 @@ public class MoveMe : Element
     private Vector2 startPoint;
 
     private List<FriendSlot> friendSlotList = new List<FriendSlot>();
+    private List<Transform> separatorList = new List<Transform>();
 
     public override void Initialize ()
     {
@@ -202,6 +203,7 @@ public class MoveMe : Element
             // Places the separator 110 past the previous slot's x. Slots that follow are shifted
             // by 70.
             separator.localPosition = new Vector3(90 + (position - 1) * eachFriendSlotRange + 110, 0f, 0f);
+            separatorList.Add(separator);
         }
 
         FriendSlot friendSlot = (Instantiate(FriendSlotPrefab, Vector3.zero, Quaternion.identity) as Transform).GetComponent<FriendSlot>();
@@ -288,6 +290,10 @@ public class MoveMe : Element
             Destroy(friendSlotList[i].gameObject);
         }
         friendSlotList.Clear();
+        for(int i = 0; i < separatorList.Count; i++) {
+            Destroy(separatorList[i].gameObject);
+        }
+        separatorList.Clear();
     }
 
     internal struct ScoreRank
