@@ -117,9 +117,8 @@ namespace NorneRel.AssetBundle
         {
             this.result = result;
             this.completeProgressCount++;
-            // A failure of the node itself fires completion at once, without waiting for its
-            // children.
-            if (this.completeProgressCount > this.childProgress.Count || !result.IsSuccess)
+            // A failure of the node itself still waits for its children before completion fires.
+            if (this.completeProgressCount > this.childProgress.Count)
             {
                 if (loadAssetBundleCompleteEvent != null)
                 {
@@ -221,6 +220,10 @@ namespace NorneRel.AssetBundle
             {
                 this.childProgress[fromProgress].Progress = progress;
                 this.UpdateParentProgress();
+                if (loadAssetBundleProgressEvent != null)
+                {
+                    loadAssetBundleProgressEvent(this.GetTotalProgress());
+                }
             }
         }
 
@@ -233,8 +236,8 @@ namespace NorneRel.AssetBundle
         {
             if (childProgress.ContainsKey(fromProgress))
             {
-                // A failed child does not trigger an early completion here; only the node's own
-                // failure does that, in TriggerLoadAssetBundleCompleteEvent.
+                // A failed child does not trigger an early completion here; completion waits for
+                // the node itself and all children.
                 this.completeProgressCount++;
                 this.childProgress[fromProgress].ErrorMessage = loadResult.ErrorMessage;
                 this.childProgress[fromProgress].IsSuccess = loadResult.IsSuccess;
