@@ -82,7 +82,7 @@ namespace NorneRel.AssetBundle
 
             string assetBundleVariantName = AssetBundleUtility.GetActiveVariantName(assetBundleManifest, variants, assetBundleName);
             string assetBundlePath = string.Format("{0}/{1}", remoteUrl, assetBundleVariantName);
-            var hash = assetBundleManifest.GetAssetBundleHash(assetBundleName);
+            var hash = assetBundleManifest.GetAssetBundleHash(assetBundleVariantName);
 
             // Checks the cache with the manifest hash, so a cached copy with an older hash counts
             // as not downloaded.
@@ -109,10 +109,18 @@ namespace NorneRel.AssetBundle
             if (loadAssetCallbacks.ContainsKey(assetBundleVariantName))
             {
                 loadAssetCallbacks[assetBundleVariantName].loadAssetBundleProgressEvent += progressCallback;
+                loadAssetCallbacks[assetBundleVariantName].loadAssetBundleCompleteEvent += (ILoadResult result) =>
+                {
+                    if (result.IsSuccess && loadedAssetBundles.ContainsKey(assetBundleVariantName))
+                    {
+                        loadedAssetBundles[assetBundleVariantName].referenceCount++;
+                    }
+                };
                 loadAssetCallbacks[assetBundleVariantName].loadAssetBundleCompleteEvent += completeCallback;
             }
             else if (loadedAssetBundles.ContainsKey(assetBundleVariantName))
             {
+                loadedAssetBundles[assetBundleVariantName].referenceCount++;
                 if (completeCallback != null)
                 {
                     completeCallback(new AssetBundleManagerLoadResult { IsSuccess = true, ErrorMessage = "Already loaded" });
@@ -320,6 +328,13 @@ namespace NorneRel.AssetBundle
 			if (loadAssetCallbacks.ContainsKey(assetBundleName) && chainedProgress != null)
 			{
 				chainedProgress.AddChild(loadAssetCallbacks[assetBundleName]);
+				loadAssetCallbacks[assetBundleName].loadAssetBundleCompleteEvent += (ILoadResult result) =>
+				{
+					if (result.IsSuccess && loadedAssetBundles.ContainsKey(assetBundleName))
+					{
+						loadedAssetBundles[assetBundleName].referenceCount++;
+					}
+				};
 				return;
 			}
 
