@@ -81,7 +81,7 @@ namespace NorneRel.AssetBundle {
 
         /// <summary>
         /// Throws before Init has completed. The cache check uses the remote address with the
-        /// variant name, but takes the hash by the plain package name.
+        /// variant name, and takes the hash by the same variant name.
         /// </summary>
         public bool CheckIfDownloaded(string assetBundleName) {
             if (assetBundleManifest == null) {
@@ -92,7 +92,7 @@ namespace NorneRel.AssetBundle {
             string path = string.Format("{0}/{1}", remoteUrl, assetBundleVariantName);
 
 
-            Hash128 version = assetBundleManifest.GetAssetBundleHash(assetBundleName);
+            Hash128 version = assetBundleManifest.GetAssetBundleHash(assetBundleVariantName);
             return Caching.IsVersionCached(path, version);
         }
 
@@ -110,15 +110,20 @@ namespace NorneRel.AssetBundle {
             string assetBundleVariantName = AssetBundleUtility.GetActiveVariantName(assetBundleManifest, variants,
                                                 assetBundleName);
             // A load of this package is already running, so the new callbacks join it. The request
-            // adds no reference of its own.
+            // adds one reference when the load succeeds.
             if (loadAssetCallbacks.ContainsKey(assetBundleVariantName)) {
                 loadAssetCallbacks[assetBundleVariantName].loadAssetBundleProgressEvent += progressCallback;
+                loadAssetCallbacks[assetBundleVariantName].loadAssetBundleCompleteEvent += (ILoadResult result) => {
+                    if (result.IsSuccess && loadedAssetBundles.ContainsKey(assetBundleVariantName)) {
+                        loadedAssetBundles[assetBundleVariantName].referenceCount++;
+                    }
+                };
                 loadAssetCallbacks[assetBundleVariantName].loadAssetBundleCompleteEvent += completeCallback;
                 return;
             }
-            // Already loaded packages report success here without adding a reference. Only
-            // LoadAssetInternal increments the count.
+            // Already loaded packages report success here and add one reference.
             if (loadedAssetBundles.ContainsKey(assetBundleVariantName)) {
+                loadedAssetBundles[assetBundleVariantName].referenceCount++;
                 if (progressCallback != null) {
                     progressCallback(1f);
                 }
@@ -336,6 +341,11 @@ namespace NorneRel.AssetBundle {
             // LoadAssetBundle adds to the pending callbacks first.
             if (loadAssetCallbacks.ContainsKey(assetBundleName) && chainedProgress != null) {
                 chainedProgress.AddChild(loadAssetCallbacks[assetBundleName]);
+                loadAssetCallbacks[assetBundleName].loadAssetBundleCompleteEvent += (ILoadResult result) => {
+                    if (result.IsSuccess && loadedAssetBundles.ContainsKey(assetBundleName)) {
+                        loadedAssetBundles[assetBundleName].referenceCount++;
+                    }
+                };
                 return;
             }
 
