@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Globalization;
 using UnityEngine;
 using System.Text;
 
@@ -63,7 +64,7 @@ namespace NorneRel.Data
                 }
                 else
                 {
-                    strV = v.ToString();
+                    strV = System.Convert.ToString(v, CultureInfo.InvariantCulture);
                 }
                 collectionList.Add(strV);
 

@@ -78,7 +78,7 @@ namespace NorneRel.Data
             }
             else
             {
-                v = Convert.ChangeType(rawString, elementType);
+                v = Convert.ChangeType(rawString, elementType, System.Globalization.CultureInfo.InvariantCulture);
             }
             return v;
         }
