@@ -155,8 +155,9 @@ namespace NorneRel.Data {
 						result.Add(slice);
 
 						// Jump to end of current Slice if not end of string.
-						if(i+2 < trimmedValue.Length && trimmedValue[i+2] == ob) {
-							i += 2;
+						int next = trimmedValue.IndexOf(ob, i + 1);
+						if(next > i) {
+							i = next;
 							objectDepth = 1;
 							sliceStart = i;
 						}
