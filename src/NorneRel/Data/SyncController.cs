@@ -74,7 +74,7 @@ namespace NorneRel.Data
 						.Build();
 					break;
 				// The key-value save runs only after the file save succeeds. If the file save
-				// fails, OnSaveComplete is never called in this mode.
+				// fails, OnSaveComplete reports false in this mode.
 				case SyncMode.BOTH:
 					syncRequest = new SyncRequest<SyncToFileRequest>.Builder()
 							.WithModuleID			(module.GetID())
@@ -94,6 +94,10 @@ namespace NorneRel.Data
 											.WithOnCompleteCallback	((request2) => {module.OnSaveComplete(request2.Successful);})
 										.Build();
 										syncRequest2.Sync();
+									}
+									else
+									{
+										module.OnSaveComplete(false);
 									}
 								})
 						.Build();
