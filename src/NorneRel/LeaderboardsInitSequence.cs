@@ -125,8 +125,9 @@ namespace NorneRel {
 			}
 
 			if (leaderboardsManager == null) {
-				// Leaves the sequence without ending it, so the chain stalls.
+				// Ends the sequence as failed so the chain can continue.
 				Debug.LogWarning("[Leaderboards]LeaderboardsInitSequence | leaderboards service cannot be null!");
+				HandleOnLeaderboardsInitialize(false);
 			} else {
 				leaderboardsManager.Initialize(leaderboardsURL, passportURL, leaderboardsController, leaderboardsBackendHandler, HandleOnLeaderboardsInitialize);
 			}
