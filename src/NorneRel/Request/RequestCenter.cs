@@ -85,9 +85,10 @@ namespace NorneRel.Request
 		{
 			var sendRequests = requestList.Where (m => m.actionType == RequestData.RequestActionType.Send);
 
-			// With no Send requests the callback is never invoked.
+			// With no Send requests there is nothing to acknowledge.
 			if(sendRequests.Count() == 0)
 			{
+				callback(true, new string[0]);
 				return;
 			}
 
@@ -142,15 +143,16 @@ namespace NorneRel.Request
 
 			SendToFriend (request.itemType, delegate(bool success, string[] messageList) {
 
-				if(requestList.Count > 0)
+				if(requestList.Exists (m => m.actionType == RequestData.RequestActionType.Ask))
 				{
-					AcceptAskRequest(requestList, callback);
+					AcceptAskRequest(requestList, delegate(bool restSuccess, string[] restIds) {
+						callback(success && restSuccess, messageIds.Concat(restIds).ToArray());
+					});
 				}
 				else
 				{
-					// Only the message ids of the last group are reported, and send failures are
-					// not propagated.
-					callback(true, messageIds.ToArray());
+					// The message ids of all groups are reported with the combined send result.
+					callback(success, messageIds.ToArray());
 				}
 
 			}, request.levelId, friendIds.ToArray(), acknowledgements.ToArray());
@@ -220,7 +222,7 @@ namespace NorneRel.Request
 			string itemId = (!itemIdDict.ContainsKey (itemType.ToString ())) ? string.Empty : itemIdDict [itemType.ToString ()];
 			// Each returned friend id must be a key of friendsWithLevels or the lookup throws.
 			socialHelper.SendItem (title, itemId, friendsWithLevels.Keys.ToArray(), delegate(bool success, string requestId, string[] fids) {
-				// On failure the callback is never invoked.
+				// On failure the callback receives no message ids.
 				if(success)
 				{
 					var messageIds = new List<string> ();
@@ -246,6 +248,13 @@ namespace NorneRel.Request
 						}
 					}));
 
+				}
+				else
+				{
+					if(callback != null)
+					{
+						callback(false, new string[0]);
+					}
 				}
 			}, string.Empty);
 		}
