@@ -92,8 +92,9 @@ namespace NorneRel
 					_inst = Resources.Load( "ServicesConfig" ) as ServicesConfig;
 					if( _inst == null )
 					{
-						// This instance exists only in memory and its Endpoints list starts unset.
+						// This instance exists only in memory and its Endpoints list is filled with defaults.
 						_inst = CreateInstance<ServicesConfig>();
+						GenerateDefaults();
 					}
 				}
 				return _inst;
