@@ -162,9 +162,8 @@ namespace NorneRel
 
 			if(onLoginCompleteCallback != null)
 			{
-				// Reports true even on failure, so callers cannot tell a failed login from a
-				// success here.
-				onLoginCompleteCallback(true);
+				// Reports false so callers can tell a failed login from a success.
+				onLoginCompleteCallback(false);
 				onLoginCompleteCallback = null;
 			}
 		}
@@ -186,18 +185,18 @@ namespace NorneRel
 				Services.GetService<IDataCenter>().Transfer(previousAccountID);
 				if(onLoginCompleteCallback != null)
 				{
-					onLoginCompleteCallback(true);
+					onLoginCompleteCallback(success);
 					onLoginCompleteCallback = null;
 				}
 			}
 			else if(onInitCompleteCallback != null)
 			{
-				onInitCompleteCallback(true);
+				onInitCompleteCallback(success);
 				onInitCompleteCallback = null;
 			}
 			else if(onLoginCompleteCallback != null)
 			{
-				onLoginCompleteCallback(true);
+				onLoginCompleteCallback(success);
 				onLoginCompleteCallback = null;
 			}
 		}
