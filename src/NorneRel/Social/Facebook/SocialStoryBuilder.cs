@@ -62,15 +62,15 @@ namespace NorneRel.Social.Facebook
 
             foreach (var queryPair in parameters)
             {
-                // Keys and values are joined as given, with no escaping, so an '&' or '=' inside a
-                // value changes how the query splits.
-                queryString.Add(queryPair.Key + "=" + queryPair.Value);
+                // Keys and values are escaped before joining, so an '&' or '=' inside a value
+                // stays part of that value.
+                queryString.Add(Uri.EscapeDataString(queryPair.Key) + "=" + Uri.EscapeDataString(queryPair.Value ?? string.Empty));
             }
 
             // With no parameters the query is empty. Enumeration order of the dictionary decides
             // parameter order.
             uriBuilder.Query = String.Join("&", queryString.ToArray());
-            return uriBuilder.Uri.ToString();
+            return uriBuilder.Uri.AbsoluteUri;
         }
 
         public Dictionary<string, string> Build()
