@@ -273,8 +273,8 @@ namespace NorneRel.Social
             // The cache holds LeaderboardDataModel[], the shape written by Cache through
             // ConvertToSerializableLeaderboardsList.
             var deserializedCache = DataSerializer.GetSerializer().Deserialize<CustomSerializationDataModel.LeaderboardDataModel[]>(cachedData);
-            // collectionByLevel is not rebuilt after loading, so GetCollectionAsTable keeps
-            // returning the previous table.
+            // collectionByLevel is rebuilt after loading, so GetCollectionAsTable matches the
+            // loaded Collection.
             Collection = lUtil.ConvertToLeaderboardsList(deserializedCache);
             if (Collection == null)
             {
@@ -292,6 +292,7 @@ namespace NorneRel.Social
                     this.Cache();
                 }
             }
+            this.UpdateCollectionByLevel();
         }
         #endregion
 
