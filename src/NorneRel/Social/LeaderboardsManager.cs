@@ -89,6 +89,9 @@ namespace NorneRel.Social {
 			LoadFromCachedData();
 
 			Initialized = true;
+
+			if (onInitializeCallback != null)
+				onInitializeCallback(true);
 		}
 
 		/// <summary>
