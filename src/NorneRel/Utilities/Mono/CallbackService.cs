@@ -76,9 +76,12 @@ namespace NorneRel.Utilities.Mono
 
     public IEnumerator Update(float deltaTime)
     {
-      for (int i = 0; i < intervalList.Count; i++)
+      var intervals = intervalList.ToArray();
+      for (int i = 0; i < intervals.Length; i++)
       {
-        float currInterval = intervalList[i];
+        float currInterval = intervals[i];
+        if (!timerPool.ContainsKey(currInterval))
+          continue;
         timerPool[currInterval] += deltaTime;
         if (timerPool[currInterval] >= currInterval)
         {
@@ -92,7 +95,8 @@ namespace NorneRel.Utilities.Mono
           }
           // Reset to zero rather than reduced by the interval, so overshoot is dropped. With
           // interval 1 and steps of 0.3, calls come at 1.2 and then 2.4.
-          timerPool[currInterval] = 0;
+          if (timerPool.ContainsKey(currInterval))
+            timerPool[currInterval] = 0;
         }
       }
 
