@@ -154,6 +154,10 @@ namespace NorneRel
                         }
 
                     }
+                    if (request.isDone)
+                    {
+                        markDoneAndRaiseCallBack();
+                    }
                     return request.isDone;
                 }
                 else
@@ -255,14 +259,15 @@ namespace NorneRel
             {
                 if (request != null)
                 {
+                    string value;
                     if (requestJson != null)
                     {
-                        return requestJson.Headers["Content-Type"];
+                        return requestJson.Headers.TryGetValue("Content-Type", out value) ? value : string.Empty;
                     }
                     else
                     {
-                        // The indexer throws if there is no Content-Type in the response headers.
-                        return request.responseHeaders["Content-Type"];
+                        // A reply without a Content-Type header gives an empty string.
+                        return request.responseHeaders.TryGetValue("Content-Type", out value) ? value : string.Empty;
                     }
                 }
                 return string.Empty;
@@ -278,8 +283,9 @@ namespace NorneRel
 
             try
             {
-                // The WWW starts at once; the callback argument is not stored or invoked here, so
-                // completion is found by polling IsDone.
+                // The WWW starts at once; the callback is stored and invoked the first time IsDone
+                // is read after the request has finished.
+                this.callback = callback;
                 request = new WWW(Url, payload, headers);
 
             }
@@ -333,6 +339,12 @@ namespace NorneRel
 
         private void markDoneAndRaiseCallBack()
         {
+            var cb = callback;
+            callback = null;
+            if (cb != null)
+            {
+                cb(this);
+            }
         }
     }
 }
