@@ -486,7 +486,6 @@ public class PPLSDK
                 friendStore = new FriendStore(localStorage, backendHandler, onFriendInitCallback);
 
             giftManager = new GiftManager(localStorage, backendHandler, previousOBRAVOLocalStroage);
-            holidayRewardManager = new HolidayEventRewardManager(goldStore.RewardManager, giftManager);
             if (initModuleEvent != null)
             {
                 initModuleEvent(localStorage, backendHandler, previousOBRAVOLocalStroage);
@@ -526,8 +525,9 @@ public class PPLSDK
 
             if (loginCallback != null)
             {
-                loginCallback(false);
+                Action<bool> callback = loginCallback;
                 loginCallback = null;
+                callback(false);
             }
         }
     }
@@ -539,6 +539,7 @@ public class PPLSDK
     private static void onInitCallback(bool success)
     {
         BenchmarkTimeGatherer.TagTime("Init User Data - Complete", "PPLSDK Init");
+        isLoggingIn = false;
 
         if (initCallback != null)
         {
@@ -548,8 +549,9 @@ public class PPLSDK
         }
         else if (loginCallback != null)
         {
-            loginCallback(success);
+            Action<bool> callback = loginCallback;
             loginCallback = null;
+            callback(success);
         }
     }
 
@@ -566,8 +568,9 @@ public class PPLSDK
             {
                 Logout();
 
-                loginCallback(false);
+                Action<bool> callback = loginCallback;
                 loginCallback = null;
+                callback(false);
             }
             else
             {
@@ -576,8 +579,9 @@ public class PPLSDK
                 {
                     BenchmarkTimeGatherer.TagTime("OnLogin Complete", "PPLSDK Login");
                     BenchmarkTimeGatherer.EndBatch("PPLSDK Login");
-                    loginCallback(true);
+                    Action<bool> callback = loginCallback;
                     loginCallback = null;
+                    callback(true);
                 }
             }
         }
@@ -597,6 +601,7 @@ public class PPLSDK
             goldStore = new GoldStore();
             goldStore.UseLocalData = SaveUserDataLocally;
             goldStore.InitStore(localStorage, backendHandler, onGoldStoreInitCallback, previousOBRAVOLocalStroage);
+            holidayRewardManager = new HolidayEventRewardManager(goldStore.RewardManager, giftManager);
             // The captured storage is cleared after the gold store takes it, so guest data is
             // merged only once.
             previousOBRAVOLocalStroage = null;
