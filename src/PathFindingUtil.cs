@@ -335,8 +335,8 @@ public class PathFindingUtil
 
     /// <summary>
     /// Walks from originTile in one direction until it reaches the target's row or column, leaving
-    /// originTile itself out. It stops early, without error, at the first obstacle or empty tile or
-    /// at the board edge. Walls are not checked along the way. The result can be empty.
+    /// originTile itself out. It stops early, without error, at the first obstacle or empty tile, at
+    /// a wall between two steps, or at the board edge. The result can be empty.
     /// </summary>
     private static List<GameScenes.Data.Board.GenericBoardTileData> GenerateTilePathFromCurrentTileToTargetTileBaseWithDirection(GameScenes.Data.Board.GenericBoardTileData originTile, GameScenes.Data.Board.GenericBoardTileData targetTile, MoveDirection direction, GameScenes.Data.Board.BoardData boardData)
     {
@@ -359,6 +359,10 @@ public class PathFindingUtil
                         {
                             if (pathTile != originTile)
                             {
+                                if (WallManager.GetWallInBetweenPosition (boardData.TileList[posY + 1][originTilePosX].PositionInBoard, pathTile.PositionInBoard) != null)
+                                {
+                                    return recalulatePath;
+                                }
                                 recalulatePath.Add (pathTile); 
                             }
                         }
@@ -383,6 +387,10 @@ public class PathFindingUtil
                         {
                             if (pathTile != originTile)
                             {
+                                if (WallManager.GetWallInBetweenPosition (boardData.TileList[posY - 1][originTilePosX].PositionInBoard, pathTile.PositionInBoard) != null)
+                                {
+                                    return recalulatePath;
+                                }
                                 recalulatePath.Add (pathTile); 
                             }
                         }
@@ -407,6 +415,10 @@ public class PathFindingUtil
                         {
                             if (pathTile != originTile)
                             {
+                                if (WallManager.GetWallInBetweenPosition (boardData.TileList[originTilePosY][posX + 1].PositionInBoard, pathTile.PositionInBoard) != null)
+                                {
+                                    return recalulatePath;
+                                }
                                 recalulatePath.Add (pathTile);
                             }
                         }
@@ -431,6 +443,10 @@ public class PathFindingUtil
                         {
                             if (pathTile != originTile)
                             {
+                                if (WallManager.GetWallInBetweenPosition (boardData.TileList[originTilePosY][posX - 1].PositionInBoard, pathTile.PositionInBoard) != null)
+                                {
+                                    return recalulatePath;
+                                }
                                 recalulatePath.Add (pathTile);
                             }
                         }
