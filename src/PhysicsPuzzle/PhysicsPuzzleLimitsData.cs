@@ -31,14 +31,25 @@ namespace PhysicsPuzzle
 		static string FILE_EXT = ".json";
 
 		/// <summary>
-		/// Reads the file straight from StreamingAssets/LimitsData on disk. The name is given
+		/// Reads the file from StreamingAssets/LimitsData (from the package on Android). The name is given
 		/// without extension.
 		/// </summary>
 		public static PhysicsPuzzleLimitsData LoadData(String limitsFileName)
 		{
-			StreamReader reader =  new StreamReader(BASE_PATH  + limitsFileName  + FILE_EXT);
-			string json = reader.ReadToEnd();
-			reader.Close ();
+			string json;
+			if (Application.platform == RuntimePlatform.Android)
+			{
+				WWW www = new WWW(Application.streamingAssetsPath + "/LimitsData/" + limitsFileName + FILE_EXT);
+				while (!www.isDone) { }
+				json = www.text;
+				www.Dispose();
+			}
+			else
+			{
+				StreamReader reader =  new StreamReader(BASE_PATH  + limitsFileName  + FILE_EXT);
+				json = reader.ReadToEnd();
+				reader.Close ();
+			}
 			JsonReaderSettings reader_settings = new JsonFx.Json.JsonReaderSettings();
 			reader_settings.TypeHintName = "__Type";
 			JsonReader jsonReader = new JsonReader(json);
