@@ -60,9 +60,19 @@ namespace PhysicsPuzzle
 
 			if(CheckForRequirements(out gobjWall, out gobjSpawn) == false) return new PhysicsPuzzlePhysicalData ();
 
-			StreamReader reader =  new StreamReader(BASE_PATH + containerFileName + FILE_EXT);
-			string json = reader.ReadToEnd();
-			reader.Close ();
+			string json;
+			if (Application.platform == RuntimePlatform.Android)
+			{
+				WWW www = new WWW(Application.streamingAssetsPath + "/ContainerData/" + containerFileName + FILE_EXT);
+				while (!www.isDone) {}
+				json = www.text;
+			}
+			else
+			{
+				StreamReader reader =  new StreamReader(BASE_PATH + containerFileName + FILE_EXT);
+				json = reader.ReadToEnd();
+				reader.Close ();
+			}
 			JsonReaderSettings reader_settings = new JsonFx.Json.JsonReaderSettings();
 			reader_settings.TypeHintName = "__Type";
 			JsonReader jsonReader = new JsonReader(json);
