@@ -158,7 +158,7 @@ public class PlayerProgress : IUserData
         {
             if (AllLevelsData.ContainsKey(kp.Key))
             {
-                AllLevelsData[kp.Key].Score = kp.Value.Score;
+                AllLevelsData[kp.Key].Score = Mathf.Max(AllLevelsData[kp.Key].Score, kp.Value.Score);
                 AllLevelsData[kp.Key].PlayCount = kp.Value.PlayCount + AllLevelsData[kp.Key].PlayCount;
             }
             else
