@@ -97,10 +97,18 @@ public class PlayerProgressStore : IPlayerProgressStore
 
         firstFullSyncComplete = false;
 
-        // If nothing is sent, the success callback runs at once so the server load and merge still
-        // happen.
-        if (!saveAndSync())
-            queueSaveRequestCallback(true);
+        // If nothing is sent and no request is in flight, the success callback runs at once so the
+        // server load and merge still happen; without a backend the merge is reported done at once.
+        if (!saveAndSync() && !syncInProgress)
+        {
+            if (backendHandler != null)
+                queueSaveRequestCallback(true);
+            else if (mergeCompleteDelegate != null)
+            {
+                mergeCompleteDelegate(true);
+                mergeCompleteDelegate = null;
+            }
+        }
     }
 
     public void UnlockLevel(int levelNumber)
