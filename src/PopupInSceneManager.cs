@@ -58,7 +58,7 @@ public class PopupInSceneManager : MessageHandler {
 								SceneManager.inst.PushMessageData (msg);
 						}
 						else {
-								popups[popups.Count -1].DidBecomeActive();
+								popups[0].DidBecomeActive();
 						}
 
 						// Relies on the "(Clone)" suffix Instantiate adds, so the key matches the
