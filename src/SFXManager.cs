@@ -445,8 +445,7 @@ public class SFXManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Only the first booster in the list is checked, and its state is returned whatever its key or
-    /// type.
+    /// Returns true when a listed booster with the same key and type has reached its middle state.
     /// </summary>
     public bool IsBoosterEffectIsPlayingInMiddleState(BOOSTER_FX_TYPE type, float x, float y)
     {
@@ -460,7 +459,8 @@ public class SFXManager : MonoBehaviour {
                 var isBoosterKeySame = (boosterFx.BoosterKey == boosterKey);
                 var isBoosterTypeMatch = (((BoosterFXObject)sfx).SfxType == type);
                 var isBoosterState2 = boosterFx.IsReachState2();
-                return boosterFx.IsReachState2();
+                if (isBoosterObject && isBoosterKeySame && isBoosterTypeMatch && isBoosterState2)
+                    return true;
                 
             }
         }
