@@ -31,8 +31,11 @@ public class Slider : MonoBehaviour {
 		BoxCollider2D box = GetComponent<BoxCollider2D>();
 		box.offset = colliderCenter;
 		box.size = colliderSize;
-		// The start position is always written to local y, even for a horizontal slider.
-		transform.localPosition = new Vector3(transform.localPosition.x, Bottom, transform.localPosition.z);
+		// The start position is written to the slide axis: local y when vertical, local x when horizontal.
+		if (sliderType == SliderType.Vertical)
+			transform.localPosition = new Vector3(transform.localPosition.x, Bottom, transform.localPosition.z);
+		else
+			transform.localPosition = new Vector3(Bottom, transform.localPosition.y, transform.localPosition.z);
 	}
 	Vector3 startTouchPosition;
 	Vector3 startMsgPosition;
@@ -96,6 +99,7 @@ public class Slider : MonoBehaviour {
 				touch = true;
 				startTouchPosition = ray.origin; //mouse down position
 				startMsgPosition = transform.localPosition; //msg start position when mouse down       
+				diffY = 0;
 				IsValidClick = true;
 			}else if (hold){
 				float posYonly = (sliderType == SliderType.Vertical)?transform.localPosition.y:transform.localPosition.x;
