@@ -26,7 +26,7 @@ public class Slider2 : MonoBehaviour {
 		BoxCollider2D box = GetComponent<BoxCollider2D>();
 		box.offset = colliderCenter;
 		box.size = colliderSize;
-		transform.localPosition = new Vector3(transform.localPosition.x, Bottom, transform.localPosition.z);
+		transform.localPosition = (sliderType == SliderType.Vertical) ? new Vector3(transform.localPosition.x, Bottom, transform.localPosition.z) : new Vector3(Bottom, transform.localPosition.y, transform.localPosition.z);
 	}
 	Vector3 startTouchPosition;
 	Vector3 startMsgPosition;
