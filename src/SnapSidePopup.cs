@@ -100,8 +100,8 @@ public class SnapSidePopup : BasePopup
 		
 		AnimatorStateInfo state = animator.GetNextAnimatorStateInfo (0);
 		
-		// Only the next state is checked, so completion is seen during the transition into
-		// Destroyed.
-		return state.IsName ("Destroyed");
+		// The next and the current state are checked, so completion is seen during the
+		// transition into Destroyed or once it is reached.
+		return state.IsName ("Destroyed") || animator.GetCurrentAnimatorStateInfo (0).IsName ("Destroyed");
 	}   
 }
