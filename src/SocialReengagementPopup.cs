@@ -28,12 +28,12 @@ public class SocialReengagementPopup : SnapSidePopup
         
         // Rows are built once in Start; the list is not refreshed while the popup stays open.
         List<IdleFriend> idleFriends = FriendProgressHandler.GetInstance().Controller.GetIdleFriendList();
+        SceneStateManager.SetCurrentSceneState(SceneStateManager.SceneStateType.MessageCenterPopup);
         setupMessage(idleFriends);
         
         UpdateLayout();
         
         this.toShow = true;
-        SceneStateManager.SetCurrentSceneState(SceneStateManager.SceneStateType.MessageCenterPopup);
     }
     
     void UpdateLayout()
@@ -329,6 +329,7 @@ public class SocialReengagementPopup : SnapSidePopup
             {
                 
                 closePopup();
+                break;
             }
             SceneStateManager.ClearMessageDataFromDestination(42);
         }
