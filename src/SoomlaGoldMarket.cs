@@ -224,6 +224,7 @@ public class SoomlaGoldMarket : IGoldMarket
 
 	private void onStoreControllerInitialized() {
 		virtualCurrencyPacks = StoreInfo.CurrencyPacks;
+		onInitialized ();
 	}
 
 }
