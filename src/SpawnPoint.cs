@@ -60,5 +60,6 @@ public class SpawnPoint : MonoBehaviour {
 		spawnCorner2.transform.parent = transform;
 		spawnCorner2.name = "Point2";
 		spawnCorner2.transform.localScale = Vector3.one;
+		spawnCorner2.transform.localPosition = new Vector3(300, mainCameraOrthoHeight + 50, 0);
 	}
 }
