@@ -108,10 +108,12 @@ public class StandardEventWrapper
                 Debug.LogWarning("StandardEventWrapper:fbPropertiesResult Key[" + pair.Key + "] : " + pair.Value);
             }
 
-            // Throws if the profile has no "birthday" key or the date is not in yyyy-MM-dd form,
-            // and then the identity, gender, age and login event below are not sent.
-            string bd = userProperties.GetUserPropertiesData()["birthday"].ToString();
-            var dt = DateTime.ParseExact(bd, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+            // If the profile has no "birthday" key or the date is not in yyyy-MM-dd form, the age
+            // is not set; the identity, gender and login event below are still sent.
+            var props = userProperties.GetUserPropertiesData();
+            DateTime dt = DateTime.MinValue;
+            bool hasBirthday = props.ContainsKey("birthday") && props["birthday"] != null
+                && DateTime.TryParseExact(props["birthday"].ToString(), "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out dt);
             Debug.LogWarning("StandardEventWrapper:fbPropertiesResult Birth Date (d/m/y) :" + dt.ToString("dd/MM//yyyy"));
             Debug.LogWarning("StandardEventWrapper:fbPropertiesResult Current Year :" + System.DateTime.Now.Year);
 
@@ -123,7 +125,7 @@ public class StandardEventWrapper
 
             AnalyticsGenericEventHelper.GetInstance().UserData.SetUserDataIdentity(identifierData);
             AnalyticsGenericEventHelper.GetInstance().UserData.SetUserGender(userProperties.GetGender());
-            AnalyticsGenericEventHelper.GetInstance().UserData.SetUserAge((int)days);
+            if (hasBirthday) AnalyticsGenericEventHelper.GetInstance().UserData.SetUserAge((int)days);
             // The social login event is sent only after a successful profile fetch; a Graph error
             // skips it.
             AnalyticsGenericEventHelper.GetInstance().Social.SendSocialLoginEvent(SceneID);
