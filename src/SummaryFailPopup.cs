@@ -30,6 +30,7 @@ public class SummaryFailPopup : SnapCenterPopup
 	private Transform tutorial;
 	private bool isShowTutorial = false;
 	private bool isTutorialFinish = true;
+	private List<Transform> objectiveClones = new List<Transform>();
 
     public override void Start()
     {
@@ -69,6 +70,11 @@ public class SummaryFailPopup : SnapCenterPopup
         //determine centerText
         string ObjText = string.Empty;
         GameScenes.Utils.Board.BoardManager board = GameObject.Find("GameScreenElements").GetComponent<GameScenes.Utils.Board.BoardManager>();
+		foreach (Transform clone in objectiveClones)
+		{
+			if (clone != null) UnityEngine.Object.Destroy(clone.gameObject);
+		}
+		objectiveClones.Clear();
 		// Priority order: a quit wins over a shuffle failure, and a shuffle failure wins over the
 		// objective-specific text.
 		if (isQuit) 
@@ -237,6 +243,8 @@ public class SummaryFailPopup : SnapCenterPopup
 
 		// These subscriptions are removed in DespawnPopup. Leaving them in place would call into a
 		// destroyed popup on later ad events.
+		VideoAdsController.GetInstance().OnRecieveReward -= OnVideoComplete;
+		VideoAdsController.GetInstance().OnHasVideoAdsEvent -= SetVideoButtons;
 		VideoAdsController.GetInstance().OnRecieveReward += OnVideoComplete;
 		VideoAdsController.GetInstance().OnHasVideoAdsEvent += SetVideoButtons;
 
@@ -381,8 +389,8 @@ public class SummaryFailPopup : SnapCenterPopup
 
 	public void LoginSuccess(string param)
 	{
-		// Runs the whole setup again after login. Event handlers are added again with +=, so
-		// repeated logins subscribe more than once.
+		// Runs the whole setup again after login. Event handlers are removed before being added,
+		// so repeated logins subscribe only once.
 		Start();
 	}
 
@@ -422,6 +430,7 @@ public class SummaryFailPopup : SnapCenterPopup
 		cloneSprite.localPosition = new Vector3(posX, posY, objectiveSprite.localPosition.z);
 		cloneSprite.gameObject.SetActive(true);
 		cloneSprite.GetComponentInChildren<SwitchSprite>().ChangeSprite(spriteName);
+		objectiveClones.Add(cloneSprite);
 	}
 	#endregion
 
