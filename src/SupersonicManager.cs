@@ -10,6 +10,8 @@ public class SupersonicManager : MonoBehaviour, IVideoAdsManager
 
 	bool isWaitingForVideo;
 
+	bool isAudioMuted;
+
     // Use this for initialization
     void Start()
     {
@@ -53,10 +55,12 @@ public class SupersonicManager : MonoBehaviour, IVideoAdsManager
 	public void PlayRewardVideo (string zone , RewardVideoCompleteDelegate completeDelegate) {
 
 		// The player's audio settings are saved before muting so the close event can put them
-		// back. If a second play starts before the first closes, the muted state would be saved
-		// and then restored.
-		initialMusicSetting = GameSetting.inst.musicOn;
-		initialSoundSetting = GameSetting.inst.soundOn;
+		// back. If a second play starts before the first closes, the earlier saved settings are kept.
+		if (!isAudioMuted) {
+			initialMusicSetting = GameSetting.inst.musicOn;
+			initialSoundSetting = GameSetting.inst.soundOn;
+		}
+		isAudioMuted = true;
 
 		GameSetting.inst.musicOn = false;
 		GameSetting.inst.soundOn = false;
@@ -78,8 +82,10 @@ public class SupersonicManager : MonoBehaviour, IVideoAdsManager
 
 		Debug.Log("Checking CheckVideoTimeout : " + isWaitingForVideo);
 		if (isWaitingForVideo) {
-			// Only the delegate is told of the failure; audio stays muted until a close event
-			// arrives.
+			// The delegate is told of the failure and the player's audio settings are put back.
+			GameSetting.inst.musicOn = initialMusicSetting;
+			GameSetting.inst.soundOn = initialSoundSetting;
+			isAudioMuted = false;
 			FailedVideoCallback ();
 		}
 
@@ -120,6 +126,7 @@ public class SupersonicManager : MonoBehaviour, IVideoAdsManager
 	private void RewardedVideoAdClosedEvent () {
 		GameSetting.inst.musicOn = initialMusicSetting;
 		GameSetting.inst.soundOn = initialSoundSetting;
+		isAudioMuted = false;
 		// Audio is restored on close whether or not a reward was granted.
 		isWaitingForVideo = false;
 
