@@ -118,13 +118,13 @@ public class Switch : Button
     private void On()
     {
         switchState = SWITCH_STATE.ON;
-        OnStateUp();
+        finishedChanging = false;
     }
 
     private void Off()
     {
         switchState = SWITCH_STATE.OFF;
-        OnStateUp();
+        finishedChanging = false;
     }
 
     public override void Update()
