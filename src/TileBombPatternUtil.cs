@@ -41,8 +41,8 @@ public class TilebombPatternUtil {
 		//if we have both
 		List<CombinePatternData> patternList = new List<CombinePatternData>();
 
-		// When a color has both horizontal and vertical lines, only crossing pairs become
-		// patterns; lone lines of that color are not checked against the bomb length here.
+		// Crossing pairs of lines become patterns here; lines left out of every crossing
+		// are checked against the bomb length below.
 		if (verticalList.Count > 0 && horizontalList.Count > 0) {
 			foreach (CombineCubeData horizontalCombine in horizontalList) {
 				foreach (CombineCubeData verticalCombine in verticalList) {
@@ -68,11 +68,11 @@ public class TilebombPatternUtil {
 					}
 				}
 			}
-		} else {
+		}
 			if(horizontalList.Count > 0){
 				foreach(CombineCubeData horizontalCombine in horizontalList){
 					// Without GameConfig.inst no lone-line pattern is ever created.
-					if(GameConfig.inst!=null && horizontalCombine.TileList.Count>=GameConfig.inst.DefaultMinimumCubesForCreateBomb){
+					if(GameConfig.inst!=null && horizontalCombine.TileList.Count>=GameConfig.inst.DefaultMinimumCubesForCreateBomb && !patternList.Any(p=>p.IsCombineIsAlreadyInside(horizontalCombine))){
 						CombinePatternData newPattern = new CombinePatternData ();
 						newPattern.AddCombineCubeData (horizontalCombine);
 						patternList.Add (newPattern);
@@ -81,14 +81,13 @@ public class TilebombPatternUtil {
 			}
 			if(verticalList.Count > 0){
 				foreach(CombineCubeData verticalCombine in verticalList){
-					if(GameConfig.inst!=null && verticalCombine.TileList.Count>=GameConfig.inst.DefaultMinimumCubesForCreateBomb){
+					if(GameConfig.inst!=null && verticalCombine.TileList.Count>=GameConfig.inst.DefaultMinimumCubesForCreateBomb && !patternList.Any(p=>p.IsCombineIsAlreadyInside(verticalCombine))){
 						CombinePatternData newPattern = new CombinePatternData ();
 						newPattern.AddCombineCubeData (verticalCombine);
 						patternList.Add (newPattern);
 					}
 				}
 			}
-		}
 		return patternList;
 	}
 }
