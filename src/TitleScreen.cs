@@ -201,7 +201,7 @@ public class TitleScreen : MonoBehaviour
     IEnumerator internetConnectionChecker()
     {
         checkingConnection = true;
-        while (ConnectionChecker.ConnectivityStatus != InternetStatus.Connected)
+        do
         {
             ConnectionChecker.CheckInternet();
             // Waits 1.5 s before polling, then waits frame by frame while the check is still
@@ -219,7 +219,7 @@ public class TitleScreen : MonoBehaviour
             {
                 Main.inst.PlayButtonPressed(false);
             }
-        }
+        } while (ConnectionChecker.ConnectivityStatus != InternetStatus.Connected);
     }
 
 
