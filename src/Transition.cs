@@ -199,10 +199,10 @@ public class Transition : MonoBehaviour {
     }
 
     void Update() {
+        _active = false;
         if (nodes != null && nodes.Count > 0)
         {
             timer += Time.deltaTime;
-            _active = false;
             foreach (TransitionNode node in nodes)
             {
                 // A negative startTime keeps a node idle until something resets it.
@@ -216,8 +216,8 @@ public class Transition : MonoBehaviour {
                         // enumerated.
                         destroyNodes.Add(node);
                     }
-                    // Ends up reflecting only the last node that ran this frame, not all of them.
-                    _active = (node != null) && !node.finished;
+                    // Stays true while any node that ran this frame is unfinished.
+                    _active |= (node != null) && !node.finished;
 
                 }
             }
