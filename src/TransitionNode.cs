@@ -382,16 +382,22 @@ public class TransitionNode
                 _start = obj.transform.localPosition;
                 break;
             case TRANS_TYPE.ROTATION:
-                _start = obj.transform.localRotation.eulerAngles;
+                _start = obj.transform.eulerAngles;
                 break;
             case TRANS_TYPE.SCALE:
                 _start = obj.transform.localScale;
                 break;
             case TRANS_TYPE.COLOR:
-                _start = _sprite != null ? _sprite.color : (_animSprite != null ? _animSprite.color : (_textSprite != null ? _textSprite.color : Color.white));
+                _start = _sprite != null ? _sprite.color : (_animSprite != null ? _animSprite.color : (_textSprite != null ? _textSprite.color : (_spriteRenderer != null ? _spriteRenderer.color : Color.white)));
                 break;
             case TRANS_TYPE.NUMBER:
                 _start.x = _textSprite != null ? float.Parse(_textSprite.text) : 0;
+                break;
+            case TRANS_TYPE.GLOBAL_POSITION:
+                _start = obj.transform.position;
+                break;
+            case TRANS_TYPE.NUMBER_TEXTCTRL:
+                _start.x = _textMeshSprite != null ? float.Parse(_textMeshSprite.Text.Replace(",", string.Empty)) : 0;
                 break;
             default: break;
         }
