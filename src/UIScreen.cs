@@ -134,8 +134,7 @@ public class BaseUIScreenManager : MonoBehaviour
         }
 
         /// <summary>
-        /// isExiting is never reset, so after one animated exit later backs on this screen do
-        /// nothing.
+        /// isExiting is reset once the exit clip finishes, so later backs on this screen work again.
         /// </summary>
         public virtual void OnBack()
         {
@@ -165,16 +164,15 @@ public class BaseUIScreenManager : MonoBehaviour
             AttachClipIfNeeded(exitClip, CLIP_EXIT_NAME);
             GetComponent<Animation>().Play(CLIP_EXIT_NAME);
 
-            // The history is popped and the previous screen shown at the start of the exit clip,
-            // not after it finishes.
-            BaseUIScreenManager.Instance.ExecuteHideCallback();
-
+            // The history is popped and the previous screen shown after the exit clip finishes.
             while (GetComponent<Animation>() != null && GetComponent<Animation>().isPlaying)
             {
                 yield return null;
             }
 
+            isExiting = false;
             BaseUIScreenManager.Instance.Hide(this.ScreenName);
+            BaseUIScreenManager.Instance.ExecuteHideCallback();
         }
 
         private void VerifyAnimationComponent()
@@ -251,7 +249,7 @@ public class BaseUIScreenManager : MonoBehaviour
         GameObject go = prefab as GameObject;
 
         // add it to the list
-        loadedPrefabs.Add(go.name, go);
+        loadedPrefabs.Add(screenName, go);
 
         return go;
     }
