@@ -9,8 +9,8 @@ public class UserItemBackend
 {
     private IBackendHandler backendHandler;
 	/// <summary>
-	/// Shared by StartLevel and AddHeart, so a second request replaces the first one's pending
-	/// callback.
+	/// Shared by StartLevel and AddHeart; each StartLevel reply sets its own callback here just
+	/// before StartLevelCallback runs.
 	/// </summary>
 	private BackendCallback onBackendCallback;
 
@@ -66,7 +66,7 @@ public class UserItemBackend
         string userItemURL = string.Format(BackendURL.StartLevel, backendHandler.GetUserItemID());
         StartLevelRequest request = new StartLevelRequest(levelNum, buyBoosters, consumeBoosters, gifts);
         onBackendCallback = onStartLevel;
-        backendHandler.MakeBackendRequest(userItemURL, StartLevelCallback, request, IWWW2_HttpMethod.POST, null);
+        backendHandler.MakeBackendRequest(userItemURL, result => { onBackendCallback = onStartLevel; StartLevelCallback(result); }, request, IWWW2_HttpMethod.POST, null);
     }
 
     private void StartLevelCallback(BackendResult result)
