@@ -134,7 +134,7 @@ public class VideoAdsController : MonoBehaviour
         Debug.LogWarning("VideoAdsController:TriggerVideoAds TriggerPoint:" + triggerPoint + " Value: " + value);
 
         // The mediator checks run before the empty-trigger check. An empty trigger that passes
-        // them still plays with no callback, and then goes on to the lookup below.
+        // them still plays with no callback and returns true.
         if (!mediator.IsRewardVideoAvailable || !mediator.IsVideoAdTriggerAvailable(triggerPoint))
         {
             Debug.LogWarning("VideoAdsController:TriggerVideoAdsFAIL TriggerPoint:" + triggerPoint + " Value: " + value);
@@ -144,6 +144,7 @@ public class VideoAdsController : MonoBehaviour
         if (string.IsNullOrEmpty(triggerPoint))
         {            
             mediator.PlayRewardVideo(null, null);
+            return true;
         }
 
         // Without controllerData there are no limits to check. The video plays directly and the
