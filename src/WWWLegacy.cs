@@ -130,6 +130,9 @@ public class WWWLegacy : IWWW2
                     }
                 }
 
+                if (this.request.isDone)
+                    markDoneAndRaiseCallBack();
+
                 return this.request.isDone;
             }
             else
@@ -239,7 +242,7 @@ public class WWWLegacy : IWWW2
     public string Url { get; set; }
 
     /// <summary>
-    /// The indexer throws KeyNotFoundException when the reply has no Content-Type header.
+    /// Returns an empty string when the reply has no Content-Type header.
     /// </summary>
     public string ContentType
     {
@@ -247,10 +250,13 @@ public class WWWLegacy : IWWW2
         {
             if (this.request != null)
             {
+                string value;
                 if (requestJson != null)
-                    return requestJson.Headers["Content-Type"];
+                    return requestJson.Headers.TryGetValue("Content-Type", out value) ? value : string.Empty;
+                else if (this.request.responseHeaders != null && this.request.responseHeaders.TryGetValue("Content-Type", out value))
+                    return value;
                 else
-                    return this.request.responseHeaders["Content-Type"];
+                    return string.Empty;
             }
             else
                 return string.Empty;
@@ -258,13 +264,14 @@ public class WWWLegacy : IWWW2
     }
 
     /// <summary>
-    /// The callback argument is not stored or invoked; callers have to poll IsDone. A failure to
-    /// start is logged and leaves the request null, so IsDone stays false.
+    /// The callback is stored and invoked the first time IsDone is read after the request has
+    /// finished. A failure to start is logged and leaves the request null, so IsDone stays false.
     /// </summary>
     public void Execute( Action<IWWW2> callback = null )
     {
         try
         {
+            this.callback = callback;
             this.request = new WWW(this.Url, this.payload, this.headers);
         }
         catch ( Exception e )
@@ -275,6 +282,10 @@ public class WWWLegacy : IWWW2
 
     private void markDoneAndRaiseCallBack()
     {
+        var cb = this.callback;
+        this.callback = null;
+        if (cb != null)
+            cb(this);
     }
 
     /// <summary>
