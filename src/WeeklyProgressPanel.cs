@@ -15,6 +15,8 @@ public class WeeklyProgressPanel : MonoBehaviour
 
     public void SetProgressAnimation(int levelId, bool isWin)
     {
+        sequence = 0;
+
         if (isWin)
         {
             // A win on level 1 plays "1winto2"; from level 3 the target is "X", so a win on 3
