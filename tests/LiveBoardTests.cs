@@ -375,6 +375,19 @@ public class LiveBoardTests : IDisposable
 	}
 
 	[Fact]
+	public void LoneLineOfFourMakesItsBombBesideAnotherLineOfItsColour()
+	{
+		Live.Open(3);
+		// A row of four and, apart from it, a column of three of the same colour in one resolve.
+		var row = new CombineCubeData { CombineAxis = CombineCubeData.Axis.Horizontal };
+		row.AddTileListData(Enumerable.Range(0, 4).Select(x => Live.Tile(x, 0)).ToList());
+		var column = new CombineCubeData { CombineAxis = CombineCubeData.Axis.Vertical };
+		column.AddTileListData(Enumerable.Range(3, 3).Select(y => Live.Tile(5, y)).ToList());
+		var patterns = TilebombPatternUtil.CreateCombinePatternFromCombineList(new System.Collections.Generic.List<CombineCubeData> { row, column });
+		Assert.Contains(patterns, p => p.IsCombineIsAlreadyInside(row));
+	}
+
+	[Fact]
 	public void LinesOnJellyTilesClearTheJelly()
 	{
 		Live.Open(5);
@@ -499,6 +512,18 @@ public class BoosterTests : IDisposable
 		Assert.Same(beside, At(5, 6));
 		Charged(BoosterTypeDef.DestroyObject);
 		Assert.Equal(20f, Live.Board.GameConstraint);
+	}
+
+	[Fact]
+	public void DestroyObjectBoosterOnAJellyTileClearsTheJelly()
+	{
+		Live.Open(5, Progress);
+		Assert.Equal(CubeType.TargetTile1, Live.Cube(0, 5, TileLayer.Bottom));
+		Use(BoosterTypeDef.DestroyObject, 0, 5);
+		Live.Settle();
+		Assert.Null(Live.Cube(0, 5, TileLayer.Bottom));
+		Assert.Equal(11, Live.Board.JellyCount);
+		Charged(BoosterTypeDef.DestroyObject);
 	}
 
 	[Fact]

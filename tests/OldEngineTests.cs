@@ -165,4 +165,25 @@ public class OldEngineTests : IDisposable
 		Assert.True(Moves(scene) > 0);
 		Assert.Equal(before, cubes());
 	}
+
+	[Fact]
+	public void AFixedDropOfTheRandomMarkerDropsARandomCube()
+	{
+		// NoMoveLevel with "r" (a random cube) as column 1's fixed drop: the one move's refill drops a cube there.
+		var scene = Open(false, "NoMoveLevel");
+		scene.levelData.fixedCubeDrops = new[] { "", "r", "Cube0", "Cube1" };
+		scene.Restart();
+		Settle(scene);
+		var errors = new List<string>();
+		Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) errors.Add(text); };
+		Application.logMessageReceived += log;
+		try
+		{
+			Assert.True(scene.EmulatePlayerMove(scene.GameBoard[3, 0], scene.GameBoard[3, 1]));
+			Settle(scene);
+		}
+		finally { Application.logMessageReceived -= log; }
+		Assert.Empty(errors);
+		Assert.All(Enumerable.Range(0, 16), i => Assert.True(GameScene.GetCubeFromGameTile(scene.GameBoard[i % 4, i / 4], GameScene.TILE_LAYER_CUBE)));
+	}
 }

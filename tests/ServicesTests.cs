@@ -152,6 +152,25 @@ public class ServicesTests
 	}
 
 	[Fact]
+	public void AHigherScoreOnTheDeviceIsKeptWhenTheServerCopyIsMerged()
+	{
+		SignIn();
+		PPLSDK.PlayerProgressStore.SetLevelScore(6, 300);
+		RunUntil(() => Me.Scores.ContainsKey(6));
+		var storage = new LocalStorage("progress-merge-test");
+		var progress = new PlayerProgress();
+		progress.GenerateDefaultData();
+		progress.SubmitScoreForLevel(6, 900);
+		Assert.True(storage.SaveUserData(progress, "playerProgress"));
+		Engine.Run(2);
+		bool loaded = false;
+		var store = new PlayerProgressStore(storage, PPLSDK.BackendHandler, true, true);
+		store.PlayerProgressChanged += () => loaded = true;
+		RunUntil(() => loaded);
+		Assert.Equal(900, store.GetPlayerProgress().AllLevelsData[6].Score);
+	}
+
+	[Fact]
 	public void GoldAndItsTransactionsAreSyncedWithTheServer()
 	{
 		SignIn();
@@ -229,6 +248,15 @@ public class ServicesTests
 		Assert.Equal("200", ask.fromSocialId);
 		Assert.Equal(RequestData.RequestActionType.Ask, ask.actionType);
 		Assert.Equal(RequestData.ItemType.Heart, ask.itemType);
+
+		// Logging in again while logged in is answered, and so is the login after it.
+		for (int i = 0; i < 2; i++)
+		{
+			login = null;
+			PPLSDK.Login(ok => login = ok);
+			RunUntil(() => login != null);
+			Assert.True(login);
+		}
 	}
 
 	[Fact]

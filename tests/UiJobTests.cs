@@ -263,6 +263,19 @@ public class UiJobTests
 	});
 
 	[Fact]
+	public void HowToPlaysOkButtonClosesItBackToTheMap() => Fresh(() =>
+	{
+		ToMap();
+		Back();
+		Runner.Tap(75, 1205); Runner.Run(30);
+		Runner.Tap(75, 905); Runner.Run(30);
+		Assert.Equal("How2PlayPopup", Top);
+		TapOn(GameObject.FindObjectsOfType<HowToPlayPopup>().Single().ButtonOk);
+		Assert.True(PopupInSceneManager.inst.IsNoPopupOpen());
+		Assert.Equal(SceneStateManager.SceneStateType.AdventureScene, SceneStateManager.CurrentScene);
+	});
+
+	[Fact]
 	public void OutOfHeartsPlayOpensHeartRefillWhichRefillsForGold() => Fresh(() =>
 	{
 		ToMap();
@@ -479,6 +492,27 @@ public class UiJobTests
 		Assert.Equal(0, PPLSDK.GoldStore.GetGoldLeft());
 	});
 
+	[Fact]
+	public void AGoldPacksBuyThroughTheReconnectPopupOrdersOnce() => Fresh(() =>
+	{
+		ToMap();
+		Back();
+		int orders = 0;
+		Action<Soomla.Store.PurchasableVirtualItem> seen = item => orders++;
+		Soomla.Store.StoreEvents.OnMarketPurchaseCancelled += seen;
+		try
+		{
+			Runner.Tap(645, 1205); Runner.Run(30);
+			var at = GameObject.FindObjectsOfType<GoldStoreSlot>().OrderByDescending(p => p.transform.position.y).First().Button.transform.position;
+			Runner.Tap(at.x, at.y - CameraY);
+			ServicesTests.RunUntil(() => orders > 0);
+			// Time for a second checker (one started as the popup heard the app run) to order again.
+			Runner.Run(600);
+		}
+		finally { Soomla.Store.StoreEvents.OnMarketPurchaseCancelled -= seen; }
+		Assert.Equal(1, orders);
+	});
+
 	/// <summary>A tap on an object's position on screen: its world position less the camera's.</summary>
 	static void TapOn(Component c) { var p = c.transform.position; Runner.Tap(p.x, p.y - CameraY); Runner.Run(60); }
 
@@ -618,5 +652,32 @@ public class UiJobTests
 		Runner.Run(120);
 		// Then level 4's brief.
 		Assert.Equal("LEVEL 4", PopupInSceneManager.inst.GetPopupByType("BriefPopup").transform.Find("titleText").GetComponent<TextMesh>().text);
+	});
+
+	[Fact]
+	public void AFinishedLottoForWorldTwosGateLeavesWorldOnesMapRunning() => Fresh(() =>
+	{
+		// Worlds 1 and 2 won up to world 2's gate, as the game records each win and passed gate; world 2's bundle is
+		// not downloaded, so the map is world 1's.
+		var progress = UserProgressHandler.GetInstance().Controller;
+		foreach (var chapter in LevelDataManager.adventureData.Where(c => c.ChapterId <= 7))
+		{
+			for (int id = chapter.FirstLevelId; id <= chapter.LastLevelId; id++) progress.UnlockNextLevel(id);
+			if (chapter.ChapterId < 7) progress.UnlockNextLevel(chapter.GateId);
+		}
+		Assert.Equal(10007, progress.GetLastUnlockedNodeId(false));
+		// The gate's lotto, drawn a minute ago, is over.
+		PersistentStorage.SetString("Lotto", DateTime.UtcNow.AddMinutes(-1).ToString() + ";True");
+		ToMap();
+		Back();
+		Assert.Equal("LevelSelect1", SceneManager.inst.currentSceneName);
+		Assert.True(PopupInSceneManager.inst.IsClean());
+		var errors = new System.Collections.Generic.List<string>();
+		Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) errors.Add(text); };
+		Application.logMessageReceived += log;
+		try { Runner.Run(60); }
+		finally { Application.logMessageReceived -= log; }
+		Assert.Empty(errors);
+		Assert.Equal(LottoResult.LottoStatus.Finished, progress.GetLottoResult().Status);
 	});
 }

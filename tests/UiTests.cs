@@ -1,5 +1,6 @@
 // Message routing and popups: the back key reaches what each screen polls, and the popup manager's cycle.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -63,5 +64,27 @@ public class PopupManagerTests
 		Engine.Step(); Engine.Step();
 		Assert.True(pm.IsClean());
 		Assert.NotNull(pm.SpawnPopup("ProbePopup"));
+	}
+
+	class ActivationProbe : BasePopup { public int Activations; public override void DidBecomeActive() { Activations++; } }
+
+	[Fact]
+	public void ClosingTheNewestOfThreePopupsActivatesTheOneBelowIt()
+	{
+		Engine.Reset();
+		var sm = new GameObject("SceneManager", typeof(SceneManager)).GetComponent<SceneManager>();
+		sm.currentScene = new GameObject("Camera", typeof(Camera), typeof(BaseScene));
+		var pm = new GameObject("Popups", typeof(PopupInSceneManager)).GetComponent<PopupInSceneManager>();
+		using (Engine.PrefabScope()) pm.popupPrefabs = new[] { "First", "Second", "Third" }.Select(n => new GameObject(n, typeof(ActivationProbe)).transform).ToArray();
+		Engine.Step();
+		var first = (ActivationProbe)pm.SpawnPopup("First");
+		var second = (ActivationProbe)pm.SpawnPopup("Second");
+		var third = pm.SpawnPopup("Third");
+		Engine.Step();
+		int firstBefore = first.Activations, secondBefore = second.Activations;
+		pm.DespawnPopup(third);
+		Engine.Step(); Engine.Step();
+		Assert.Equal(secondBefore + 1, second.Activations);
+		Assert.Equal(firstBefore, first.Activations);
 	}
 }
