@@ -13,7 +13,7 @@ namespace GameScenes.Utils.Board
 {
     public partial class BoardManager : MonoBehaviour
     {
-        private static MathUtils.EaseEquation ash;
+        private static MathUtils.EaseEquation lerpEase;
 
         /// <summary>
         /// Keeps a falling cube's sprite hidden until it drops to or below the threshold. The
@@ -393,11 +393,11 @@ namespace GameScenes.Utils.Board
 
                 Vector3 passingValue = oldCubePos;
                 float durationTime = 0.1f;
-                if (ash == null)
+                if (lerpEase == null)
                 {
-                    ash = new MathUtils.EaseEquation(Mathf.Lerp);
+                    lerpEase = new MathUtils.EaseEquation(Mathf.Lerp);
                 }
-                AnimationDriver.SetupMovingSprite(tmpTransition, passingValue, durationTime, ash);
+                AnimationDriver.SetupMovingSprite(tmpTransition, passingValue, durationTime, lerpEase);
                 if (cube.IsNormalCube() || cube.Type == CubeType.BlastBlocker)
                 {
                     cube.TriggerAnimationTransition("idle-portalExit");

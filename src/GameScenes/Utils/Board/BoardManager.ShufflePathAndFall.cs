@@ -24,7 +24,7 @@ namespace GameScenes.Utils.Board
 		private const int LastColorCubeTypeIndex = 6;
 		private const int DropCallSoundId = 3007;
 		private const int DropSoundId = 3008;
-		private static MathUtils.EaseEquation asg;
+		private static MathUtils.EaseEquation easeInSine;
 
 
 		/*Shuffle*/
@@ -709,7 +709,7 @@ namespace GameScenes.Utils.Board
 
 			Transition transitionData = midLayerCube.transition;
 			Vector3 targetPosition = new Vector3(tile.PositionInScene.x, ObjectiveBoardTile.ShutOutYPos, tile.PositionInScene.z+5);
-			AnimationDriver.SetupMovingSprite(transitionData, targetPosition , ObjectiveBoardTile.FallingDuration, asg??(asg = new MathUtils.EaseEquation(MathUtils.EaseInSine)));
+			AnimationDriver.SetupMovingSprite(transitionData, targetPosition , ObjectiveBoardTile.FallingDuration, easeInSine??(easeInSine = new MathUtils.EaseEquation(MathUtils.EaseInSine)));
 			StartCoroutine(ReachButtomObject(midLayerCube,midLayerCube.Type.ToString().ToLowerInvariant()));
 			// The tile is emptied at once while the gem keeps moving off-screen under its own
 			// transition.
