@@ -124,8 +124,7 @@ public class TutorialPhaseTypeFactory
         case "controlinputphase":
           ControlInputPhase cip = GenerateControlInputPhaseFromXml(node);
 
-          TutorialPhase unboxed = cip;
-          tutorialPhaseList.Add(unboxed);
+          tutorialPhaseList.Add(cip);
           break;
 
         case "tutorialphase":
@@ -136,26 +135,22 @@ public class TutorialPhaseTypeFactory
         case "animationcontrolphase":
 		  AnimationControlPhase acp = GenerateAnimationControlPhaseFromXml(node);
 
-          TutorialPhase unboxedAcp = acp;
-          tutorialPhaseList.Add(unboxedAcp);
+          tutorialPhaseList.Add(acp);
           break;
         case "destroyanimationphase":
 		  DestroyAnimationPhase dap = GenerateDestroyAnimationPhaseFromXml(node);
 
-          TutorialPhase unboxeddap = dap;
-          tutorialPhaseList.Add(unboxeddap);
+          tutorialPhaseList.Add(dap);
           break;
         case "instructionphase":
           InstructionPhase ip = GenerateInstructionPhaseFromXml(node);
 
-          TutorialPhase unboxedip = ip;
-          tutorialPhaseList.Add(unboxedip);
+          tutorialPhaseList.Add(ip);
           break;
         case "gameplaycommandphase":
           GameplayCommandPhase gcp = GenerateGameplayCommandPhaseFromXml(node);
 
-          TutorialPhase unboxedgcp = gcp;
-          tutorialPhaseList.Add(unboxedgcp);
+          tutorialPhaseList.Add(gcp);
           break;
       }
     }
