@@ -35,8 +35,6 @@ public class LoaderScene : BaseScene {
 		initPos = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0);
 
 		Vector3 p = currentScene.GetComponent<Camera>().transform.position;
-		p.x = p.x;
-		p.y = p.y;
 		// Pushes the splash image slightly in front of the camera along z so it draws in view.
 		p.z = p.z + 0.705f;
         splashScreenImage = Instantiate(splashScreenImagePrefab, p, Quaternion.identity) as Transform;

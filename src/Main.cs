@@ -205,8 +205,6 @@ public class Main : MonoBehaviour
             NorneRel.Services.GetService<NorneRel.Analytics.IAnalyticsManager>().AddAnalyticsBridge(debugging);
         }
 
-        int noOfServices = 4;
-
         NorneRel.Analytics.AnalyticsBridge_Google googleV3 = new NorneRel.Analytics.AnalyticsBridge_Google(GoogleAnalytics);
         NorneRel.Services.GetService<NorneRel.Analytics.IAnalyticsManager>().AddAnalyticsBridge(googleV3);
 
