@@ -180,7 +180,7 @@ public class CubeManager : MonoBehaviour
 		wall.Type = cubeType;
 		wall.WallDirection = direction;
 		wall.PositionInGrid = positionInGrid;
-		var cubeObject = cubePool.Spawn(CubePrefabs[cubeTypeInt], CubePrefabs[(int)cubeTypeInt].position, Quaternion.identity);
+		var cubeObject = cubePool.Spawn(CubePrefabs[cubeTypeInt], CubePrefabs[cubeTypeInt].position, Quaternion.identity);
 
 		wall.SetupConfig (false, false);
 

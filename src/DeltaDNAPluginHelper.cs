@@ -73,7 +73,7 @@ public class DeltaDNAPluginHelper : MonoBehaviour
             TypeHintName = "__type"
         };
         JsonFx.Json.JsonReader reader = new JsonFx.Json.JsonReader(notificationString, settings);
-        o = (System.Collections.Generic.Dictionary<string, object>)reader.Deserialize<System.Collections.Generic.Dictionary<string, object>>();
+        o = reader.Deserialize<System.Collections.Generic.Dictionary<string, object>>();
         if (OnDDNAPushNotificationDeepLink != null)
         {
             OnDDNAPushNotificationDeepLink(o);
@@ -87,7 +87,7 @@ public class DeltaDNAPluginHelper : MonoBehaviour
             TypeHintName = "__type"
         };
         JsonFx.Json.JsonReader reader = new JsonFx.Json.JsonReader(notificationString, settings);
-        o = (System.Collections.Generic.Dictionary<string, object>)reader.Deserialize<System.Collections.Generic.Dictionary<string, object>>();
+        o = reader.Deserialize<System.Collections.Generic.Dictionary<string, object>>();
         if (OnDDNAPushNotificationDeepLink != null)
         {
             OnDDNAPushNotificationDeepLink(o);

@@ -302,7 +302,7 @@ public class FileManager
 			loaded, new JsonReaderSettings{
 				TypeHintName = "__type",
 			});
-			return (T)parsed.Deserialize<T>();
+			return parsed.Deserialize<T>();
 	}
 
 	//-----------------------------------------------------------------------------

@@ -1497,7 +1497,7 @@ public partial class LevelSelect : BaseScene
             {
                 if (released)
                 {
-                    if (((Collider2D)FriendInd.transform.GetComponent<Collider2D>()).OverlapPoint(new Vector2(ray.origin.x, ray.origin.y)))
+                    if (FriendInd.transform.GetComponent<Collider2D>().OverlapPoint(new Vector2(ray.origin.x, ray.origin.y)))
                     {
                         Switch(); 
                         return true;

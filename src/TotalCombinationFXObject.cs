@@ -151,7 +151,7 @@ public class TotalCombinationFXObject : AbstractGameSFXObject
             if (combo.Max != 0 && combo.Min != 0)
             {
                 // Needs "Anim/<Word>!" with a BoxCollider2D. Otherwise, it throws.
-                BoxCollider2D coll2D = SFXObject.Find("Anim").Find(combo.PrefabName).GetComponent<BoxCollider2D>() as BoxCollider2D;
+                BoxCollider2D coll2D = SFXObject.Find("Anim").Find(combo.PrefabName).GetComponent<BoxCollider2D>();
 
                 var boundCenter = coll2D.bounds.center;
 

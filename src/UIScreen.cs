@@ -330,7 +330,7 @@ public class BaseUIScreenManager : MonoBehaviour
         }
         else
         {
-            uiScreen = (UIScreen)this.loadedScreens[screenName];
+            uiScreen = this.loadedScreens[screenName];
         }
 
         this.BringToFront(uiScreen);
@@ -349,7 +349,7 @@ public class BaseUIScreenManager : MonoBehaviour
             return;
         }
 
-        var _screen = loadedScreens[screenName] as UIScreen;
+        var _screen = loadedScreens[screenName];
 
         // A non-modal screen hides every active screen, leaving only itself active.
         if (!_screen.IsModal)
@@ -434,7 +434,7 @@ public class BaseUIScreenManager : MonoBehaviour
             {
                 if (loadedScreens.ContainsKey(loadedScreenNames[i]))
                 {
-                    var ctrl = loadedScreens[loadedScreenNames[i]] as UIScreen;
+                    var ctrl = loadedScreens[loadedScreenNames[i]];
                     loadedScreens.Remove(ctrl.ScreenName);
                     Destroy(ctrl.gameObject);
 
@@ -469,7 +469,7 @@ public class BaseUIScreenManager : MonoBehaviour
             return;
         }
 
-        var _screen = loadedScreens[screenName] as UIScreen;
+        var _screen = loadedScreens[screenName];
         activeScreens.Remove(_screen);
 
         if (_screen.GetComponent<Animator>() != null)
@@ -491,7 +491,7 @@ public class BaseUIScreenManager : MonoBehaviour
     IEnumerator DelayHideScene(GameObject panelObject, System.Action hideCallback)
     {
         Animator currentAnimator = panelObject.GetComponent<Animator>();
-        UIScreen screen = (UIScreen)panelObject.GetComponent<UIScreen>();
+        UIScreen screen = panelObject.GetComponent<UIScreen>();
 
         currentAnimator.SetTrigger(screen.outroTrigger);
 

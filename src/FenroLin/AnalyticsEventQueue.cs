@@ -38,14 +38,14 @@ namespace FenroLin
 		public AnalyticEvent Dequeue()
 		{
 			// Throws ArgumentOutOfRangeException on an empty queue; callers check Count first.
-			AnalyticEvent item = (AnalyticEvent) this.queue[0];
+			AnalyticEvent item = this.queue[0];
 			this.queue.RemoveAt(0);
 			return item;
 		}
 		
 		public AnalyticEvent Peek()
 		{
-			return (AnalyticEvent) this.queue[0];
+			return this.queue[0];
 		}
 		
 		public void Clear()

@@ -41,7 +41,7 @@ namespace NorneRel.Data
         {
             // Convert.ChangeType handles primitives and strings. A value that cannot be converted
             // throws rather than leaving the default.
-            var fieldValue = (object)Convert.ChangeType(value, field.FieldType);
+            var fieldValue = Convert.ChangeType(value, field.FieldType);
             field.SetValue(localData, fieldValue);
         }
 

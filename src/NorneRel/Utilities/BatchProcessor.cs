@@ -30,7 +30,7 @@ namespace NorneRel.Utilities
 
 		public void Remove(int range)
 		{
-			var rangeCount = Mathf.Clamp(range, 0, (int)objectPool.Count);
+			var rangeCount = Mathf.Clamp(range, 0, objectPool.Count);
 			objectPool.RemoveRange(0, rangeCount);
 		}
 

@@ -62,13 +62,13 @@ namespace GameScenes.Utils.Board
 				boardDataTemp.BoardId = Convert.ToInt32(xmlDoc.ChildNodes[1].ChildNodes[0].InnerXml);
 				boardDataTemp.BoardName = xmlDoc.ChildNodes[1].ChildNodes[1].InnerXml;
 
-				XmlElement randomCubeTypeNode = (XmlElement) xmlDoc.ChildNodes[1]["RandomCubeType"];
-				XmlElement dropCubeTypeNode = (XmlElement) xmlDoc.ChildNodes[1]["DropCubeType"];
-				XmlElement bonusCubeTypeNode = (XmlElement) xmlDoc.ChildNodes[1]["BonusChance"];
+				XmlElement randomCubeTypeNode = xmlDoc.ChildNodes[1]["RandomCubeType"];
+				XmlElement dropCubeTypeNode = xmlDoc.ChildNodes[1]["DropCubeType"];
+				XmlElement bonusCubeTypeNode = xmlDoc.ChildNodes[1]["BonusChance"];
 
 				XmlElement timeBombChangeNode;
 				if (xmlDoc.ChildNodes[1]["TimeBombChange"] != null) {
-					timeBombChangeNode = (XmlElement) xmlDoc.ChildNodes[1]["TimeBombChange"];
+					timeBombChangeNode = xmlDoc.ChildNodes[1]["TimeBombChange"];
 					boardDataTemp.TimeBombChange = ConvertTimeBombChangeToList(timeBombChangeNode);
 				} else {
 					boardDataTemp.TimeBombChange =  new List<float>();
