@@ -39,7 +39,7 @@ public class HeartOfferPackPopup : SnapCenterPopup
         updatePrices(); // Fill out price tags from the start
         updateGold(null, null, null);
 
-        AudioManager.inst.PlaySound(2008);
+        AudioManager.inst.PlaySound(AudioTypeDef.StarterPackPopup);
 
         AdsEventCenter.GetInstance().ViewedScreen("StarterPackagePopupScreen");
         
@@ -120,7 +120,7 @@ public class HeartOfferPackPopup : SnapCenterPopup
         LevelSelectGUI.GetInstance().UpdateMaxHeartNumber();
         LevelSelectGUI.GetInstance().UpdateSwitchHeartBar();
 
-        AudioManager.inst.PlaySound(2009);
+        AudioManager.inst.PlaySound(AudioTypeDef.StarterPackCancel);
 
         // Check and update the status one more time in case the player spent a lot of time in this popup
         if (bundleData != null)

@@ -35,7 +35,7 @@ public class StarterPackagePopup : SnapCenterPopup
 
         updatePrices();
         updateGold(null, null, null);
-        AudioManager.inst.PlaySound(2008);
+        AudioManager.inst.PlaySound(AudioTypeDef.StarterPackPopup);
         AdsEventCenter.GetInstance().ViewedScreen("StarterPackagePopupScreen");        
         this.setupUI();
 
@@ -131,7 +131,7 @@ public class StarterPackagePopup : SnapCenterPopup
         LevelSelectGUI.GetInstance().UpdateSwitchHeartBar();
 
         
-        AudioManager.inst.PlaySound(2009);
+        AudioManager.inst.PlaySound(AudioTypeDef.StarterPackCancel);
 
         if (this.bundleData != null)
         {

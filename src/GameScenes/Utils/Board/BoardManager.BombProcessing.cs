@@ -146,7 +146,7 @@ namespace GameScenes.Utils.Board
 			var trans = tile.TileSceneObject.transform;
 			
 			// Types up to 6 use the fruit effect of that type.
-			if((int)cubeType <= 6)
+			if((int)cubeType <= LastColorCubeTypeIndex)
 			{
 				SFXManager.inst.PlayFruitFX((int)cubeType, trans.position.x , trans.position.y);
 			}
