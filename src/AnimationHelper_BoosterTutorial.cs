@@ -118,14 +118,14 @@ public class AnimationHelper_BoosterTutorial : MonoBehaviour
     /// </summary>
     public void ShuffleSequence_ShowCube()
     {
-        Transform ttt = base.transform.GetComponent<AnimationHelper_BoosterTutorial>().ShuffleCube_PairCube;
-        ttt.gameObject.SetActive(true);
+        Transform pairCube = base.transform.GetComponent<AnimationHelper_BoosterTutorial>().ShuffleCube_PairCube;
+        pairCube.gameObject.SetActive(true);
     }
 
     public void ShuffleSequence_HideCube()
     {
-        Transform ttt = base.transform.GetComponent<AnimationHelper_BoosterTutorial>().ShuffleCube_PairCube;
-        ttt.gameObject.SetActive(false);
+        Transform pairCube = base.transform.GetComponent<AnimationHelper_BoosterTutorial>().ShuffleCube_PairCube;
+        pairCube.gameObject.SetActive(false);
     }
 
     #endregion

@@ -33,25 +33,25 @@ public class Device
 	{
 		// Height over width assumes portrait. For example, 640x1136 gives 1.775 and maps to
 		// RATIO16_9. Each test allows ±0.01, and the windows do not overlap.
-		float num2 = (float)Screen.height / (float)Screen.width;
+		float heightOverWidth = (float)Screen.height / (float)Screen.width;
 		UnityEngine.Debug.LogWarning("Screen DPI:" + Screen.dpi);
-		if (Mathf.Abs(num2 - 1.5f) < 0.01f)
+		if (Mathf.Abs(heightOverWidth - 1.5f) < 0.01f)
 		{
 			Device.aspectRatio = ASPECT_RATIO.RATIO3_2;
 		}
-		else if (Mathf.Abs(num2 - 1.775f) < 0.01f)
+		else if (Mathf.Abs(heightOverWidth - 1.775f) < 0.01f)
 		{
 			Device.aspectRatio = ASPECT_RATIO.RATIO16_9;
 		}
-		else if (Mathf.Abs(num2 - 1.706f) < 0.01f)
+		else if (Mathf.Abs(heightOverWidth - 1.706f) < 0.01f)
 		{
 			Device.aspectRatio = ASPECT_RATIO.RATIO10_7;
 		}
-		else if (Mathf.Abs(num2 - 1.6f) < 0.01f)
+		else if (Mathf.Abs(heightOverWidth - 1.6f) < 0.01f)
 		{
 			Device.aspectRatio = ASPECT_RATIO.RATIO16_10;
 		}
-		else if (Mathf.Abs(num2 - 1.666f) < 0.01f)
+		else if (Mathf.Abs(heightOverWidth - 1.666f) < 0.01f)
 		{
 			Device.aspectRatio = ASPECT_RATIO.RATIO5_3;
 		}

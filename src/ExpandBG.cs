@@ -69,14 +69,14 @@ public class ExpandBG : MonoBehaviour
 
 	private void StretchToScreen()
 	{
-		Vector3 vector = Vector3.one;
+		Vector3 inverseParentScale = Vector3.one;
 		if (base.transform.parent != null)
 		{
 			// Dividing out the parent's scale makes the resulting world scale match the screen
 			// regardless of the parent.
-			vector = new Vector3(1f / base.transform.parent.lossyScale.x, 1f / base.transform.parent.lossyScale.y, 1f);
+			inverseParentScale = new Vector3(1f / base.transform.parent.lossyScale.x, 1f / base.transform.parent.lossyScale.y, 1f);
 		}
-		float num;
+		float fitScale;
 		// Without ShrinkBg it covers the screen. Content 1024x768 on a 640x1136 screen scales by
 		// 1136/768 ≈ 1.48, so it is 1515 wide and overflows sideways. With ShrinkBg it fits inside
 		// the screen instead.
@@ -84,40 +84,40 @@ public class ExpandBG : MonoBehaviour
 		{
 			if ((float)Screen.width / (float)Screen.height < this.actualRatio)
 			{
-				num = (float)Screen.height / this.actualSize.y;
+				fitScale = (float)Screen.height / this.actualSize.y;
 			}
 			else
 			{
-				num = (float)Screen.width / this.actualSize.x;
+				fitScale = (float)Screen.width / this.actualSize.x;
 			}
 		}
 		else if ((float)Screen.width / (float)Screen.height > this.actualRatio)
 		{
-			num = (float)Screen.height / this.actualSize.y;
+			fitScale = (float)Screen.height / this.actualSize.y;
 		}
 		else
 		{
-			num = (float)Screen.width / this.actualSize.x;
+			fitScale = (float)Screen.width / this.actualSize.x;
 		}
-		Vector3 vector2 = new Vector3(num, num, 1f);
+		Vector3 fitScaleVector = new Vector3(fitScale, fitScale, 1f);
 		Vector3 localScale = default(Vector3);
-		localScale.x = vector.x * vector2.x * this.ModifierVector.x;
-		localScale.y = vector.y * vector2.y * this.ModifierVector.y;
+		localScale.x = inverseParentScale.x * fitScaleVector.x * this.ModifierVector.x;
+		localScale.y = inverseParentScale.y * fitScaleVector.y * this.ModifierVector.y;
 		localScale.z = 1f;
 		base.transform.localScale = localScale;
 	}
 
 	private void DisplayToScreen()
 	{
-		Vector2 vector = new Vector3((float)Screen.width / 2f, (float)Screen.height / 2f);
-		Vector2 vector2 = new Vector2(ContentSize.x * base.transform.lossyScale.x, ContentSize.y * base.transform.lossyScale.y);
+		Vector2 screenCentre = new Vector3((float)Screen.width / 2f, (float)Screen.height / 2f);
+		Vector2 scaledContentSize = new Vector2(ContentSize.x * base.transform.lossyScale.x, ContentSize.y * base.transform.lossyScale.y);
 		// Overflow beyond the screen. Anchor 0.5 centres it, and with a centred pivot, anchor 0
 		// puts its left or bottom edge on the screen edge.
-		Vector2 vector3 = new Vector2(vector2.x - (float)Screen.width, vector2.y - (float)Screen.height);
-		Vector2 vector4 = default(Vector2);
-		vector4.x = Mathf.Lerp(vector3.x * 0.5f, (0f - vector3.x) * 0.5f, Anchor.x);
-		vector4.y = Mathf.Lerp(vector3.y * 0.5f, (0f - vector3.y) * 0.5f, Anchor.y);
-		Vector2 vector5 = vector + vector4;
-		base.transform.position = new Vector3(vector5.x, vector5.y, base.transform.position.z);
+		Vector2 overflow = new Vector2(scaledContentSize.x - (float)Screen.width, scaledContentSize.y - (float)Screen.height);
+		Vector2 anchorOffset = default(Vector2);
+		anchorOffset.x = Mathf.Lerp(overflow.x * 0.5f, (0f - overflow.x) * 0.5f, Anchor.x);
+		anchorOffset.y = Mathf.Lerp(overflow.y * 0.5f, (0f - overflow.y) * 0.5f, Anchor.y);
+		Vector2 position = screenCentre + anchorOffset;
+		base.transform.position = new Vector3(position.x, position.y, base.transform.position.z);
 	}
 }

@@ -69,10 +69,10 @@ public class LevelStatUtil
 		}
 		if (LevelStatUtil.moveRangeList.Count % 2 == 0)
 		{
-			int num = LevelStatUtil.moveRangeList[LevelStatUtil.moveRangeList.Count / 2 - 1];
-			int num2 = LevelStatUtil.moveRangeList[LevelStatUtil.moveRangeList.Count / 2];
+			int lowerMiddle = LevelStatUtil.moveRangeList[LevelStatUtil.moveRangeList.Count / 2 - 1];
+			int upperMiddle = LevelStatUtil.moveRangeList[LevelStatUtil.moveRangeList.Count / 2];
 			// Integer division truncates: 3 and 4 give 3, not 3.5.
-			result = (float)((num + num2) / 2);
+			result = (float)((lowerMiddle + upperMiddle) / 2);
 		}
 		else
 		{

@@ -11,20 +11,20 @@ public class TALRORALevelDataLoaderDelegate
         	List<TALRORALevelData> talroraLevelDataList = XML.DeserializeObject<List<TALRORALevelData>>(xmlStr);
 			if(talroraLevelDataList != null)
 			{
-				foreach(TALRORALevelData jns in talroraLevelDataList)
+				foreach(TALRORALevelData levelData in talroraLevelDataList)
 				{
 					// Backward Compatibility
-					if(jns.moveLimitationConfig == -1)
+					if(levelData.moveLimitationConfig == -1)
 					{
 						// Only these two constraints get the default of 2; a level with any other
 						// constraint keeps -1.
-						if(jns.moveLimitation == TALRORALevelData.LIMITATION_CONSTRAINT.TileLimitation)
+						if(levelData.moveLimitation == TALRORALevelData.LIMITATION_CONSTRAINT.TileLimitation)
 						{
-							jns.moveLimitationConfig = 2;
+							levelData.moveLimitationConfig = 2;
 						}
-						else if(jns.moveLimitation == TALRORALevelData.LIMITATION_CONSTRAINT.AreaLimitation)
+						else if(levelData.moveLimitation == TALRORALevelData.LIMITATION_CONSTRAINT.AreaLimitation)
 						{
-							jns.moveLimitationConfig = 2;
+							levelData.moveLimitationConfig = 2;
 						}		
 					}
 				}

@@ -28,25 +28,25 @@ namespace NorneRel.Data
             }
             if (data.public_data != null)
             {
-                foreach (KeyValuePair<string, object> current in data.public_data)
+                foreach (KeyValuePair<string, object> publicEntry in data.public_data)
                 {
-                    string text = (current.Value == null) ? string.Empty : current.Value.ToString();
-                    if (!this.Set(current.Key, text))
+                    string publicValue = (publicEntry.Value == null) ? string.Empty : publicEntry.Value.ToString();
+                    if (!this.Set(publicEntry.Key, publicValue))
                     {
-                        this.Add(current.Key, text);
-                        this.publicDataList.Add(current.Key);
+                        this.Add(publicEntry.Key, publicValue);
+                        this.publicDataList.Add(publicEntry.Key);
                     }
                 }
             }
             if (data.private_data != null)
             {
-                foreach (KeyValuePair<string, object> current2 in data.private_data)
+                foreach (KeyValuePair<string, object> privateEntry in data.private_data)
                 {
-                    string text2 = (current2.Value == null) ? string.Empty : current2.Value.ToString();
-                    if (!this.Set(current2.Key, text2))
+                    string privateValue = (privateEntry.Value == null) ? string.Empty : privateEntry.Value.ToString();
+                    if (!this.Set(privateEntry.Key, privateValue))
                     {
-                        this.Add(current2.Key, text2);
-                        this.privateDataList.Add(current2.Key);
+                        this.Add(privateEntry.Key, privateValue);
+                        this.privateDataList.Add(privateEntry.Key);
                     }
                 }
             }
