@@ -40,6 +40,8 @@ static class Live
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "live-board-" + Guid.NewGuid().ToString("N"));
 		// The game reads the data folder once per process: this start's folder, so no test's progress carries over.
 		FileManager.Init();
+		// The welcome message (once a process) is not over the board's taps.
+		typeof(LevelSelect).GetField("hasShownWelcomeMessage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
 		GameHost.Runner.Boot(new string[0]);
 		GameHost.Runner.Run(180);
 		GameHost.Runner.Tap(360, 400);

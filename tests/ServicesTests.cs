@@ -178,7 +178,8 @@ public class ServicesTests
 		int start = Me.Gold;
 		gold.GiveGold(50);
 		gold.GoldSyncController.reportAddGold(50, "test reward");
-		RunUntil(() => Me.Gold == start + 50);
+		// The balance the first load brought may land after the add; the reload after the sync puts it right.
+		RunUntil(() => Me.Gold == start + 50 && gold.GetGoldLeft() == start + 50);
 		Assert.True(gold.SpendGold(6));
 		gold.GoldSyncController.reportBuyHearts(3);
 		RunUntil(() => Me.Gold == start + 44 && gold.GetGoldLeft() == start + 44);

@@ -464,6 +464,8 @@ public class UiJobTests
 	[Fact]
 	public void GoldPacksFromTheShopPassTheInternetCheckAndTheStoreAnswersCancelled() => Fresh(() =>
 	{
+		// The welcome message (once a process) is not on the map: its gold is not the store's.
+		typeof(LevelSelect).GetField("hasShownWelcomeMessage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
 		ToMap();
 		Back();
 		var cancelled = new System.Collections.Generic.List<string>();
