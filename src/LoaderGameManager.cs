@@ -260,10 +260,10 @@ public class LoaderGameManager : MonoBehaviour {
     {
         foreach (Transform des in destroyCubeList)
         {
-            // Pooled objects destroyed elsewhere may appear as null and are skipped.
+            cubeList.RemoveAll(x => x.GameObject == des);
+            // Pooled objects destroyed elsewhere may appear as null; they leave cubeList but are not despawned.
             if (des != null)
             {
-                cubeList.RemoveAll(x => x.GameObject == des);
                 cubePool.Despawn(des);
             }
 

@@ -1,4 +1,4 @@
-// Message routing and popups: the back key reaches what each screen polls, and the popup manager's cycle.
+// Message routing and popups: the back key reaches what each screen polls, and the popup manager's cycle; the loader's mini game.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -38,6 +38,24 @@ public class UiTests
 		SceneStateManager.SetCurrentSceneState(SceneStateManager.SceneStateType.AdventureScene);
 		SceneStateManager.PressBackButton();
 		Assert.Equal((int)NormalSceneMessage.CloseApp, SceneStateManager.GetMessageDataListFromDestination(6)[0].EventType);
+	}
+
+	[Fact]
+	public void TheLoadersMiniGameTakesPressesAfterAQueuedCubeIsDestroyedElsewhere()
+	{
+		Engine.Reset();
+		PathologicalGames.PoolManager.Pools.Create("CubePool");
+		var game = new GameObject("Camera", typeof(Camera)).AddComponent<LoaderGameManager>();
+		using (Engine.PrefabScope()) game.CubePrefab = new[] { new GameObject("Cube", typeof(BoxCollider2D), typeof(Transition)).transform };
+		game.StartPoint = new GameObject("Start").transform;
+		game.FinishPoint = new GameObject("Finish").transform;
+		// A cube falls in after two seconds; it leaves the ground (queued for despawn), then its object goes.
+		for (int i = 0; i < 70; i++) Engine.Step();
+		var cube = GameObject.Find("Cube001");
+		game.DestroyCubeByName(cube.name);
+		Object.DestroyImmediate(cube);
+		Engine.Step();
+		Assert.False(game.ProcessInput(true, false, false, Vector2.zero, 0));
 	}
 
 }
