@@ -39,6 +39,7 @@ public class FriendPanel : Element
 
         if (SequenceManager.IsAssetShouldPlayFromSequenceEvent(transform, "FriendPanel", UserProgressHandler.GetInstance().Controller.GetLastUnlockedNodeId()))
         {
+            IsAlreadyStart = false;
 
             // The sequence has already played, so the panel is shown directly without the
             // animation.
@@ -57,10 +58,6 @@ public class FriendPanel : Element
                 }
                 IsWaitForHeartBarSequence = true;
             }
-
-            // This runs after the branch above, so IsAlreadyStart ends up false on every sequence
-            // path, including the brief one.
-            IsAlreadyStart = false;
         }
         else
         {
