@@ -56,7 +56,7 @@ public class BackendHandler : IBackendHandler
 
     public void MakeBackendRequest(string url, BackendCallback callback, IJsonSerializable body, IWWW2_HttpMethod httpMethod = IWWW2_HttpMethod.AUTO, Hashtable customHeaders = null)
     {        
-        engine.StartCoroutine(SendBackendRequest(url, callback, body==null?null:body.ToJson(), httpMethod));
+        engine.StartCoroutine(SendBackendRequest(url, callback, body==null?null:body.ToJson(), httpMethod, customHeaders));
     }
 
     public void SetGameKey(string gameKey)
@@ -83,7 +83,7 @@ public class BackendHandler : IBackendHandler
         OnUnauthorizedRequest = null;
     }
 
-    private IEnumerator SendBackendRequest(string url, BackendCallback callback, string body, IWWW2_HttpMethod httpMethod)
+    private IEnumerator SendBackendRequest(string url, BackendCallback callback, string body, IWWW2_HttpMethod httpMethod, Hashtable customHeaders = null)
     {
         // With SimulateFailure set, the host is rewritten so the request takes the failure path.
         if(simulateFailure){
@@ -98,7 +98,7 @@ public class BackendHandler : IBackendHandler
 		// failure and RequestStarted never fires.
 		try{
             byte[] payload = (body == null) ? null : System.Text.Encoding.UTF8.GetBytes(body);
-			www = createWWW2(url, payload, httpMethod);
+			www = createWWW2(url, payload, httpMethod, customHeaders);
 		}catch(FormatException e){
             result.Success = false;
             result.Body = e.Message;
@@ -186,7 +186,7 @@ public class BackendHandler : IBackendHandler
 	/// Virtual, so a subclass can supply another IWWW2. Optional headers are left out when their
 	/// value is empty.
 	/// </summary>
-	public virtual IWWW2 createWWW2(string url, byte[] payload, IWWW2_HttpMethod httpMethod)
+	public virtual IWWW2 createWWW2(string url, byte[] payload, IWWW2_HttpMethod httpMethod, Hashtable customHeaders = null)
     {
         url = addUserIdToUrl(url);
 
@@ -202,6 +202,13 @@ public class BackendHandler : IBackendHandler
         if (!string.IsNullOrEmpty(gameVersion))
         {
             headers.Add("X-Game-Version", gameVersion);
+        }
+        if (customHeaders != null)
+        {
+            foreach (DictionaryEntry item in customHeaders)
+            {
+                headers.Add(item.Key.ToString(), item.Value.ToString());
+            }
         }
 
         headers.Add("X-Game-Platform", "google_play");
