@@ -138,15 +138,11 @@ public class BackendHandler : IBackendHandler
             result.StatusCode = www.StatusCode;
             bool succeeded = false;
 			// Success needs no error, a non-empty body and status 200 or 201. A 204 or an empty
-			// body counts as failure. RequestStopped fires only on success.
+			// body counts as failure.
 			if(string.IsNullOrEmpty(www.Error) && !string.IsNullOrEmpty(www.Text)){
                 if(result.StatusCode==HttpStatusCode.OK || result.StatusCode==HttpStatusCode.Created){
                     result.Success = true;
                     result.Body = www.Text;
-
-                    if(RequestStopped != null){
-                        RequestStopped(www.Url, www.HTTPMethod);
-                    }
                     succeeded = true;
                 }
 			}
@@ -174,6 +170,10 @@ public class BackendHandler : IBackendHandler
             // After a timeout the result carries 408 and Body stays null.
             result.StatusCode = HttpStatusCode.RequestTimeout;
             result.Success=false;
+        }
+        // RequestStopped fires once the request ends, whatever its outcome.
+        if(RequestStopped != null){
+            RequestStopped(www.Url, www.HTTPMethod);
         }
         if (callback != null)
         {

@@ -281,6 +281,21 @@ public class ServicesTests
 	}
 
 	[Fact]
+	public void AFailedRequestStopsWhatItStarted()
+	{
+		var backend = new NorneRel.BackendHandler();
+		backend.Init(new GameObject("failing").AddComponent<SDKEngine>(), "TestID", "TestToken", "TestVersion");
+		int started = 0, stopped = 0;
+		backend.RequestStarted += (url, method) => started++;
+		backend.RequestStopped += (url, method) => stopped++;
+		BackendResult result = null;
+		backend.MakeBackendRequest(server.BaseUrl + "/api/v2/no_such_route", r => result = r);
+		RunUntil(() => result != null);
+		Assert.False(result.Success);
+		Assert.Equal((1, 1), (started, stopped));
+	}
+
+	[Fact]
 	public void AnalyticsEventsGoThroughTheBridgesToDeltaDNA()
 	{
 		SignIn();

@@ -211,12 +211,6 @@ namespace NorneRel
                 {
                     result.Success = true;
                     result.Body = www.Text;
-
-                    // RequestStopped is raised only on success, not on errors or timeouts.
-                    if (RequestStopped != null)
-                    {
-                        RequestStopped(www.Url, www.HTTPMethod);
-                    }
                 }
                 else
                 {
@@ -244,6 +238,12 @@ namespace NorneRel
                 // status.
                 result.StatusCode = System.Net.HttpStatusCode.RequestTimeout;
                 result.Success = false;
+            }
+
+            // RequestStopped is raised once the request ends: on success, on errors and on timeouts.
+            if (RequestStopped != null)
+            {
+                RequestStopped(www.Url, www.HTTPMethod);
             }
 
             // The callback runs once per request, unless the coroutine stops first because the
