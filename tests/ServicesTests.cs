@@ -295,6 +295,31 @@ public class ServicesTests
 		Assert.Equal((1, 1), (started, stopped));
 	}
 
+	/// <summary>A backend that answers each request before MakeBackendRequest returns.</summary>
+	public class AnsweringAtOnce : System.Reflection.DispatchProxy
+	{
+		protected override object Invoke(System.Reflection.MethodInfo method, object[] args)
+		{
+			((BackendCallback)args[1])(new BackendResult { Success = true, StatusCode = System.Net.HttpStatusCode.OK, Body = "{\"revision\":\"2\",\"config\":{\"a\":1}}" });
+			return null;
+		}
+	}
+
+	class Artifacts : NorneRel.Artifact.ArtifactManager
+	{
+		public string Saved;
+		public override string LoadCachedConfig(string id, string revision) { return Saved; }
+		public override void SaveUpdatedConfig(string id, string revision, string data) { Saved = revision + " " + data; }
+	}
+
+	[Fact]
+	public void AnArtifactAnsweredAtOnceIsCached()
+	{
+		var artifacts = new Artifacts { backendHandler = System.Reflection.DispatchProxy.Create<IBackendHandler, AnsweringAtOnce>() };
+		Assert.StartsWith("2 {", artifacts.LoadConfig("levels", "1"));
+		Assert.Equal(0, artifacts.NodesInWorkCount);
+	}
+
 	[Fact]
 	public void AnalyticsEventsGoThroughTheBridgesToDeltaDNA()
 	{

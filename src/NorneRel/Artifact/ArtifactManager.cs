@@ -47,8 +47,8 @@ namespace NorneRel.Artifact
 			// own request.
 			var node = new ArtifactNode(id, revision);
 
-			node.TryUpdateData (DataRequestComplete, backendHandler);
 			_NodesInWork.Add (node);
+			node.TryUpdateData (DataRequestComplete, backendHandler);
 		}
 
 		// Callback for the finished request
@@ -108,8 +108,8 @@ namespace NorneRel.Artifact
 
 			public void TryUpdateData(Action<ArtifactNode, HttpStatusCode> callback, IBackendHandler backendHandler)
 			{
-				backendHandler.MakeBackendRequest(FormRequest(_Id, _Revision), OnRequestComplete);
 				_Callback = callback;
+				backendHandler.MakeBackendRequest(FormRequest(_Id, _Revision), OnRequestComplete);
 			}
 
 			private string FormRequest(string id, string revision)
