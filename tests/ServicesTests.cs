@@ -321,6 +321,13 @@ public class ServicesTests
 	}
 
 	[Fact]
+	public void AnInviteRequestIsReadBackAsAnInvite()
+	{
+		string sent = RequestData.GetRequestString(RequestData.RequestActionType.Send, RequestData.ItemType.Invite);
+		Assert.Equal(RequestData.ItemType.Invite, RequestData.GetItemType(sent));
+	}
+
+	[Fact]
 	public void AnalyticsEventsGoThroughTheBridgesToDeltaDNA()
 	{
 		SignIn();

@@ -39,8 +39,9 @@ namespace NorneRel.Request
 				return ItemType.MapPiece;
 			if(data.Contains("General"))
 				return ItemType.General;
+			if(data.Contains("Invite"))
+				return ItemType.Invite;
 
-			// Invite is never produced by parsing; it maps to Heart.
 			return ItemType.Heart;
 		}
 
