@@ -281,6 +281,53 @@ public class ServicesTests
 	}
 
 	[Fact]
+	public void AFailedRequestStopsWhatItStarted()
+	{
+		var backend = new NorneRel.BackendHandler();
+		backend.Init(new GameObject("failing").AddComponent<SDKEngine>(), "TestID", "TestToken", "TestVersion");
+		int started = 0, stopped = 0;
+		backend.RequestStarted += (url, method) => started++;
+		backend.RequestStopped += (url, method) => stopped++;
+		BackendResult result = null;
+		backend.MakeBackendRequest(server.BaseUrl + "/api/v2/no_such_route", r => result = r);
+		RunUntil(() => result != null);
+		Assert.False(result.Success);
+		Assert.Equal((1, 1), (started, stopped));
+	}
+
+	/// <summary>A backend that answers each request before MakeBackendRequest returns.</summary>
+	public class AnsweringAtOnce : System.Reflection.DispatchProxy
+	{
+		protected override object Invoke(System.Reflection.MethodInfo method, object[] args)
+		{
+			((BackendCallback)args[1])(new BackendResult { Success = true, StatusCode = System.Net.HttpStatusCode.OK, Body = "{\"revision\":\"2\",\"config\":{\"a\":1}}" });
+			return null;
+		}
+	}
+
+	class Artifacts : NorneRel.Artifact.ArtifactManager
+	{
+		public string Saved;
+		public override string LoadCachedConfig(string id, string revision) { return Saved; }
+		public override void SaveUpdatedConfig(string id, string revision, string data) { Saved = revision + " " + data; }
+	}
+
+	[Fact]
+	public void AnArtifactAnsweredAtOnceIsCached()
+	{
+		var artifacts = new Artifacts { backendHandler = System.Reflection.DispatchProxy.Create<IBackendHandler, AnsweringAtOnce>() };
+		Assert.StartsWith("2 {", artifacts.LoadConfig("levels", "1"));
+		Assert.Equal(0, artifacts.NodesInWorkCount);
+	}
+
+	[Fact]
+	public void AnInviteRequestIsReadBackAsAnInvite()
+	{
+		string sent = RequestData.GetRequestString(RequestData.RequestActionType.Send, RequestData.ItemType.Invite);
+		Assert.Equal(RequestData.ItemType.Invite, RequestData.GetItemType(sent));
+	}
+
+	[Fact]
 	public void AnalyticsEventsGoThroughTheBridgesToDeltaDNA()
 	{
 		SignIn();
