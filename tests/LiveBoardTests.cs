@@ -185,6 +185,25 @@ public class LiveBoardTests : IDisposable
 		Assert.Equal(0, bm.GameTarget[0]);
 	}
 
+	[Fact]
+	public void AutoPathPastTheTileLimitStopsWithTheHeldCubeOnItsLastTile()
+	{
+		// Level 1's paths hold 4 tiles: the cube pressed at (0,3) and jumped to (5,3) is carried along row 3 to (3,3),
+		// where its stand-in (the ghost, in no tile before) stays while the touch is held; (4,3) and (5,3) keep theirs.
+		Live.Open(1);
+		Func<int, object> at = x => Live.Tile(x, 3).GetCubeData(TileLayer.Mid);
+		var before = Enumerable.Range(0, 6).Select(at).ToList();
+		Vector2 from = Live.Screen(0, 3), to = Live.Screen(5, 3);
+		for (int k = 0; k < 4; k++) Input.Enqueue(new Input.Frame { pointerDown = true, position = from + (Live.Screen(1, 3) - from) * (k / 8f) });
+		for (int k = 0; k < 40; k++) Input.Enqueue(new Input.Frame { pointerDown = true, position = to });
+		Engine.Run(30);
+		for (int k = 0; k < 4; k++)
+		{
+			Engine.Step();
+			Assert.Equal(new[] { 1, 2, 3, -1, 4, 5 }, Enumerable.Range(0, 6).Select(x => before.IndexOf(at(x))));
+		}
+	}
+
 	/// <summary>Plays lines of the wanted colour (else any line) until the game stops running or moves run out.</summary>
 	static void PlayLines(CubeType colour, int moves)
 	{

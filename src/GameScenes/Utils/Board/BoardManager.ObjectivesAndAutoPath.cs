@@ -38,12 +38,9 @@ namespace GameScenes.Utils.Board
 
 				GenericWall wall = WallManager.GetWallInBetweenPosition(currentTile.PositionInBoard, newTile.PositionInBoard);
 	            if (wall == null) {
-					this.MoveSwapTileForReverse(currentTile, newTile);
-
 					// In Move-limited levels the path may hold at most currentMoveLimitation + 1
-					// entries. The check runs before the add, so with a limit of 3 a fourth tile
-					// is added and the fifth breaks. The swap above has already run for the
-					// rejected tile.
+					// entries. The check runs before the add and the swap, so with a limit of 3 a
+					// fourth tile is added and the fifth breaks without being swapped.
 					if (GameSceneManager.inst.CurrentLevelData.moveLimitation == TALRORALevelData.LIMITATION_CONSTRAINT.TileLimitation) {
 						if (currentMoveLimitation < this.PathList.Count) {
 							break;
@@ -53,6 +50,7 @@ namespace GameScenes.Utils.Board
 					} else {
 						this.PathList.Add(newTile);
 					}
+					this.MoveSwapTileForReverse(currentTile, newTile);
 					// The previous and current hold tiles are updated only after a successful
 					// swap, so a wall or limit stop leaves the hold on the last valid tile.
 					this._previousSwaptileData = this._currentHoldTileData;
