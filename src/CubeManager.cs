@@ -201,8 +201,6 @@ public class CubeManager : MonoBehaviour
 			wall.ResetGameObjectStateToIdle();
 		}
 		
-		// New walls get the DestroyWall transition trigger at spawn.
-		wall.TriggerAnimationTransition ("DestroyWall");
 		wallList.Add (wall);
 		return wall;
 	}

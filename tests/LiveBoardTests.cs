@@ -335,6 +335,14 @@ public class LiveBoardTests : IDisposable
 	}
 
 	[Fact]
+	public void TheLevelsWallsStandWithoutTheirDestroyAnimation()
+	{
+		Live.Open(3);
+		Assert.NotEmpty(CubeManager.inst.wallList);
+		Assert.All(CubeManager.inst.wallList, w => Assert.False(w.animator.GetBool("DestroyWall")));
+	}
+
+	[Fact]
 	public void PortalBoardKeepsTakingMovesWithPooledCubesBackIdle()
 	{
 		Live.Open(3);
