@@ -230,8 +230,6 @@ public class CubeManager : MonoBehaviour
 			if (newWall != null)
 			{
 				newWall.TriggerAnimationTransition("DestroyWall");
-				// The new wall is added to wallList here as well as inside SpawnWall.
-				wallList.Add(newWall);
 			}
 		}
 		else if (config != null && config.DestroySwap == string.Empty)

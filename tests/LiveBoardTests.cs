@@ -343,6 +343,24 @@ public class LiveBoardTests : IDisposable
 	}
 
 	[Fact]
+	public void ASecondLayerWallBreaksToAOneLayerWallListedOnce()
+	{
+		// A two-layer wall left of (1,1), destroyed as a blast destroys it: a one-layer wall takes its place, listed
+		// once, and goes when destroyed again.
+		Live.Open(3);
+		var walls = CubeManager.inst.wallList;
+		WallManager.SpawnWallInGrid(CubeManager.inst.SpawnWall, new Vector2(1, 1), WallManager.WallSide.Left, (int)CubeType.WallVertical2);
+		var two = walls.Last();
+		WallManager.AddWallDataToDestroyList(two, new Vector2(1, 1));
+		WallManager.DestroyAllWallInDestroyList(CubeManager.inst.DeSpawnWall);
+		var one = Assert.Single(walls, w => w.PositionInGrid == two.PositionInGrid);
+		Assert.Equal(CubeType.WallVertical1, one.Type);
+		WallManager.AddWallDataToDestroyList(one, new Vector2(1, 1));
+		WallManager.DestroyAllWallInDestroyList(CubeManager.inst.DeSpawnWall);
+		Assert.DoesNotContain(one, walls);
+	}
+
+	[Fact]
 	public void PortalBoardKeepsTakingMovesWithPooledCubesBackIdle()
 	{
 		Live.Open(3);
