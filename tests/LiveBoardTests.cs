@@ -185,6 +185,25 @@ public class LiveBoardTests : IDisposable
 		Assert.Equal(0, bm.GameTarget[0]);
 	}
 
+	[Fact]
+	public void AutoPathPastTheTileLimitStopsWithTheHeldCubeOnItsLastTile()
+	{
+		// Level 1's paths hold 4 tiles: the cube pressed at (0,3) and jumped to (5,3) is carried along row 3 to (3,3),
+		// where its stand-in (the ghost, in no tile before) stays while the touch is held; (4,3) and (5,3) keep theirs.
+		Live.Open(1);
+		Func<int, object> at = x => Live.Tile(x, 3).GetCubeData(TileLayer.Mid);
+		var before = Enumerable.Range(0, 6).Select(at).ToList();
+		Vector2 from = Live.Screen(0, 3), to = Live.Screen(5, 3);
+		for (int k = 0; k < 4; k++) Input.Enqueue(new Input.Frame { pointerDown = true, position = from + (Live.Screen(1, 3) - from) * (k / 8f) });
+		for (int k = 0; k < 40; k++) Input.Enqueue(new Input.Frame { pointerDown = true, position = to });
+		Engine.Run(30);
+		for (int k = 0; k < 4; k++)
+		{
+			Engine.Step();
+			Assert.Equal(new[] { 1, 2, 3, -1, 4, 5 }, Enumerable.Range(0, 6).Select(x => before.IndexOf(at(x))));
+		}
+	}
+
 	/// <summary>Plays lines of the wanted colour (else any line) until the game stops running or moves run out.</summary>
 	static void PlayLines(CubeType colour, int moves)
 	{
@@ -313,6 +332,32 @@ public class LiveBoardTests : IDisposable
 		Assert.All(Enumerable.Range(0, 7), y => Assert.NotNull(at(4, y)));
 		Assert.DoesNotContain(column1[6], Enumerable.Range(0, 7).Select(y => at(1, y)));
 		Assert.Contains(at(1, 6), column1.Take(6));
+	}
+
+	[Fact]
+	public void TheLevelsWallsStandWithoutTheirDestroyAnimation()
+	{
+		Live.Open(3);
+		Assert.NotEmpty(CubeManager.inst.wallList);
+		Assert.All(CubeManager.inst.wallList, w => Assert.False(w.animator.GetBool("DestroyWall")));
+	}
+
+	[Fact]
+	public void ASecondLayerWallBreaksToAOneLayerWallListedOnce()
+	{
+		// A two-layer wall left of (1,1), destroyed as a blast destroys it: a one-layer wall takes its place, listed
+		// once, and goes when destroyed again.
+		Live.Open(3);
+		var walls = CubeManager.inst.wallList;
+		WallManager.SpawnWallInGrid(CubeManager.inst.SpawnWall, new Vector2(1, 1), WallManager.WallSide.Left, (int)CubeType.WallVertical2);
+		var two = walls.Last();
+		WallManager.AddWallDataToDestroyList(two, new Vector2(1, 1));
+		WallManager.DestroyAllWallInDestroyList(CubeManager.inst.DeSpawnWall);
+		var one = Assert.Single(walls, w => w.PositionInGrid == two.PositionInGrid);
+		Assert.Equal(CubeType.WallVertical1, one.Type);
+		WallManager.AddWallDataToDestroyList(one, new Vector2(1, 1));
+		WallManager.DestroyAllWallInDestroyList(CubeManager.inst.DeSpawnWall);
+		Assert.DoesNotContain(one, walls);
 	}
 
 	[Fact]
