@@ -81,6 +81,14 @@ public class UserProgress : IUserData
 
         playerProgress.LastLevelUnlocked = lastNodeUnlock;
 
+        foreach(UserGate gate in UserGateList){
+            GateProgressData gateProgressData = new GateProgressData(gate.NodeId);
+            gateProgressData.BoughtMapPieces = gate.BoughtMapPieces;
+            gateProgressData.FriendList = gate.FriendMapPieceList.ToList();
+            playerProgress.AddGateProgressData(gateProgressData);
+        }
+        playerProgress.PermanentBoosterList = PermanentBoosterList.ToList();
+
         return playerProgress;
     }
 

@@ -130,6 +130,23 @@ public class MetaTests
 	}
 
 	[Fact]
+	public void AnOldSavesProgressConvertsWithItsGatesAndPermanentBoosters()
+	{
+		var old = new UserProgress();
+		var gate = new UserGate(10001, true);
+		gate.BuyMapPieces(1);
+		gate.AddMapPiece("friend");
+		old.UserGateList.Add(gate);
+		old.PermanentBoosterList.Add("charm");
+		var converted = old.ConvertToPlayerProgress();
+		var data = Assert.Single(converted.AllGateData);
+		Assert.Equal(10001, data.GateId);
+		Assert.Equal(1, data.BoughtMapPieces);
+		Assert.Equal(new[] { "friend" }, data.FriendList);
+		Assert.Equal(new[] { "charm" }, converted.PermanentBoosterList);
+	}
+
+	[Fact]
 	public void TextIsShownInTheChosenLanguage()
 	{
 		var localization = new GameObject("Localization").AddComponent<Localization>();
