@@ -92,9 +92,8 @@ public class RewardManager {
 				return false;
 			}
 
-			// Gate levels never pay this reward once it has been claimed before, even when
-			// IsGateNode is set.
-			if(UserProgress.IsGateLevel(levelId)) {
+			// A reward that is not for gate nodes is refused on gate levels.
+			if(!rewardDetailAllLevel.IsGateNode && UserProgress.IsGateLevel(levelId)) {
 				return false;
 			}
 

@@ -127,6 +127,13 @@ public class MetaTests
 		Assert.False(rewards.IsRewardAvailable("dailyGold"));
 		Assert.Equal(gold + 12, PPLSDK.GoldStore.GetGoldLeft());
 		RunUntil(() => Me.Rewards.Count(r => (string)r["eventId"] == "threeStars") == 2 && Me.Rewards.Any(r => (string)r["eventId"] == "dailyGold"));
+		// A per-level reward for gate nodes pays once on each gate.
+		var gateRewards = new RewardManager(new LocalStorage("gate-rewards"), null, PPLSDK.GoldStore);
+		var details = (RewardDetailList)typeof(RewardManager).GetField("rewardDetailList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gateRewards);
+		details.ContentList.Add(new AllLevelRewardDetail { RewardId = "gateStars", IsGateNode = true });
+		gateRewards.RedeemReward("gateStars", 10001);
+		Assert.False(gateRewards.IsRewardAvailable("gateStars", 10001));
+		Assert.True(gateRewards.IsRewardAvailable("gateStars", 10002));
 	}
 
 	[Fact]
