@@ -455,6 +455,17 @@ public class BriefPopup : SnapCenterPopup
 
         CheckSceneStateMessage();
     }
+
+    /// <summary>
+    /// The popup above has closed. When that was the gold shop a booster tap opened, bought from
+    /// or not, the listener added for it goes too.
+    /// </summary>
+    public override void DidBecomeActive()
+    {
+        base.DidBecomeActive();
+
+        GoldStoreManager.Instance.OnGoldAdded.RemoveListener(onPurchaseSuccessCallback);
+    }
     
     public void ShowPlayButtonWithDelay(float delay)
     {

@@ -462,6 +462,33 @@ public class UiJobTests
 	});
 
 	[Fact]
+	public void ABriefsBoosterBeyondItsGoldOpensTheShopWhosePackIsCreditedOnce() => Fresh(() =>
+	{
+		// Levels 1 to 11 won and their gates passed, as the game records them: level 12's brief offers boosters.
+		var progress = UserProgressHandler.GetInstance().Controller;
+		for (int id = 1; id <= 11; id++)
+		{
+			progress.UnlockNextLevel(id);
+			if (UserProgress.IsGateLevel(progress.GetLastUnlockedNodeId(false))) progress.UnlockNextLevel(progress.GetLastUnlockedNodeId(false));
+		}
+		ToMap();
+		Back();
+		TapOn(GameObject.Find("Map/Chapter3/Level12").transform);
+		var booster = PopupInSceneManager.inst.GetPopupByType("BriefPopup").transform.Find("Boosters/ButtonBooster1");
+		// A booster dearer than the gold opens the shop, which is closed without buying.
+		TapOn(booster);
+		Assert.Equal("GoldStorePopup", Top);
+		TapOn(PopupInSceneManager.inst.GetPopupByType("GoldStorePopup").transform.Find("closeButton"));
+		Assert.Equal("BriefPopup", Top);
+		// Opened again, a pack bought there (the store adds its gold, then the shop hears of it) is credited once.
+		TapOn(booster);
+		int gold = BoosterManager.inst.CurrentTemporaryGold;
+		PPLSDK.GoldStore.GiveGold(100);
+		GoldStoreManager.Instance.OnGoldAdded.Invoke("pack", 100);
+		Assert.Equal(gold + 100, BoosterManager.inst.CurrentTemporaryGold);
+	});
+
+	[Fact]
 	public void GoldPacksFromTheShopPassTheInternetCheckAndTheStoreAnswersCancelled() => Fresh(() =>
 	{
 		// The welcome message (once a process) is not on the map: its gold is not the store's.
