@@ -127,6 +127,30 @@ public class MetaTests
 		Assert.False(rewards.IsRewardAvailable("dailyGold"));
 		Assert.Equal(gold + 12, PPLSDK.GoldStore.GetGoldLeft());
 		RunUntil(() => Me.Rewards.Count(r => (string)r["eventId"] == "threeStars") == 2 && Me.Rewards.Any(r => (string)r["eventId"] == "dailyGold"));
+		// A per-level reward for gate nodes pays once on each gate.
+		var gateRewards = new RewardManager(new LocalStorage("gate-rewards"), null, PPLSDK.GoldStore);
+		var details = (RewardDetailList)typeof(RewardManager).GetField("rewardDetailList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gateRewards);
+		details.ContentList.Add(new AllLevelRewardDetail { RewardId = "gateStars", IsGateNode = true });
+		gateRewards.RedeemReward("gateStars", 10001);
+		Assert.False(gateRewards.IsRewardAvailable("gateStars", 10001));
+		Assert.True(gateRewards.IsRewardAvailable("gateStars", 10002));
+	}
+
+	[Fact]
+	public void AnOldSavesProgressConvertsWithItsGatesAndPermanentBoosters()
+	{
+		var old = new UserProgress();
+		var gate = new UserGate(10001, true);
+		gate.BuyMapPieces(1);
+		gate.AddMapPiece("friend");
+		old.UserGateList.Add(gate);
+		old.PermanentBoosterList.Add("charm");
+		var converted = old.ConvertToPlayerProgress();
+		var data = Assert.Single(converted.AllGateData);
+		Assert.Equal(10001, data.GateId);
+		Assert.Equal(1, data.BoughtMapPieces);
+		Assert.Equal(new[] { "friend" }, data.FriendList);
+		Assert.Equal(new[] { "charm" }, converted.PermanentBoosterList);
 	}
 
 	[Fact]
