@@ -514,6 +514,13 @@ public class UiJobTests
 				Runner.Run(30);
 				Assert.Equal("GoldStorePopup", Top);
 			}
+			// Opened a second time, the shop takes taps on its own packs.
+			Back(); Runner.Run(30);
+			Runner.Tap(645, 1205); Runner.Run(30);
+			var again = GameObject.FindObjectsOfType<GoldStoreSlot>().OrderByDescending(p => p.transform.position.y).First().Button.transform.position;
+			int seenBefore = cancelled.Count;
+			Runner.Tap(again.x, again.y - CameraY);
+			ServicesTests.RunUntil(() => cancelled.Count > seenBefore);
 		}
 		finally { Soomla.Store.StoreEvents.OnMarketPurchaseCancelled -= seen; }
 		Assert.Equal(2, cancelled.Distinct().Count());

@@ -340,13 +340,14 @@ namespace UnityEngine
 		static object MemberwiseCloneOf(object o)
 		{
 			var copy = memberwise.Invoke(o, null);
-			// Lists and arrays that a component owns are serialized data in Unity: each clone gets its own copy.
+			// Lists and arrays that a component owns are its own in Unity (serialized, or made by a readonly field's
+			// initializer): each clone gets its own copy.
 			for (var t = copy.GetType(); t != null && t != typeof(Object); t = t.BaseType)
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					var v = f.GetValue(copy);
-					if (v is Array arr && !f.IsInitOnly) f.SetValue(copy, arr.Clone());
-					else if (v is IList list && v.GetType().IsGenericType && !f.IsInitOnly) f.SetValue(copy, Activator.CreateInstance(v.GetType(), list));
+					if (v is Array arr) f.SetValue(copy, arr.Clone());
+					else if (v is IList list && v.GetType().IsGenericType) f.SetValue(copy, Activator.CreateInstance(v.GetType(), list));
 				}
 			return copy;
 		}
